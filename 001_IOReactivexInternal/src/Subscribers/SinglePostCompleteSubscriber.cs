@@ -6,7 +6,7 @@ namespace IO.Reactivex.Internal.Subscribers
 	// Metadata.xml XPath class reference: path="/api/package[@name='io.reactivex.internal.subscribers']/class[@name='SinglePostCompleteSubscriber']"
 	[global::Android.Runtime.Register ("io/reactivex/internal/subscribers/SinglePostCompleteSubscriber", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T", "R"})]
-	public abstract partial class SinglePostCompleteSubscriber : global::Java.Util.Concurrent.Atomic.AtomicLong, global::IO.Reactivex.Internal.Subscribers.IFlowableSubscriber, global::Org.Reactivestreams.ISubscriber, global::Org.Reactivestreams.ISubscription {
+	public abstract partial class SinglePostCompleteSubscriber : global::Java.Util.Concurrent.Atomic.AtomicLong, global::IO.Reactivex.IFlowableSubscriber, global::Org.Reactivestreams.ISubscriber, global::Org.Reactivestreams.ISubscription {
 
 		// Field ID for the Java "actual" field, resolved lazily and shared by the getter and
 		// setter.

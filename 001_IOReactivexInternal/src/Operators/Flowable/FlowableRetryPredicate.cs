@@ -117,7 +117,7 @@ namespace IO.Reactivex.Internal.Operators.Flowable {
 				JValue* __args = stackalloc JValue [1];
 				// Only the throwable's existing handle is passed, so no local reference is created
 				// and none needs deleting.
-				__args [0] = new JValue (t == null ? IntPtr.Zero : ((global::Java.Lang.Object) t).Handle);
+				__args [0] = new JValue (t);
 				JNIEnv.CallVoidMethod (Handle, id_onError_Ljava_lang_Throwable_, __args);
 			}
 

@@ -109,7 +109,7 @@ namespace IO.Reactivex.Internal.Operators.Flowable {
 					id_onError_Ljava_lang_Throwable_ = JNIEnv.GetMethodID (class_ref, "onError", "(Ljava/lang/Throwable;)V");
 				JValue* __args = stackalloc JValue [1];
 				// A null throwable is passed as a null Java reference.
-				__args [0] = new JValue (t == null ? IntPtr.Zero : ((global::Java.Lang.Object) t).Handle);
+				__args [0] = new JValue (t);
 				JNIEnv.CallVoidMethod (Handle, id_onError_Ljava_lang_Throwable_, __args);
 			}
 

@@ -10,7 +10,6 @@ namespace IO.Reactivex.Internal.Operators.Flowable
 		// Holds the cached global reference to the Java class; FindClass fills it on first use and
 		// returns it afterwards, so it stays zero until class_ref is first read.
 		internal static IntPtr java_class_handle;
-		[global::System.Runtime.CompilerServices.TypeData (typeof (global::Java.Lang.Object))]
 		internal static IntPtr class_ref {
 			get {
 				// Looks the class up by its JNI name, so the string must match the Register
@@ -102,7 +101,6 @@ namespace IO.Reactivex.Internal.Operators.Flowable
 			// Separate from the outer class's handle because this nested Java class has its own
 			// JNI name.
 			internal static IntPtr java_class_handle;
-			[global::System.Runtime.CompilerServices.TypeData (typeof (global::Java.Lang.Object))]
 			internal static IntPtr class_ref {
 				get {
 					return JNIEnv.FindClass ("io/reactivex/internal/operators/flowable/FlowableSwitchMap$SwitchMapInnerSubscriber", ref java_class_handle);
@@ -198,7 +196,6 @@ namespace IO.Reactivex.Internal.Operators.Flowable
 			// The SwitchMapSubscriber class handle is kept apart from the inner subscriber's and
 			// the operator's.
 			internal static IntPtr java_class_handle;
-			[global::System.Runtime.CompilerServices.TypeData (typeof (global::Java.Lang.Object))]
 			internal static IntPtr class_ref {
 				get {
 					return JNIEnv.FindClass ("io/reactivex/internal/operators/flowable/FlowableSwitchMap$SwitchMapSubscriber", ref java_class_handle);

@@ -9,7 +9,6 @@ namespace IO.Reactivex.Internal.Operators.Flowable
 	public sealed class FlowableTake : global::IO.Reactivex.Internal.Operators.Flowable.AbstractFlowableWithUpstream {
 		// Cached class reference for FlowableTake, filled lazily by class_ref.
 		internal static IntPtr java_class_handle;
-		[global::System.Runtime.CompilerServices.TypeData (typeof (global::Java.Lang.Object))]
 		internal static IntPtr class_ref {
 			get {
 				return JNIEnv.FindClass ("io/reactivex/internal/operators/flowable/FlowableTake", ref java_class_handle);
@@ -86,7 +85,6 @@ namespace IO.Reactivex.Internal.Operators.Flowable
 		public sealed class TakeSubscriber : global::Java.Util.Concurrent.Atomic.AtomicBoolean, global::IO.Reactivex.IFlowableSubscriber, global::Org.Reactivestreams.ISubscriber, global::Org.Reactivestreams.ISubscription {
 			// TakeSubscriber keeps a class handle of its own, separate from FlowableTake's.
 			internal static IntPtr java_class_handle;
-			[global::System.Runtime.CompilerServices.TypeData (typeof (global::Java.Lang.Object))]
 			internal static IntPtr class_ref {
 				get {
 					return JNIEnv.FindClass ("io/reactivex/internal/operators/flowable/FlowableTake$TakeSubscriber", ref java_class_handle);

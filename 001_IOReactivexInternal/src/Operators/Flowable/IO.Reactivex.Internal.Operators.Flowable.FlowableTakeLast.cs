@@ -9,7 +9,6 @@ namespace IO.Reactivex.Internal.Operators.Flowable
 	public sealed class FlowableTakeLast : global::IO.Reactivex.Internal.Operators.Flowable.AbstractFlowableWithUpstream {
 		// Cached class reference for FlowableTakeLast, resolved on first read.
 		internal static IntPtr java_class_handle;
-		[global::System.Runtime.CompilerServices.TypeData (typeof (global::Java.Lang.Object))]
 		internal static IntPtr class_ref {
 			get {
 				return JNIEnv.FindClass ("io/reactivex/internal/operators/flowable/FlowableTakeLast", ref java_class_handle);
@@ -80,7 +79,6 @@ namespace IO.Reactivex.Internal.Operators.Flowable
 		public sealed class TakeLastSubscriber : global::Java.Util.ArrayDeque, global::IO.Reactivex.IFlowableSubscriber, global::Org.Reactivestreams.ISubscriber, global::Org.Reactivestreams.ISubscription {
 			// TakeLastSubscriber has its own cached handle, separate from FlowableTakeLast's.
 			internal static IntPtr java_class_handle;
-			[global::System.Runtime.CompilerServices.TypeData (typeof (global::Java.Lang.Object))]
 			internal static IntPtr class_ref {
 				get {
 					return JNIEnv.FindClass ("io/reactivex/internal/operators/flowable/FlowableTakeLast$TakeLastSubscriber", ref java_class_handle);

@@ -1,0 +1,36 @@
+// Stand-in for the public RxJava 2 binding (io.reactivex). There is no Java VM with RxJava here, so this peer
+// only carries the binding's shape: the JNI names, the (IntPtr, JniHandleOwnership) constructor subclasses
+// chain to and the abstract methods 001 overrides. Nothing calls back from Java, so the binding's
+// n_*/Get*Handler callback plumbing is left out.
+// io.reactivex.Observable: the base of AbstractObservableWithUpstream and of the observables in IO.Reactivex.Observables.
+using System;
+using Android.Runtime;
+
+namespace IO.Reactivex
+{
+	[Register ("io/reactivex/Observable", DoNotGenerateAcw=true)]
+	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
+	public abstract partial class Observable : global::Java.Lang.Object, global::IO.Reactivex.IObservableSource
+	{
+		internal static IntPtr java_class_handle;
+		internal static IntPtr class_ref {
+			get { return JNIEnv.FindClass ("io/reactivex/Observable", ref java_class_handle); }
+		}
+
+		protected override IntPtr ThresholdClass {
+			get { return class_ref; }
+		}
+
+		protected override global::System.Type ThresholdType {
+			get { return typeof (Observable); }
+		}
+
+		protected Observable (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
+		{
+		}
+
+		// Public, because every override in 001 is public.
+		[Register ("subscribeActual", "(Lio/reactivex/Observer;)V", "")]
+		public abstract void SubscribeActual (global::IO.Reactivex.IObserver p0);
+	}
+}
