@@ -8,15 +8,12 @@ using Android.Views;
 using Android.Widget;
 using System;
 using System.Collections.Generic;
-using Node;
 using Android.Net;
 using Android.Provider;
 using Android.Graphics;
 using System.Linq;
-using Node.SupportingClasses;
 using Java.Util;
 using ZXing.Mobile;
-using Vision;
 using Android.Graphics.Drawables;
 using Android.Com.Braintreepayments.Api;
 using Xamarin.Auth;
@@ -36,7 +33,6 @@ using System.Timers;
 using Android.Webkit;
 using ChipDNADirect;
 
-using Movies.Droid;
 
 namespace Core {
 	/// <summary>
@@ -159,10 +155,12 @@ namespace Core {
 
 		public void ShowToast(string title)
 		{
+			RunOnUiThread(() => Toast.MakeText(this, title, ToastLength.Long).Show());
 		}
 
 		public void ShowDialog(string title, string msg, bool finish = false )
 		{
+			if (!IsFinishing) RunOnUiThread(() => new Android.Support.V7.App.AlertDialog.Builder(this).SetTitle(title).SetMessage(msg).SetNeutralButton(app.Localisation.GetStringWithKey("OK"), (sender, e) => { ((Dialog)sender).Dismiss(); if (finish) Finish(); }).Show());
 		}
 
 
@@ -179,11 +177,13 @@ namespace Core {
 
 		public void ShowProgress(string Message, string Title)
 		{
+			ShowProgress(Message, Title, false);
 		}
 
 
 		public void ShowProgress(string Message, string Title, bool IsCancelable)
 		{
+			RunOnUiThread(() => { if (IsFinishing) return; pd.SetMessage(Message); pd.Indeterminate = true; pd.SetCancelable(IsCancelable); pd.Show(); });
 		}
 
 
@@ -194,6 +194,7 @@ namespace Core {
 
 		public void HideProgress() 
 		{
+			RunOnUiThread(() => pd.Hide());
 		}
 
 

@@ -61,14 +61,15 @@ namespace Core {
 		public string activityRefTrackingID {get; set;}
 		public bool activityIsPaused {get; set;}
 
-		public void ShowToast (string title) { }
-		public void ShowDialog (string title, string msg, bool finish = false) { }
+		public void ShowToast (string title) { RunOnUiThread (() => Toast.MakeText (this, title, ToastLength.Long).Show ()); }
+		public void ShowDialog (string title, string msg, bool finish = false) { if (!IsFinishing) RunOnUiThread (() => new AlertDialog.Builder (this).SetTitle (title).SetMessage (msg).SetNeutralButton (app.Localisation.GetStringWithKey ("OK"), (sender, e) => { ((Dialog)sender).Dismiss (); if (finish) Finish (); }).Show ()); }
 		public void ShowProgress (string Message) {ShowProgress (Message, app.Localisation.GetStringWithKey ("PleaseWait"));}
 		public void ShowProgress (string Message, bool IsCancelable) {ShowProgress (Message, app.Localisation.GetStringWithKey ("PleaseWait"), IsCancelable);}
-		public void ShowProgress (string Message, string Title) { }
-		public void ShowProgress (string Message, string Title, bool IsCancelable) { }
+		ProgressDialog pd;
+		public void ShowProgress (string Message, string Title) { ShowProgress (Message, Title, false); }
+		public void ShowProgress (string Message, string Title, bool IsCancelable) { RunOnUiThread (() => { if (IsFinishing) return; if (pd == null) pd = new ProgressDialog (this); pd.SetMessage (Message); pd.Indeterminate = true; pd.SetCancelable (IsCancelable); pd.Show (); }); }
 		public void ShowProgressWithTitle (string Message, string Title) { }
-		public void HideProgress () { }
+		public void HideProgress () { RunOnUiThread (() => { if (pd != null) pd.Hide (); }); }
 		public string GetString (int ResId) { return ""; }
 		public void FinishActivity () { Finish (); }
 		public void GetMetrics () {

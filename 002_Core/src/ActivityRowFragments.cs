@@ -206,9 +206,11 @@ namespace Core
 		public bool activityIsPaused { get; set; }
 		public void ShowToast(string title)
 		{
+			RunOnUiThread(() => Toast.MakeText(this, title, ToastLength.Long).Show());
 		}
 		public void ShowDialog(string title, string msg, bool finish = false)
 		{
+			if (!IsFinishing) RunOnUiThread(() => new Android.Support.V7.App.AlertDialog.Builder(this).SetTitle(title).SetMessage(msg).SetNeutralButton(app.Localisation.GetStringWithKey("OK"), (sender, e) => { ((Dialog)sender).Dismiss(); if (finish) Finish(); }).Show());
 		}
 
 		public ProgressDialog pd;
@@ -222,15 +224,18 @@ namespace Core
 		}
 		public void ShowProgress(string Message, string Title)
 		{
+			ShowProgress(Message, Title, false);
 		}
 		public void ShowProgress(string Message, string Title, bool IsCancelable)
 		{
+			RunOnUiThread(() => { if (IsFinishing) return; pd.SetMessage(Message); pd.Indeterminate = true; pd.SetCancelable(IsCancelable); pd.Show(); });
 		}
 		public void ShowProgressWithTitle(string Message, string Title)
 		{
 		}
 		public void HideProgress()
 		{
+			RunOnUiThread(() => pd.Hide());
 		}
 		public string GetString(int ResId)
 		{

@@ -16,15 +16,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Core.EventArgs;
-using Core.Helpers;
-using Node;
-using Node.FormControls;
+using static Core.Node.FormControls;
 using Android.Gms.Wallet;
 using Android.Gms.Common.Apis;
 using Android.Gms.Common;
 using Card.IO;
-using Node.FormControls.Search;
 
 namespace Core
 {
@@ -402,6 +398,7 @@ namespace Core
         public void ShowDialog(string title, string msg, bool finish = true)
         {
             // No longer used
+            base.ShowDialog(title, msg, finish);
         }
 
         public void ShowToast(string msg)
@@ -413,14 +410,17 @@ namespace Core
 
         public void ShowProgress(string Message)
         {
+            ShowProgress(Message, false);
         }
 
         public void ShowProgress(string Message, string Title)
         {
+            ShowProgress(Message, false);
         }
 
         public void ShowProgress(string Message, string Title, bool IsCancelable)
         {
+            ShowProgress(Message, IsCancelable);
         }
 
         /// <summary>

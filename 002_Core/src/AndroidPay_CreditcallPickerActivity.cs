@@ -247,7 +247,7 @@ namespace Core
             Task.Run(() =>
             {
 
-                Request req = new Request();
+                Com.Creditcall.Request req = new Com.Creditcall.Request();
                 req.SoftwareName = "SoftwareName";
                 req.SoftwareVersion = "SoftwareVersion";
                 req.TerminalID = terminalID;
@@ -369,7 +369,7 @@ namespace Core
             Task.Run(() =>
             {
 
-                Request req = new Request();
+                Com.Creditcall.Request req = new Com.Creditcall.Request();
                 req.SoftwareName = "SoftwareName";
                 req.SoftwareVersion = "SoftwareVersion";
                 req.TerminalID = terminalID;
@@ -556,7 +556,7 @@ namespace Core
         private IEnumerable<ExtendedProperty> GetAndroidPayPublicKeyExtendedProperties()
         {
 
-            Request req = new Request();
+            Com.Creditcall.Request req = new Com.Creditcall.Request();
             req.SoftwareName = "SoftwareName";
             req.SoftwareVersion = "SoftwareVersion";
             req.TerminalID = terminalID;
@@ -702,7 +702,7 @@ namespace Core
 
         public class Utils {
 
-            public static void appendTextFromBackgroundThread(Activity activity, TextView view, string text)
+            public static void appendTextFromBackgroundThread(Android.App.Activity activity, TextView view, string text)
             {
                 // Text views may only be touched on the UI thread, so background gateway work
                 // posts its debug output through here.
@@ -796,6 +796,7 @@ namespace Core
         //Interface Methods
         public void ShowDialog(string title, string msg, bool finish = true)
         {
+            base.ShowDialog(title, msg, finish);
         }
 
         public void ShowToast(string msg)
@@ -808,14 +809,17 @@ namespace Core
 
         public void ShowProgress(string Message)
         {
+            ShowProgress(Message, false);
         }
 
         public void ShowProgress(string Message, string Title)
         {
+            ShowProgress(Message, false);
         }
 
         public void ShowProgress(string Message, string Title, bool IsCancelable)
         {
+            ShowProgress(Message, IsCancelable);
         }
 
         public void ShowProgress(string Message, bool IsCancelable)

@@ -13,8 +13,6 @@ using Android.Support.V4.Content;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using BrowserLib;
-using Core.Session;
 using ZXing.Mobile;
 
 namespace Core

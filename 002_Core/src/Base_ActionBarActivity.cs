@@ -263,7 +263,7 @@ namespace Core
                         if (app.LocationLatitude != 0 && app.LocationLongitude != 0) {
                             // GetLastLocation can return null when no fix is cached; the catch
                             // then also skips StartLocationUpdates.
-                            Location lastLocation = LocationServices.FusedLocationApi.GetLastLocation(mGoogleApiClient);
+                            Android.Locations.Location lastLocation = LocationServices.FusedLocationApi.GetLastLocation(mGoogleApiClient);
                             app.LocationLatitude = lastLocation.Latitude;
                             app.LocationLongitude = lastLocation.Longitude;
                         }
@@ -286,7 +286,7 @@ namespace Core
         /// <summary>
         /// Stores the latest fix in the application so every activity reads the same coordinates.
         /// </summary>
-        public void OnLocationChanged(Location location)
+        public void OnLocationChanged(Android.Locations.Location location)
         {
             app.LocationLatitude = location.Latitude;
             app.LocationLongitude = location.Longitude;
@@ -437,11 +437,11 @@ namespace Core
         int StoragePermissionediedCount = 0;
         int ReadPhoneStatePermissionDeniedCount = 0;
 
-        public void ShowBlockingDialog(string msg) { }
+        public void ShowBlockingDialog(string msg) { RunOnUiThread(() => { if (IsFinishing) return; HideBlockingDialog(); blockingDialog = new AlertDialog.Builder(this).SetMessage(msg).SetCancelable(false).Show(); }); }
 
-        public void ShowDialog(string title, string msg, bool finish = false) { }
+        public void ShowDialog(string title, string msg, bool finish = false) { if (!IsFinishing) RunOnUiThread(() => new AlertDialog.Builder(this).SetTitle(title).SetMessage(msg).SetNeutralButton(app.Localisation.GetStringWithKey("OK"), (sender, e) => { ((Android.App.Dialog)sender).Dismiss(); if (finish) Finish(); }).Show()); }
 
-        public void ShowToast(string title) { }
+        public void ShowToast(string title) { RunOnUiThread(() => Toast.MakeText(this, title, ToastLength.Long).Show()); }
 
         bool _activityCreated = false;
         public bool activityCreated {
@@ -471,13 +471,13 @@ namespace Core
             } catch { }
         }
 
-        public void ShowProgress(string Message) {}
+        public void ShowProgress(string Message) { ShowProgressWithTitle(Message, string.Empty); }
 
-        public void ShowProgress(string Message, bool IsCancelable) {}
+        public void ShowProgress(string Message, bool IsCancelable) { ShowProgressWithTitle(Message, string.Empty); }
 
-        public void ShowProgress(string Message, string Title) {}
+        public void ShowProgress(string Message, string Title) { ShowProgressWithTitle(Message, Title); }
 
-        public void ShowProgress(string Message, string Title, bool IsCancelable) {}
+        public void ShowProgress(string Message, string Title, bool IsCancelable) { ShowProgressWithTitle(Message, Title); }
 
         public void ShowProgressWithTitle(string Message, string Title) {
             RunOnUiThread(() => {
@@ -499,16 +499,18 @@ namespace Core
             Finish();
         }
 
-        public void SessionReset() {}
-        public void SessionResetVouchers() {}
+        public void SessionReset() { app.FormValues.Clear(); Utilities.UpdateRuntimeAuthToken(app, string.Empty); ShowSessionReset(true); }
+        public void SessionResetVouchers() { NodeStore.DeleteAllTickets(); ShowSessionReset(true); }
 
-        public void ShowBlockWarningDialog(string msg) {}
+        public void ShowBlockWarningDialog(string msg) { ShowDialog(app.Localisation.GetStringWithKey("Information"), msg); }
 
-        public void HideBlockingDialog() {}
+        AlertDialog blockingDialog;
+        public void HideBlockingDialog() { RunOnUiThread(() => { if (blockingDialog != null) blockingDialog.Dismiss(); blockingDialog = null; }); }
 
-        public void GetMetrics() {} 
+        public void GetMetrics() { DisplayMetrics dm = new DisplayMetrics(); WindowManager.DefaultDisplay.GetMetrics(dm); activityDensity = Resources.DisplayMetrics.Density; activityHeightDp = dm.HeightPixels / activityDensity; activityWidthDp = dm.WidthPixels / activityDensity; activityWidthPx = dm.WidthPixels; activityHeightPx = dm.HeightPixels; } 
 
-        public void RefreshView() {}
+        public IDictionary<string, Android.Graphics.Bitmap> BitmapCache { get; } = new Dictionary<string, Android.Graphics.Bitmap>();
+        public void RefreshView() { RunOnUiThread(() => { if (!IsFinishing) Recreate(); }); }
 
         public void RequestGelocationPermission() {
             try {

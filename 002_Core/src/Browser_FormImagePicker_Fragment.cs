@@ -8,8 +8,6 @@ using Android.Support.V4.App;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using BrowserLib;
-using static Node.BaseNode;
 
 namespace Core
 {
@@ -187,7 +185,7 @@ namespace Core
             }
         }
 
-        public override void UpdateContent(Node.BaseNode.INode _node)
+        public override void UpdateContent(INode _node)
         {
             try
             {

@@ -13,7 +13,7 @@ using Android.Content;
 using Android.Support.V4.App;
 using Android.Content.Res;
 using Android.Runtime;
-using Utilities;
+using static Core.Utilities;
 using Android.Webkit;
 
 

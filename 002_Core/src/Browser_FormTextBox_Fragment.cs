@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Node = Xamarin.Node;
+using Node = Core.Node;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -109,7 +109,7 @@ namespace Core
                 }
                 catch {}
 
-                nodeTextBox = this.node as Xamarin.Node.FormControls.TextBox;
+                nodeTextBox = this.node as Node.FormControls.TextBox;
 
                 // populate the fragment
                 try { SetUpView(); } catch {}
@@ -209,7 +209,7 @@ namespace Core
                                                 // Link nodes go through the navigation processor.
                                                 // Every other node opens a new browser activity for
                                                 // that node's ID.
-                                                if (node is Xamarin.Node.Link)
+                                                if (node is Node.Link)
                                                 {
                                                     NavigationProcessor.StartNavigationIntent(node, activity);
                                                 }
@@ -789,7 +789,7 @@ namespace Core
             try {
             
                 node = _node;
-                nodeTextBox = this.node as Xamarin.Node.FormControls.TextBox;
+                nodeTextBox = this.node as Node.FormControls.TextBox;
 
                 // Only fragments whose node had javascript are re-evaluated, and only once the
                 // fragment has been resumed before.
@@ -803,9 +803,9 @@ namespace Core
 
                         // An Orderable parent supplies context and the count to add. Without one,
                         // the evaluation runs with no parent and a count of 0.
-                        if (foundNodeParent is Xamarin.Node.Orderable)
+                        if (foundNodeParent is Node.Orderable)
                         {
-                            var parentOrderable = (Xamarin.Node.Orderable)foundNodeParent;
+                            var parentOrderable = (Node.Orderable)foundNodeParent;
                             node = Utilities.EvaluateNodeJavascript(app, foundNode,parentOrderable, activity.orderableToAddCount);
                             hasEvaluatedJavascript = true;
                         }

@@ -14,14 +14,10 @@ using Android.Widget;
 using Java.Net;
 using Newtonsoft.Json.Linq;
 using System;
-using Node.Assets;
-using Node.Media;
-using Node.Authenticators;
 using System.Drawing;
 using Java.Lang;
 using Exception = System.Exception;
 using Uri = Android.Net.Uri;
-using Node;
 using System.Threading.Tasks;
 
 namespace Core

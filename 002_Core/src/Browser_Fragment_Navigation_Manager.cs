@@ -29,7 +29,6 @@ using ZXing;
 using ZXing.Common;
 using Com.Adyen.Core.Models.Paymentdata;
 using Xamarin.Auth;
-using System.Json;
 using Card.IO;
 using Com.Apptentive.Android.Sdk;
 using System.Net.Http;
@@ -446,17 +445,17 @@ namespace Core
 					if (childNode is Node.Media.Image) {
 						//if chidnode is an image, create an image fragment
 						string fragTag = "Browser_Image_Fragment-" +  childNode.ID;
-						Browser_Image_Fragment fragment = Browser_Image_Fragment.newInstance (node: childNode, tag: fragTag, width: this.DrawerWidthPx );
+						Browser_Image_Fragment fragment = Browser_Image_Fragment.newInstance (childNode, fragTag, this.DrawerWidthPx );
 						_listChildNodeDataViews.Add (fragment);
 					} else if (childNode is Node.FormControls.Label) {
 						//if chidnode is a label, create an label fragment
 						string fragTag = "Browser_Label_Fragment-" +  childNode.ID;
-						Browser_Label_Fragment fragment = Browser_Label_Fragment.newInstance (node: childNode, tag: fragTag, width: this.DrawerWidthPx );
+						Browser_Label_Fragment fragment = Browser_Label_Fragment.newInstance (childNode, fragTag, this.DrawerWidthPx );
 						_listChildNodeDataViews.Add (fragment);
 					} else if (childNode is Node.FormControls.TextBox) {
 						//if chidnode is a formtextbox, create a textbox fragment
 						string fragTag = "Browser_FormTextBox_Fragment-" +  childNode.ID;
-						Browser_FormTextBox_Fragment fragment = Browser_FormTextBox_Fragment.newInstance (node: childNode, tag: fragTag, width: this.DrawerWidthPx);
+						Browser_FormTextBox_Fragment fragment = Browser_FormTextBox_Fragment.newInstance (childNode, fragTag, this.DrawerWidthPx);
 						_listChildNodeDataViews.Add (fragment);
 					} else if (childNode is Node.FormControls.Button) {
 						//check for safe browser tag
@@ -476,7 +475,7 @@ namespace Core
 						_listChildNodeDataViews.Add (fragment);
 					} else if (childNode is Node.FormControls.Toggle) {
 						string fragTag = "Browser_FormToggle_Fragment-" +  childNode.ID;
-						Browser_FormToggle_Fragment fragment = Browser_FormToggle_Fragment.newInstance (node: childNode, tag: fragTag, width: this.DrawerWidthPx);
+						Browser_FormToggle_Fragment fragment = Browser_FormToggle_Fragment.newInstance (childNode, fragTag, this.DrawerWidthPx);
 						_listChildNodeDataViews.Add (fragment);
 					} else if (childNode is Node.FormControls.DateTimePicker) {
 						Node.FormControls.DateTimePicker datetimepickerNode = childNode as Node.FormControls.DateTimePicker;
@@ -494,7 +493,7 @@ namespace Core
 							{
 								//picker type = time
 								string fragTag = "Browser_TimePicker_Fragment-" +  childNode.ID;
-								Browser_TimePicker_Fragment fragment = Browser_TimePicker_Fragment.newInstance (node: childNode, tag: fragTag, width: this.DrawerWidthPx );
+								Browser_TimePicker_Fragment fragment = Browser_TimePicker_Fragment.newInstance (childNode, fragTag, this.DrawerWidthPx );
 								_listChildNodeDataViews.Add (fragment);
 								break;
 							}
@@ -508,7 +507,7 @@ namespace Core
 						// Every option shares this one tag, with no node ID, so FindFragmentByTag
 						// cannot tell options apart.
 						string fragTag = "Browser_OrderableOption_Fragment";
-						Browser_OrderableOption_Fragment fragment = Browser_OrderableOption_Fragment.newInstance (node: childNode, tag: fragTag);
+						Browser_OrderableOption_Fragment fragment = Browser_OrderableOption_Fragment.newInstance (childNode, fragTag);
 						_listChildNodeDataViews.Add (fragment);
 					} else if (childNode is Node.Orderable) {
 						string fragTag = "Browser_Node_Fragment-" + childNode.ID;
@@ -530,21 +529,21 @@ namespace Core
 							_listChildNodeDataViews.Add (fragment);
 						}else{
 							string fragTag = "Browser_GeoTagMap_Fragment-" +  childNode.ID;
-							Browser_GeoTagMap_Fragment fragment = Browser_GeoTagMap_Fragment.newInstance (node: childNode, tag: fragTag, width: this.DrawerWidthPx, map: null);
+							Browser_GeoTagMap_Fragment fragment = Browser_GeoTagMap_Fragment.newInstance (childNode, fragTag, this.DrawerWidthPx, null);
 							_listChildNodeDataViews.Add (fragment);
 						}
 					} else if (childNode is Node.Voucher.Activator) {
 						//if voucher is available, then show voucher activator
 						if (this.activity.voucherStatus == ABS_Browser_Activity.VoucherStatus.available) {
 							string fragTag = "NodeVoucherActivatorFragment-" +  childNode.ID;
-							NodeVoucherActivatorFragment fragment = NodeVoucherActivatorFragment.newInstance (node: childNode, tag: fragTag);
+							NodeVoucherActivatorFragment fragment = NodeVoucherActivatorFragment.newInstance (childNode, fragTag);
 							_listChildNodeDataViews.Add (fragment);
 						}
 					} else if (childNode is Node.Voucher.BarCode) {
 						//if voucher is active, then show barcode
 						if (this.activity.voucherStatus == ABS_Browser_Activity.VoucherStatus.active) {
 							string fragTag = "NodeVoucherBarCodeFragment-" + childNode.ID;
-							NodeVoucherBarCodeFragment fragment = NodeVoucherBarCodeFragment.newInstance (node: childNode, tag: fragTag);
+							NodeVoucherBarCodeFragment fragment = NodeVoucherBarCodeFragment.newInstance (childNode, fragTag);
 							_listChildNodeDataViews.Add (fragment);
 							// Barcode fragments are also registered on the activity. This method
 							// is called again on each refresh for new nodes, so that list only
@@ -556,21 +555,21 @@ namespace Core
 						//if voucher is active, then show countdown
 						if (this.activity.voucherStatus == ABS_Browser_Activity.VoucherStatus.active) {
 							string fragTag = "NodeVoucherCountdownFragment-" +  childNode.ID;
-							NodeVoucherCountdownFragment fragment = NodeVoucherCountdownFragment.newInstance (node: childNode, tag: fragTag, width:0.0f);
+							NodeVoucherCountdownFragment fragment = NodeVoucherCountdownFragment.newInstance (childNode, fragTag, 0.0f);
 							_listChildNodeDataViews.Add (fragment);
 						}
 					} else if (childNode is Node.Voucher.FlashPass) {
 						//if voucher is unavailable or expired, then show flashpass
 						if (this.activity.voucherStatus == ABS_Browser_Activity.VoucherStatus.unavailable || this.activity.voucherStatus == ABS_Browser_Activity.VoucherStatus.expired) {
 							string fragTag = "NodeVoucherFlashPassFragment-" +  childNode.ID;
-							NodeVoucherFlashPassFragment fragment = NodeVoucherFlashPassFragment.newInstance (node: childNode, tag: fragTag);
+							NodeVoucherFlashPassFragment fragment = NodeVoucherFlashPassFragment.newInstance (childNode, fragTag);
 							_listChildNodeDataViews.Add (fragment);
 						}
 					} else {
 						if (childNode.Type == "Node.Group") {
 							//if chidnode is a group node, create a section header fragment
 							string fragTag = "Browser_SectionHeader_Fragment-" +  childNode.ID;
-							Browser_SectionHeader_Fragment fragment = Browser_SectionHeader_Fragment.newInstance (node: childNode, tag: fragTag, width:0.0f);
+							Browser_SectionHeader_Fragment fragment = Browser_SectionHeader_Fragment.newInstance (childNode, fragTag, 0.0f);
 							_listChildNodeDataViews.Add (fragment);
 						} else {
 							//contextitem stays hidden

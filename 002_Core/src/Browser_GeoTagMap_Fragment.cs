@@ -18,6 +18,7 @@ using Android.Gms.Maps.Model;
 using Android.Graphics;
 using Android.Locations;
 using System.IO;
+using GlobalLayoutListener = Core.CycleHireActivity.GlobalLayoutListener;
 
 namespace Core
 {
@@ -975,7 +976,7 @@ namespace Core
             {
                 try
                 {
-                    Location location = GeoLocationListener.GetLastKnownLocation();
+                    Android.Locations.Location location = GeoLocationListener.GetLastKnownLocation();
 
                     if (location != null)
                     {

@@ -25,6 +25,7 @@ using Android.Support.Design.Widget;
 using Android.Locations;
 
 using Newtonsoft.Json;
+using GlobalLayoutListener = Core.CycleHireActivity.GlobalLayoutListener;
 
 namespace Core
 {

@@ -15,15 +15,11 @@ using Java.Net;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using Node.Assets;
-using Node.Media;
-using Node.Authenticators;
 using System.Drawing;
 using System.Linq;
 using Java.Lang;
 using Exception = System.Exception;
 using Uri = Android.Net.Uri;
-using Node;
 using System.Threading.Tasks;
 
 namespace Core

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Utilities;
+using static Core.Utilities;
 using Android.OS;
 using Android.Content;
 
@@ -11,6 +11,7 @@ using Android.Runtime;
 using Android.Webkit;
 using Android.Support.V4.App;
 using Android.Graphics;
+using GlobalLayoutListener = Core.CycleHireActivity.GlobalLayoutListener;
 
 
 namespace Core

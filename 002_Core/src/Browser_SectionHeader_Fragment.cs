@@ -11,7 +11,7 @@ using Android.Views;
 using Android.Widget;
 using Android.App;
 using Android.Views.InputMethods;
-using Core.Node;
+using static Core.Node;
 using Java.Util;
 using Android.Util;
 using Android.Text;

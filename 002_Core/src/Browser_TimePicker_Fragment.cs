@@ -15,7 +15,7 @@ using Android.Views.InputMethods;
 using Android.Text;
 using Android.Util;
 using static Android.App.TimePickerDialog;
-using Core.Node;
+using static Core.Node;
 using Java.Util;
 
 namespace Core

@@ -4,7 +4,7 @@ using Android.Widget;
 using Android.Webkit;
 using Android.Support.V4.App;
 
-using Utilities;
+using static Core.Utilities;
 
 
 namespace Core

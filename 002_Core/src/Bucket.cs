@@ -9,12 +9,10 @@ using Android.Support.V4.Widget;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using OrderableOptions;
-using SimpleBarChart;
-using Utilities;
+using static Core.OrderableOptions;
+using static Core.Utilities;
 
 using static Core.ExtensionMethods;
-using static Utilities.Functions;
 
 namespace Core
 {

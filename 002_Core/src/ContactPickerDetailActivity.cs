@@ -115,6 +115,7 @@ namespace Core
 
 		public void ShowDialog(string title, string msg, bool finish = true)
 		{
+			base.ShowDialog(title, msg, finish);
 		}
 
 		public void ShowToast(string msg)
@@ -125,14 +126,17 @@ namespace Core
 
 		public void ShowProgress(string Message)
 		{
+			ShowProgress(Message, false);
 		}
 
 		public void ShowProgress(string Message, string Title)
 		{
+			ShowProgress(Message, false);
 		}
 
 		public void ShowProgress(string Message, string Title, bool IsCancelable)
 		{
+			ShowProgress(Message, IsCancelable);
 		}
 
 		public void ShowProgress(string Message, bool IsCancelable)

@@ -19,7 +19,6 @@ using static Android.App.ActivityManager;
 using Android.Media;
 using Jint;
 using Core.SQLiteAccess;
-using Node;
 using System.Xml.Linq;
 using Com.Appboy;
 using Android.Graphics;
@@ -287,9 +286,9 @@ namespace Core
 
         public List<CoreApplication.NotificationAlert> listNotificationAlerts { get; set; }
 
-        public List<Voucher> ListActiveVouchers { get; set; }
-		public List<Voucher> ListAvailableVouchers { get; set; }
-		public List<Voucher> ListExpiredVouchers { get; set; }
+        public List<Node.Voucher> ListActiveVouchers { get; set; }
+		public List<Node.Voucher> ListAvailableVouchers { get; set; }
+		public List<Node.Voucher> ListExpiredVouchers { get; set; }
 
 		public bool RootActivityTimerSet { get; set; }
 
@@ -1076,9 +1075,9 @@ namespace Core
             listNotificationAlerts = Settings.DeSerializeAlertNotifications(this);
             TicketsLastDisplayed = Settings.DeSerializeTicketsLastDisplayed(this);
 			// The voucher lists always start empty in each process and are not restored.
-			ListActiveVouchers = new List<Voucher>();
-			ListAvailableVouchers = new List<Voucher>();
-			ListExpiredVouchers = new List<Voucher>();
+			ListActiveVouchers = new List<Node.Voucher>();
+			ListAvailableVouchers = new List<Node.Voucher>();
+			ListExpiredVouchers = new List<Node.Voucher>();
 			CachedRegisterRegionEvents = Settings.DeSerializeCachedRegisteredRegionEvents(this);
 			PreservedNodeFieldValues = new Dictionary<string, List<KeyValuePair<string, string>>>();
 			VouchersTimeTampered = Settings.DeSerializeVouchersTimeTampered(this);
@@ -1689,7 +1688,7 @@ namespace Core
 				// Assumes that the current activity is a browser activity and that its root node
 				// is a Voucher. Otherwise the casts throw.
 				ABS_Browser_Activity abstractBrowserActivity = (ABS_Browser_Activity)(app.CurrentActivity);
-				Voucher voucher = (Voucher)abstractBrowserActivity.nodeRoot;
+				Node.Voucher voucher = (Node.Voucher)abstractBrowserActivity.nodeRoot;
 
 				var result = Utilities.ActivateVoucherCheck(abstractBrowserActivity, voucher);
 				var allowActivation = result.Item4;
@@ -1841,7 +1840,7 @@ namespace Core
 			if (app.CurrentActivity != null)
 			{
 				ABS_Browser_Activity abstractBrowserActivity = (ABS_Browser_Activity)(app.CurrentActivity);
-				Voucher voucher = (Voucher)abstractBrowserActivity.nodeRoot;
+				Node.Voucher voucher = (Node.Voucher)abstractBrowserActivity.nodeRoot;
 
 				Dictionary<string, string> dictVariables = new Dictionary<string, string>();
 				IDictionary<string, object> values = (IDictionary<string, object>)obj;
@@ -2732,7 +2731,7 @@ namespace Core
 					else
 					{
 						//else call OnGetRegionsForMonitoringComplete with newly obtained regions
-						Communications.GetRegionsForMonitoring(this, OnGetRegionsForMonitoringComplete);
+						Communications.GetRegionsForMonitoring(this, OnGetRegionsForMonitoringComplete, () => { });
 					}
 
 				});
@@ -2816,7 +2815,7 @@ namespace Core
 			// An empty sequence throws here, and anything that is not a link shows nothing.
 			if (nodes.First().Type == "Node.Link")
 			{
-				Link n = nodes.First() as Link;
+				Node.Link n = nodes.First() as Node.Link;
 
 				int notificationID = AndroidAtomicIntegerSingleton.getID();
 				Intent notificationIntent = new Intent(this, typeof(ProgressActivity));
@@ -2857,7 +2856,7 @@ namespace Core
 
 				childNodes.ForEach(child =>
 				{
-					Link n2 = child as Link;
+					Node.Link n2 = child as Node.Link;
 
 					Intent notificationIntent2 = new Intent(this, typeof(ProgressActivity));
 					notificationIntent2.PutExtra("PartUri", n2.Uri);
@@ -3293,7 +3292,7 @@ namespace Core
 				foreach (string nodeID in strforceExpiryTicketIDs)
 				{
 					// The cast throws when the ID belongs to a node that is not a Voucher.
-					Voucher v = (Voucher)NodeStore.NodeWithID(nodeID);
+					Node.Voucher v = (Node.Voucher)NodeStore.NodeWithID(nodeID);
 					if (v != null)
 					{
 						Dictionary<string, string> dictVariables = new Dictionary<string, string>();

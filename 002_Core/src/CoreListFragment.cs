@@ -22,8 +22,6 @@ using Android.Graphics.Pdf;
 using ZXing.Mobile;
 using ZXing;
 using Org.Json;
-using BraintreeFragment;
-using PaymentMethod = Braintree.PaymentMethod;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Timers;
@@ -36,10 +34,9 @@ using Java.Lang;
 using Java.IO;
 using Android.Graphics.Drawables;
 using Microsoft.AppCenter.Analytics;
-using Org.Brotli.Dec;
 using Android.Support.V7.App;
+using GlobalLayoutListener = Core.CycleHireActivity.GlobalLayoutListener;
 
-using VELVEVEL_Core;
 
 namespace Core {
 	public class CoreListFragment : Android.Support.V4.App.Fragment, EndlessScrollView.ScrollViewListener {

@@ -1173,6 +1173,7 @@ namespace Core
 
 		public void ShowDialog(string title, string msg, bool finish = false)
 		{
+			base.ShowDialog(title, msg, finish);
 		}
 
 		public void ShowToast(string title)
@@ -1225,18 +1226,22 @@ namespace Core
 
 		public void ShowProgress(string Message, bool IsCancelable)
 		{
+			ShowProgress(Message);
 		}
 
 		public void ShowProgress(string Message, string Title)
 		{
+			ShowProgress(Message);
 		}
 
 		public void ShowProgress(string Message, string Title, bool IsCancelable)
 		{
+			ShowProgress(Message);
 		}
 
 		public void FinishActivity()
 		{
+			Finish();
 		}
 
 		public void SessionReset()

@@ -16,6 +16,7 @@ using Android.Support.V4.App;
 using Android.Support.V4.Content;
 using Android.Content.PM;
 using Android.Views.Animations;
+using GlobalLayoutListener = Core.CycleHireActivity.GlobalLayoutListener;
 
 namespace Core
 {
@@ -604,7 +605,7 @@ namespace Core
                         });
                         t.Start();
                     }
-				});
+				}, () => { });
 		}
 
 		public async Task AddRegionChangedNodes(IEnumerable<INode> _nodes)

@@ -193,7 +193,7 @@ namespace Core
 	/// <summary>
 	/// This binder class allows addition and removal of geofences after the service has started
 	/// </summary>
-	public class GeofencingAlertServiceBinder : Binder, IAddGeofenceAlert, IRemoveGeofenceAlert
+	public class GeofencingAlertServiceBinder : Android.OS.Binder, IAddGeofenceAlert, IRemoveGeofenceAlert
 	{
 		private GeofencingAlertService service;
 		public GeofencingAlertServiceBinder(GeofencingAlertService service)

@@ -418,7 +418,7 @@ namespace Core
 		////
 		public void ShowDialog(string title, string msg, bool finish = true)
 		{
-
+			base.ShowDialog(title, msg, finish);
 		}
 
 		public void ShowToast(string msg)
@@ -431,14 +431,17 @@ namespace Core
 
 		public void ShowProgress(string Message)
 		{
+			ShowProgress(Message, false);
 		}
 
 		public void ShowProgress(string Message, string Title)
 		{
+			ShowProgress(Message, false);
 		}
 
 		public void ShowProgress(string Message, string Title, bool IsCancelable)
 		{
+			ShowProgress(Message, IsCancelable);
 		}
 
 		/// <summary>

@@ -12,7 +12,7 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Node.FormControls;
+using static Core.Node.FormControls;
 using System.Web;
 
 namespace Core
@@ -420,7 +420,7 @@ namespace Core
 
 		public void ShowDialog(string title, string msg, bool finish = true)
 		{
-
+			base.ShowDialog(title, msg, finish);
 		}
 
 		public void ShowToast(string msg)
@@ -433,17 +433,17 @@ namespace Core
 
 		public void ShowProgress(string Message)
 		{
-
+			ShowProgress(Message, false);
 		}
 
 		public void ShowProgress(string Message, string Title)
 		{
-
+			ShowProgress(Message, false);
 		}
 
 		public void ShowProgress(string Message, string Title, bool IsCancelable)
 		{
-
+			ShowProgress(Message, IsCancelable);
 		}
 
 		/// <summary>

@@ -14,8 +14,8 @@ using Android.Gms.Auth.Api;
 using Android.Gms.Common.Apis;
 using Android.Gms.Auth.Api.SignIn;
 
-using Node.Internal;
-using Node.FormControls;
+using static Core.Node.Internal;
+using static Core.Node.FormControls;
 
 using Xamarin.Auth;
 
@@ -260,7 +260,7 @@ namespace Core
 
         public void ShowDialog(string title, string msg, bool finish = true)
         {
-
+            base.ShowDialog(title, msg, finish);
         }
 
         public void ShowToast(string msg)
@@ -277,12 +277,12 @@ namespace Core
 
         public void ShowProgress(String Message, string Title)
         {
-
+            ShowProgress(Message, false);
         }
 
         public void ShowProgress(String Message, string Title, bool IsCancelable)
         {
-
+            ShowProgress(Message, IsCancelable);
         }
 
         public void ShowProgress(String Message, bool IsCancelable)

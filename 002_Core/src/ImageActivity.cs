@@ -5,7 +5,6 @@ using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
 using Android.Widget;
-using BrowserLib;
 
 namespace Core
 {

@@ -451,7 +451,7 @@ namespace Core
 			base.OnResume();
 
 			var application = ((Core.CoreApplication)this.Application);
-			application.CurrentActivity = (Core.ICoreActivity)this;
+			application.CurrentActivity = this;
             activityIsPaused = false;
 
             if (application.AppIdleTimeout.HasValue)
@@ -474,7 +474,7 @@ namespace Core
 
 		public void ShowDialog(string title, string msg, bool finish = true)
 		{
-
+			base.ShowDialog(title, msg, finish);
 		}
 
 		public void ShowToast(string msg)
@@ -487,17 +487,17 @@ namespace Core
 
         public void ShowProgress(string Message)
         {
-            
+            ShowProgress(Message, false);
         }
 
         public void ShowProgress(string Message, string Title)
         {
-
+            ShowProgress(Message, false);
         }
 
         public void ShowProgress(string Message, string Title, bool IsCancelable)
         {
-            
+            ShowProgress(Message, IsCancelable);
         }
 
         /// <summary>

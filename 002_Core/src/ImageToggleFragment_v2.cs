@@ -17,9 +17,8 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 
-using Node.Internal;
-using Node.Utilities;
-using Node.FormControls;
+using static Core.Node.Internal;
+using static Core.Node.FormControls;
 
 namespace Core
 {

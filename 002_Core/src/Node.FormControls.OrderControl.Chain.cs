@@ -53,7 +53,7 @@ namespace Core
             base.OnAttach(_context);
             // The cast throws if the fragment is attached to any other activity type, and
             // OnCreateView relies on activity being set here.
-            activity = (PELSANIA_Browser_Activity)_context;
+            activity = (ABS_Browser_Activity)_context;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)

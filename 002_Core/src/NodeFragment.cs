@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using Node;
-using Node.SupportingClasses.Style;
-using Node.SupportingClasses;
 using System.Threading.Tasks;
 using Android.Support.V4.App;
 using Android.App;
@@ -26,7 +23,7 @@ namespace Core
 	public class NodeFragment: Android.App.Fragment{
 
 		public ActivityFragmentView activity;
-		public Node.INode node;
+		public INode node;
 		public string tagName;
 
 		private View _fragmentView;
@@ -64,7 +61,7 @@ namespace Core
 		/// actAsButton is accepted but not read; only node, tagName and parentWidthPx are stored on
 		/// the new fragment.
 		/// </summary>
-		public static NodeFragment newInstance(Node.INode _node, string _tagName, float _parentWidthPx = 0, bool actAsButton = false)
+		public static NodeFragment newInstance(INode _node, string _tagName, float _parentWidthPx = 0, bool actAsButton = false)
 		{
 			NodeFragment fragment = new NodeFragment();
 			fragment.node = _node;

@@ -23,6 +23,7 @@ using Android.Widget;
 using Core.Controls;
 using Newtonsoft.Json.Linq;
 using static Android.Views.ViewGroup;
+using GlobalLayoutListener = Core.CycleHireActivity.GlobalLayoutListener;
 
 #endregion
 

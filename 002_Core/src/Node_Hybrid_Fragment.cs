@@ -15,8 +15,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Core.Node.Extensions;
-using PortableLibrary;
 using static Android.Widget.RelativeLayout;
 
 namespace Core

@@ -7,7 +7,7 @@ using System.Xml.Linq;
 using Android.Content;
 using Android.OS;
 using Android.Widget;
-using CoreApplication;
+using static Core.CoreApplication;
 using Android.Preferences;
 
 namespace Core

@@ -9,8 +9,6 @@ using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Core.Platform;
-using Core.Cache;
 using System.Timers;
 using static Core.Utilities;
 using Android.App;

@@ -19,6 +19,7 @@ namespace Core
 		public bool ResetNoRoll { get; set; }
 		public bool ReplaceRoot { get; set; }
 		public bool ReturnToRootAndRefresh { get; set; }
+		public bool ResetToLoginScreen { get; set; }
 	}
 
 	public struct Device

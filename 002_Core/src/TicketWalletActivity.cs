@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Node;
 
 using Android.App;
 using Android.OS;
@@ -26,11 +25,6 @@ using Android.Content;
 using System.Timers;
 using System.Threading.Tasks;
 
-using ABS;
-using ABS.Config;
-using ABS.Entities;
-using ABS.Interfaces;
-using ABS.Utilities;
 
 namespace Core
 {
@@ -1037,10 +1031,10 @@ namespace Core
 			listVouchers = ((CoreApplication)Application).NodeStore.Tickets ();
 			// Rebuilds the app-wide Active/Available/Expired lists from the stored tickets and
 			// returns the ones that timed out and must be reported to the server.
-			List<Voucher> listTimedOutVouchersToExpire = Voucher.PopulateVoucherDataLists(listVouchers, this.NodeStore, app);
+			List<Node.Voucher> listTimedOutVouchersToExpire = Voucher.PopulateVoucherDataLists(listVouchers, this.NodeStore, app);
 
 			// Call API to tell server that timed out tickets (without argument 'expiry') have been forced to EXIT / EXPIRED
-			listTimedOutVouchersToExpire.ForEach (delegate(Voucher voucherNode) {
+			listTimedOutVouchersToExpire.ForEach (delegate(Node.Voucher voucherNode) {
 				var initValues = new Dictionary<string, string>();
 				initValues.Add("ticketid", voucherNode.ID);
 				// The "u" format gives a sortable UTC string such as "2020-01-31 14:05:00Z".
@@ -1080,7 +1074,7 @@ namespace Core
 			Settings.SerializeTicketsLastDisplayed (app.CurrentActivity, app.TicketsLastDisplayed);
 		}
 
-		public List<Voucher> TrimmedOldExpiredTickets(List<Voucher> _listExpiredVouchers)
+		public List<Node.Voucher> TrimmedOldExpiredTickets(List<Node.Voucher> _listExpiredVouchers)
 		{
 			// Set first so PopulateVoucherDataLists trims at most once per activity instance, even
 			// though it runs again on every timer tick and resume.
@@ -1095,10 +1089,10 @@ namespace Core
 			// UTC on the 5th, anything that expired before 10:00 UTC on the 3rd is removed.
 			DateTime dtPastDays = DateTime.UtcNow.AddDays (-pastDays);
 
-			var listExpiredVouchersToKeep = new List<Voucher> ();
-			var listExpiredVouchersToRemove = new List<Voucher> ();
+			var listExpiredVouchersToKeep = new List<Node.Voucher> ();
+			var listExpiredVouchersToRemove = new List<Node.Voucher> ();
 
-			_listExpiredVouchers.ForEach (delegate(Voucher voucher) {
+			_listExpiredVouchers.ForEach (delegate(Node.Voucher voucher) {
 				// Tickets expired because of an invalid device are always kept
 				if (voucher.ForceExpired && voucher.Tags.ContainsKey ("Ticket_InvalidDevice")) {
 					listExpiredVouchersToKeep.Add (voucher);
@@ -1210,10 +1204,12 @@ namespace Core
 
 		public void ShowDialog(string title, string msg, bool finish = false)
 		{
+			base.ShowDialog(title, msg, finish);
 		}
 
 		public void ShowToast(string msg)
 		{
+			base.ShowToast(msg);
 		}
 
 		public void ShowProgress(string Message)
@@ -1254,7 +1250,7 @@ namespace Core
 
 		public void FinishActivity()
 		{
-			
+			Finish();
 		}
 
 		public void GetMetrics()

@@ -6,7 +6,6 @@ using Android.Support.V4.App;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using Node;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace Core
         /// This list is static and shared by every instance, so each tab's setup replaces the
         /// previous tab's list. Each adapter keeps its own reference to the list it was given.
         /// </summary>
-        public static List<Voucher> listVouchers;
+        public static List<Node.Voucher> listVouchers;
 
 		public static TicketWalletListFragment_Recycler newInstance(string _tabTag)
 		{		    
@@ -49,7 +48,7 @@ namespace Core
 		    app = (CoreApplication) Activity.Application;
 
             // Reset on every view creation so that an unknown tab tag falls back to an empty list.
-            listVouchers = new List<Voucher>();
+            listVouchers = new List<Node.Voucher>();
 
 			View view = inflater.Inflate(Resource.Layout.fragment_ticketwalletlist_recycler, container, false);
 			// The inflated layout's root must itself be the RecyclerView; the cast does not search
@@ -86,18 +85,18 @@ namespace Core
 		public class NodeRecyclerViewAdapter : RecyclerView.Adapter
 		{
 			private int background;
-            private List<Voucher> tickets;
+            private List<Node.Voucher> tickets;
             private Activity parent;
             CoreApplication app;
 
-		    public Voucher GetValueAt(int position)
+		    public Node.Voucher GetValueAt(int position)
 		    {
 		        return tickets[position];
 		    }
 
             Android.Util.TypedValue typedValue = new Android.Util.TypedValue();
 
-            public NodeRecyclerViewAdapter(Activity context, List<Voucher> items)
+            public NodeRecyclerViewAdapter(Activity context, List<Node.Voucher> items)
             {
                 app = (CoreApplication) context.Application;
 

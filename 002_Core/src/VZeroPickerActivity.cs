@@ -12,15 +12,12 @@ using Android.Webkit;
 using Android.Preferences;
 using Android.Net;
 
-using Core.EventArgs;
-using Core.Helpers;
 using System.Collections;
 using ZXing.Mobile;
 using PCL = System.IO;
 using Android.Locations;
 using Com.Braintreepayments.Api.Dropin;
-using Node;
-using Node.FormControls;
+using static Core.Node.FormControls;
 
 namespace Core
 {
@@ -203,6 +200,7 @@ namespace Core
         public void ShowDialog(string title, string msg, bool finish = true)
         {
             // No longer used
+            base.ShowDialog(title, msg, finish);
         }
 
         public void ShowToast(string msg)
@@ -214,14 +212,17 @@ namespace Core
 
         public void ShowProgress(string Message)
         {
+            ShowProgress(Message, false);
         }
 
         public void ShowProgress(string Message, string Title)
         {
+            ShowProgress(Message, false);
         }
 
         public void ShowProgress(string Message, string Title, bool IsCancelable)
         {
+            ShowProgress(Message, IsCancelable);
         }
 
         /// <summary>

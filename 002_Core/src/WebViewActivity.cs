@@ -16,7 +16,7 @@ using Android.Content.PM;
 using Android.Graphics;
 using Android.Text.Method;
 
-using Utilities;
+using static Core.Utilities;
 
 
 
@@ -158,13 +158,14 @@ namespace Core
         public float activityWidthDp { get; set; }
         public float activityHeightDp { get; set; }
         public bool activityCreated { get; set; }
-		public void ShowDialog(string title, string msg, bool finish = true) { }
-		public void ShowToast(string msg) { }
-		public void ShowProgress(string Message) { }
-		public void ShowProgress(string Message, bool IsCancelable) { }
-		public void ShowProgress(string Message, string Title) { }
-		public void ShowProgress(string Message, string Title, bool IsCancelable) { }
-		public void HideProgress() { }
+		public void ShowDialog(string title, string msg, bool finish = true) { if (!IsFinishing) RunOnUiThread(() => new AlertDialog.Builder(this).SetTitle(title).SetMessage(msg).SetNeutralButton(((CoreApplication)Application).Localisation.GetStringWithKey("OK"), (sender, e) => { ((Dialog)sender).Dismiss(); if (finish) Finish(); }).Show()); }
+		public void ShowToast(string msg) { RunOnUiThread(() => Toast.MakeText(this, msg, ToastLength.Long).Show()); }
+		ProgressDialog pd;
+		public void ShowProgress(string Message) { ShowProgress(Message, string.Empty, false); }
+		public void ShowProgress(string Message, bool IsCancelable) { ShowProgress(Message, string.Empty, IsCancelable); }
+		public void ShowProgress(string Message, string Title) { ShowProgress(Message, Title, false); }
+		public void ShowProgress(string Message, string Title, bool IsCancelable) { RunOnUiThread(() => { if (IsFinishing) return; if (pd == null) pd = new ProgressDialog(this); pd.SetMessage(Message); pd.Indeterminate = true; pd.SetCancelable(IsCancelable); pd.Show(); }); }
+		public void HideProgress() { RunOnUiThread(() => { if (pd != null) pd.Hide(); }); }
 		public void SessionReset() { }
 		public void ShowSessionReset(bool emptySessionResetDisplayMsg) { }
 		public void SessionResetVouchers() { }
@@ -172,8 +173,8 @@ namespace Core
 		public void ShowBlockingDialog(string msg) { }
 		public void HideBlockingDialog() { }
 		public void ShowBlockWarningDialog(string msg) { }
-		public void FinishActivity() { }
-		public void GetMetrics() { }
+		public void FinishActivity() { Finish(); }
+		public void GetMetrics() { DisplayMetrics dm = new DisplayMetrics(); WindowManager.DefaultDisplay.GetMetrics(dm); activityDensity = Resources.DisplayMetrics.Density; activityHeightDp = dm.HeightPixels / activityDensity; activityWidthDp = dm.WidthPixels / activityDensity; activityWidthPx = dm.WidthPixels; }
 		public void RefreshView() { }
     }
 }

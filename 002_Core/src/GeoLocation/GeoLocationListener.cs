@@ -80,7 +80,7 @@ namespace Core.GeoLocation
             manager.RemoveUpdates(listener);
         }
 
-        public void OnLocationChanged(Location location)
+        public void OnLocationChanged(Android.Locations.Location location)
         {
             CoreApplication app = (CoreApplication)Android.App.Application.Context;
 
@@ -112,9 +112,9 @@ namespace Core.GeoLocation
             }
         }
 
-        public static Location GetLastKnownLocation()
+        public static Android.Locations.Location GetLastKnownLocation()
         {
-            Location retLocation;
+            Android.Locations.Location retLocation;
 
             // Any failure, including a null Manager when no listener has been constructed yet,
             // comes back as a null location.

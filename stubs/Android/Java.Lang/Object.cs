@@ -36,11 +36,13 @@ namespace Java.Lang
 		public override bool Equals (object obj) => boxed != null && obj is Object o ? Equals (boxed, o.boxed) : base.Equals (obj);
 		public override int GetHashCode () => boxed != null ? boxed.GetHashCode () : base.GetHashCode ();
 
-		public static implicit operator Object (string value) => value == null ? null : new Object (value);
-		public static implicit operator Object (bool value) => new Object (value);
-		public static implicit operator Object (int value) => new Object (value);
-		public static implicit operator Object (long value) => new Object (value);
-		public static implicit operator Object (double value) => new Object (value);
+		public Class Class => Class.FromType (GetType ());
+
+		public static implicit operator Object (string value) => value == null ? null : new String (value);
+		public static implicit operator Object (bool value) => new Boolean (value);
+		public static implicit operator Object (int value) => new Integer (value);
+		public static implicit operator Object (long value) => new Long (value);
+		public static implicit operator Object (double value) => new Double (value);
 		public static explicit operator string (Object value) => value?.ToString ();
 		public static explicit operator bool (Object value) => Convert.ToBoolean (value.boxed);
 		public static explicit operator int (Object value) => Convert.ToInt32 (value.boxed);

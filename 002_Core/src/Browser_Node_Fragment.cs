@@ -1,0 +1,436 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace Core
+{
+	/// <summary>
+	/// The default cell of a browser screen: icon, title, subtitle (or price) and a right-hand
+	/// accessory. A tap opens the node; a button (drawn as a cell when native widgets are hidden)
+	/// posts its click to the server, a voucher activator activates its voucher, a basket item
+	/// offers its removal, and a collapse trigger shows or hides its set.
+	/// </summary>
+	public class Browser_Node_Fragment : Browser_Base_Fragment
+	{
+		public CoreApplication app;
+
+		private LinearLayout layoutTextHolder;
+		private ImageView icon;
+		private ImageView rightIcon;
+		private TextView txtTitle;
+		private TextView txtSubtitleOne;
+
+		private BrowserViewHelper.CellStyle cellStyles;
+
+		public float parentWidthPx = 0;
+		public bool isWide = false;
+
+		private AlertDialog.Builder dialog;
+
+		private bool renderIcon = false;
+		private bool isCollapseTrigger = false;
+		private bool isBucketRemovableItem = false;
+		private string bucketRemovableItemBucketID = string.Empty;
+		private bool disableOnClick = false;
+		private string strConfirmationTitle = string.Empty;
+		private string strConfirmationMessage = string.Empty;
+
+		/// <summary>
+		/// isWide: the node is a control drawn as a full-width cell (a button), so it shows no
+		/// navigation accessory.
+		/// </summary>
+		public static Browser_Node_Fragment newInstance(INode node, string tag, float width = 0, bool isWide = false)
+		{
+			Browser_Node_Fragment fragment = new Browser_Node_Fragment();
+			fragment.node = node;
+			fragment.tagName = tag;
+			fragment.parentWidthPx = width;
+			fragment.isWide = isWide;
+			return fragment;
+		}
+
+		public override void OnAttach(Activity _activity)
+		{
+			base.OnAttach(_activity);
+			activity = (ABS_Browser_Activity)_activity;
+		}
+
+		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
+		{
+			app = (CoreApplication)Activity.Application;
+			fragmentView = inflater.Inflate(Resource.Layout.layout_node_fragment, container, false);
+			RestoreStateFromBundle(bundle, app);
+
+			if (node != null)
+			{
+				// The evaluated copy replaces the node before anything reads its tags.
+				if (node.HasTag("Node.HasJavascript") && node.GetTag("Node.HasJavascript") == "1")
+				{
+					node = Utilities.EvaluateNodeJavascript(app, node, app.NodeStore.NodeWithID(node.ParentID), activity.orderableToAddCount);
+					hasEvaluatedJavascript = true;
+				}
+
+				ReadTags();
+
+				try
+				{
+					SetUpView();
+				}
+				catch (Exception ex)
+				{
+					Utilities.ConsoleLog(ex);
+				}
+
+				fragmentView.Click += fragmentView_Click;
+
+				CheckPinning();
+
+				FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
+				fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+			}
+
+			return fragmentView;
+		}
+
+		void ReadTags()
+		{
+			isCollapseTrigger = node.HasTag("Style.Cell.Collapse.SetID") && (node.GetTag("Style.Cell.Collapse.Type") == "parent" || node.GetTag("Style.Cell.Collapse.Type") == "hybrid");
+			disableOnClick = node.HasTag("DisableOnClick");
+			strConfirmationTitle = node.HasTag("ConfirmationTitle") ? node.GetTag("ConfirmationTitle") : string.Empty;
+			strConfirmationMessage = node.HasTag("ConfirmationMessage") ? node.GetTag("ConfirmationMessage") : string.Empty;
+			isBucketRemovableItem = node.HasTag("Bucket.RemovableItem") && !string.IsNullOrEmpty(node.GetTag("Bucket.RemovableItem"));
+			bucketRemovableItemBucketID = node.HasTag("Bucket.RemovableItem.BucketID") ? node.GetTag("Bucket.RemovableItem.BucketID") : string.Empty;
+		}
+
+		public void SetUpView()
+		{
+			cellStyles = new BrowserViewHelper.CellStyle(node);
+			BrowserViewHelper.SetContainerStyles(activity, cellStyles, fragmentView, node.ID, parentWidthPx);
+
+			layoutTextHolder = fragmentView.FindViewById<LinearLayout>(Resource.Id.layoutTextHolder);
+			icon = fragmentView.FindViewById<ImageView>(Resource.Id.icon);
+			rightIcon = fragmentView.FindViewById<ImageView>(Resource.Id.rightIcon);
+			txtTitle = fragmentView.FindViewById<TextView>(Resource.Id.title);
+			txtSubtitleOne = fragmentView.FindViewById<TextView>(Resource.Id.subtitle_one);
+
+			// Icon: 50 dp square unless Style.Icon.W and .H say otherwise; loaded off the UI thread.
+			renderIcon = false;
+			string strStyleIcon = node.GetTag("Style.Icon");
+			if (!string.IsNullOrEmpty(strStyleIcon))
+			{
+				float density = activity.Resources.DisplayMetrics.Density;
+				int imgViewWidthPx = (int)(50 * density);
+				int imgViewHeightPx = (int)(50 * density);
+				int w, h;
+				if (int.TryParse(node.GetTag("Style.Icon.W"), out w) && int.TryParse(node.GetTag("Style.Icon.H"), out h))
+				{
+					imgViewWidthPx = (int)(w * density + 0.5f);
+					imgViewHeightPx = (int)(h * density + 0.5f);
+					if (icon.LayoutParameters != null)
+					{
+						icon.LayoutParameters.Width = imgViewWidthPx;
+						icon.LayoutParameters.Height = imgViewHeightPx;
+					}
+				}
+				Task task = new Task(async () =>
+				{
+					await BrowserViewHelper.GetImageViewImage(activity, icon, strStyleIcon, imgViewWidthPx, imgViewHeightPx, true);
+				});
+				task.Start();
+				renderIcon = true;
+			}
+			icon.Visibility = renderIcon ? ViewStates.Visible : ViewStates.Gone;
+
+			// A leaf, a control drawn as a cell, or a cell that asks for it has no accessory.
+			bool hideAccessory = isWide || cellStyles.strStyleCellHideAccessory == "1" || (node.TreeMode != null && node.TreeMode.ToLowerInvariant() == "leaf");
+			rightIcon.Visibility = hideAccessory ? ViewStates.Gone : ViewStates.Visible;
+			if (isBucketRemovableItem)
+			{
+				rightIcon.SetImageResource(Resource.Drawable.browser_icon_delete);
+				rightIcon.Visibility = ViewStates.Visible;
+			}
+
+			txtTitle.Text = Utilities.StripTagsCharArray(Utilities.CleanText(node.Name));
+			if (!string.IsNullOrEmpty(node.Subtitle))
+			{
+				txtSubtitleOne.Text = Utilities.StripTagsCharArray(Utilities.CleanText(node.Subtitle));
+				txtSubtitleOne.Visibility = ViewStates.Visible;
+			}
+			else
+			{
+				txtSubtitleOne.Visibility = ViewStates.Gone;
+			}
+
+			if (cellStyles.strStyleCellHideLabel == "1")
+			{
+				txtTitle.Visibility = ViewStates.Gone;
+				txtSubtitleOne.Visibility = ViewStates.Gone;
+			}
+
+			if (!string.IsNullOrEmpty(cellStyles.strStyleCellFontSize))
+			{
+				txtTitle.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellFontSize));
+				if (string.IsNullOrEmpty(cellStyles.strStyleCellSubtitleFontSize))
+					txtSubtitleOne.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellFontSize) - 3f);
+			}
+			if (!string.IsNullOrEmpty(cellStyles.strStyleCellSubtitleFontSize))
+			{
+				txtSubtitleOne.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellSubtitleFontSize));
+			}
+
+			// The cell's own colour wins over the screen's body colour.
+			string foregroundColour = !string.IsNullOrEmpty(cellStyles.strStyleCellForegroundColor) ? cellStyles.strStyleCellForegroundColor : activity.styleBodyForegroundColor;
+			if (!string.IsNullOrEmpty(foregroundColour))
+			{
+				Color textColour = Utilities.GetColorFromHexString(foregroundColour);
+				txtTitle.SetTextColor(textColour);
+				txtSubtitleOne.SetTextColor(textColour);
+			}
+			if (node.HasTag("Style.Cell.Subtitle.ForegroundColor"))
+			{
+				txtSubtitleOne.SetTextColor(Utilities.GetColorFromHexString(node.GetTag("Style.Cell.Subtitle.ForegroundColor")));
+			}
+
+			try
+			{
+				if (node.HasTag("Style.Cell.FontName"))
+				{
+					Typeface fontCell = app.GetTypeFace(activity, node.GetTag("Style.Cell.FontName") + ".ttf");
+					if (fontCell != null)
+					{
+						txtTitle.SetTypeface(fontCell, TypefaceStyle.Normal);
+						txtSubtitleOne.SetTypeface(fontCell, TypefaceStyle.Normal);
+					}
+				}
+				if (node.HasTag("Style.Cell.Subtitle.FontName"))
+				{
+					Typeface fontSubtitle = app.GetTypeFace(activity, node.GetTag("Style.Cell.Subtitle.FontName") + ".ttf");
+					if (fontSubtitle != null) txtSubtitleOne.SetTypeface(fontSubtitle, TypefaceStyle.Normal);
+				}
+			}
+			catch
+			{
+				// the default typeface stays
+			}
+
+			// An orderable shows its price ("From" when cheaper and dearer items lie below it).
+			if (node is Node.Orderable.Purchaseable)
+			{
+				double price = ((Node.Orderable.Purchaseable)node).Price;
+				bool nonZeroPriceBelow = app.NodeStore.Descendants(node.ID, "Node.Orderable.Purchaseable").Any(n => (n as Node.Orderable.Purchaseable).Price != 0);
+				if (nonZeroPriceBelow && app.SuppressRelativePriceDisplay)
+				{
+					txtSubtitleOne.Text = app.Localisation.GetStringWithKey("TapForPrices");
+					txtSubtitleOne.Visibility = ViewStates.Visible;
+				}
+				else if (price > 0)
+				{
+					string strPrice = app.Localisation.GetStringWithKey("CurrencyPrefixSymbol") + price.ToString("N2", System.Globalization.CultureInfo.InvariantCulture);
+					txtSubtitleOne.Text = nonZeroPriceBelow ? app.Localisation.GetStringWithKey("From") + " " + strPrice : strPrice;
+					txtSubtitleOne.Visibility = ViewStates.Visible;
+				}
+			}
+
+			switch (cellStyles.strStyleCellTextAlign)
+			{
+				case "left":
+					txtTitle.Gravity = GravityFlags.Left | GravityFlags.CenterVertical;
+					txtSubtitleOne.Gravity = GravityFlags.Left | GravityFlags.CenterVertical;
+					break;
+				case "center":
+					txtTitle.Gravity = GravityFlags.Center;
+					txtSubtitleOne.Gravity = GravityFlags.Center;
+					break;
+				case "right":
+					txtTitle.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
+					txtSubtitleOne.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
+					break;
+			}
+
+			if (node.HasTag("Style.Accessibility.Label"))
+			{
+				fragmentView.ContentDescription = node.GetTag("Style.Accessibility.Label");
+			}
+		}
+
+		void fragmentView_Click(object sender, EventArgs e)
+		{
+			if (node == null) return;
+
+			if (isBucketRemovableItem)
+			{
+				ConfirmRemoveBasketItem();
+				return;
+			}
+
+			if (isCollapseTrigger)
+			{
+				AddCollapseTrigger(node.GetTag("Style.Cell.Collapse.SetID"));
+				return;
+			}
+
+			if (node is Node.Voucher.Activator)
+			{
+				// The activator's voucher is its parent.
+				activity.ActivateVoucher(app.NodeStore.NodeWithID(node.ParentID) as Node.Voucher, app, activity);
+				return;
+			}
+
+			if (!string.IsNullOrEmpty(strConfirmationMessage))
+			{
+				dialog = new AlertDialog.Builder(Activity);
+				dialog.SetTitle(!string.IsNullOrEmpty(strConfirmationTitle) ? strConfirmationTitle : app.Localisation.GetStringWithKey("AreYouSure"));
+				dialog.SetMessage(strConfirmationMessage);
+				dialog.SetPositiveButton(app.Localisation.GetStringWithKey("Yes"), (btn, de) => { Open(); });
+				dialog.SetNegativeButton(app.Localisation.GetStringWithKey("No"), (btn, de) => { ((AlertDialog)btn).Dismiss(); });
+				dialog.Show();
+				return;
+			}
+
+			Open();
+		}
+
+		/// <summary>
+		/// A button posts its click to the server and opens the answer; any other node opens what
+		/// it leads to.
+		/// </summary>
+		void Open()
+		{
+			activity.ProcessAnalyticsNode(node);
+
+			if (!(node is Node.FormControls.Button))
+			{
+				NavigationProcessor.StartNavigationIntent(node, activity);
+				return;
+			}
+
+			switch (Utilities.DeviceIsConnected(activity))
+			{
+				case Utilities.DeviceConnectionStatus.Connected:
+					if (disableOnClick)
+					{
+						fragmentView.Enabled = false;
+						fragmentView.Click -= fragmentView_Click;
+					}
+					var initData = new Dictionary<string, string> {
+						{ "InitType", "HandleControlClickEvent" },
+						{ "ControlNodeID", node.ID }
+					};
+					if (node.HasTag("SlowRequestMessage")) initData["ProgressCaption"] = node.GetTag("SlowRequestMessage");
+					NavigationProcessor.GetNodeForNavAction(initData, activity, answer =>
+					{
+						if (answer == null) return;
+						activity.RunOnUiThread(() =>
+						{
+							if (answer is Node.Link)
+								NavigationProcessor.StartNavigationIntent(answer, activity);
+							else
+								activity.OpenBrowserActivity(answer.ID);
+						});
+					});
+					break;
+				case Utilities.DeviceConnectionStatus.Connecting:
+					Toast.MakeText(activity, app.Localisation.GetStringWithKey("NetworkConnecting"), ToastLength.Short).Show();
+					break;
+				default:
+					Toast.MakeText(activity, app.Localisation.GetStringWithKey("NetworkNotConnected"), ToastLength.Short).Show();
+					break;
+			}
+		}
+
+		void ConfirmRemoveBasketItem()
+		{
+			dialog = new AlertDialog.Builder(Activity);
+			dialog.SetTitle(app.Localisation.GetStringWithKey("Confirm"));
+			dialog.SetMessage(app.Localisation.GetStringWithKey("ConfirmBucketItemDelete"));
+			dialog.SetPositiveButton(app.Localisation.GetStringWithKey("OK"), (btn, ev) =>
+			{
+				IBucket bucket = app.Buckets.FirstOrDefault(b => b.ID == bucketRemovableItemBucketID);
+				if (bucket == null) return;
+				bucket.removeItem(node.ID);
+				app.NodeStore.Remove(node.ID);
+				if (bucket.Items.Count == 0)
+				{
+					// Nothing left to check out: the form values go and the screen closes.
+					ClearFormValuesOnBucketEmpty();
+					activity.Finish();
+				}
+				else
+				{
+					activity.ReplaceCoreListFragment();
+				}
+			});
+			dialog.SetNegativeButton(app.Localisation.GetStringWithKey("Cancel"), (btn, ev) => { ((AlertDialog)btn).Dismiss(); });
+			dialog.Show();
+		}
+
+		public override void UpdateContent(INode _node)
+		{
+			try
+			{
+				if (_node == null) return;
+				node = _node;
+				if (hasEvaluatedJavascript && fragmentIsActive)
+				{
+					node = Utilities.EvaluateNodeJavascript(app, node, app.NodeStore.NodeWithID(node.ParentID), activity.orderableToAddCount);
+				}
+				ReadTags();
+
+				FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
+				fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+
+				activity.RunOnUiThread(() =>
+				{
+					SetUpView();
+					ReEnableIfAsked();
+				});
+			}
+			catch (Exception ex)
+			{
+				Utilities.ConsoleLog(ex);
+			}
+		}
+
+		public override void OnResume()
+		{
+			base.OnResume();
+			ReEnableIfAsked();
+			fragmentIsActive = true;
+		}
+
+		/// <summary>
+		/// The server re-enables a button disabled by DisableOnClick (ReEnableControl); the ID is
+		/// then taken off the list so this happens once.
+		/// </summary>
+		void ReEnableIfAsked()
+		{
+			try
+			{
+				if (node != null && disableOnClick && app.ControlsToReEnableByClientAction.Contains(node.ID))
+				{
+					fragmentView.Enabled = true;
+					fragmentView.Click -= fragmentView_Click;
+					fragmentView.Click += fragmentView_Click;
+					app.ControlsToReEnableByClientAction.Remove(node.ID);
+				}
+			}
+			catch
+			{
+			}
+		}
+
+		public override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (fragmentView != null) fragmentView.Click -= fragmentView_Click;
+		}
+	}
+}

@@ -1,0 +1,65 @@
+// Stand-in for Mono.Android's [Activity], [Application], [Service] and [IntentFilter] attributes: what the app declares about its components (the runtime reads them when the manifest
+// doesn't say).
+using System;
+using Android.Content.PM;
+
+namespace Android.App
+{
+	[AttributeUsage (AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+	public sealed class ActivityAttribute : Attribute
+	{
+		public ConfigChanges ConfigurationChanges { get; set; }
+		public bool Enabled { get; set; } = true;
+		public bool Exported { get; set; }
+		public bool ExcludeFromRecents { get; set; }
+		public bool HardwareAccelerated { get; set; }
+		public string Icon { get; set; }
+		public string Label { get; set; }
+		public LaunchMode LaunchMode { get; set; }
+		public bool MainLauncher { get; set; }
+		public string Name { get; set; }
+		public bool NoHistory { get; set; }
+		public string Permission { get; set; }
+		public string Process { get; set; }
+		public string RoundIcon { get; set; }
+		public ScreenOrientation ScreenOrientation { get; set; }
+		public string Theme { get; set; }
+	}
+
+	[AttributeUsage (AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+	public sealed class ApplicationAttribute : Attribute
+	{
+		public bool AllowBackup { get; set; } = true;
+		public bool Debuggable { get; set; }
+		public bool Enabled { get; set; } = true;
+		public bool HardwareAccelerated { get; set; }
+		public string Icon { get; set; }
+		public string Label { get; set; }
+		public string Name { get; set; }
+		public string RoundIcon { get; set; }
+		public string Theme { get; set; }
+	}
+
+	[AttributeUsage (AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+	public sealed class ServiceAttribute : Attribute
+	{
+		public bool Enabled { get; set; } = true;
+		public bool Exported { get; set; }
+		public string Icon { get; set; }
+		public string Label { get; set; }
+		public string Name { get; set; }
+		public string Permission { get; set; }
+		public string Process { get; set; }
+	}
+
+	[AttributeUsage (AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+	public sealed class IntentFilterAttribute : Attribute
+	{
+		public IntentFilterAttribute (string[] actions) { Actions = actions; }
+		public string[] Actions { get; }
+		public string[] Categories { get; set; }
+		public string Icon { get; set; }
+		public string Label { get; set; }
+		public int Priority { get; set; }
+	}
+}

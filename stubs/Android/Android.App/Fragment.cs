@@ -1,0 +1,275 @@
+// Stand-in for Android's framework fragments (Android.App.Fragment, FragmentManager,
+// FragmentTransaction), which an activity hosts without the support library. A transaction runs from
+// the UI thread's queue (or at once with ExecutePendingTransactions); adding a fragment runs
+// OnAttach -> OnCreate -> OnCreateView (its view goes into the container with that id) -> OnViewCreated ->
+// OnActivityCreated -> OnStart -> OnResume as far as the host activity has got, and the fragment then
+// follows the host's lifecycle.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Content.Res;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.App
+{
+	public class Fragment : Java.Lang.Object
+	{
+		internal const int Initializing = 0, Created = 1, ActivityCreated = 2, Started = 3, Resumed = 4;
+		internal int state = Initializing;
+		internal FragmentManager manager;
+		internal bool removed;
+
+		public Fragment () { }
+		public Fragment (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
+
+		public Activity Activity => manager?.Host;
+		public Context Context => manager?.Host;
+		public FragmentManager FragmentManager => manager;
+		public Resources Resources => (Activity ?? throw new Java.Lang.IllegalStateException ("Fragment " + this + " not attached to Activity")).Resources;
+		public View View { get; internal set; }
+		public int Id { get; internal set; }
+		public string Tag { get; internal set; }
+		public Bundle Arguments { get; set; }
+		public bool IsAdded => manager != null && !removed;
+		public bool IsResumed => state == Resumed;
+		public bool IsVisible => IsAdded && View != null && View.Visibility == ViewStates.Visible;
+		public bool RetainInstance { get; set; }
+		public bool UserVisibleHint { get; set; } = true;
+		public bool HasOptionsMenu { get; private set; }
+
+		public string GetString (int resId) => Resources.GetString (resId);
+		public string GetString (int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString (resId, formatArgs);
+
+		public virtual void OnAttach (Context context) { }
+		public virtual void OnAttach (Activity activity) { }
+		public virtual void OnCreate (Bundle savedInstanceState) { }
+		public virtual View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+		public virtual void OnViewCreated (View view, Bundle savedInstanceState) { }
+		public virtual void OnActivityCreated (Bundle savedInstanceState) { }
+		public virtual void OnStart () { }
+		public virtual void OnResume () { }
+		public virtual void OnPause () { }
+		public virtual void OnStop () { }
+		public virtual void OnDestroyView () { }
+		public virtual void OnDestroy () { }
+		public virtual void OnDetach () { }
+		public virtual void OnSaveInstanceState (Bundle outState) { }
+		public virtual void OnActivityResult (int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
+		public virtual void OnCreateContextMenu (IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
+		public virtual bool OnContextItemSelected (IMenuItem item) => false;
+		public virtual bool OnOptionsItemSelected (IMenuItem item) => false;
+		public virtual void OnRequestPermissionsResult (int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
+
+		public void RegisterForContextMenu (View view) => Activity?.RegisterForContextMenu (view);
+		public void StartActivity (Intent intent) => Activity.StartActivity (intent);
+		public void StartActivityForResult (Intent intent, int requestCode) => Activity.StartActivityForResult (intent, requestCode);
+		public void RequestPermissions (string[] permissions, int requestCode) => Activity.RequestPermissions (permissions, requestCode);
+
+		public override string ToString () => GetType ().Name + "{" + (Tag ?? Id.ToString ("x")) + "}";
+	}
+
+	public class FragmentManager : Java.Lang.Object
+	{
+		readonly Activity host;
+		readonly List<Fragment> added = new List<Fragment> ();
+		readonly List<FragmentTransaction> pending = new List<FragmentTransaction> ();
+		readonly Stack<(string name, List<(char op, Fragment f, int container, string tag)> ops)> backStack = new Stack<(string, List<(char, Fragment, int, string)>)> ();
+
+		internal FragmentManager (Activity host) { this.host = host; }
+
+		internal Activity Host => host;
+
+		public IList<Fragment> Fragments => added.ToList ();
+
+		public FragmentTransaction BeginTransaction () => new FragmentTransaction (this);
+
+		public Fragment FindFragmentById (int id) => added.LastOrDefault (f => f.Id == id) ?? added.LastOrDefault (f => f.View != null && f.View.Id == id);
+		public Fragment FindFragmentByTag (string tag) => added.LastOrDefault (f => f.Tag == tag);
+
+		internal void Enqueue (FragmentTransaction t)
+		{
+			lock (pending)
+				pending.Add (t);
+			Looper.MainLooper.Enqueue (() => ExecutePendingTransactions (), 0);
+		}
+
+		public bool ExecutePendingTransactions ()
+		{
+			bool any = false;
+			while (true) {
+				FragmentTransaction t;
+				lock (pending) {
+					if (pending.Count == 0)
+						return any;
+					t = pending[0];
+					pending.RemoveAt (0);
+				}
+				Run (t);
+				any = true;
+			}
+		}
+
+		internal void Run (FragmentTransaction t)
+		{
+			foreach (var (op, f, container, tag) in t.Ops) {
+				switch (op) {
+				case 'a': AddFragment (f, container, tag); break;
+				case 'r':
+					foreach (var old in added.Where (x => x.Id == container && container != 0).ToList ())
+						RemoveFragment (old);
+					AddFragment (f, container, tag);
+					break;
+				case 'd': RemoveFragment (f); break;
+				}
+			}
+			if (t.BackStackName != null || t.AddToBack)
+				backStack.Push ((t.BackStackName, t.Ops.ToList ()));
+		}
+
+		public bool PopBackStackImmediate ()
+		{
+			if (backStack.Count == 0)
+				return false;
+			var (_, ops) = backStack.Pop ();
+			foreach (var (op, f, container, tag) in Enumerable.Reverse (ops))
+				if (op == 'a' || op == 'r')
+					RemoveFragment (f);
+			return true;
+		}
+
+		public void PopBackStack () => Looper.MainLooper.Enqueue (() => PopBackStackImmediate (), 0);
+
+		void AddFragment (Fragment f, int container, string tag)
+		{
+			if (added.Contains (f))
+				return;
+			f.manager = this;
+			f.removed = false;
+			f.Id = container;
+			if (tag != null)
+				f.Tag = tag;
+			added.Add (f);
+			f.OnAttach ((Context) host);
+			f.OnAttach (host);
+			host.OnAttachFragment (f);
+			f.OnCreate (null);
+			f.state = Fragment.Created;
+			MoveToHostState (f);
+		}
+
+		void MoveToHostState (Fragment f)
+		{
+			if (host.State >= ActivityState.Created && host.State != ActivityState.Destroyed && f.state < Fragment.ActivityCreated) {
+				ViewGroup parent = f.Id != 0 ? host.FindViewById (f.Id) as ViewGroup : null;
+				if (f.Id != 0 && parent == null)
+					throw new Java.Lang.IllegalArgumentException ("No view found for id 0x" + f.Id.ToString ("x") + " for fragment " + f);
+				var view = f.OnCreateView (host.LayoutInflater, parent, null);
+				f.View = view;
+				if (view != null) {
+					if (parent != null && view.Parent == null)
+						parent.AddView (view);
+					f.OnViewCreated (view, null);
+				}
+				f.OnActivityCreated (null);
+				f.state = Fragment.ActivityCreated;
+			}
+			bool started = host.State == ActivityState.Started || host.State == ActivityState.Resumed || host.State == ActivityState.Paused;
+			if (started && f.state < Fragment.Started) {
+				f.OnStart ();
+				f.state = Fragment.Started;
+			}
+			if (host.State == ActivityState.Resumed && f.state < Fragment.Resumed) {
+				f.OnResume ();
+				f.state = Fragment.Resumed;
+			}
+		}
+
+		void RemoveFragment (Fragment f)
+		{
+			if (!added.Remove (f))
+				return;
+			f.removed = true;
+			if (f.state >= Fragment.Resumed) { f.OnPause (); f.state = Fragment.Started; }
+			if (f.state >= Fragment.Started) { f.OnStop (); f.state = Fragment.ActivityCreated; }
+			if (f.state >= Fragment.ActivityCreated) {
+				f.OnDestroyView ();
+				if (f.View?.Parent is ViewGroup parent)
+					parent.RemoveView (f.View);
+				f.View = null;
+				f.state = Fragment.Created;
+			}
+			f.OnDestroy ();
+			f.OnDetach ();
+			f.state = Fragment.Initializing;
+			f.manager = null;
+		}
+
+		internal void DispatchActivityCreated () { }
+		internal void DispatchStart () { foreach (var f in added.ToList ()) MoveToHostState (f); }
+		internal void DispatchResume () { foreach (var f in added.ToList ()) MoveToHostState (f); }
+
+		internal void DispatchPause ()
+		{
+			foreach (var f in added.ToList ().Where (f => f.state == Fragment.Resumed)) {
+				f.OnPause ();
+				f.state = Fragment.Started;
+			}
+		}
+
+		internal void DispatchStop ()
+		{
+			foreach (var f in added.ToList ().Where (f => f.state == Fragment.Started)) {
+				f.OnStop ();
+				f.state = Fragment.ActivityCreated;
+			}
+		}
+
+		internal void DispatchDestroy ()
+		{
+			foreach (var f in added.ToList ())
+				RemoveFragment (f);
+		}
+
+		internal bool DispatchOptionsItemSelected (IMenuItem item) => added.ToList ().Any (f => f.HasOptionsMenu && f.OnOptionsItemSelected (item));
+	}
+
+	public class FragmentTransaction : Java.Lang.Object
+	{
+		readonly FragmentManager manager;
+		internal readonly List<(char op, Fragment f, int container, string tag)> Ops = new List<(char, Fragment, int, string)> ();
+		internal string BackStackName;
+		internal bool AddToBack;
+		bool committed;
+
+		internal FragmentTransaction (FragmentManager manager) { this.manager = manager; }
+
+		public FragmentTransaction Add (int containerViewId, Fragment fragment) => Add (containerViewId, fragment, null);
+		public FragmentTransaction Add (int containerViewId, Fragment fragment, string tag) { Ops.Add (('a', fragment, containerViewId, tag)); return this; }
+		public FragmentTransaction Add (Fragment fragment, string tag) => Add (0, fragment, tag);
+		public FragmentTransaction Replace (int containerViewId, Fragment fragment) => Replace (containerViewId, fragment, null);
+		public FragmentTransaction Replace (int containerViewId, Fragment fragment, string tag) { Ops.Add (('r', fragment, containerViewId, tag)); return this; }
+		public FragmentTransaction Remove (Fragment fragment) { Ops.Add (('d', fragment, 0, null)); return this; }
+		public FragmentTransaction AddToBackStack (string name) { AddToBack = true; BackStackName = name; return this; }
+		public FragmentTransaction SetTransition (int transit) => this;
+		public FragmentTransaction SetCustomAnimations (int enter, int exit) => this;
+
+		public int Commit ()
+		{
+			if (committed)
+				throw new Java.Lang.IllegalStateException ("commit already called");
+			committed = true;
+			manager.Enqueue (this);
+			return 0;
+		}
+		public int CommitAllowingStateLoss () => Commit ();
+		public void CommitNow ()
+		{
+			committed = true;
+			manager.Run (this);
+		}
+		public void CommitNowAllowingStateLoss () => CommitNow ();
+	}
+}

@@ -1,0 +1,25 @@
+// Stands in for Google Play Services' advertising id (com.google.android.gms.ads.identifier:
+// AdvertisingIdClient and its Info). The device has no advertising profile, so the id is the
+// all-zero id that Android gives when ad personalisation is off.
+using Android.Content;
+using Android.Runtime;
+
+namespace Android.Gms.Ads.Identifier
+{
+	[Register ("com/google/android/gms/ads/identifier/AdvertisingIdClient", DoNotGenerateAcw = true)]
+	public class AdvertisingIdClient : Java.Lang.Object
+	{
+		public static Info GetAdvertisingIdInfo (Context context) => new Info ("00000000-0000-0000-0000-000000000000");
+
+		[Register ("com/google/android/gms/ads/identifier/AdvertisingIdClient$Info", DoNotGenerateAcw = true)]
+		public sealed class Info : Java.Lang.Object
+		{
+			internal Info (string advertisingId)
+			{
+				Id = advertisingId;
+			}
+
+			public string Id { get; }
+		}
+	}
+}

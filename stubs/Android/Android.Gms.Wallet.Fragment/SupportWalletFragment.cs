@@ -1,0 +1,140 @@
+// Stands in for Google Play Services' Android Pay button fragment
+// (com.google.android.gms.wallet.fragment: SupportWalletFragment, WalletFragmentOptions,
+// WalletFragmentStyle, WalletFragmentInitParams and their constants). The fragment's view is a
+// "Buy with Android Pay" button; tapping it opens the Android Pay chooser for the masked wallet
+// request it was initialised with, whose answer (cancelled unless WalletClass.PayAnswer is set)
+// reaches the host activity's OnActivityResult with the masked-wallet request code.
+using System;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Gms.Wallet.Fragment
+{
+	[Register ("com/google/android/gms/wallet/fragment/BuyButtonText", DoNotGenerateAcw = true)]
+	public static class BuyButtonText
+	{
+		public const int BuyWith = 5;
+	}
+
+	[Register ("com/google/android/gms/wallet/fragment/BuyButtonAppearance", DoNotGenerateAcw = true)]
+	public static class BuyButtonAppearance
+	{
+		public const int AndroidPayDark = 4;
+	}
+
+	[Register ("com/google/android/gms/wallet/fragment/Dimension", DoNotGenerateAcw = true)]
+	public static class Dimension
+	{
+		public const int MatchParent = -1;
+	}
+
+	[Register ("com/google/android/gms/wallet/fragment/WalletFragmentMode", DoNotGenerateAcw = true)]
+	public static class WalletFragmentMode
+	{
+		public const int BuyButton = 1;
+	}
+
+	[Register ("com/google/android/gms/wallet/fragment/WalletFragmentStyle", DoNotGenerateAcw = true)]
+	public sealed class WalletFragmentStyle : Java.Lang.Object
+	{
+		internal int buyButtonText;
+		internal int buyButtonAppearance, buyButtonWidth = Dimension.MatchParent;
+
+		public WalletFragmentStyle SetBuyButtonText (int buyButtonText)
+		{
+			this.buyButtonText = buyButtonText;
+			return this;
+		}
+
+		public WalletFragmentStyle SetBuyButtonAppearance (int buyButtonAppearance)
+		{
+			this.buyButtonAppearance = buyButtonAppearance;
+			return this;
+		}
+
+		public WalletFragmentStyle SetBuyButtonWidth (int width)
+		{
+			buyButtonWidth = width;
+			return this;
+		}
+	}
+
+	[Register ("com/google/android/gms/wallet/fragment/WalletFragmentOptions", DoNotGenerateAcw = true)]
+	public sealed class WalletFragmentOptions : Java.Lang.Object
+	{
+		internal int environment = WalletConstants.EnvironmentProduction, theme, mode = WalletFragmentMode.BuyButton;
+		internal WalletFragmentStyle style = new WalletFragmentStyle ();
+
+		WalletFragmentOptions () { }
+
+		public static Builder NewBuilder () => new Builder (new WalletFragmentOptions ());
+
+		[Register ("com/google/android/gms/wallet/fragment/WalletFragmentOptions$Builder", DoNotGenerateAcw = true)]
+		public sealed class Builder : Java.Lang.Object
+		{
+			readonly WalletFragmentOptions r;
+			internal Builder (WalletFragmentOptions r) { this.r = r; }
+
+			public Builder SetEnvironment (int environment) { r.environment = environment; return this; }
+			public Builder SetFragmentStyle (WalletFragmentStyle style) { r.style = style; return this; }
+			public Builder SetTheme (int theme) { r.theme = theme; return this; }
+			public Builder SetMode (int mode) { r.mode = mode; return this; }
+			public WalletFragmentOptions Build () => r;
+		}
+	}
+
+	[Register ("com/google/android/gms/wallet/fragment/WalletFragmentInitParams", DoNotGenerateAcw = true)]
+	public sealed class WalletFragmentInitParams : Java.Lang.Object
+	{
+		internal MaskedWalletRequest maskedWalletRequest;
+		internal int maskedWalletRequestCode = -1;
+
+		WalletFragmentInitParams () { }
+
+		public static Builder NewBuilder () => new Builder (new WalletFragmentInitParams ());
+
+		[Register ("com/google/android/gms/wallet/fragment/WalletFragmentInitParams$Builder", DoNotGenerateAcw = true)]
+		public sealed class Builder : Java.Lang.Object
+		{
+			readonly WalletFragmentInitParams r;
+			internal Builder (WalletFragmentInitParams r) { this.r = r; }
+
+			public Builder SetMaskedWalletRequest (MaskedWalletRequest request) { r.maskedWalletRequest = request; return this; }
+			public Builder SetMaskedWalletRequestCode (int requestCode) { r.maskedWalletRequestCode = requestCode; return this; }
+			public WalletFragmentInitParams Build () => r;
+		}
+	}
+
+	[Register ("com/google/android/gms/wallet/fragment/SupportWalletFragment", DoNotGenerateAcw = true)]
+	public sealed class SupportWalletFragment : Android.Support.V4.App.Fragment
+	{
+		WalletFragmentOptions options;
+		WalletFragmentInitParams initParams;
+
+		public SupportWalletFragment () { }
+
+		public static SupportWalletFragment NewInstance (WalletFragmentOptions options) =>
+			new SupportWalletFragment { options = options };
+
+		public void Initialize (WalletFragmentInitParams initParams)
+		{
+			if (this.initParams != null)
+				throw new Java.Lang.Exception ("initialize(WalletFragmentInitParams) was called more than once.");
+			this.initParams = initParams;
+		}
+
+		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+		{
+			var button = new Button (inflater?.Context ?? Activity);
+			button.Text = options?.style.buyButtonText == BuyButtonText.BuyWith ? "Buy with Android Pay" : "Buy with Google";
+			button.Click += (s, e) => {
+				if (initParams == null || Activity == null)
+					return;
+				MaskedWalletFlow.Show (Activity, initParams.maskedWalletRequest, initParams.maskedWalletRequestCode);
+			};
+			return button;
+		}
+	}
+}

@@ -1,0 +1,107 @@
+// Stand-in for the parts of Android.Media the app uses: AudioManager (the ringer mode), MediaPlayer (plays
+// a raw resource: the device hears nothing but the player keeps its state and the sounds played are
+// recorded) and RingtoneManager's default sound URIs.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Runtime;
+
+namespace Android.Media
+{
+	public enum RingerMode
+	{
+		Silent = 0,
+		Vibrate = 1,
+		Normal = 2,
+	}
+
+	public class AudioManager : Java.Lang.Object
+	{
+		internal AudioManager () { }
+
+		/// <summary>The phone's ringer mode (the device may change it).</summary>
+		public static RingerMode DeviceRingerMode { get; set; } = RingerMode.Normal;
+
+		public RingerMode RingerMode {
+			get => DeviceRingerMode;
+			set => DeviceRingerMode = value;
+		}
+	}
+
+	public class MediaPlayer : Java.Lang.Object
+	{
+		static readonly List<string> played = new List<string> ();
+
+		/// <summary>The sounds started so far (resource names), oldest first.</summary>
+		public static IReadOnlyList<string> Played {
+			get {
+				lock (played)
+					return played.ToArray ();
+			}
+		}
+
+		string source;
+
+		public MediaPlayer () { }
+		public MediaPlayer (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
+
+		public static MediaPlayer Create (Context context, int resid)
+		{
+			var (type, name) = Android.App.ActivityThread.ResourceName (resid);
+			if (type == null)
+				return null;
+			return new MediaPlayer { source = type + "/" + name };
+		}
+
+		public static MediaPlayer Create (Context context, Android.Net.Uri uri) => uri == null ? null : new MediaPlayer { source = uri.ToString () };
+
+		public bool IsPlaying { get; private set; }
+		public bool Looping { get; set; }
+
+		public event EventHandler Completion;
+
+
+		public void Start ()
+		{
+			if (source == null)
+				throw new Java.Lang.IllegalStateException ();
+			IsPlaying = true;
+			lock (played)
+				played.Add (source);
+			if (!Looping)
+				Android.OS.Looper.MainLooper.Enqueue (() => {
+					if (!IsPlaying)
+						return;
+					IsPlaying = false;
+					Completion?.Invoke (this, EventArgs.Empty);
+				}, 0);
+		}
+
+		public void Pause () => IsPlaying = false;
+		public void Stop () => IsPlaying = false;
+		public void Reset ()
+		{
+			IsPlaying = false;
+			source = null;
+		}
+		public void Release () => Reset ();
+	}
+
+	[Flags]
+	public enum RingtoneType
+	{
+		Ringtone = 1,
+		Notification = 2,
+		Alarm = 4,
+		All = 7,
+	}
+
+	public class RingtoneManager : Java.Lang.Object
+	{
+		public static Android.Net.Uri GetDefaultUri ([GeneratedEnum] RingtoneType type) => type switch {
+			RingtoneType.Alarm => Android.Net.Uri.Parse ("content://settings/system/alarm_alert"),
+			RingtoneType.Notification => Android.Net.Uri.Parse ("content://settings/system/notification_sound"),
+			_ => Android.Net.Uri.Parse ("content://settings/system/ringtone"),
+		};
+	}
+}

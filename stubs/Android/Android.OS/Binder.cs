@@ -1,0 +1,46 @@
+// Stand-in for Android's IBinder and Binder: what a bound service hands to its clients. All calls come
+// from this one app, so the calling uid is the app's own.
+using System;
+using Android.Runtime;
+
+namespace Android.OS
+{
+	public interface IBinder : IJavaObject
+	{
+		bool IsBinderAlive { get; }
+	}
+
+	public class Binder : Java.Lang.Object, IBinder
+	{
+		public Binder () { }
+		public Binder (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
+
+		public virtual bool IsBinderAlive => true;
+
+		public static int CallingUid => Process.MyUid ();
+	}
+
+	public static class Process
+	{
+		// Android gives the first installed app uid 10000 + n; the stand-in app is alone on the device.
+		public const int FirstApplicationUid = 10000;
+
+		public static int MyPid () => System.Environment.ProcessId;
+		public static int MyUid () => FirstApplicationUid;
+
+		/// <summary>Android kills the process; here the app's run ends as the device decides.</summary>
+		public static void KillProcess (int pid)
+		{
+			if (pid == MyPid ())
+				Android.App.ActivityThread.KillProcess ();
+		}
+	}
+
+	public static class SystemClock
+	{
+		static readonly System.Diagnostics.Stopwatch uptime = System.Diagnostics.Stopwatch.StartNew ();
+		public static long UptimeMillis () => uptime.ElapsedMilliseconds;
+		public static long ElapsedRealtime () => System.Environment.TickCount64;
+		public static void Sleep (long ms) => System.Threading.Thread.Sleep ((int) ms);
+	}
+}

@@ -1,0 +1,246 @@
+// Stand-in for the parts of Android.Provider the app uses: Settings (system settings: the device's id,
+// airplane mode, the location settings screen), MediaStore, DocumentsContract and ContactsContract
+// (the names and types of the contacts provider's columns; the device supplies the provider itself).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.Content;
+using Android.Content.Res;
+
+namespace Android.Provider
+{
+	public sealed class Settings : Java.Lang.Object
+	{
+		public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
+
+		static readonly Dictionary<string, string> values = new Dictionary<string, string> ();
+
+		/// <summary>Sets a system setting as the user would (e.g. Settings.Global.AirplaneModeOn to "1").</summary>
+		public static void Put (string name, string value)
+		{
+			lock (values)
+				values[name] = value;
+		}
+
+		static string Get (string name)
+		{
+			lock (values) {
+				if (values.TryGetValue (name, out var v))
+					return v;
+				if (name == Secure.AndroidId) {
+					// A 64-bit id made when the app's data is first laid down, as Android gives each app one.
+					string file = Path.Combine (Android.App.ActivityThread.DataDirectory ?? Path.GetTempPath (), "android_id");
+					if (File.Exists (file))
+						v = File.ReadAllText (file).Trim ();
+					if (string.IsNullOrEmpty (v)) {
+						var bytes = new byte[8];
+						global::System.Security.Cryptography.RandomNumberGenerator.Fill (bytes);
+						v = string.Concat (bytes.Select (b => b.ToString ("x2")));
+						Directory.CreateDirectory (Path.GetDirectoryName (file));
+						File.WriteAllText (file, v);
+					}
+					values[name] = v;
+					return v;
+				}
+				return null;
+			}
+		}
+
+		public class SettingNotFoundException : Android.Util.AndroidException
+		{
+			public SettingNotFoundException (string msg) : base (msg) { }
+		}
+
+		static int GetInt (string name)
+		{
+			var v = Get (name) ?? throw new SettingNotFoundException (name);
+			return int.Parse (v);
+		}
+
+		public sealed class Secure : Java.Lang.Object
+		{
+			public const string AndroidId = "android_id";
+			public static string GetString (ContentResolver resolver, string name) => Get (name);
+			public static int GetInt (ContentResolver cr, string name) => Settings.GetInt (name);
+			public static int GetInt (ContentResolver cr, string name, int def) => int.TryParse (Get (name), out int v) ? v : def;
+		}
+
+		public sealed class Global : Java.Lang.Object
+		{
+			public const string AirplaneModeOn = "airplane_mode_on";
+			public static string GetString (ContentResolver resolver, string name) => Get (name) ?? (name == AirplaneModeOn ? "0" : null);
+			public static int GetInt (ContentResolver cr, string name) => name == AirplaneModeOn && Get (name) == null ? 0 : Settings.GetInt (name);
+			public static int GetInt (ContentResolver cr, string name, int def) => int.TryParse (GetString (cr, name), out int v) ? v : def;
+		}
+
+		public sealed class System : Java.Lang.Object
+		{
+			public static string GetString (ContentResolver resolver, string name) => Get (name);
+			public static int GetInt (ContentResolver cr, string name, int def) => int.TryParse (Get (name), out int v) ? v : def;
+		}
+	}
+
+	public sealed class MediaStore : Java.Lang.Object
+	{
+		public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+		public const string ExtraOutput = "output";
+
+		public sealed class Images : Java.Lang.Object
+		{
+			public sealed class Media : Java.Lang.Object
+			{
+				public static Android.Net.Uri ExternalContentUri => Android.Net.Uri.Parse ("content://media/external/images/media");
+			}
+		}
+
+		public sealed class Video : Java.Lang.Object
+		{
+			public sealed class Media : Java.Lang.Object
+			{
+				public static Android.Net.Uri ExternalContentUri => Android.Net.Uri.Parse ("content://media/external/video/media");
+			}
+		}
+
+		public sealed class Audio : Java.Lang.Object
+		{
+			public sealed class Media : Java.Lang.Object
+			{
+				public static Android.Net.Uri ExternalContentUri => Android.Net.Uri.Parse ("content://media/external/audio/media");
+			}
+		}
+	}
+
+	public sealed class DocumentsContract : Java.Lang.Object
+	{
+		// content://<authority>/document/<id> or content://<authority>/tree/<id>/document/<id>
+		public static bool IsDocumentUri (Context context, Android.Net.Uri uri)
+		{
+			if (uri == null || uri.Scheme != ContentResolver.SchemeContent)
+				return false;
+			var p = uri.PathSegments;
+			return (p.Count == 2 && p[0] == "document") || (p.Count == 4 && p[0] == "tree" && p[2] == "document");
+		}
+
+		public static string GetDocumentId (Android.Net.Uri documentUri)
+		{
+			var p = documentUri.PathSegments;
+			if (p.Count >= 2 && p[0] == "document")
+				return p[1];
+			if (p.Count >= 4 && p[0] == "tree" && p[2] == "document")
+				return p[3];
+			throw new Java.Lang.IllegalArgumentException ("Invalid URI: " + documentUri);
+		}
+	}
+
+	public enum AddressDataKind
+	{
+		Custom = 0,
+		Home = 1,
+		Work = 2,
+		Other = 3,
+	}
+
+	public enum EmailDataKind
+	{
+		Custom = 0,
+		Home = 1,
+		Work = 2,
+		Other = 3,
+		Mobile = 4,
+	}
+
+	public enum PhoneDataKind
+	{
+		Custom = 0,
+		Home = 1,
+		Mobile = 2,
+		Work = 3,
+		FaxWork = 4,
+		FaxHome = 5,
+		Pager = 6,
+		Other = 7,
+		Callback = 8,
+		Car = 9,
+		CompanyMain = 10,
+		Isdn = 11,
+		Main = 12,
+		OtherFax = 13,
+		Radio = 14,
+		Telex = 15,
+		TtyTdd = 16,
+		WorkMobile = 17,
+		WorkPager = 18,
+		Assistant = 19,
+		Mms = 20,
+	}
+
+	public sealed class ContactsContract : Java.Lang.Object
+	{
+		public const string Authority = "com.android.contacts";
+
+		public sealed class Contacts : Java.Lang.Object
+		{
+			public static Android.Net.Uri ContentUri => Android.Net.Uri.Parse ("content://" + Authority + "/contacts");
+
+
+			public static class InterfaceConsts
+			{
+				public const string Id = "_id";
+				public const string DisplayName = "display_name";
+			}
+		}
+
+		public sealed class Data : Java.Lang.Object
+		{
+			public static class InterfaceConsts
+			{
+				public const string Mimetype = "mimetype";
+			}
+		}
+
+		public sealed class CommonDataKinds : Java.Lang.Object
+		{
+			static string Label (string label, int type, Dictionary<int, string> names) =>
+				type == 0 ? (label ?? "Custom") : names.TryGetValue (type, out var n) ? n : "Other";
+
+			public sealed class StructuredPostal : Java.Lang.Object
+			{
+				public const string ContentItemType = "vnd.android.cursor.item/postal-address_v2";
+				public static string GetTypeLabel (Resources res, AddressDataKind type, string label)
+					=> Label (label, (int) type, new Dictionary<int, string> { [1] = "Home", [2] = "Work", [3] = "Other" });
+			}
+
+			public sealed class Email : Java.Lang.Object
+			{
+				public const string ContentItemType = "vnd.android.cursor.item/email_v2";
+				public static string GetTypeLabel (Resources res, EmailDataKind type, string label)
+					=> Label (label, (int) type, new Dictionary<int, string> { [1] = "Home", [2] = "Work", [3] = "Other", [4] = "Mobile" });
+			}
+
+			public sealed class Phone : Java.Lang.Object
+			{
+				public const string ContentItemType = "vnd.android.cursor.item/phone_v2";
+				public static string GetTypeLabel (Resources res, PhoneDataKind type, string label)
+					=> Label (label, (int) type, new Dictionary<int, string> {
+						[1] = "Home", [2] = "Mobile", [3] = "Work", [4] = "Work Fax", [5] = "Home Fax", [6] = "Pager", [7] = "Other",
+						[8] = "Callback", [9] = "Car", [10] = "Company Main", [11] = "ISDN", [12] = "Main", [13] = "Other Fax",
+						[14] = "Radio", [15] = "Telex", [16] = "TTY TDD", [17] = "Work Mobile", [18] = "Work Pager", [19] = "Assistant", [20] = "MMS",
+					});
+			}
+
+			public sealed class Website : Java.Lang.Object
+			{
+				public const string ContentItemType = "vnd.android.cursor.item/website";
+			}
+		}
+	}
+}
+
+namespace Android.Content
+{
+	public class ContentUris : Java.Lang.Object
+	{
+		public static Android.Net.Uri WithAppendedId (Android.Net.Uri contentUri, long id) => contentUri.BuildUpon ().AppendEncodedPath (id.ToString ()).Build ();
+	}
+}

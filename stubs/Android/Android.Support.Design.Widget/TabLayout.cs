@@ -1,0 +1,200 @@
+// Stand-in for the Android Support Design library's TabLayout: a strip of tabs, each a clickable view
+// (its custom view, or a TextView with its text) that selects the tab; selecting tells the tab
+// selected listeners. TabLayoutOnPageChangeListener keeps the selected tab in step with a ViewPager.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Support.Design.Widget
+{
+	[Register ("android/support/design/widget/TabLayout", DoNotGenerateAcw = true)]
+	public class TabLayout : FrameLayout
+	{
+		public const int GravityFill = 0;
+
+		readonly List<Tab> tabs = new List<Tab> ();
+		readonly List<IOnTabSelectedListener> listeners = new List<IOnTabSelectedListener> ();
+		IOnTabSelectedListener setListener;
+		readonly LinearLayout strip;
+		Tab selectedTab;
+
+		public TabLayout (Context context) : this (context, null) { }
+		public TabLayout (Context context, IAttributeSet attrs) : base (context, attrs)
+		{
+			strip = new LinearLayout (context) { Orientation = Orientation.Horizontal };
+			AddView (strip);
+		}
+		public TabLayout (Context context, IAttributeSet attrs, int defStyleAttr) : this (context, attrs) { }
+		protected TabLayout (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
+
+		[Register ("android/support/design/widget/TabLayout$OnTabSelectedListener", DoNotGenerateAcw = true)]
+		public interface IOnTabSelectedListener : IJavaObject
+		{
+			void OnTabSelected (Tab tab);
+			void OnTabUnselected (Tab tab);
+			void OnTabReselected (Tab tab);
+		}
+
+		public int TabGravity { get; set; } = GravityFill;
+		public int SelectedTabIndicatorColor { get; private set; }
+		public void SetSelectedTabIndicatorColor (int color) => SelectedTabIndicatorColor = color;
+
+		public int TabCount => tabs.Count;
+		public int SelectedTabPosition => selectedTab?.Position ?? -1;
+
+		public Tab NewTab () => new Tab (this);
+		public Tab GetTabAt (int index) => index >= 0 && index < tabs.Count ? tabs[index] : null;
+
+		public void AddTab (Tab tab) => AddTab (tab, tabs.Count == 0);
+		public void AddTab (Tab tab, bool setSelected) => AddTab (tab, tabs.Count, setSelected);
+		public void AddTab (Tab tab, int position) => AddTab (tab, position, tabs.Count == 0);
+
+		public void AddTab (Tab tab, int position, bool setSelected)
+		{
+			if (tab.parent != this)
+				throw new ArgumentException ("Tab belongs to a different TabLayout.");
+			tabs.Insert (position, tab);
+			for (int i = 0; i < tabs.Count; i++)
+				tabs[i].position = i;
+			strip.AddView (tab.view, position);
+			if (setSelected)
+				tab.Select ();
+		}
+
+		[Obsolete ("deprecated")]
+		public void SetOnTabSelectedListener (IOnTabSelectedListener listener)
+		{
+			if (setListener != null)
+				listeners.Remove (setListener);
+			setListener = listener;
+			if (listener != null)
+				AddOnTabSelectedListener (listener);
+		}
+
+		public void AddOnTabSelectedListener (IOnTabSelectedListener listener)
+		{
+			if (listener != null && !listeners.Contains (listener))
+				listeners.Add (listener);
+		}
+
+
+		internal void SelectTab (Tab tab)
+		{
+			if (selectedTab == tab) {
+				if (selectedTab != null)
+					foreach (var l in listeners.ToList ())
+						l.OnTabReselected (tab);
+				return;
+			}
+			var old = selectedTab;
+			if (old != null) {
+				old.view.Selected = false;
+				foreach (var l in listeners.ToList ())
+					l.OnTabUnselected (old);
+			}
+			selectedTab = tab;
+			if (tab != null) {
+				tab.view.Selected = true;
+				foreach (var l in listeners.ToList ())
+					l.OnTabSelected (tab);
+			}
+		}
+
+		[Register ("android/support/design/widget/TabLayout$Tab", DoNotGenerateAcw = true)]
+		public sealed class Tab : Java.Lang.Object
+		{
+			internal readonly TabLayout parent;
+			internal readonly LinearLayout view;
+			internal int position = -1;
+			TextView textView;
+			View customView;
+			string text;
+
+			internal Tab (TabLayout parent)
+			{
+				this.parent = parent;
+				view = new LinearLayout (parent.Context) { Clickable = true };
+				view.Click += (s, e) => Select ();
+				textView = new TextView (parent.Context);
+				view.AddView (textView);
+			}
+
+			public int Position => position;
+			public Java.Lang.Object Tag { get; set; }
+			public View CustomView => customView;
+			public string Text => text;
+			public Android.Graphics.Drawables.Drawable Icon { get; private set; }
+
+			public Tab SetText (string text)
+			{
+				this.text = text;
+				textView.Text = text ?? "";
+				return this;
+			}
+
+			public Tab SetText (int resId) => SetText (parent.Context.Resources.GetString (resId));
+
+			public Tab SetCustomView (View view)
+			{
+				this.view.RemoveAllViews ();
+				customView = view;
+				if (view != null) {
+					if (view.Parent is ViewGroup old)
+						old.RemoveView (view);
+					this.view.AddView (view);
+				} else
+					this.view.AddView (textView);
+				return this;
+			}
+
+			public Tab SetCustomView (int layoutResId) =>
+				SetCustomView (LayoutInflater.From (parent.Context).Inflate (layoutResId, view, false));
+
+			public Tab SetIcon (int resId)
+			{
+				Icon = resId == 0 ? null : Android.Graphics.Drawables.Drawable.FromResource (resId);
+				return this;
+			}
+
+			public Tab SetIcon (Android.Graphics.Drawables.Drawable icon)
+			{
+				Icon = icon;
+				return this;
+			}
+
+			public Tab SetTag (Java.Lang.Object tag)
+			{
+				Tag = tag;
+				return this;
+			}
+
+			public void Select () => parent.SelectTab (this);
+		}
+
+		[Register ("android/support/design/widget/TabLayout$TabLayoutOnPageChangeListener", DoNotGenerateAcw = true)]
+		public class TabLayoutOnPageChangeListener : Java.Lang.Object, Android.Support.V4.View.ViewPager.IOnPageChangeListener
+		{
+			readonly WeakReference<TabLayout> tabLayout;
+
+			public TabLayoutOnPageChangeListener (TabLayout tabLayout)
+			{
+				this.tabLayout = new WeakReference<TabLayout> (tabLayout);
+			}
+
+			public virtual void OnPageScrollStateChanged (int state) { }
+			public virtual void OnPageScrolled (int position, float positionOffset, int positionOffsetPixels) { }
+
+			public virtual void OnPageSelected (int position)
+			{
+				if (tabLayout.TryGetTarget (out var tl) && tl.SelectedTabPosition != position && position < tl.TabCount)
+					tl.SelectTab (tl.GetTabAt (position));
+			}
+		}
+	}
+}

@@ -1,0 +1,146 @@
+// Stand-in for the Android Support library's FragmentActivity (v4): an activity that hosts support
+// fragments. Its SupportFragmentManager follows the activity's lifecycle: created in OnCreate,
+// pending transactions run and fragments started in OnStart, resumed after OnResume, and paused,
+// stopped and destroyed after the activity's own OnPause, OnStop and OnDestroy. Results of
+// activities that a fragment started reach that fragment's OnActivityResult.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.Support.V4.App
+{
+	[Register ("android/support/v4/app/FragmentActivity", DoNotGenerateAcw = true)]
+	public class FragmentActivity : Android.App.Activity
+	{
+		FragmentManagerImpl fragments;
+		bool fragmentsCreated;
+		bool resumePending;
+		bool resumed;
+		readonly Dictionary<int, Fragment> pendingFragmentResults = new Dictionary<int, Fragment> ();
+		int nextRequestIndex;
+
+		public FragmentActivity () { }
+		public FragmentActivity (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
+
+		public FragmentManager SupportFragmentManager => fragments ??= new FragmentManagerImpl (this);
+
+		internal FragmentManagerImpl Fragments => (FragmentManagerImpl) SupportFragmentManager;
+
+		protected override void OnCreate (Bundle savedInstanceState)
+		{
+			base.OnCreate (savedInstanceState);
+			Fragments.DispatchTo (Fragment.Created);
+		}
+
+		protected override void OnStart ()
+		{
+			base.OnStart ();
+			if (!fragmentsCreated) {
+				fragmentsCreated = true;
+				Fragments.DispatchTo (Fragment.ActivityCreated);
+			}
+			Fragments.NoteStateNotSaved ();
+			Fragments.ExecPendingActions ();
+			Fragments.DispatchTo (Fragment.Started);
+		}
+
+		protected override void OnResume ()
+		{
+			base.OnResume ();
+			resumed = true;
+			resumePending = true;
+			Fragments.ExecPendingActions ();
+			// The fragments are resumed in OnPostResume, after the activity's own OnResume has run;
+			// the posted step covers a resume that is not followed by OnPostResume.
+			Looper.MainLooper.Enqueue (() => {
+				if (resumePending && resumed)
+					ResumeFragments ();
+			}, 0);
+		}
+
+		protected override void OnPostResume ()
+		{
+			base.OnPostResume ();
+			if (resumePending)
+				ResumeFragments ();
+			Fragments.ExecPendingActions ();
+		}
+
+		void ResumeFragments ()
+		{
+			resumePending = false;
+			OnResumeFragments ();
+		}
+
+		/// <summary>Resumes the fragments; called after the activity has resumed.</summary>
+		protected virtual void OnResumeFragments ()
+		{
+			Fragments.DispatchTo (Fragment.Resumed);
+		}
+
+		protected override void OnPause ()
+		{
+			base.OnPause ();
+			resumed = false;
+			resumePending = false;
+			Fragments.DispatchTo (Fragment.Started);
+		}
+
+		protected override void OnStop ()
+		{
+			base.OnStop ();
+			Fragments.DispatchTo (Fragment.ActivityCreated);
+		}
+
+		protected override void OnDestroy ()
+		{
+			base.OnDestroy ();
+			Fragments.DispatchTo (Fragment.Initializing);
+		}
+
+		protected override void OnSaveInstanceState (Bundle outState)
+		{
+			base.OnSaveInstanceState (outState);
+			Fragments.SaveFragmentStates (outState);
+		}
+
+		public override void OnBackPressed ()
+		{
+			if (!SupportFragmentManager.PopBackStackImmediate ())
+				base.OnBackPressed ();
+		}
+
+		public virtual void SupportInvalidateOptionsMenu () => InvalidateOptionsMenu ();
+
+		// ---- results for fragments: the fragment's request is marked in the upper 16 bits ----
+
+		internal void StartActivityFromFragment (Fragment fragment, Intent intent, int requestCode)
+		{
+			if (requestCode == -1) {
+				StartActivityForResult (intent, -1);
+				return;
+			}
+			if ((requestCode & unchecked ((int) 0xffff0000)) != 0)
+				throw new ArgumentException ("Can only use lower 16 bits for requestCode");
+			int requestIndex = nextRequestIndex++ % 0xfffe;
+			pendingFragmentResults[requestIndex] = fragment;
+			StartActivityForResult (intent, ((requestIndex + 1) << 16) + (requestCode & 0xffff));
+		}
+
+		protected override void OnActivityResult (int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
+		{
+			int requestIndex = requestCode >> 16;
+			if (requestIndex != 0) {
+				requestIndex--;
+				if (pendingFragmentResults.TryGetValue (requestIndex, out var fragment)) {
+					pendingFragmentResults.Remove (requestIndex);
+					fragment.OnActivityResult (requestCode & 0xffff, (int) resultCode, data);
+				}
+				return;
+			}
+			base.OnActivityResult (requestCode, resultCode, data);
+		}
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for the Android Support library's DrawableCompat (v4): tinting a drawable (kept as its
+// colour filter).
+using System;
+using Android.Graphics;
+using Android.Runtime;
+
+namespace Android.Support.V4.Graphics.Drawable
+{
+	using Drawable = Android.Graphics.Drawables.Drawable;
+
+	[Register ("android/support/v4/graphics/drawable/DrawableCompat", DoNotGenerateAcw = true)]
+	public static class DrawableCompat
+	{
+		public static Drawable Wrap (Drawable drawable) => drawable;
+
+		public static void SetTint (Drawable drawable, int tint) =>
+			drawable.SetColorFilter (new Color (tint), PorterDuff.Mode.SrcIn);
+
+		public static void SetTint (Drawable drawable, Color tint) =>
+			drawable.SetColorFilter (tint, PorterDuff.Mode.SrcIn);
+	}
+}

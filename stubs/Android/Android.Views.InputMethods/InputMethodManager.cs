@@ -1,0 +1,44 @@
+// Stand-in for Android's input-method types: the IME actions of a text field and the soft-keyboard
+// manager. The device has no on-screen keyboard; the manager remembers which view asked for it.
+using System;
+using Android.Views;
+
+namespace Android.Views.InputMethods
+{
+	[Flags]
+	public enum ImeAction
+	{
+		Unspecified = 0,
+		None = 1,
+		Go = 2,
+		Search = 3,
+		Send = 4,
+		Next = 5,
+		Done = 6,
+		Previous = 7,
+	}
+
+	[Flags]
+	public enum ShowFlags
+	{
+		Implicit = 1,
+		Forced = 2,
+	}
+
+	/// <summary>The device's input-method manager (what Context.InputMethodService gives).</summary>
+	public sealed class InputMethodManager : Java.Lang.Object
+	{
+		public static readonly InputMethodManager Instance = new InputMethodManager ();
+
+		InputMethodManager () { }
+
+		/// <summary>The view the soft keyboard is shown for, or null.</summary>
+		public View KeyboardView { get; private set; }
+
+		public bool ShowSoftInput (View view, ShowFlags flags)
+		{
+			KeyboardView = view;
+			return true;
+		}
+	}
+}

@@ -1,0 +1,133 @@
+// Stand-in for Android's menus: the options menu an activity fills in OnCreateOptionsMenu, its items,
+// and the context-menu types that fragments override OnCreateContextMenu with.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Runtime;
+
+namespace Android.Views
+{
+	public interface IMenu : IJavaObject
+	{
+		IMenuItem Add (int groupId, int itemId, int order, string title);
+		IMenuItem FindItem (int id);
+	}
+
+	public interface IMenuItem : IJavaObject
+	{
+		int ItemId { get; }
+		int GroupId { get; }
+		Java.Lang.ICharSequence TitleFormatted { get; }
+		IMenuItem SetIcon (int iconRes);
+		IMenuItem SetIcon (Android.Graphics.Drawables.Drawable icon);
+		IMenuItem SetVisible (bool visible);
+		bool IsVisible { get; }
+		Android.Graphics.Drawables.Drawable Icon { get; }
+		IMenuItem SetActionView (View view);
+		IMenuItem SetActionView (int resId);
+		View ActionView { get; }
+	}
+
+	public interface IContextMenu : IMenu { }
+
+	public interface IContextMenuContextMenuInfo : IJavaObject { }
+
+	/// <summary>An options menu: the items an activity added, in order; the device lists and taps them.</summary>
+	public sealed class OptionsMenu : Java.Lang.Object, IContextMenu
+	{
+		readonly List<MenuItem> items = new List<MenuItem> ();
+
+		public IReadOnlyList<MenuItem> Items => items.OrderBy (i => i.Order).ToList ();
+
+		public IMenuItem Add (int groupId, int itemId, int order, string title)
+		{
+			var item = new MenuItem (groupId, itemId, order, title);
+			items.Add (item);
+			return item;
+		}
+
+		public IMenuItem FindItem (int id) => items.FirstOrDefault (i => i.ItemId == id);
+
+		public void Clear () => items.Clear ();
+	}
+
+	public sealed class MenuItem : Java.Lang.Object, IMenuItem
+	{
+		internal MenuItem (int groupId, int itemId, int order, string title)
+		{
+			GroupId = groupId;
+			ItemId = itemId;
+			Order = order;
+			Title = title;
+		}
+
+		public int GroupId { get; }
+		public int ItemId { get; }
+		public int Order { get; }
+		public string Title { get; set; }
+		public Java.Lang.ICharSequence TitleFormatted => new Java.Lang.String (Title);
+		Android.Graphics.Drawables.Drawable icon;
+		public bool IsVisible { get; private set; } = true;
+
+		public IMenuItem SetIcon (int iconRes) => SetIcon (iconRes == 0 ? null : Android.Graphics.Drawables.Drawable.FromResource (iconRes));
+
+		public IMenuItem SetIcon (Android.Graphics.Drawables.Drawable icon)
+		{
+			this.icon = icon;
+			return this;
+		}
+
+		public IMenuItem SetVisible (bool visible)
+		{
+			IsVisible = visible;
+			return this;
+		}
+
+		public Android.Graphics.Drawables.Drawable Icon => icon;
+
+		/// <summary>The view shown in the action bar in place of the item (e.g. a progress spinner), or null.</summary>
+		public View ActionView { get; private set; }
+
+		public IMenuItem SetActionView (View view)
+		{
+			ActionView = view;
+			return this;
+		}
+
+		public IMenuItem SetActionView (int resId) =>
+			SetActionView (resId == 0 ? null : LayoutInflater.From (Android.App.Application.Context).Inflate (resId, null));
+	}
+}
+
+namespace Android.Views
+{
+	/// <summary>Fills a menu from the app's Resources/menu/&lt;name&gt;.xml (its &lt;item&gt; elements).</summary>
+	public class MenuInflater : Java.Lang.Object
+	{
+		public MenuInflater (Android.Content.Context context) { }
+
+		public virtual void Inflate (int menuRes, IMenu menu)
+		{
+			var (_, name) = AppResources.ResourceName (menuRes);
+			string path = name == null ? null : System.IO.Path.Combine (AppResources.AppDirectory, "Resources", "menu", name + ".xml");
+			if (path == null || !System.IO.File.Exists (path))
+				return;
+			var doc = new System.Xml.XmlDocument ();
+			doc.Load (path);
+			foreach (System.Xml.XmlNode n in doc.GetElementsByTagName ("item")) {
+				if (!(n is System.Xml.XmlElement e))
+					continue;
+				string ns = LayoutInflater.AndroidNamespace;
+				int id = LayoutInflater.ResolveReference (e.GetAttribute ("id", ns));
+				int.TryParse (e.GetAttribute ("orderInCategory", ns), out int order);
+				string title = LayoutInflater.ResolveText (null, e.GetAttribute ("title", ns));
+				var item = menu.Add (0, id, order, title ?? "");
+				int icon = LayoutInflater.ResolveReference (e.GetAttribute ("icon", ns));
+				if (icon != 0)
+					item.SetIcon (icon);
+				if (e.GetAttribute ("visible", ns) == "false")
+					item.SetVisible (false);
+			}
+		}
+	}
+}

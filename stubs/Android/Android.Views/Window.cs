@@ -1,0 +1,91 @@
+// Stand-in for Android's Window, WindowManager and Display: the one screen of the device.
+// An activity's or dialog's Window keeps its flags, features, layout and background.
+using System;
+using Android.Content;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Util;
+
+namespace Android.Views
+{
+	[Flags]
+	public enum WindowManagerFlags
+	{
+		KeepScreenOn = 128,
+		Fullscreen = 1024,
+		Secure = 8192,
+	}
+
+	public enum WindowFeatures
+	{
+		OptionsPanel = 0,
+		NoTitle = 1,
+		Progress = 2,
+		ActionBar = 8,
+	}
+
+	public class Window : Java.Lang.Object
+	{
+		public Window (Context context) { Context = context; }
+
+		public Context Context { get; }
+
+		public WindowManagerFlags Flags { get; private set; }
+
+		public void AddFlags (WindowManagerFlags flags) => Flags |= flags;
+
+		public bool RequestFeature (WindowFeatures featureId)
+		{
+			Features |= 1 << (int) featureId;
+			return true;
+		}
+
+		public int Features { get; private set; }
+
+		public int LayoutWidth { get; private set; } = ViewGroup.LayoutParams.MatchParent;
+		public int LayoutHeight { get; private set; } = ViewGroup.LayoutParams.MatchParent;
+
+		public void SetLayout (int width, int height)
+		{
+			LayoutWidth = width;
+			LayoutHeight = height;
+		}
+
+		/// <summary>The window's layout attributes (e.g. the screen brightness it asks for).</summary>
+		public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams ();
+
+		public Drawable BackgroundDrawable { get; private set; }
+		public void SetBackgroundDrawable (Drawable drawable) => BackgroundDrawable = drawable;
+	}
+
+	public class WindowManagerLayoutParams : ViewGroup.LayoutParams
+	{
+		public WindowManagerLayoutParams () : base (MatchParent, MatchParent) { }
+
+		/// <summary>0 (dark) to 1 (full); below 0 the user's brightness stays.</summary>
+		public float ScreenBrightness { get; set; } = -1f;
+	}
+
+	public interface IWindowManager : IJavaObject
+	{
+		Display DefaultDisplay { get; }
+	}
+
+	/// <summary>The device's window manager (what Context.WindowService and Activity.WindowManager give).</summary>
+	public sealed class WindowManager : Java.Lang.Object, IWindowManager
+	{
+		public static readonly WindowManager Instance = new WindowManager ();
+		WindowManager () { }
+		public Display DefaultDisplay => Display.Default;
+	}
+
+	public class Display : Java.Lang.Object
+	{
+		internal static readonly Display Default = new Display ();
+
+		Display () { }
+
+		public void GetMetrics (DisplayMetrics outMetrics) => outMetrics.SetTo (DisplayMetrics.Screen);
+		public void GetRealMetrics (DisplayMetrics outMetrics) => outMetrics.SetTo (DisplayMetrics.Screen);
+	}
+}

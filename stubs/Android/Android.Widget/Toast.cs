@@ -1,0 +1,33 @@
+// Stand-in for Android's Toast: a short message. Show hands its text to the runtime, which keeps the
+// toasts shown since the device last looked.
+using System;
+using Android.Content;
+using Android.Views;
+
+namespace Android.Widget
+{
+	public enum ToastLength
+	{
+		Short = 0,
+		Long = 1,
+	}
+
+	public class Toast : Java.Lang.Object
+	{
+		public Toast (Context context) { Context = context; }
+
+		public Context Context { get; }
+		public string Text { get; private set; }
+		public ToastLength Duration { get; set; }
+
+		public static Toast MakeText (Context context, string text, ToastLength duration) =>
+			new Toast (context) { Text = text, Duration = duration };
+
+		public void SetText (string s) => Text = s;
+
+		/// <summary>Shows the toast: its text goes to the runtime's toasts, which the device shows.</summary>
+		public virtual void Show () => Android.App.ActivityThread.ShowToast (Text);
+
+		public virtual void Cancel () { }
+	}
+}

@@ -1,0 +1,37 @@
+// Stands in for the Adyen Android checkout SDK's models (com.adyen.core.models:
+// PaymentSetupRequest, Payment, PaymentRequestResult).
+using System;
+using Android.Runtime;
+
+namespace Com.Adyen.Core.Models
+{
+	/// <summary>What the shopper asked to pay, as the card entry screen hands it to the app.</summary>
+	[Register ("com/adyen/core/models/PaymentSetupRequest", DoNotGenerateAcw = true)]
+	public class PaymentSetupRequest : Java.Lang.Object
+	{
+		internal PaymentSetupRequest () { }
+	}
+
+	[Register ("com/adyen/core/models/Payment", DoNotGenerateAcw = true)]
+	public class Payment : Java.Lang.Object
+	{
+		internal Payment (string payload) { Payload = payload; }
+
+		/// <summary>The signed result the merchant's server verifies with Adyen.</summary>
+		public string Payload { get; }
+	}
+
+	[Register ("com/adyen/core/models/PaymentRequestResult", DoNotGenerateAcw = true)]
+	public class PaymentRequestResult : Java.Lang.Object
+	{
+		internal PaymentRequestResult (Payment payment, Java.Lang.Throwable error)
+		{
+			Payment = payment;
+			Error = error;
+		}
+
+		public bool IsProcessed => Payment != null;
+		public Payment Payment { get; }
+		public Java.Lang.Throwable Error { get; }
+	}
+}

@@ -1,0 +1,52 @@
+// Stands in for the AppsFlyer Android SDK (com.appsflyer: AppsFlyerLib and
+// AppsFlyerConversionListener). There is no AppsFlyer server: tracking starts and the listener is
+// kept, but no attribution data ever arrives. The device's AppsFlyer id is made when first asked
+// for, in the SDK's "<install time>-<random>" form.
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+
+namespace Com.Appsflyer
+{
+	[Register ("com/appsflyer/AppsFlyerConversionListener", DoNotGenerateAcw = true)]
+	public interface IAppsFlyerConversionListener : IJavaObject
+	{
+		void OnInstallConversionDataLoaded (IDictionary<string, string> conversionData);
+		void OnInstallConversionFailure (string errorMessage);
+		void OnAppOpenAttribution (IDictionary<string, string> attributionData);
+		void OnAttributionFailure (string errorMessage);
+	}
+
+	[Register ("com/appsflyer/AppsFlyerLib", DoNotGenerateAcw = true)]
+	public class AppsFlyerLib : Java.Lang.Object
+	{
+		static readonly AppsFlyerLib instance = new AppsFlyerLib ();
+		readonly object gate = new object ();
+		string uid;
+
+		AppsFlyerLib () { }
+
+		public static AppsFlyerLib Instance => instance;
+
+		/// <summary>The dev key tracking was started with, or null.</summary>
+		public string DevKey { get; private set; }
+		public IAppsFlyerConversionListener ConversionListener { get; private set; }
+
+		public void StartTracking (Application application, string devKey) => DevKey = devKey;
+
+		public void RegisterConversionListener (Context context, IAppsFlyerConversionListener listener) => ConversionListener = listener;
+
+		public string GetAppsFlyerUID (Context context)
+		{
+			lock (gate) {
+				if (uid == null) {
+					var random = new Random ();
+					uid = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds () + "-" + ((long) (random.NextDouble () * long.MaxValue)).ToString ();
+				}
+				return uid;
+			}
+		}
+	}
+}

@@ -1,0 +1,86 @@
+// Stands in for Braintree's drop-in payment UI (com.braintreepayments.api.dropin: DropInRequest
+// and DropInResult). The drop-in screen answers "cancelled" unless a test sets
+// DropInRequest.NonceAnswer; then it returns a DropInResult with that nonce (and device data when
+// it was asked for).
+using System;
+using Android.App;
+using Android.Content;
+using Android.Gms.Common;
+using Android.OS;
+using Android.Runtime;
+using Com.Braintreepayments.Api.Models;
+
+namespace Com.Braintreepayments.Api.Dropin
+{
+	[Register ("com/braintreepayments/api/dropin/DropInRequest", DoNotGenerateAcw = true)]
+	public class DropInRequest : Java.Lang.Object
+	{
+		/// <summary>The nonce of the card the user pays with; null (the default) means the user cancels.</summary>
+		public static string NonceAnswer { get; set; }
+
+		string clientToken, amount;
+		bool androidPayEnabled = true, collectDeviceData, threeDSecure;
+
+		public DropInRequest ClientToken (string clientToken)
+		{
+			this.clientToken = clientToken;
+			return this;
+		}
+
+		public DropInRequest DisableAndroidPay ()
+		{
+			androidPayEnabled = false;
+			return this;
+		}
+
+		public DropInRequest CollectDeviceData (bool collectDeviceData)
+		{
+			this.collectDeviceData = collectDeviceData;
+			return this;
+		}
+
+		public DropInRequest Amount (string amount)
+		{
+			this.amount = amount;
+			return this;
+		}
+
+		public DropInRequest RequestThreeDSecureVerification (bool requestThreeDSecure)
+		{
+			threeDSecure = requestThreeDSecure;
+			return this;
+		}
+
+		/// <summary>The Intent that opens the drop-in; start it for a result.</summary>
+		public Intent GetIntent (Context context)
+		{
+			bool deviceData = collectDeviceData;
+			return AnswerActivity.IntentFor (context, () => {
+				string nonce = NonceAnswer;
+				if (nonce == null)
+					return (Result.Canceled, null);
+				var data = new Intent ();
+				data.PutExtra (DropInResult.ExtraDropInResult, new DropInResult (
+					new PaymentMethodNonce (nonce),
+					deviceData ? "{\"correlation_id\":\"" + Guid.NewGuid ().ToString ("N") + "\"}" : null));
+				return (Result.Ok, data);
+			});
+		}
+	}
+
+	[Register ("com/braintreepayments/api/dropin/DropInResult", DoNotGenerateAcw = true)]
+	public class DropInResult : Java.Lang.Object, IParcelable
+	{
+		public const string ExtraDropInResult = "com.braintreepayments.api.dropin.EXTRA_DROP_IN_RESULT";
+		public const string ExtraError = "com.braintreepayments.api.dropin.EXTRA_ERROR";
+
+		internal DropInResult (PaymentMethodNonce nonce, string deviceData)
+		{
+			PaymentMethodNonce = nonce;
+			DeviceData = deviceData;
+		}
+
+		public PaymentMethodNonce PaymentMethodNonce { get; }
+		public string DeviceData { get; }
+	}
+}

@@ -1,0 +1,19 @@
+// Stands in for the Braintree Android SDK's payment method nonce
+// (com.braintreepayments.api.models.PaymentMethodNonce): the one-time reference to a payment
+// method that the app passes on to its server.
+using Android.OS;
+using Android.Runtime;
+
+namespace Com.Braintreepayments.Api.Models
+{
+	[Register ("com/braintreepayments/api/models/PaymentMethodNonce", DoNotGenerateAcw = true)]
+	public class PaymentMethodNonce : Java.Lang.Object, IParcelable
+	{
+		internal PaymentMethodNonce (string nonce)
+		{
+			Nonce = nonce;
+		}
+
+		public string Nonce { get; }
+	}
+}

@@ -1,0 +1,316 @@
+// Stand-in for the brand's content server: tickets. Each ticket is a Node.Voucher (Lifetime,
+// LifetimeUnits, TimeStamp, and Activated / Expiry once activated) whose children are its parts
+// (Node.Voucher.Activator, .Countdown, .BarCode, .FlashPass), made from the brand's
+// ticket-types.json when a basket is checked out. GetTickets lists them for the device that
+// holds them, ActivateTicket / SetTicketTimeout record what the app did, RequestVoucherUnlock
+// moves them to another device, HandleScannedBarcode checks a scanned code.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Security.Cryptography;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Server
+{
+    public static class Tickets
+    {
+        /// <summary>Keys of a kept ticket that stay on the server.</summary>
+        static readonly string[] ServerOnlyKeys = { "Code", "Parts", "OwnerID", "Updated" };
+
+        /// <summary>Allowance for the device's clock when it asks for the tickets changed since a time.</summary>
+        static readonly TimeSpan ClockAllowance = TimeSpan.FromMinutes(5);
+
+        /// <summary>A new ticket of the brand's type for the request's user (not yet stored).</summary>
+        public static JObject Issue(ServerRequest request, string typeID, string orderID)
+        {
+            var type = request.Brand.TicketTypes[typeID];
+            var id = "T-" + Convert.ToHexString(RandomNumberGenerator.GetBytes(5));
+            var code = "GC" + string.Concat(RandomNumberGenerator.GetBytes(6).Select(b => (b % 10).ToString(CultureInfo.InvariantCulture)));
+            var ticket = Nodes.Make(id, "Node.Voucher", Nodes.Text(type, "Name"), Nodes.Text(type, "Subtitle"));
+            ticket["TimeStamp"] = Nodes.Date(DateTime.UtcNow);
+            ticket["Lifetime"] = Nodes.Text(type, "Lifetime");
+            ticket["LifetimeUnits"] = Nodes.Text(type, "LifetimeUnits");
+            ticket["IsTicket"] = "true";
+            var tags = type["Tags"] is JObject typeTags ? (JObject)typeTags.DeepClone() : new JObject();
+            tags["Voucher.TypeID"] = typeID;
+            tags["Ticket.OrderID"] = orderID;
+            ticket["Tags"] = tags;
+            ticket["OwnerID"] = request.User.ID;
+            ticket["Code"] = code;
+            ticket["Updated"] = Nodes.Date(DateTime.UtcNow);
+            var parts = new JArray();
+            foreach (JObject template in (type["Parts"] as JArray ?? new JArray()))
+            {
+                var part = (JObject)template.DeepClone();
+                var kind = Nodes.Text(part, "Type").Split('.').Last();
+                part["ID"] = id + "-" + kind.ToLowerInvariant();
+                if (part["Tags"] == null) part["Tags"] = new JObject();
+                if (kind == "FlashPass") part["Seed"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
+                if (kind == "BarCode") part["Logic"] = code;
+                parts.Add(part);
+            }
+            ticket["Parts"] = parts;
+            return ticket;
+        }
+
+        static DateTime? Expiry(JObject ticket) => Nodes.ParseDate(Nodes.Text(ticket, "Expiry"));
+
+        /// <summary>The latest expiry a ticket activated at the given time may have: Lifetime in minutes or calendar months.</summary>
+        static DateTime LatestExpiry(JObject ticket, DateTime activated)
+        {
+            int lifetime;
+            int.TryParse(Nodes.Text(ticket, "Lifetime"), NumberStyles.Integer, CultureInfo.InvariantCulture, out lifetime);
+            return Nodes.Text(ticket, "LifetimeUnits").Equals("calendarmonths", StringComparison.OrdinalIgnoreCase)
+                ? activated.AddMonths(lifetime)
+                : activated.AddMinutes(lifetime);
+        }
+
+        /// <summary>
+        /// Galnora/ClientSupport/GetTickets (since, "u" time; none or 1970 = all): a group holding
+        /// the user's tickets that changed since then, each followed by its parts. The first
+        /// device to fetch them holds them; on another device the group comes back empty with
+        /// ClientAction.ShowTicketUnlockRequest="1". Tickets moved to a device count as changed
+        /// for it from the time they moved.
+        /// </summary>
+        public static Reply GetTickets(ServerRequest request)
+        {
+            if (request.User == null)
+            {
+                var empty = Nodes.Make("tickets", "Node.Group", "Log in to see your tickets");
+                return Reply.Nodes(Nodes.Page(empty, new JObject[0]));
+            }
+            var store = request.Server.Store;
+            var device = request.DeviceID;
+            bool elsewhere;
+            DateTime movedHere;
+            lock (store)
+            {
+                var user = store.LoadUser(request.User.ID);
+                if (string.IsNullOrEmpty(user.TicketDeviceID) && device.Length > 0)
+                {
+                    user.TicketDeviceID = device;
+                    user.TicketDeviceSince = Nodes.Date(DateTime.UtcNow);
+                    store.SaveUser(user);
+                }
+                elsewhere = device.Length > 0 && user.TicketDeviceID != device;
+                movedHere = Nodes.ParseDate(user.TicketDeviceSince) ?? DateTime.MinValue;
+            }
+            var asked = Nodes.ParseDate(request["since"]);
+            var since = asked == null || asked.Value.Year < 1971 ? DateTime.MinValue : asked.Value - ClockAllowance;
+            var tickets = elsewhere ? new List<JObject>() : store.LoadTickets(request.User.ID)
+                .Where(t => (Nodes.ParseDate(Nodes.Text(t, "Updated")) ?? Nodes.ParseDate(Nodes.Text(t, "TimeStamp")) ?? DateTime.MinValue) > since || movedHere > since)
+                .ToList();
+            var root = Nodes.Make("tickets-" + request.User.ID, "Node.Group",
+                elsewhere ? "Your tickets are on another device" : "My tickets",
+                elsewhere ? "Ask to move them to this device" : (tickets.Count == 1 ? "1 ticket" : tickets.Count + " tickets") + (since > DateTime.MinValue ? " changed" : string.Empty));
+            Nodes.Tags(root)["ClientAction.ShowTicketUnlockRequest"] = elsewhere ? "1" : "0";
+            var pairs = new List<KeyValuePair<JObject, JObject>>();
+            foreach (var ticket in tickets)
+            {
+                var copy = (JObject)ticket.DeepClone();
+                foreach (var key in ServerOnlyKeys) copy.Remove(key);
+                pairs.Add(new KeyValuePair<JObject, JObject>(copy, root));
+                foreach (JObject part in (ticket["Parts"] as JArray ?? new JArray()))
+                    pairs.Add(new KeyValuePair<JObject, JObject>((JObject)part.DeepClone(), copy));
+            }
+            return Reply.Nodes(Nodes.Flat(root, pairs));
+        }
+
+        /// <summary>One of the user's tickets (or one of its parts) with what is below it, as GetNodesWithNode answers.</summary>
+        public static Reply TicketReply(ServerRequest request, string id)
+        {
+            if (request.User == null || !id.StartsWith("T-")) return null;
+            foreach (var ticket in request.Server.Store.LoadTickets(request.User.ID))
+            {
+                var copy = (JObject)ticket.DeepClone();
+                foreach (var key in ServerOnlyKeys) copy.Remove(key);
+                var parts = (ticket["Parts"] as JArray ?? new JArray()).OfType<JObject>().Select(p => (JObject)p.DeepClone()).ToList();
+                if (Nodes.Text(ticket, "ID") == id) return Reply.Nodes(Nodes.Page(copy, parts));
+                var part = parts.FirstOrDefault(p => Nodes.Text(p, "ID") == id);
+                if (part != null) return Reply.Nodes(Nodes.Page(part, new JObject[0]));
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Galnora/ClientSupport/ActivateTicket (ticketid, todt, activateddt[, Ticket_ExpiryReason]):
+        /// records the activation; the expiry is never later than the ticket's lifetime allows and
+        /// never later than one recorded before (a forced expiry only shortens). Answers "OK",
+        /// with a timed alert before the ticket runs out.
+        /// </summary>
+        public static Reply ActivateTicket(ServerRequest request)
+        {
+            if (request.User == null) return Reply.Nodes(Nodes.AuthenticationRequired());
+            var id = request["ticketid"];
+            var now = DateTime.UtcNow;
+            var activated = Nodes.ParseDate(request["activateddt"]) ?? now;
+            if (activated > now.AddMinutes(5)) activated = now;
+            var asked = Nodes.ParseDate(request["todt"]);
+            var reason = request["Ticket_ExpiryReason"];
+            var store = request.Server.Store;
+            JObject ticket;
+            DateTime expiry;
+            lock (store)
+            {
+                var tickets = store.LoadTickets(request.User.ID);
+                ticket = tickets.FirstOrDefault(t => Nodes.Text(t, "ID") == id);
+                if (ticket == null) return Reply.Error("You have no ticket " + id);
+                var before = Expiry(ticket);
+                if (before != null && before.Value <= now && (asked == null || asked.Value >= before.Value))
+                    return Reply.Error("This ticket expired on " + Nodes.Date(before.Value));
+                var latest = before ?? LatestExpiry(ticket, activated);
+                expiry = asked == null || asked.Value > latest ? latest : asked.Value;
+                if (ticket["Activated"] == null) ticket["Activated"] = Nodes.Date(activated);
+                ticket["Expiry"] = Nodes.Date(expiry);
+                ticket["Updated"] = Nodes.Date(now);
+                if (reason.Length > 0) Nodes.Tags(ticket)["Ticket.ExpiryReason"] = reason;
+                store.SaveTickets(request.User.ID, tickets);
+            }
+            store.Append("activations", new JObject { ["TicketID"] = id, ["UserID"] = request.User.ID, ["Device"] = request.DeviceID, ["Expiry"] = Nodes.Date(expiry), ["Reason"] = reason });
+
+            var reply = Nodes.Simple("OK", "Valid until " + Nodes.Date(expiry));
+            var warnAt = expiry.AddMinutes(-15);
+            if (warnAt > now)
+            {
+                var alertID = "expiry-" + id;
+                var alert = new JObject
+                {
+                    ["stringId"] = alertID,
+                    ["intId"] = (int)(BitConverter.ToUInt32(SHA1.HashData(System.Text.Encoding.ASCII.GetBytes(alertID)), 0) & 0x7fffffff),
+                    ["type"] = "timed",
+                    ["title"] = Nodes.Text(ticket, "Name") + " runs out soon",
+                    ["text"] = "It runs out at " + expiry.ToString("HH:mm", CultureInfo.InvariantCulture) + " UTC",
+                    ["datetime"] = warnAt.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture),
+                    ["lat"] = 0,
+                    ["lon"] = 0,
+                    ["radius"] = 0,
+                    ["targeturi"] = "part://Brand.Node?id=" + request.Brand.TicketsPageID,
+                };
+                Nodes.Tags(reply)["Notification.SetAlert"] = new JArray(alert).ToString(Formatting.None);
+            }
+            return Reply.Nodes(reply);
+        }
+
+        /// <summary>Galnora/ClientSupport/SetTicketTimeout (ticketid, todt, atdt): the ticket's Ticket.Timeout tag.</summary>
+        public static Reply SetTicketTimeout(ServerRequest request)
+        {
+            if (request.User == null) return Reply.Nodes(Nodes.AuthenticationRequired());
+            var id = request["ticketid"];
+            var timeout = Nodes.ParseDate(request["todt"]);
+            if (timeout == null) return Reply.Error("The timeout is missing");
+            var store = request.Server.Store;
+            lock (store)
+            {
+                var tickets = store.LoadTickets(request.User.ID);
+                var ticket = tickets.FirstOrDefault(t => Nodes.Text(t, "ID") == id);
+                if (ticket == null) return Reply.Error("You have no ticket " + id);
+                Nodes.Tags(ticket)["Ticket.Timeout"] = Nodes.Date(timeout.Value);
+                ticket["Updated"] = Nodes.Date(DateTime.UtcNow);
+                store.SaveTickets(request.User.ID, tickets);
+            }
+            return Reply.Nodes(Nodes.Simple("OK", "Times out at " + Nodes.Date(timeout.Value)));
+        }
+
+        /// <summary>Galnora/ClientSupport/RequestVoucherUnlock: the user's tickets move to this device.</summary>
+        public static Reply RequestVoucherUnlock(ServerRequest request)
+        {
+            if (request.User == null) return Reply.Nodes(Nodes.AuthenticationRequired());
+            var device = request.DeviceID;
+            if (device.Length == 0) return Reply.Error("This device could not be identified");
+            var store = request.Server.Store;
+            string previous;
+            lock (store)
+            {
+                var user = store.LoadUser(request.User.ID);
+                previous = user.TicketDeviceID ?? string.Empty;
+                if (previous != device)
+                {
+                    user.TicketDeviceID = device;
+                    user.TicketDeviceSince = Nodes.Date(DateTime.UtcNow);
+                    store.SaveUser(user);
+                }
+            }
+            var moved = previous != device;
+            if (moved) store.Append("unlocks", new JObject { ["UserID"] = request.User.ID, ["From"] = previous, ["To"] = device });
+            var message = moved ? "Your tickets have been moved to this device" : "Your tickets are already on this device";
+            // The app shows a simple response's name as a toast.
+            var reply = Nodes.Simple(message);
+            Nodes.Tags(reply)["ClientAction.ShowTicketUnlockRequest"] = "0";
+            return Reply.Nodes(reply);
+        }
+
+        /// <summary>Galnora/ClientSupport/HandleScannedBarcode (value, contextnode).</summary>
+        public static Reply HandleScannedBarcode(ServerRequest request)
+        {
+            return Scanned(request, request["value"]);
+        }
+
+        /// <summary>part://Brand.Scan?picker=...: what a barcode picker scanned, from the form values.</summary>
+        public static Reply ScanWithPicker(ServerRequest request)
+        {
+            var value = request.Control(request["picker"]);
+            if (value.Length == 0) value = request["value"];
+            return Scanned(request, value);
+        }
+
+        /// <summary>
+        /// A scanned code: a ticket's code is checked (valid, not activated, expired); a part URI
+        /// or a node's ID opens it; a web address becomes a link.
+        /// </summary>
+        public static Reply Scanned(ServerRequest request, string value)
+        {
+            value = (value ?? string.Empty).Trim();
+            if (value.Length == 0) return Reply.Error("Nothing was scanned");
+            var context = Nodes.FromPostedXml(request["contextnode"]);
+            request.Server.Store.Append("scans", new JObject
+            {
+                ["Value"] = value,
+                ["ContextNodeID"] = context == null ? string.Empty : Nodes.Text(context, "ID"),
+                ["UserID"] = request.User?.ID,
+                ["Device"] = request.DeviceID,
+            });
+            if (value.StartsWith("part://", StringComparison.OrdinalIgnoreCase)) return request.Server.FollowPartUri(request, value);
+
+            var store = request.Server.Store;
+            foreach (var owner in store.Keys("tickets"))
+            {
+                var ticket = store.LoadTickets(owner).FirstOrDefault(t => Nodes.Text(t, "Code") == value);
+                if (ticket != null) return TicketCheck(request, ticket, store.LoadUser(Nodes.Text(ticket, "OwnerID")));
+            }
+            if (request.Brand.Find(value) != null) return ContentEndpoints.NodeReply(request, value);
+            if (value.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || value.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                var link = Nodes.Link("scan-link-" + Accounts.Sha1Upper(value).Substring(0, 10), value, value, "Scanned web address");
+                link["ParentID"] = string.Empty;
+                return Reply.Nodes(link);
+            }
+            return Reply.Error("The code " + value + " is not recognised");
+        }
+
+        static Reply TicketCheck(ServerRequest request, JObject ticket, UserRecord owner)
+        {
+            var now = DateTime.UtcNow;
+            var expiry = Expiry(ticket);
+            string verdict, when;
+            if (expiry == null) { verdict = "Ticket not activated yet"; when = "Not activated"; }
+            else if (expiry.Value <= now) { verdict = "Ticket expired"; when = "Expired " + Nodes.Date(expiry.Value); }
+            else { verdict = "Valid ticket"; when = "Valid until " + Nodes.Date(expiry.Value); }
+            var id = "scan-" + Nodes.Text(ticket, "ID") + "-" + now.ToString("HHmmss", CultureInfo.InvariantCulture);
+            var root = Nodes.Make(id, "Node", verdict, Nodes.Text(ticket, "Name"));
+            Nodes.Tags(root)["ClientAction.ShowMessage.Toast"] = verdict;
+            Nodes.Tags(root)["Scan.Result"] = expiry == null ? "inactive" : expiry.Value <= now ? "expired" : "valid";
+            var holder = owner == null || string.IsNullOrEmpty(owner.Name) ? "Unknown" : owner.Name.Split(' ')[0];
+            var nodes = Nodes.Page(root, new[]
+            {
+                Nodes.KeyValue(id + "-ticket", "Ticket", Nodes.Text(ticket, "Name")),
+                Nodes.KeyValue(id + "-holder", "Holder", holder),
+                Nodes.KeyValue(id + "-status", "Status", when),
+                Nodes.KeyValue(id + "-bought", "Bought", Nodes.Text(ticket, "TimeStamp")),
+            });
+            ContentEndpoints.KeepPage(request, nodes, false);
+            return Reply.Nodes(nodes);
+        }
+    }
+}
