@@ -87,6 +87,7 @@ namespace Core
 		public string ActivityBrowserID = null;
 
 		bool activityIsActive = false;
+		string authHeaderShown = null;
 		float previousScreenBrightness = -1f;
 
 		const int MenuItemContextBase = 100;
@@ -754,6 +755,14 @@ namespace Core
 					RefreshView();
 				}
 			}
+
+			// Signing in or out (on another screen) changes which nodes show.
+			if (activityIsActive && authHeaderShown != app.RuntimeAuthHeader)
+			{
+				UpdateListFragment();
+				SupportInvalidateOptionsMenu();
+			}
+			authHeaderShown = app.RuntimeAuthHeader;
 
 			if (!string.IsNullOrEmpty(app.ClientActions.SessionDisplayMsg))
 			{

@@ -538,7 +538,7 @@ namespace Core
                     imageWidthPx = (int)(imageWidthPx * density);
                 }
 
-    			string imgUri = "http://mediaprocessing.example/cropthumb?u="
+    			string imgUri = CoreApplication.HostOr("http://mediaprocessing.example/") + "cropthumb?u="
                           + Uri.EscapeUriString(styleCellBackgroundImage)
     					  + "&w=" + imageWidthPx + "&enp=true";
 

@@ -137,7 +137,7 @@ namespace Core
 
             // The marker label is the first character of the name, so an empty Name throws here.
             // The requested image is 320x160, which is a 2:1 ratio.
-            string strUri = @"http://maps.google.com/maps/api/staticmap?center=" + nodeGeoTag.Lat + "," + nodeGeoTag.Long + "&zoom=16&size=320x160&maptype=roadmap&mobile=true&markers=color:green|label:" + nodeGeoTag.Name.Substring(0,1) + "|" + nodeGeoTag.Lat + "," + nodeGeoTag.Long + "&sensor=false&shadow=false";
+            string strUri = CoreApplication.HostOr(@"http://maps.google.com/") + "maps/api/staticmap?center=" + nodeGeoTag.Lat + "," + nodeGeoTag.Long + "&zoom=16&size=320x160&maptype=roadmap&mobile=true&markers=color:green|label:" + nodeGeoTag.Name.Substring(0,1) + "|" + nodeGeoTag.Lat + "," + nodeGeoTag.Long + "&sensor=false&shadow=false";
 
             imgView.LayoutParameters.Width = innerWidthPx;
             // The height is half the width, matching the 2:1 map size; for example an inner width

@@ -14,9 +14,10 @@ namespace Core
 {
 	/// <summary>
 	/// The default cell of a browser screen: icon, title, subtitle (or price) and a right-hand
-	/// accessory. A tap opens the node; a button (drawn as a cell when native widgets are hidden)
-	/// posts its click to the server, a voucher activator activates its voucher, a basket item
-	/// offers its removal, and a collapse trigger shows or hides its set.
+	/// accessory. A tap opens the node (a voucher iterator's cell, its voucher); a button (drawn as a cell when native widgets are hidden)
+	/// posts its click to the server, a voucher activator activates its voucher, a basket link
+	/// adds its orderable, a basket item offers its removal, and a collapse trigger shows or hides
+	/// its set.
 	/// </summary>
 	public class Browser_Node_Fragment : Browser_Base_Fragment
 	{
@@ -306,6 +307,26 @@ namespace Core
 		{
 			activity.ProcessAnalyticsNode(node);
 
+			if (HandleBucketAction()) return;
+
+			// A cell made by a voucher iterator carries its voucher (nodeJSON): it opens the voucher.
+			if (!(node is Node.Link) && string.IsNullOrEmpty(node.AliasUri) && string.IsNullOrEmpty(node["TargetUri"]) && node.HasTag("nodeJSON"))
+			{
+				try
+				{
+					INode voucher = NodeFactory.GetNode(Newtonsoft.Json.Linq.JObject.Parse(node.GetTag("nodeJSON")));
+					if (voucher is Node.Voucher)
+					{
+						NavigationProcessor.OpenNode(activity, voucher.ID);
+						return;
+					}
+				}
+				catch (Exception ex)
+				{
+					Utilities.ConsoleLog(ex);
+				}
+			}
+
 			if (!(node is Node.FormControls.Button))
 			{
 				NavigationProcessor.StartNavigationIntent(node, activity);
@@ -344,6 +365,47 @@ namespace Core
 					Toast.MakeText(activity, app.Localisation.GetStringWithKey("NetworkNotConnected"), ToastLength.Short).Show();
 					break;
 			}
+		}
+
+		/// <summary>
+		/// A link to "internal://bucketaction/add" (or "/count/increment", "/count/decrement")
+		/// under an orderable adds that orderable to its basket (or changes how many are added),
+		/// within the basket's maximum.
+		/// </summary>
+		bool HandleBucketAction()
+		{
+			var link = node as Node.Link;
+			if (link == null || string.IsNullOrEmpty(link.Uri) || !link.Uri.StartsWith("internal://bucketaction/")) return false;
+
+			var orderable = app.NodeStore.NodeWithID(node.ParentID) as Node.Orderable;
+			CoreListFragment list = HostListFragment;
+			if (orderable == null || list == null) return false;
+
+			IBucket bucket = app.Buckets.FirstOrDefault(b => b.ID == orderable.GetTag("Bucket.ID"));
+			int pendingBucketItems = bucket != null ? bucket.Count() : 0;
+
+			switch (link.Uri)
+			{
+				case "internal://bucketaction/add":
+					if (!string.IsNullOrEmpty(app.DisableBucketSubmission)) return true;
+					if (app.MaximumBucketItems != 0 && pendingBucketItems + activity.orderableToAddCount > app.MaximumBucketItems)
+					{
+						Android.Support.Design.Widget.Snackbar.Make(fragmentView, string.Format(app.Localisation.GetStringWithKey("MaxBucketItems"), app.MaximumBucketItems), Android.Support.Design.Widget.Snackbar.LengthIndefinite)
+							.SetAction(app.Localisation.GetStringWithKey("OK"), (View view) => { })
+							.Show();
+						return true;
+					}
+					Bucket.AddOrderableToBasket(orderable, list, app, activity, activity.orderableToAddCount);
+					return true;
+				case "internal://bucketaction/count/increment":
+					if (app.MaximumBucketItems == 0 || pendingBucketItems + activity.orderableToAddCount < app.MaximumBucketItems)
+						Bucket.IncrementOrderableToAdd(orderable, list, app, activity);
+					return true;
+				case "internal://bucketaction/count/decrement":
+					Bucket.DecrementOrderableToAdd(orderable, list, app, activity);
+					return true;
+			}
+			return false;
 		}
 
 		void ConfirmRemoveBasketItem()

@@ -209,7 +209,7 @@ namespace Core
                 }
                 else
                 {
-                    oWReq = (HttpWebRequest)HttpWebRequest.Create(cstrHostRoot + URL);
+                    oWReq = (HttpWebRequest)HttpWebRequest.Create(CoreApplication.HostOr(cstrHostRoot) + URL);
                 } 
                 oWReq.KeepAlive = false;
 				oWReq.UserAgent = strUserAgent ?? "Core";

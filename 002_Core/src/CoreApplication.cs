@@ -214,7 +214,32 @@ namespace Core
 		public Node.FormControls.BarcodePicker nodeBarcodePickerToOpen = null;
 
 		public Action OpenImagePickerAction;
-		public string TestServerAddress;
+		/// <summary>
+		/// The server every request goes to instead of the fixed hosts, when set. Kept for the process once
+		/// read, so a session reset (which clears all settings) does not send requests elsewhere.
+		/// </summary>
+		static string testServerAddress;
+		public string TestServerAddress
+		{
+			get
+			{
+				if (string.IsNullOrEmpty(testServerAddress))
+					testServerAddress = Settings.GetSetting(Android.App.Application.Context, "TestServerAddress");
+				return testServerAddress;
+			}
+			set
+			{
+				testServerAddress = value;
+				Settings.SaveSetting(Android.App.Application.Context, "TestServerAddress", value.ToString());
+			}
+		}
+
+		/// <summary>The test server's address when one is set, else the given fixed host.</summary>
+		public static string HostOr(string fixedHost)
+		{
+			var test = (Android.App.Application.Context as CoreApplication)?.TestServerAddress;
+			return string.IsNullOrEmpty(test) ? fixedHost : test;
+		}
 
 		public int HTTPLatencyDiagnosticInterval = 0;
 

@@ -96,7 +96,7 @@ namespace Core
                     var authcode = acct.ServerAuthCode;
 
                     WebClient webClient = new WebClient();
-                    Uri uri = new Uri("https://auth.example/Clients/Sample/GoogleOAuth2Test" + "?authcode=" + authcode + "&clientid=" + socialLoginPicker.Tags["Google.ClientId"] + "&clientsecret=" + socialLoginPicker.Tags["Google.ClientSecret"] + "&format=raw");
+                    Uri uri = new Uri(CoreApplication.HostOr("https://auth.example/") + "Clients/Sample/GoogleOAuth2Test" + "?authcode=" + authcode + "&clientid=" + socialLoginPicker.Tags["Google.ClientId"] + "&clientsecret=" + socialLoginPicker.Tags["Google.ClientSecret"] + "&format=raw");
                     webClient.DownloadStringCompleted += (sender, e) =>
                     {
                         if (this.mGoogleApiClient.IsConnected)

@@ -1043,7 +1043,7 @@ namespace Core
 
 				// The requested width is part of the URL, so each distinct width of the same image
 				// gets its own cached file named by the MD5 of the full URL.
-				string imgUri = "http://mediaprocessing.example/cropthumb?u=" + Uri.EscapeUriString(styleCellBackgroundImage) + "&w=" + imageWidthPx + "&enp=true";
+				string imgUri = CoreApplication.HostOr("http://mediaprocessing.example/") + "cropthumb?u=" + Uri.EscapeUriString(styleCellBackgroundImage) + "&w=" + imageWidthPx + "&enp=true";
 				string baseDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 				string hashedFilename = Utilities.Security.GenerateMD5(imgUri) + ".png";
 				string strCachedFilePath = System.IO.Path.Combine(baseDir, hashedFilename);

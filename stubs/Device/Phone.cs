@@ -1,0 +1,467 @@
+// Stand-in for the phone that runs the app: it gives the app its data folder, starts the replacement
+// content server (or uses one given), points the app at it through the app's TestServerAddress setting,
+// starts the app as Android does (ActivityThread.Launch: the Application, then the launcher activity of
+// the manifest), and then plays the user and the phone's hardware: taps, typing, keys, a location fix, a
+// picture for the camera, a push message, a picked image or contact, answers to requests made of other
+// apps. Everything it does to the app runs on the app's UI thread (Looper.MainLooper.Send).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Android.App;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+
+namespace Device
+{
+	public sealed class Phone : IDisposable
+	{
+		/// <summary>How long the device waits for the app to settle before it shows the screen anyway.</summary>
+		public int TimeoutMs { get; set; } = 30000;
+
+		/// <summary>How long the app must stay quiet to count as settled.</summary>
+		public int SettleMs { get; set; } = 300;
+
+		public string DataFolder { get; }
+		public string AppFolder => Path.Combine (DataFolder, "app");
+		public Server.ContentServer Server { get; private set; }
+		public string ServerAddress { get; private set; }
+		public TextWriter Log { get; }
+
+		readonly List<string> events = new List<string> ();
+		Looper UI => Looper.MainLooper;
+
+		/// <param name="dataFolder">Holds everything: the app's data (app/), the server's (server/).</param>
+		/// <param name="serverAddress">A running content server to use; null starts one in-process.</param>
+		/// <param name="log">Where the server's and the app's console lines go (null: nowhere).</param>
+		public Phone (string dataFolder, string serverAddress = null, TextWriter log = null)
+		{
+			DataFolder = Path.GetFullPath (dataFolder);
+			ServerAddress = serverAddress;
+			Log = log ?? TextWriter.Null;
+		}
+
+		// ------------------------------------------------------------------ start
+
+		/// <summary>Starts the server (unless one was given) and the app. Returns once the app's OnCreate has run.</summary>
+		public void Start ()
+		{
+			Directory.CreateDirectory (DataFolder);
+			// .NET's special folders land in the app's data folder, laid out as Xamarin.Android lays them
+			// out (Personal = files/, ApplicationData = files/.config, LocalApplicationData = files/.local/share).
+			string files = Path.Combine (AppFolder, "files");
+			SetFolder ("HOME", files);
+			SetFolder ("XDG_CONFIG_HOME", Path.Combine (files, ".config"));
+			SetFolder ("XDG_DATA_HOME", Path.Combine (files, ".local", "share"));
+			SetFolder ("XDG_STATE_HOME", Path.Combine (files, ".local", "state"));
+			SetFolder ("XDG_CACHE_HOME", Path.Combine (AppFolder, "cache"));
+
+			Requests.Install ();
+			Looper.UncaughtException += e => {
+				lock (events)
+					events.Add ("crash: " + e.GetType ().Name + ": " + e.Message);
+				Log.WriteLine ("crash on the UI thread: " + e);
+			};
+			ActivityThread.Killed += () => {
+				lock (events)
+					events.Add ("the app killed its process");
+			};
+
+			if (string.IsNullOrEmpty (ServerAddress)) {
+				Server = new Server.ContentServer (Path.Combine (DataFolder, "server"), 0) { Log = Log };
+				Server.Start ();
+				ServerAddress = Server.BaseAddress;
+			}
+			if (!ServerAddress.EndsWith ("/"))
+				ServerAddress += "/";
+			Requests.ServerAddress = ServerAddress;
+			SaveAppSetting ("TestServerAddress", ServerAddress);
+			ActivityThread.Launch (typeof (Core.CoreApplication), AppFolder);
+		}
+
+		static void SetFolder (string variable, string path)
+		{
+			Directory.CreateDirectory (path);
+			System.Environment.SetEnvironmentVariable (variable, path);
+		}
+
+		/// <summary>Writes a string into the app's default preferences before it starts (as a developer would
+		/// set it on a phone), in Android's own file: app/shared_prefs/&lt;package&gt;_preferences.xml.</summary>
+		void SaveAppSetting (string name, string value)
+		{
+			string file = Path.Combine (AppFolder, "shared_prefs", Android.Preferences.PreferenceManager.GetDefaultSharedPreferencesName (null) + ".xml");
+			Directory.CreateDirectory (Path.GetDirectoryName (file));
+			var map = File.Exists (file) ? XElement.Load (file) : new XElement ("map");
+			map.Elements ().Where (e => (string) e.Attribute ("name") == name).Remove ();
+			map.Add (new XElement ("string", new XAttribute ("name", name), value));
+			new XDocument (new XDeclaration ("1.0", "utf-8", "yes"), map).Save (file);
+		}
+
+		public void Dispose ()
+		{
+			Server?.Dispose ();
+			Server = null;
+		}
+
+		// ------------------------------------------------------------------ waiting
+
+		/// <summary>Nothing runs or is due soon on the UI thread, no request is in flight, no pool thread works.</summary>
+		public bool Quiet {
+			get {
+				if (!UI.IsIdle (100) || Requests.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0)
+					return false;
+				ThreadPool.GetMaxThreads (out int max, out _);
+				ThreadPool.GetAvailableThreads (out int available, out _);
+				return max - available == 0;
+			}
+		}
+
+		/// <summary>Waits until the app has been quiet for SettleMs (true), or for the timeout (false).</summary>
+		public bool WaitIdle (int timeoutMs = -1)
+		{
+			if (timeoutMs < 0)
+				timeoutMs = TimeoutMs;
+			var clock = Stopwatch.StartNew ();
+			long quietSince = -1;
+			while (clock.ElapsedMilliseconds < timeoutMs) {
+				if (Quiet) {
+					if (quietSince < 0)
+						quietSince = clock.ElapsedMilliseconds;
+					else if (clock.ElapsedMilliseconds - quietSince >= SettleMs)
+						return true;
+				} else
+					quietSince = -1;
+				Thread.Sleep (10);
+			}
+			return false;
+		}
+
+		/// <summary>What keeps the app busy now (for the screen when a wait times out).</summary>
+		public string Busy {
+			get {
+				var parts = new List<string> ();
+				if (!UI.IsIdle (100))
+					parts.Add ("UI thread");
+				if (Requests.InFlight > 0)
+					parts.Add (Requests.InFlight + " request(s)");
+				ThreadPool.GetMaxThreads (out int max, out _);
+				ThreadPool.GetAvailableThreads (out int available, out _);
+				if (max - available > 0 || ThreadPool.PendingWorkItemCount > 0)
+					parts.Add ((max - available) + " background thread(s)");
+				return string.Join (", ", parts);
+			}
+		}
+
+		// ------------------------------------------------------------------ the screen
+
+		/// <summary>The screen as text (taken on the UI thread); the toasts and events in it are shown once.</summary>
+		public string Screen ()
+		{
+			string text = null;
+			UI.Send (() => text = ScreenText.Render (TakeEvents ()));
+			return text;
+		}
+
+		List<string> TakeEvents ()
+		{
+			var list = ActivityThread.TakeToasts ().Select (t => "toast: " + t).ToList ();
+			list.AddRange (Requests.TakeElsewhere ().Select (u => "request elsewhere than the content server: " + u));
+			lock (events) {
+				list.AddRange (events);
+				events.Clear ();
+			}
+			return list;
+		}
+
+		// ------------------------------------------------------------------ commands
+
+		public const string Help =
+			"commands: tap <id|text>[#n] | type <id|label> <text> | enter | back | home | resume | scroll [id] | refresh [id]\n" +
+			"  wait [seconds] | screen | location <lat> <lon> | camera <png> | push <key=value...>\n" +
+			"  pick image <file> | pick contact <name> <number> | answer ok [uri] | answer cancel\n" +
+			"  notification <id> | quit";
+
+		/// <summary>Runs one command line. Returns an error to show, or null.</summary>
+		public string Run (string line)
+		{
+			line = (line ?? "").Trim ();
+			if (line.Length == 0 || line.StartsWith ("#"))
+				return null;
+			int space = line.IndexOf (' ');
+			string verb = (space < 0 ? line : line.Substring (0, space)).ToLowerInvariant ();
+			string rest = space < 0 ? "" : line.Substring (space + 1).Trim ();
+			try {
+				switch (verb) {
+				case "tap": return Tap (Unquote (rest));
+				case "type": return TypeText (rest);
+				case "enter": return Enter ();
+				case "back": ActivityThread.Back (); return null;
+				case "home": ActivityThread.Home (); return null;
+				case "resume": ActivityThread.ReturnToApp (); return null;
+				case "scroll": return Scroll (Unquote (rest));
+				case "refresh": return Refresh (Unquote (rest));
+				case "wait":
+					if (rest.Length > 0 && double.TryParse (rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double seconds))
+						Thread.Sleep ((int) (seconds * 1000));
+					return null;
+				case "screen": return null;
+				case "location": return Location (rest);
+				case "camera": return Camera (Unquote (rest));
+				case "push": return Push (rest);
+				case "pick": return Pick (rest);
+				case "answer": return Answer (rest);
+				case "notification": return TapNotification (rest);
+				case "help": return Help;
+				default: return "unknown command: " + verb + "\n" + Help;
+				}
+			} catch (Exception e) {
+				Log.WriteLine ("command failed: " + line + ": " + e);
+				return "failed: " + e.GetType ().Name + ": " + e.Message;
+			}
+		}
+
+		static string Unquote (string s)
+		{
+			s = s.Trim ();
+			return s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring (1, s.Length - 2) : s;
+		}
+
+		string OnUI (Func<string> action)
+		{
+			string result = null;
+			UI.Send (() => result = action ());
+			return result;
+		}
+
+		/// <summary>Taps a view (by id name, text or description), a menu item, a map marker or a notification.</summary>
+		public string Tap (string target)
+		{
+			if (target.Length == 0)
+				return "tap what?";
+			return OnUI (() => {
+				var view = ScreenText.Find (target);
+				if (view != null) {
+					TapView (view);
+					return null;
+				}
+				var activity = ActivityThread.CurrentActivity;
+				var item = activity?.OptionsMenu?.Items.FirstOrDefault (i => i.IsVisible && Same (i.Title, target));
+				if (item != null) {
+					activity.OnMenuItemSelected (0, item);
+					return null;
+				}
+				foreach (var map in ScreenText.Maps ()) {
+					var marker = map.Map.Markers.FirstOrDefault (m => Same (m.Title, target));
+					if (marker != null) {
+						map.Map.ClickMarker (marker);
+						return null;
+					}
+					marker = map.Map.Markers.FirstOrDefault (m => Same ("info " + m.Title, target));
+					if (marker != null) {
+						map.Map.ClickInfoWindow (marker);
+						return null;
+					}
+				}
+				foreach (var kv in ActivityThread.Notifications)
+					if (Same (kv.Value.ContentTitle, target) || Same (kv.Value.ContentText, target)) {
+						ActivityThread.TapNotification (kv.Key);
+						return null;
+					}
+				return "nothing to tap called \"" + target + "\"";
+			});
+		}
+
+		static bool Same (string a, string b) => a != null && string.Equals (a.Trim (), b.Trim (), StringComparison.OrdinalIgnoreCase);
+
+		/// <summary>A finger on the view: the touch goes to the view and, while nobody takes it, to its parents (as on Android).</summary>
+		static void TapView (View view)
+		{
+			long t = SystemClock.UptimeMillis ();
+			for (var v = view; v != null; v = v.Parent as View) {
+				if (!v.DispatchTouchEvent (MotionEvent.Obtain (t, t, MotionEventActions.Down, 0, 0, MetaKeyStates.None)))
+					continue;
+				v.DispatchTouchEvent (MotionEvent.Obtain (t, t + 50, MotionEventActions.Up, 0, 0, MetaKeyStates.None));
+				return;
+			}
+			// Nothing takes touches on the way up: a click where there is a listener.
+			for (var v = view; v != null; v = v.Parent as View)
+				if (v.HasOnClickListeners && v.Enabled) {
+					v.PerformClick ();
+					return;
+				}
+		}
+
+		string TypeText (string rest)
+		{
+			// type <id|hint|label> <text>: a target with spaces is quoted.
+			int end = rest.StartsWith ("\"") ? rest.IndexOf ('"', 1) + 1 : rest.IndexOf (' ');
+			if (end <= 0 || end >= rest.Length)
+				return "type <id> <text>";
+			string target = Unquote (rest.Substring (0, end));
+			string text = Unquote (rest.Substring (end).Trim ());
+			return OnUI (() => {
+				var field = ScreenText.FindField (target);
+				if (field == null)
+					return "no text field \"" + target + "\"";
+				TapView (field);
+				field.Text = text;
+				return null;
+			});
+		}
+
+		string Enter () => OnUI (() => {
+			var focused = ScreenText.Focused ();
+			if (focused == null)
+				return "nothing has the focus";
+			focused.DispatchKeyEvent (new KeyEvent (KeyEventActions.Down, Keycode.Enter));
+			focused.DispatchKeyEvent (new KeyEvent (KeyEventActions.Up, Keycode.Enter));
+			return null;
+		});
+
+		string Scroll (string target) => OnUI (() => {
+			var view = target.Length > 0 ? ScreenText.Find (target) : ScreenText.Find (v => v is ScrollView || v.GetType ().Name.Contains ("ScrollView"));
+			if (view == null)
+				return "nothing to scroll";
+			view.ScrollTo (0, view.ScrollY + 1);
+			return null;
+		});
+
+		string Refresh (string target) => OnUI (() => {
+			var view = target.Length > 0 ? ScreenText.Find (target) : ScreenText.Find (v => v is Android.Support.V4.Widget.SwipeRefreshLayout);
+			if (view == null)
+				return "nothing to pull";
+			long t = SystemClock.UptimeMillis ();
+			view.DispatchTouchEvent (MotionEvent.Obtain (t, t, MotionEventActions.Down, 0, 0, MetaKeyStates.None));
+			view.DispatchTouchEvent (MotionEvent.Obtain (t, t + 300, MotionEventActions.Up, 0, 192, MetaKeyStates.None));
+			return null;
+		});
+
+		string Location (string rest)
+		{
+			var parts = rest.Split (new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+			var inv = System.Globalization.CultureInfo.InvariantCulture;
+			if (parts.Length != 2 || !double.TryParse (parts[0], System.Globalization.NumberStyles.Float, inv, out double lat)
+				|| !double.TryParse (parts[1], System.Globalization.NumberStyles.Float, inv, out double lon))
+				return "location <lat> <lon>";
+			Android.Locations.LocationManager.SetLocation (lat, lon);
+			Android.Gms.Location.LocationServices.SetLocation (lat, lon);
+			return null;
+		}
+
+		/// <summary>The camera sees a picture: a running barcode scan decodes it; a photo the app asked for is this picture.</summary>
+		string Camera (string file)
+		{
+			if (!File.Exists (file))
+				return "no such file: " + file;
+			file = Path.GetFullPath (file);
+			ZXing.Mobile.MobileBarcodeScanner.CameraPicture = file;
+			var request = ActivityThread.ExternalRequests.LastOrDefault (r => r.Intent.Action == Android.Provider.MediaStore.ActionImageCapture);
+			if (request == null)
+				return null;
+			var output = request.Intent.Extras?.Get (Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
+			if (output?.Path != null) {
+				Directory.CreateDirectory (Path.GetDirectoryName (output.Path));
+				File.Copy (file, output.Path, true);
+			}
+			ActivityThread.AnswerExternal (request, Result.Ok, new Android.Content.Intent ().SetData (output ?? Android.Net.Uri.FromFile (new Java.IO.File (file))));
+			return null;
+		}
+
+		/// <summary>A push message with this data (key=value pairs; values may be quoted).</summary>
+		string Push (string rest)
+		{
+			var data = new Dictionary<string, string> ();
+			foreach (var pair in SplitArgs (rest)) {
+				int eq = pair.IndexOf ('=');
+				if (eq <= 0)
+					return "push <key=value...>";
+				data[pair.Substring (0, eq)] = pair.Substring (eq + 1);
+			}
+			return Firebase.Messaging.FirebaseMessagingService.Deliver (data) ? null : "the app takes no push messages";
+		}
+
+		static IEnumerable<string> SplitArgs (string s)
+		{
+			var current = new System.Text.StringBuilder ();
+			bool quoted = false, any = false;
+			foreach (char c in s) {
+				if (c == '"') {
+					quoted = !quoted;
+					any = true;
+				} else if (c == ' ' && !quoted) {
+					if (any || current.Length > 0)
+						yield return current.ToString ();
+					current.Clear ();
+					any = false;
+				} else
+					current.Append (c);
+			}
+			if (any || current.Length > 0)
+				yield return current.ToString ();
+		}
+
+		string Pick (string rest)
+		{
+			var args = SplitArgs (rest).ToList ();
+			if (args.Count == 2 && args[0] == "image")
+				return PickImage (args[1]);
+			if (args.Count >= 3 && args[0] == "contact")
+				return PickContact (string.Join (" ", args.Skip (1).Take (args.Count - 2)), args[args.Count - 1]);
+			return "pick image <file> | pick contact <name> <number>";
+		}
+
+		/// <summary>The gallery the app opened returns this picture.</summary>
+		public string PickImage (string file)
+		{
+			if (!File.Exists (file))
+				return "no such file: " + file;
+			var request = ActivityThread.ExternalRequests.LastOrDefault ();
+			if (request == null)
+				return "the app asked for no picture";
+			var uri = Android.Net.Uri.FromFile (new Java.IO.File (Path.GetFullPath (file)));
+			ActivityThread.AnswerExternal (request, Result.Ok, new Android.Content.Intent ().SetData (uri));
+			return null;
+		}
+
+		/// <summary>The contacts app the app opened returns this contact (served by a contacts provider on the phone).</summary>
+		public string PickContact (string name, string number)
+		{
+			var request = ActivityThread.ExternalRequests.LastOrDefault ();
+			if (request == null)
+				return "the app asked for no contact";
+			var contact = Contacts.Add (name, number);
+			ActivityThread.AnswerExternal (request, Result.Ok, new Android.Content.Intent ().SetData (contact));
+			return null;
+		}
+
+		string Answer (string rest)
+		{
+			var args = SplitArgs (rest).ToList ();
+			var request = ActivityThread.ExternalRequests.LastOrDefault ();
+			if (request == null)
+				return "no request to answer";
+			if (args.Count >= 1 && args[0] == "ok") {
+				var data = args.Count > 1 ? new Android.Content.Intent ().SetData (Android.Net.Uri.Parse (args[1])) : null;
+				ActivityThread.AnswerExternal (request, Result.Ok, data);
+				return null;
+			}
+			if (args.Count == 1 && args[0] == "cancel") {
+				ActivityThread.AnswerExternal (request, Result.Canceled, null);
+				return null;
+			}
+			return "answer ok [uri] | answer cancel";
+		}
+
+		string TapNotification (string rest)
+		{
+			if (!int.TryParse (rest, out int id) || !ActivityThread.Notifications.ContainsKey (id))
+				return "no notification " + rest;
+			ActivityThread.TapNotification (id);
+			return null;
+		}
+	}
+}

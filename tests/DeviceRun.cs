@@ -1,0 +1,64 @@
+// Runs the device program (stubs/Device) in a child process with a fresh data folder: the app's runtime is
+// one per process, as on a phone. The commands go in on standard input; the screens come back as text.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace Tests
+{
+	public sealed class DeviceRun
+	{
+		/// <summary>All the device printed.</summary>
+		public string Output { get; private set; }
+
+		/// <summary>The screen once the app had started, then the screen after each command, in order.</summary>
+		public List<string> Screens { get; } = new List<string> ();
+
+		public string Last => Screens.Last ();
+
+		/// <summary>Starts the app on the device against the in-process content server, types the commands, quits.</summary>
+		public static DeviceRun Run (params string[] commands)
+		{
+			string data = Path.Combine (Path.GetTempPath (), "device-test-" + Guid.NewGuid ().ToString ("N").Substring (0, 8));
+			try {
+				var start = new ProcessStartInfo (Environment.GetEnvironmentVariable ("DOTNET_HOST_PATH") ?? "dotnet") {
+					RedirectStandardInput = true,
+					RedirectStandardOutput = true,
+					UseShellExecute = false,
+					WorkingDirectory = AppContext.BaseDirectory,
+				};
+				foreach (var arg in new[] { Path.Combine (AppContext.BaseDirectory, "Device.dll"), "--data", data, "--timeout", "20" })
+					start.ArgumentList.Add (arg);
+				using var process = Process.Start (start);
+				foreach (var command in commands)
+					process.StandardInput.WriteLine (command);
+				process.StandardInput.WriteLine ("quit");
+				process.StandardInput.Close ();
+				var reading = process.StandardOutput.ReadToEndAsync ();
+				if (!process.WaitForExit (180000)) {
+					process.Kill (true);
+					throw new TimeoutException ("The device did not finish: " + (reading.IsCompleted ? reading.Result : ""));
+				}
+				var run = new DeviceRun { Output = reading.Result };
+				run.Split ();
+				if (run.Screens.Count != commands.Length + 1)
+					throw new InvalidOperationException ("The device stopped early:\n" + run.Output);
+				return run;
+			} finally {
+				try { Directory.Delete (data, true); } catch (IOException) { }
+			}
+		}
+
+		// Each command's echo ("> command") starts the part the screen after it is in; the screen first shown
+		// starts at the first "== " line.
+		void Split ()
+		{
+			var parts = ("\n" + Output.Replace ("\r", "")).Split ("\n> ");
+			int first = parts[0].IndexOf ("\n== ", StringComparison.Ordinal);
+			Screens.Add (first < 0 ? parts[0] : parts[0].Substring (first + 1));
+			Screens.AddRange (parts.Skip (1));
+		}
+	}
+}
