@@ -213,6 +213,7 @@ namespace Core
 
 			SetActivityProperties(nodeRoot);
 			SetUpDrawer();
+			SetUpTabs();
 
 			if (SupportFragmentManager.FindFragmentByTag("list") == null)
 			{
@@ -377,6 +378,58 @@ namespace Core
 			}
 		}
 
+		/// <summary>
+		/// The root's Node.Container.Tabs child (the first, if several): under the list, one tab per
+		/// group in it, each tab's page listing the group's children (PagerAdapter_v2).
+		/// </summary>
+		void SetUpTabs()
+		{
+			INode tabsNode = listChildren.FirstOrDefault(n => n.ParentID == nodeRoot.ID && n is Node.Container.Tabs);
+			var tabLayout = FindViewById<TabLayout>(Resource.Id.tabLayout);
+			var viewPager = FindViewById<ViewPager>(Resource.Id.viewpager);
+			if (tabsNode == null || viewPager.Adapter != null) return;
+
+			listTabNodeGroups = NodeStore.Children(tabsNode.ID, "Node.Group").Select(group => new TabNodeGroup
+			{
+				ID = group.ID,
+				Name = group.Name,
+				SortOrder = group.SortOrder,
+				AliasUri = group.AliasUri,
+				Node = group,
+				Nodes = NodeStore.Children(group.ID).ToList()
+			}).ToList();
+
+			var adapter = new PagerAdapter_v2(SupportFragmentManager, listTabNodeGroups, this);
+			viewPager.Adapter = adapter;
+			for (int i = 0; i < listTabNodeGroups.Count; i++)
+			{
+				tabLayout.AddTab(tabLayout.NewTab().SetCustomView(adapter.GetTabView(i, listTabNodeGroups[i])));
+			}
+			viewPager.AddOnPageChangeListener(new TabLayout.TabLayoutOnPageChangeListener(tabLayout));
+			tabLayout.AddOnTabSelectedListener(new TabSelectedListener(viewPager));
+			tabLayout.Visibility = ViewStates.Visible;
+			viewPager.Visibility = ViewStates.Visible;
+		}
+
+		class TabSelectedListener : Java.Lang.Object, TabLayout.IOnTabSelectedListener
+		{
+			readonly ViewPager viewPager;
+
+			public TabSelectedListener(ViewPager viewPager)
+			{
+				this.viewPager = viewPager;
+			}
+
+			public void OnTabSelected(TabLayout.Tab tab)
+			{
+				viewPager.SetCurrentItem(tab.Position, true);
+			}
+
+			public void OnTabUnselected(TabLayout.Tab tab) { }
+
+			public void OnTabReselected(TabLayout.Tab tab) { }
+		}
+
 		public void CloseBottomSheet()
 		{
 			if (bottomSheetBehavior != null && bottomSheetBehavior.State != BottomSheetBehavior.StateCollapsed)
@@ -465,6 +518,11 @@ namespace Core
 				listBarCodeFragments = null;
 				voucherCodeRows = null;
 				SetActivityProperties(nodeRoot);
+
+				// The new list sets up its own bucket bar in the footer: the old one goes.
+				var oldList = SupportFragmentManager.FindFragmentByTag("list") as CoreListFragment;
+				foreach (View bar in new View[] { oldList?.layoutBucketBar, oldList?.layoutDisabledBucketBar })
+					(bar?.Parent as ViewGroup)?.RemoveView(bar);
 
 				FragmentTransaction transaction = SupportFragmentManager.BeginTransaction();
 				transaction.Replace(Resource.Id.framelayout_scrollview, new CoreListFragment(), "list");
@@ -602,13 +660,15 @@ namespace Core
 		}
 
 		/// <summary>
-		/// The server ended the session: form values and the sign-in go, the message is shown, and
-		/// the app returns to its root, which loads again.
+		/// The server ended the session: form values and the sign-in (the one kept for the next
+		/// start too) go, the message is shown, and the app returns to its root, which loads again.
 		/// </summary>
 		public new void SessionReset()
 		{
 			app.FormValues.Clear();
 			Utilities.UpdateRuntimeAuthToken(app, string.Empty);
+			Settings.SaveSetting(this, "AuthToken", string.Empty);
+			Settings.SaveSetting(this, "AuthHeader", string.Empty);
 			ShowSessionReset(true);
 			ReturnToRootAndRefresh();
 		}
@@ -777,12 +837,39 @@ namespace Core
 
 			SetBottomSheetCallback();
 			activityIsActive = true;
+			ListenForLocation();
 		}
 
 		protected override void OnPause()
 		{
 			base.OnPause();
 			activityIsPaused = true;
+			geoLocationListener?.PauseListening((Android.Locations.LocationManager)GetSystemService(LocationService), geoLocationListener);
+		}
+
+		/// <summary>
+		/// The location framework's listener: it keeps the app's position from the phone's fixes,
+		/// and the navigate buttons and requests read the last fix through it. It listens while the
+		/// screen shows, once the user has allowed location.
+		/// </summary>
+		GeoLocation.GeoLocationListener geoLocationListener;
+
+		void ListenForLocation()
+		{
+			if (!app.EnableLocationServices || Android.Support.V4.Content.ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.AccessFineLocation) != Permission.Granted)
+				return;
+			var manager = (Android.Locations.LocationManager)GetSystemService(LocationService);
+			if (geoLocationListener == null)
+				geoLocationListener = new GeoLocation.GeoLocationListener(manager, this, app.LocationInterval, 0);
+			else
+				geoLocationListener.ResumeListening(manager, this, app.LocationInterval, 0);
+		}
+
+		public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults)
+		{
+			base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+			if (requestCode == RequestLocationId && !activityIsPaused)
+				ListenForLocation();
 		}
 
 		protected override void OnDestroy()

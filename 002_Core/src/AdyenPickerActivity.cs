@@ -94,8 +94,8 @@ namespace Core
                     {
                         url = strSetupUri.Substring(7, strSetupUri.Length - 7).Replace('.', '/');
                     }
-                    // "&format=raw" is appended as a further query parameter.
-                    Communications.PerformRequestAsync(this, url + "&format=raw", null, payment =>
+                    // "format=raw" is added as a further query parameter (the first when there is none).
+                    Communications.PerformRequestAsync(this, url + (url.Contains("?") ? "&" : "?") + "format=raw", null, payment =>
                      {
                          // The response text must be ASCII; any other character becomes '?' in the
                          // bytes handed to the SDK.

@@ -119,7 +119,8 @@ namespace Core
                 strProvider = nodeAndroidPayPicker.Provider;
                 strMerchant = nodeAndroidPayPicker.Merchant;
                 strCurrencyCode = nodeAndroidPayPicker.CurrencyCode;
-                strTotal = nodeAndroidPayPicker.Total.ToString();
+                // The gateway and wallet requests take the total in minor units: 12.5 becomes "1250".
+                strTotal = ((long)Math.Round(nodeAndroidPayPicker.Total * 100)).ToString(CultureInfo.InvariantCulture);
                 IsSandboxed = nodeAndroidPayPicker.Sandbox;
 
                 if (nodeAndroidPayPicker.HasTags())
@@ -133,13 +134,6 @@ namespace Core
                         strCreditcallSDKServerUri = nodeAndroidPayPicker.Tags["CreditcallSDKServerUri"];
                     }
                 }
-
-                // The node total is a decimal shown with two places, so appending "00" turns its
-                // string into the minor-unit amount the gateway and wallet requests receive; for
-                // example a Total of 12 becomes "1200". A total whose string already carries
-                // decimals, such as "12.5", would become "12.500", so the appended digits only
-                // match whole-number totals.
-                strTotal += "00";
 
                 environment = IsSandboxed ? WalletConstants.EnvironmentTest : WalletConstants.EnvironmentProduction;
 

@@ -260,12 +260,12 @@ namespace Core
                 if (app != null && app.EnableLocationServices)
                 {
                     try {
-                        if (app.LocationLatitude != 0 && app.LocationLongitude != 0) {
-                            // GetLastLocation can return null when no fix is cached; the catch
-                            // then also skips StartLocationUpdates.
+                        if (app.LocationLatitude == 0 || app.LocationLongitude == 0) {
+                            // Without a position yet, the last fix the phone has is taken;
+                            // GetLastLocation returns null when no fix is cached.
                             Android.Locations.Location lastLocation = LocationServices.FusedLocationApi.GetLastLocation(mGoogleApiClient);
-                            app.LocationLatitude = lastLocation.Latitude;
-                            app.LocationLongitude = lastLocation.Longitude;
+                            app.LocationLatitude = lastLocation?.Latitude ?? app.LocationLatitude;
+                            app.LocationLongitude = lastLocation?.Longitude ?? app.LocationLongitude;
                         }
                         StartLocationUpdates();
                     } catch { }

@@ -331,8 +331,8 @@ namespace Core
 
         /// <summary>
         /// Loads the image at uri (http(s) or a local file) into the image view, downsampled to
-        /// about width x height (0 = any). With hideImage the view is hidden while there is no
-        /// image (it shows again once the image is set).
+        /// about width x height (0 = any). With hideImage the view is hidden when there is no
+        /// image; otherwise the caller decides whether it shows (a toggle shows one of two).
         /// </summary>
         public static async Task GetImageViewImage(ICoreActivity activity, ImageView imageView, string uri, int width, int height = 0, bool hideImage = false)
         {
@@ -347,7 +347,6 @@ namespace Core
                     if (bitmap != null)
                     {
                         imageView.SetImageBitmap(bitmap);
-                        imageView.Visibility = ViewStates.Visible;
                     }
                     else if (hideImage)
                     {

@@ -71,6 +71,7 @@ namespace Core
 		{ 
 			app = (CoreApplication)activity.Application;
 			this.fragmentView = inflater.Inflate(Resource.Layout.fragment_formOptionPicker, container, false);
+			flowLayoutView = fragmentView.FindViewById<FlowLayout>(Resource.Id.flowLayout);
 
 			RestoreStateFromBundle(bundle, app);
 
@@ -106,6 +107,7 @@ namespace Core
 		public void PopulateOptionPicker()
 		{
 			listChildImageViews = new List<ImageView>();
+			flowLayoutView.RemoveAllViews();
 
 			// Ordered by SortOrder, then Name, so a stored position maps to the same image on
 			// every build of the list.

@@ -231,7 +231,9 @@ namespace Core
 */
 			if (!isFullScreen)
 			{
-				var parentListFragment = ((CoreListFragment)ParentFragment);
+				// The drawer hosts the map too: there the map takes the touch itself.
+				var parentListFragment = ParentFragment as CoreListFragment;
+				if (parentListFragment == null) return false;
 				var scrollView = parentListFragment.scrollView;
 				
 				if(scrollView != null)
@@ -886,8 +888,8 @@ namespace Core
             markerClickEventArgs.Handled = true;
             var marker = markerClickEventArgs.Marker;
 
-            // This compares a node ID with a map marker ID.
-            if (hideParentMarker && nodeGeoTag.ID == marker.Id)
+            // A tap on the hidden parent point does nothing.
+            if (hideParentMarker && nodeGeoTag.ID == listGeoPoints.FirstOrDefault(g => g.marker != null && g.marker.Id == marker.Id)?.nodeID)
             {
 
             }

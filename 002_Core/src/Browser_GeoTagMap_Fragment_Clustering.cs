@@ -1234,7 +1234,7 @@ namespace Core
                
                 if (hideParentMarker)
                 {
-                    if (nodeGeoTag.ID == markerClicked.Id)
+                    if (nodeGeoTag.ID == listGeoPoints.FirstOrDefault(g => g.marker != null && g.marker.Id == markerClicked.Id)?.nodeID)
                     {
                         return;
                     }

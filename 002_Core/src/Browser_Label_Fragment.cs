@@ -232,6 +232,8 @@ namespace Core
             {
                 // Set vars.
                 node = _node;
+                // A node from the store holds its script again, so it is evaluated as in OnCreateView.
+                if (hasEvaluatedJavascript) node = Utilities.EvaluateNodeJavascript(app, node);
 
                 // Tag view.
                 FragmentViewTag viewTag = new FragmentViewTag(node, tagName);

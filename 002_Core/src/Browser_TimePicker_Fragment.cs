@@ -211,12 +211,11 @@ namespace Core
 
             // DateTime.MinValue means no value is stored. In that case the dialog opens at the
             // current time and a hint is shown.
-            if (timeToSet != DateTime.MinValue)
+            if (timeToSet != DateTime.MinValue.ToUniversalTime())
             {
                 isTimeSet = true;
-                // The clear button is hidden only when a time already exists. It is never made
-                // visible again here.
-                imgClearTime.Visibility = ViewStates.Gone;
+                // A time already exists, so the clear button shows.
+                imgClearTime.Visibility = ViewStates.Visible;
             }
 
             if (!isTimeSet)
@@ -258,7 +257,7 @@ namespace Core
             timeToSet = new DateTime(1, 1, 1, hour, min, 0);
 
             // MinValue and MaxValue both use DateTime.MinValue to mean no limit.
-            if (pickerNode.MinValue != DateTime.MinValue)
+            if (pickerNode.MinValue != DateTime.MinValue.ToUniversalTime())
             {
                 if (timeToSet < pickerNode.MinValue)
                 {
@@ -270,7 +269,7 @@ namespace Core
                 }
             }
 
-            if (pickerNode.MaxValue != DateTime.MinValue)
+            if (pickerNode.MaxValue != DateTime.MinValue.ToUniversalTime())
             {
 
                 if (timeToSet > pickerNode.MaxValue)

@@ -326,9 +326,10 @@ namespace Core
 		}
 
 		/// <summary>
-		/// Flat nodes become trees. Every Orderable or Purchaseable node gets as children all list
-		/// nodes whose AncestorIDs contain its ID, not only its direct children. Any exception
-		/// stops filling silently, so items added before the error stay in the basket.
+		/// Flat nodes become trees. Every Orderable or Purchaseable node with no Orderable above it
+		/// in the list gets as children all list nodes whose AncestorIDs contain its ID, not only
+		/// its direct children. Any exception stops filling silently, so items added before the
+		/// error stay in the basket.
 		/// </summary>
 		internal static void PopulateBucket(CoreApplication app, string bucketID, List<INode> listNodes)
 		{
@@ -349,10 +350,12 @@ namespace Core
 				// we want to group our list by parent so we can add our parents (which are type "orderable") and any children (which should be "purchaseable")
 				// to our bucket as these node types have price value attributes which are processed by the basket
 				List<INode> listNodesCopy = listNodes.ToList();
+				// A Purchaseable is an Orderable too: the options below an item are its children, not items.
+				List<string> listOrderableIDs = listNodes.Where(n => n is Node.Orderable).Select(n => n.ID).ToList();
 
 				foreach (INode node in listNodes)
 				{
-					if ((node is Node.Orderable) || (node is Node.Orderable.Purchaseable))
+					if (((node is Node.Orderable) || (node is Node.Orderable.Purchaseable)) && !node.AncestorIDs.Any(listOrderableIDs.Contains))
 					{
 						// process children first...
 						List<INode> listChildren = listNodesCopy.Where(c => c.AncestorIDs.Contains(node.ID)).ToList();

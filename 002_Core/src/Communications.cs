@@ -305,7 +305,7 @@ namespace Core
 
 					if (app != null)
 					{
-						var strNodeStoreDiagnostics = "{\"nodestore\":\"count\":\"" + app.NodeStore.Count().ToString() + "\",\"bytelength\":\"" + app.NodeStore.NodeStoreByteLength.ToString() + "\"}";
+						var strNodeStoreDiagnostics = "{\"nodestore\":{\"count\":\"" + app.NodeStore.Count().ToString() + "\",\"bytelength\":\"" + app.NodeStore.NodeStoreByteLength.ToString() + "\"}}";
 						oWReq.Headers["c3-diagnostics"] = strNodeStoreDiagnostics;
 					}
 
@@ -1277,6 +1277,9 @@ namespace Core
 								if (!results.First().Tags.ContainsKey("ClientAction.Navigate.Back.ToID"))
 								{
 									result = PerformRequest(postCallBackPerformRequest.Item1, postCallBackPerformRequest.Item2, postCallBackPerformRequest.Item3);
+									// The replayed request's answer carries client actions of its own.
+									INode replayed = NodeFactory.FromJson(result).FirstOrDefault();
+									if (replayed != null) app.HandleClientActions(replayed, false, false);
 
 								}
 

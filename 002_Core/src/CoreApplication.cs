@@ -1985,6 +1985,7 @@ namespace Core
 							// access then throws, and the section's values are left unchanged.
 							RequireLoginAtLaunch = Convert.ToBoolean(authenticationVariables.FirstOrDefault().requireloginatlaunch);
 							ResetSessionOnlyAfterLogout = Convert.ToBoolean(authenticationVariables.FirstOrDefault().resetsessiononlyafterlogout);
+							RequireServerLoginAtLaunch = Convert.ToBoolean(authenticationVariables.FirstOrDefault().requireserverloginatlaunch);
 						}
 						catch { }
 
@@ -3351,6 +3352,7 @@ namespace Core
 				// Clear web token (annon only session) - treat as new user
 				Utilities.UpdateRuntimeAuthToken(this, String.Empty);
 				Settings.SaveSetting(this, "AuthToken", string.Empty);
+				Settings.SaveSetting(this, "AuthHeader", string.Empty);
 			}
 
 			if (nodeRoot.Tags.ContainsKey("ClientAction.Controls.ReEnableControl"))

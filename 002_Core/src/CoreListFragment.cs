@@ -1419,7 +1419,7 @@ namespace Core {
 		/// Returns the templates to show when a voucher list is empty. For NoActive and
 		/// NoAvailable, a non-empty list yields nothing, unless MaxCount parses and the list has
 		/// more vouchers than that. In that case the second template (index 1) is used, if there is
-		/// one. Unlike ProcessVoucherIterators, templates are modified in place, not copied.
+		/// one. The templates are copied (see FormatIteratorGeneratedNode), as in ProcessVoucherIterators.
 		/// </summary>
 		internal static List<INode> ProcessNoIteratorsVouchers(Node.Iterator iterator,
 			List<INode> listChildTemplateContent, 
@@ -1602,6 +1602,7 @@ namespace Core {
 		/// generated items join the iterator's collapse set.
 		/// </summary>
 		private static INode FormatIteratorGeneratedNode(Node.Iterator iterator, INode outputNode, int index) {
+			outputNode = outputNode.JSONCopy ();
 			outputNode.ID = outputNode.ID + "|" + index;
 			outputNode.ParentID = string.Empty;
 			outputNode.AncestorIDs.Clear ();
@@ -2469,6 +2470,12 @@ namespace Core {
 							}
 
 							txtBucketItems.Text = b.Items.Count + " " + app.Localisation.GetStringWithKey("ItemsBracket");
+
+							// The bar may have been set up before this basket existed.
+							btnBucket.Text = app.Localisation.GetStringWithKey("Complete");
+							btnBucket.Tag = new Utilities.JavaLangObjectWrapper<IBucket>(b);
+							btnBucket.Click -= btnBucket_Click;
+							btnBucket.Click += btnBucket_Click;
 
 							if (b.Items.Count > 0) {
 								btnBucket.Enabled = true;

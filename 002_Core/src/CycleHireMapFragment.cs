@@ -1376,7 +1376,7 @@ namespace Core
 				}
 
 				// bail out if parent marker should be hidden
-				if (hideParentMarker && nodeGeoTag.ID == markerClicked.Id)
+				if (hideParentMarker && nodeGeoTag.ID == listGeoPoints.FirstOrDefault(g => g.marker != null && g.marker.Id == markerClicked.Id)?.nodeID)
 				{
 					return;
 				}

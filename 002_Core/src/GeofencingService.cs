@@ -45,9 +45,7 @@ namespace Core
                     // register geofences
                     List<CoreApplication.MonitorRegion> regions = app.listMonitorRegions.Where(r => r.type == "region").ToList();
 
-                    // More than one region is needed. With exactly one region the list stays
-                    // empty, and the GeofencingRequest build fails because it cannot be empty.
-                    if (regions != null && regions.Count > 1)
+                    if (regions != null && regions.Count > 0)
                     {
                         foreach (var r in regions)
                         {

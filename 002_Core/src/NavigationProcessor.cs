@@ -123,6 +123,10 @@ namespace Core
                         ProcessImagesAndPrefetch(results, activity as Activity);
                     }
 
+                    // The answer becomes the app's root (the root screen restarts on it when shown).
+                    if (app != null && root.HasTag("ClientAction.Navigate.ReplaceRoot"))
+                        app.HandleClientAction_ReplaceRoot(activity, results);
+
                     if (string.Equals(initType, "RefreshCheckout", StringComparison.OrdinalIgnoreCase))
                     {
                         var screen = activity as Base_ActionBarActivity;
@@ -175,7 +179,15 @@ namespace Core
 
                 case "SubmitBucket":
                 case "RefreshCheckout":
-                    return Communications.SubmitBucket(caller, Value(values, "BucketID")).ToList();
+                    {
+                        // The checkout's answer carries client actions (the basket cleared or an
+                        // item taken out of it, a message) as a click's answer does; a login answer
+                        // and a request to log in have had them already.
+                        var answer = Communications.SubmitBucket(caller, Value(values, "BucketID")).ToList();
+                        if (app != null && answer.Count > 0 && !(answer[0] is Node.Internal.User) && !(answer[0] is Node.Internal.AuthenticationRequiredError))
+                            app.HandleClientActions(answer[0], false, false);
+                        return answer;
+                    }
 
                 case "ServerLogin":
                     return Communications.ServerLogin(caller, "Galnora/ClientSupport/GetAuthenticationForm?AppBrand=" + Application.Context.PackageName).ToList();

@@ -90,13 +90,15 @@ namespace Core
         }
 
         /// <summary>
-        /// Reads the option list from the Style.Page.OrderGroupOptions tag in one of two forms.
+        /// Reads the option list from the form value saved by a click, else from the
+        /// Style.Page.OrderGroupOptions tag, in one of two forms.
         /// Plain form "A|B|" gives options A and B, both on. Saved form "A|B|^1|0|" gives A on and
         /// B off. Without the tag no rows are added.
         /// </summary>
         public void PopulateOrderOptions(BrowserViewHelper.CellStyle cellStyles)
         {
             dictOptions = new Dictionary<string, string>();
+            fragmentView.RemoveAllViews();
             string strIconOnUri = String.Empty;
             string strIconOffUri = String.Empty;
             string strOffColor = String.Empty;
@@ -116,7 +118,7 @@ namespace Core
             }
             if (nodeOrderGroup.HasTag("Style.Page.OrderGroupOptions"))
             {
-                strOptions = nodeOrderGroup.Tags["Style.Page.OrderGroupOptions"];
+                strOptions = app.FormValues.ContainsKey(node.ID) ? app.FormValues[node.ID] : nodeOrderGroup.Tags["Style.Page.OrderGroupOptions"];
 
                 //Test if first time loaded
                 bool bFirstLoad = false;
@@ -282,8 +284,7 @@ namespace Core
 
                 activity.RunOnUiThread(() =>
                 {
-                    // SetUpView calls PopulateOrderOptions again, which adds rows to fragmentView
-                    // without first removing the existing ones.
+                    // SetUpView calls PopulateOrderOptions again, which rebuilds the rows.
                     SetUpView();
                 });
             }

@@ -125,8 +125,9 @@ namespace Core
             dictLanguages.Clear();
             ConsoleLog(dictLanguages.Count);
 
-            // Language codes are lowercased, so the file name is, for example, Strings_en.json.
-            string language = app.Localisation.GetCurrentLanguage().ToLowerInvariant();
+            // The file name takes the language code as GetLocalisedResources saved it, for example
+            // Strings_en.json or Strings_pt-BR.json.
+            string language = app.Localisation.GetCurrentLanguage();
             // With no current language, the bundled default strings are used.
             if (language != "")
             {

@@ -395,7 +395,8 @@ namespace Core
 
         /// <summary>
         /// The stored tickets: nodes stored as tickets that are vouchers (Node.Voucher and its
-        /// kinds), leaving out the parts of a ticket (vouchers whose parent is itself a ticket).
+        /// kinds), leaving out the parts of a ticket (vouchers below a ticket, also inside a group
+        /// of the ticket's).
         /// </summary>
         public IEnumerable<INode> Tickets()
         {
@@ -406,8 +407,12 @@ namespace Core
                     .Where(n =>
                     {
                         INode parent;
-                        return string.IsNullOrEmpty(n.ParentID) || !nodes.TryGetValue(n.ParentID, out parent)
-                            || !(parent is Node.Voucher && parent.IsVoucher);
+                        var seen = new HashSet<string>();
+                        for (string id = n.ParentID; !string.IsNullOrEmpty(id) && seen.Add(id) && nodes.TryGetValue(id, out parent); id = parent.ParentID)
+                        {
+                            if (parent is Node.Voucher && parent.IsVoucher) return false;
+                        }
+                        return true;
                     })
                     .ToList();
             }

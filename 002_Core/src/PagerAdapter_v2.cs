@@ -8,16 +8,17 @@ using Android.Widget;
 namespace Core
 {
 	/// <summary>
-	/// The pages of CycleHireActivity's slider tabs: one ListFragment_v2 per TabNodeGroup, showing
-	/// the group's nodes. Each page is recorded on the activity as "tabListFragment_" + position,
-	/// the keys its RefreshLists refreshes.
+	/// The pages of a screen's tabs (CycleHireActivity's slider, a browser screen's
+	/// Node.Container.Tabs): one ListFragment_v2 per TabNodeGroup, showing the group's nodes. Each
+	/// page is recorded on the activity as "tabListFragment_" + position, the keys CycleHireActivity's
+	/// RefreshLists refreshes.
 	/// </summary>
 	public class PagerAdapter_v2 : Android.Support.V4.App.FragmentPagerAdapter
 	{
-		CycleHireActivity activity;
+		Base_ActionBarActivity activity;
 		List<TabNodeGroup> listTabNodeGroups;
 
-		public PagerAdapter_v2(Android.Support.V4.App.FragmentManager fm, List<TabNodeGroup> _listTabNodeGroups, CycleHireActivity _activity) : base(fm)
+		public PagerAdapter_v2(Android.Support.V4.App.FragmentManager fm, List<TabNodeGroup> _listTabNodeGroups, Base_ActionBarActivity _activity) : base(fm)
 		{
 			activity = _activity;
 			listTabNodeGroups = _listTabNodeGroups ?? new List<TabNodeGroup>();

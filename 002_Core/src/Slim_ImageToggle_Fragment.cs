@@ -138,16 +138,19 @@ namespace Core
 			if (node.HasTag("Style.Accessibility.Label.Off"))
 				imgViewOff.ContentDescription = node.GetTag("Style.Accessibility.Label.Off");
 
+			// A loaded image shows its view, so the state is shown again after each load.
 			int loadHeightPx = Math.Max(imageViewHeightPx, 0);
 			var taskOff = new Task(async () =>
 			{
 				await BrowserViewHelper.GetImageViewImage(activity, imgViewOff, nodeImageToggle.OffImageUri, imageViewWidthPx, loadHeightPx, true);
+				ToggleImageViews();
 			});
 			taskOff.Start();
 
 			var taskOn = new Task(async () =>
 			{
 				await BrowserViewHelper.GetImageViewImage(activity, imgViewOn, nodeImageToggle.OnImageUri, imageViewWidthPx, loadHeightPx, true);
+				ToggleImageViews();
 			});
 			taskOn.Start();
 		}

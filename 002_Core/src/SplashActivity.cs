@@ -260,6 +260,24 @@ namespace Core
 			launchUrl = string.Empty;
 		}
 
+		/// <summary>
+		/// The launch check-in's answer ended the session: form values and the sign-in go now; its
+		/// message stays for the root, which shows it when it opens (this screen closes first).
+		/// </summary>
+		public new void SessionReset()
+		{
+			app.FormValues.Clear();
+			Utilities.UpdateRuntimeAuthToken(app, string.Empty);
+			Settings.SaveSetting(this, "AuthToken", string.Empty);
+			Settings.SaveSetting(this, "AuthHeader", string.Empty);
+		}
+
+		/// <summary>The launch check-in's answer took the tickets away: they go; the root tells why.</summary>
+		public new void SessionResetVouchers()
+		{
+			app.NodeStore.DeleteAllTickets();
+		}
+
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();

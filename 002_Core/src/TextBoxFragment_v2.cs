@@ -256,9 +256,9 @@ namespace Core
                     layoutInner.SetVerticalGravity(GravityFlags.CenterVertical);
                 }
 
-                if (node.Tags.ContainsKey("Style.Cell.ForegroundColour"))
+                if (node.Tags.ContainsKey("Style.Cell.ForegroundColor"))
                 {
-                    Android.Graphics.Color textColour = Utilities.GetColorFromHexString(node.Tags["Style.Cell.ForegroundColour"]);
+                    Android.Graphics.Color textColour = Utilities.GetColorFromHexString(node.Tags["Style.Cell.ForegroundColor"]);
                     editText.SetTextColor(textColour);
                 }
                 if (node.Tags.ContainsKey("Style.Cell.FontSize"))

@@ -39,8 +39,8 @@ namespace Core
         public static int limitListResultCount = 5;
         public bool limitListResults = true;
         /// <summary>
-        /// Sort direction flag: 0 means the next build uses the tab's first direction, 1 the other.
-        /// Every build flips it, so each rebuild reverses the order of the one before.
+        /// Sort direction flag: 0 means the build uses the tab's first direction, 1 the other.
+        /// Each build starts from 0, so every rebuild keeps the tab's first direction.
         /// </summary>
         private int orderAsc = 0;
 
@@ -205,6 +205,7 @@ namespace Core
                 // still show, followed by one toast.
                 var error = false;
                 List<Node.Voucher> listVouchersOrdered = new List<Node.Voucher>();
+                orderAsc = 0;
 
                 if (tabTag == "active")
                 {
@@ -237,9 +238,8 @@ namespace Core
                 if (tabTag == "expired")
                 {
                     // The limit applies only when there are more expired tickets than
-                    // limitListResultCount. The first build sorts newest first. Take runs after
-                    // the sort, so with 12 expired tickets and a limit of 5, a descending build
-                    // shows the 5 newest and an ascending build shows the 5 oldest.
+                    // limitListResultCount. Each build sorts newest first and Take runs after
+                    // the sort, so with 12 expired tickets and a limit of 5 the 5 newest show.
                     if (app.ListExpiredVouchers.Count > limitListResultCount)
                     {
                         if (limitListResults)

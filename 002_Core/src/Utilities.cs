@@ -1139,9 +1139,9 @@ namespace Core
                             INode node = nodes.FirstOrDefault();
                             if (node.Name == "OK")
                             {
-                                app.ActivatedTickets.Remove(voucherNode.ID);
+                                app.TicketTimeouts.Remove(voucher.ID);
                             }
-                            Settings.SerializeActivatedTickets(app.CurrentActivity, app.ActivatedTickets);
+                            Settings.SerializeTicketTimeouts(app.CurrentActivity, app.TicketTimeouts);
 
                         });
                     }

@@ -53,8 +53,10 @@ namespace Device
 			Directory.CreateDirectory (DataFolder);
 			// .NET's special folders land in the app's data folder, laid out as Xamarin.Android lays them
 			// out (Personal = files/, ApplicationData = files/.config, LocalApplicationData = files/.local/share).
+			// .NET takes Personal (MyDocuments) from XDG_DOCUMENTS_DIR, else HOME/Documents.
 			string files = Path.Combine (AppFolder, "files");
 			SetFolder ("HOME", files);
+			SetFolder ("XDG_DOCUMENTS_DIR", files);
 			SetFolder ("XDG_CONFIG_HOME", Path.Combine (files, ".config"));
 			SetFolder ("XDG_DATA_HOME", Path.Combine (files, ".local", "share"));
 			SetFolder ("XDG_STATE_HOME", Path.Combine (files, ".local", "state"));
@@ -181,9 +183,10 @@ namespace Device
 
 		public const string Help =
 			"commands: tap <id|text>[#n] | type <id|label> <text> | enter | back | home | resume | scroll [id] | refresh [id]\n" +
-			"  wait [seconds] | screen | location <lat> <lon> | camera <png> | push <key=value...>\n" +
+			"  wait [seconds] | screen | pan <lat> <lon> [zoom] | network on|off | location <lat> <lon> | camera <png> | push <key=value...> | token\n" +
 			"  pick image <file> | pick contact <name> <number> | answer ok [uri] | answer cancel\n" +
-			"  notification <id> | quit";
+			"  pay ok | pay cancel | card <number> <mm/yy> | card none\n" +
+			"  notification <id> | alarm | start <activity> | quit";
 
 		/// <summary>Runs one command line. Returns an error to show, or null.</summary>
 		public string Run (string line)
@@ -210,11 +213,18 @@ namespace Device
 					return null;
 				case "screen": return null;
 				case "location": return Location (rest);
+				case "pan": return Pan (rest);
+				case "network": return Network (rest);
 				case "camera": return Camera (Unquote (rest));
 				case "push": return Push (rest);
+				case "token": return Firebase.Iid.FirebaseInstanceId.RefreshToken () ? null : "the app takes no push token";
 				case "pick": return Pick (rest);
 				case "answer": return Answer (rest);
+				case "pay": return Pay (rest);
+				case "card": return Card (rest);
 				case "notification": return TapNotification (rest);
+				case "alarm": return Alarm ();
+				case "start": return StartScreen (Unquote (rest));
 				case "help": return Help;
 				default: return "unknown command: " + verb + "\n" + Help;
 				}
@@ -243,7 +253,23 @@ namespace Device
 			if (target.Length == 0)
 				return "tap what?";
 			return OnUI (() => {
+				// "marker <title>": a map marker even when a view says the same.
+				if (target.StartsWith ("marker ", StringComparison.OrdinalIgnoreCase)) {
+					string title = target.Substring ("marker ".Length);
+					foreach (var map in ScreenText.Maps ()) {
+						var marker = map.Map.Markers.FirstOrDefault (m => m.Visible && Same (m.Title, title));
+						if (marker != null) {
+							map.Map.ClickMarker (marker);
+							return null;
+						}
+					}
+					return "no marker called \"" + title + "\"";
+				}
 				var view = ScreenText.Find (target);
+				if (view is Android.Gms.Maps.MapView mapView) {
+					TapMap (mapView);
+					return null;
+				}
 				if (view != null) {
 					TapView (view);
 					return null;
@@ -255,12 +281,12 @@ namespace Device
 					return null;
 				}
 				foreach (var map in ScreenText.Maps ()) {
-					var marker = map.Map.Markers.FirstOrDefault (m => Same (m.Title, target));
+					var marker = map.Map.Markers.FirstOrDefault (m => m.Visible && Same (m.Title, target));
 					if (marker != null) {
 						map.Map.ClickMarker (marker);
 						return null;
 					}
-					marker = map.Map.Markers.FirstOrDefault (m => Same ("info " + m.Title, target));
+					marker = map.Map.Markers.FirstOrDefault (m => m.Visible && Same ("info " + m.Title, target));
 					if (marker != null) {
 						map.Map.ClickInfoWindow (marker);
 						return null;
@@ -295,6 +321,51 @@ namespace Device
 				}
 		}
 
+		/// <summary>A finger on the middle of a map: the views laid over it (later siblings on the way up that
+		/// fill the FrameLayout they are in) see the touch first, the top one first, as on a phone; when none
+		/// takes it, the map has the tap.</summary>
+		static void TapMap (Android.Gms.Maps.MapView mapView)
+		{
+			long t = SystemClock.UptimeMillis ();
+			var overlays = new List<View> ();
+			for (View v = mapView; v.Parent is ViewGroup g; v = g)
+				for (int i = g.IndexOfChild (v) + 1; g is FrameLayout && i < g.ChildCount; i++) {
+					var above = g.GetChildAt (i);
+					var lp = above.LayoutParameters;
+					if (above.Visibility == ViewStates.Visible && lp != null
+						&& lp.Width == ViewGroup.LayoutParams.MatchParent && lp.Height == ViewGroup.LayoutParams.MatchParent)
+						overlays.Insert (0, above);
+				}
+			foreach (var overlay in overlays.AsEnumerable ().Reverse ()) {
+				if (!overlay.DispatchTouchEvent (MotionEvent.Obtain (t, t, MotionEventActions.Down, 0, 0, MetaKeyStates.None)))
+					continue;
+				overlay.DispatchTouchEvent (MotionEvent.Obtain (t, t + 50, MotionEventActions.Up, 0, 0, MetaKeyStates.None));
+				return;
+			}
+			mapView.Map.ClickMap (mapView.Map.CameraPosition.Target);
+		}
+
+		/// <summary>The user drags and pinches the (first) map on screen until it shows this place at this zoom.</summary>
+		string Pan (string rest)
+		{
+			var parts = rest.Split (new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+			var inv = System.Globalization.CultureInfo.InvariantCulture;
+			var number = System.Globalization.NumberStyles.Float;
+			if (parts.Length < 2 || parts.Length > 3 || !double.TryParse (parts[0], number, inv, out double lat) || !double.TryParse (parts[1], number, inv, out double lon))
+				return "pan <lat> <lon> [zoom]";
+			float zoom = -1;
+			if (parts.Length == 3 && !float.TryParse (parts[2], number, inv, out zoom))
+				return "pan <lat> <lon> [zoom]";
+			return OnUI (() => {
+				var map = ScreenText.Maps ().FirstOrDefault ()?.Map;
+				if (map == null)
+					return "no map on the screen";
+				var target = new Android.Gms.Maps.Model.LatLng (lat, lon);
+				map.MoveCamera (Android.Gms.Maps.CameraUpdateFactory.NewLatLngZoom (target, zoom < 0 ? map.CameraPosition.Zoom : zoom));
+				return null;
+			});
+		}
+
 		string TypeText (string rest)
 		{
 			// type <id|hint|label> <text>: a target with spaces is quoted.
@@ -304,6 +375,9 @@ namespace Device
 			string target = Unquote (rest.Substring (0, end));
 			string text = Unquote (rest.Substring (end).Trim ());
 			return OnUI (() => {
+				var picker = ScreenText.Find (target, v => v is DatePicker || v is TimePicker);
+				if (picker != null)
+					return SetPicker (picker, target, text);
 				var field = ScreenText.FindField (target);
 				if (field == null)
 					return "no text field \"" + target + "\"";
@@ -311,6 +385,26 @@ namespace Device
 				field.Text = text;
 				return null;
 			});
+		}
+
+		/// <summary>Turns a date or time picker (named by its id or its type: DatePicker, TimePicker) to
+		/// "yyyy-MM-dd" / "HH:mm". Returns an error to show, or null.</summary>
+		static string SetPicker (View picker, string target, string text)
+		{
+			var inv = System.Globalization.CultureInfo.InvariantCulture;
+			if (picker is DatePicker date) {
+				if (!DateTime.TryParseExact (text, "yyyy-MM-dd", inv, System.Globalization.DateTimeStyles.None, out DateTime d))
+					return "type " + target + " yyyy-MM-dd";
+				date.UpdateDate (d.Year, d.Month - 1, d.Day);
+				return null;
+			}
+			if (picker is TimePicker time) {
+				if (!DateTime.TryParseExact (text, "HH:mm", inv, System.Globalization.DateTimeStyles.None, out DateTime t))
+					return "type " + target + " HH:mm";
+				time.Hour = t.Hour;
+				time.Minute = t.Minute;
+			}
+			return null;
 		}
 
 		string Enter () => OnUI (() => {
@@ -352,6 +446,24 @@ namespace Device
 			return null;
 		}
 
+		/// <summary>The phone loses its network (off) or gets it back (on): the app sees no connection,
+		/// and the in-process content server cannot be reached meanwhile.</summary>
+		string Network (string rest)
+		{
+			switch (rest.Trim ().ToLowerInvariant ()) {
+			case "off":
+				Android.Net.ConnectivityManager.SetConnected (false, false);
+				Server?.Stop ();
+				return null;
+			case "on":
+				Server?.Start ();
+				Android.Net.ConnectivityManager.SetConnected (true, false);
+				return null;
+			default:
+				return "network on|off";
+			}
+		}
+
 		/// <summary>The camera sees a picture: a running barcode scan decodes it; a photo the app asked for is this picture.</summary>
 		string Camera (string file)
 		{
@@ -371,17 +483,25 @@ namespace Device
 			return null;
 		}
 
-		/// <summary>A push message with this data (key=value pairs; values may be quoted).</summary>
+		/// <summary>A push message (key=value pairs; values may be quoted): title and body make its
+		/// notification part, as a sender's notification title and text do; the other keys are its data.</summary>
 		string Push (string rest)
 		{
 			var data = new Dictionary<string, string> ();
+			string title = null, body = null;
 			foreach (var pair in SplitArgs (rest)) {
 				int eq = pair.IndexOf ('=');
 				if (eq <= 0)
 					return "push <key=value...>";
-				data[pair.Substring (0, eq)] = pair.Substring (eq + 1);
+				string key = pair.Substring (0, eq), value = pair.Substring (eq + 1);
+				if (key == "title")
+					title = value;
+				else if (key == "body")
+					body = value;
+				else
+					data[key] = value;
 			}
-			return Firebase.Messaging.FirebaseMessagingService.Deliver (data) ? null : "the app takes no push messages";
+			return Firebase.Messaging.FirebaseMessagingService.Deliver (data, title, body) ? null : "the app takes no push messages";
 		}
 
 		static IEnumerable<string> SplitArgs (string s)
@@ -454,6 +574,55 @@ namespace Device
 				return null;
 			}
 			return "answer ok [uri] | answer cancel";
+		}
+
+		/// <summary>Starts one of the app's activities by its class name, over what shows (as `adb shell am start -n` does).</summary>
+		string StartScreen (string activity)
+		{
+			if (activity.Length == 0)
+				return "start <activity>";
+			ActivityThread.StartActivity (Application.Context, new Android.Content.Intent ().SetClassName (Application.Context, activity), -1);
+			return null;
+		}
+
+		/// <summary>What the user does in the payment sheets that open from now on: pays (wallets ready, the
+		/// card drop-in and Adyen give a payment, the CardEase gateway approves) or cancels (as at the start).</summary>
+		string Pay (string rest)
+		{
+			bool ok = rest == "ok";
+			if (!ok && rest != "cancel")
+				return "pay ok | pay cancel";
+			Com.Braintreepayments.Api.Dropin.DropInRequest.NonceAnswer = ok ? "fake-valid-nonce" : null;
+			Android.Gms.Wallet.WalletClass.ReadyToPayAnswer = ok;
+			Android.Gms.Wallet.WalletClass.PayAnswer = ok;
+			Com.Creditcall.Client.ResultCodeAnswer = ok ? Com.Creditcall.ResultCode.Approved : Com.Creditcall.ResultCode.Declined;
+			Com.Adyen.Core.PaymentRequest.PayloadAnswer = ok ? "adyen-payload-" + Guid.NewGuid ().ToString ("N").Substring (0, 12) : null;
+			return null;
+		}
+
+		/// <summary>The card the card scanner reads from now on ("none": it reads nothing, as at the start).</summary>
+		string Card (string rest)
+		{
+			if (rest == "none") {
+				global::Card.IO.CardIOActivity.ScanAnswer = null;
+				return null;
+			}
+			var parts = rest.Split (' ', StringSplitOptions.RemoveEmptyEntries);
+			var expiry = parts.Length == 2 ? parts[1].Split ('/') : null;
+			if (expiry == null || expiry.Length != 2 || !int.TryParse (expiry[0], out int month) || !int.TryParse (expiry[1], out int year))
+				return "card <number> <mm/yy> | card none";
+			global::Card.IO.CardIOActivity.ScanAnswer = new global::Card.IO.CreditCard (parts[0], month, year < 100 ? 2000 + year : year, null, null);
+			return null;
+		}
+
+		/// <summary>The phone's clock reaches the next alarm the app set: it goes off now.</summary>
+		static string Alarm ()
+		{
+			var next = AlarmManager.Alarms.OrderBy (a => a.Due).FirstOrDefault ();
+			if (next == null)
+				return "no alarm is set";
+			AlarmManager.Fire (next);
+			return null;
 		}
 
 		string TapNotification (string rest)

@@ -105,10 +105,20 @@ namespace Device
 				break;
 			case Android.Webkit.WebView w:
 				parts.Add (w.Url ?? "(blank)");
+				foreach (var script in w.Scripts)
+					parts.Add ("ran " + Quote (script));
 				worth = true;
 				break;
 			case Android.Gms.Maps.MapView m:
-				parts.Add ("markers: " + string.Join ("; ", m.Map.Markers.Select (k => k.Title)));
+				parts.Add ("markers: " + string.Join ("; ", m.Map.Markers.Where (k => k.Visible).Select (k => k.Title + (k.IsInfoWindowShown ? " [info" + (string.IsNullOrEmpty (k.Snippet) ? "" : ": " + k.Snippet) + "]" : ""))));
+				worth = true;
+				break;
+			case DatePicker dp:
+				parts.Add (dp.DateTime.ToString ("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
+				worth = true;
+				break;
+			case TimePicker tp:
+				parts.Add (tp.Hour.ToString ("00") + ":" + tp.Minute.ToString ("00"));
 				worth = true;
 				break;
 			}
@@ -122,12 +132,16 @@ namespace Device
 					parts.Add ("hint " + Quote (t.Hint));
 				if (!string.IsNullOrEmpty (t.Error))
 					parts.Add ("error " + Quote (t.Error));
+				if (v is EditText && v.Background?.ColorFilter is Android.Graphics.PorterDuffColorFilter tint)
+					parts.Add ("(tinted " + (tint.Color == Android.Graphics.Color.Red ? "red" : tint.Color.ToString ()) + ")");
 				worth |= v is EditText;
 			}
 			if (!string.IsNullOrEmpty (v.ContentDescription) && !(v is TextView tv && !string.IsNullOrEmpty (tv.Text))) {
 				parts.Add ("desc " + Quote (v.ContentDescription));
 				worth = true;
 			}
+			// A picture that takes a tap shows even without a name (tap it as ImageView#n).
+			worth |= v is ImageView && (v.Clickable || v.HasOnClickListeners);
 			if (!worth)
 				return null;
 			idOnly = parts.Count == 1 && id != null;
@@ -211,6 +225,7 @@ namespace Device
 					|| string.Equals (v.ContentDescription?.Trim (), target, StringComparison.OrdinalIgnoreCase)
 					|| string.Equals (HintOf (v), target, StringComparison.OrdinalIgnoreCase),
 				v => TextOf (v)?.IndexOf (target, StringComparison.OrdinalIgnoreCase) >= 0,
+				v => TypeName (v) == target,
 			};
 			foreach (var test in tests) {
 				// Views that take a tap (or sit in one that does) come before the rest, such as a title saying the same.

@@ -100,12 +100,13 @@ namespace Server
                 var hash = header.Substring(0, bar);
                 var now = DateTime.UtcNow;
                 var token = user.Tokens.FirstOrDefault(t => (Nodes.ParseDate(t.Expires) ?? DateTime.MinValue) > now && Sha1Upper(user.ID + t.Token) == hash);
-                if (token != null)
+                if (token != null && token.Revoked == null)
                 {
                     request.User = user;
                     request.AuthToken = token.Token;
                     return;
                 }
+                request.AuthRevoked = token?.Revoked;
             }
             request.AuthRejected = true;
         }
@@ -264,13 +265,17 @@ namespace Server
                 {
                     changes.Add("PIN");
                     user.PinHash = HashPin(user.ID, pin);
+                    // The other phones logged in to the account are logged out.
+                    foreach (var other in user.Tokens.Where(t => t.Token != request.AuthToken && t.Revoked == null))
+                        other.Revoked = "pin-changed";
                 }
                 store.SaveUser(user);
                 request.User = user;
             }
             var message = changes.Count == 0 ? "Nothing has changed" : "Your " + string.Join(" and ", changes) + (changes.Count == 1 ? " has" : " have") + " been saved";
             var root = Nodes.Make("account-saved", "Node", "My account", message);
-            Nodes.Tags(root)["ClientAction.ShowMessage.Toast"] = message;
+            // A new PIN is told in an alert (it ends the other phones' sessions); the rest in a toast.
+            Nodes.Tags(root)[changes.Contains("PIN") ? "ClientAction.ShowMessage.Alert" : "ClientAction.ShowMessage.Toast"] = message;
             Nodes.Tags(root)["ClientAction.Forms.ClearCache"] = "1";
             return Reply.Nodes(Nodes.Page(root, new[]
             {

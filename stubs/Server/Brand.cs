@@ -235,7 +235,16 @@ namespace Server
                         .Replace("{UserEmail}", user?.Email ?? string.Empty)
                         .Replace("{UserPhone}", user?.PhoneNumber ?? string.Empty)
                         .Replace("{TicketCount}", user == null ? "0" : request.Server.Store.LoadTickets(user.ID).Count.ToString(CultureInfo.InvariantCulture))
-                        .Replace("{BrandName}", Name);
+                        .Replace("{BrandName}", Name)
+                        .Replace("{Time}", DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture))
+                        .Replace("{MessagesSent}", value.Contains("{MessagesSent}") ? MessagesSent(request) : string.Empty);
+        }
+
+        /// <summary>How many forms this phone has sent (the server's log of submissions).</summary>
+        static string MessagesSent(ServerRequest request)
+        {
+            var device = request.DeviceID;
+            return request.Server.Store.ReadLog("submissions").Count(s => device.Length > 0 && Nodes.Text(s, "Device") == device).ToString(CultureInfo.InvariantCulture);
         }
 
         /// <summary>

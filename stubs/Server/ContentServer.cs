@@ -100,6 +100,9 @@ namespace Server
             routes["Brand/Bookmarks"] = ContentEndpoints.BookmarksPage;
             routes["Brand/ChargePoints"] = ContentEndpoints.ChargePointsNear;
             routes["Brand/Scan"] = Tickets.ScanWithPicker;
+            routes["Brand/Basket"] = Workflows.BasketPage;
+            routes["Brand/Pay"] = Payments.Pay;
+            routes["Brand/PaymentSetup"] = Payments.PaymentSetup;
 
             routes["Workflows/HandleEventWithNode"] = Workflows.HandleEventWithNode;
             routes["Workflows/HandleEvent"] = Workflows.HandleEvent;
@@ -140,7 +143,8 @@ namespace Server
 
             for (int attempt = 0; ; attempt++)
             {
-                Port = requestedPort != 0 ? requestedPort : FreePort();
+                // Started again (after Stop), it listens where it did before.
+                Port = requestedPort != 0 ? requestedPort : attempt == 0 && Port != 0 ? Port : FreePort();
                 var candidate = new HttpListener();
                 candidate.Prefixes.Add(BaseAddress);
                 try

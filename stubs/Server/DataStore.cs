@@ -33,6 +33,8 @@ namespace Server
         public string Token { get; set; }
         public string Issued { get; set; }
         public string Expires { get; set; }
+        /// <summary>Why the token stopped working before it expired ("pin-changed"); null while it works.</summary>
+        public string Revoked { get; set; }
     }
 
     public class DataStore

@@ -38,19 +38,28 @@ namespace Server
         /// <summary>
         /// Galnora/ClientSupport/CheckIn: records the check-in (capabilities, language, regions,
         /// location) and answers the session's state: ClientAction.Session.Logout when the auth
-        /// header no longer matches a live token, ClientAction.ShowTicketUnlockRequest for a user
-        /// whose tickets are on another device.
+        /// header no longer matches a live token (ClientAction.Session.Reset, with the reason as its
+        /// name, when the token was revoked because the PIN changed on another device),
+        /// ClientAction.ShowTicketUnlockRequest for a user whose tickets are on another device, and
+        /// ClientAction.Session.ResetVouchers once when they moved away from this one;
+        /// ClientAction.Tickets.ForceExpiry for tickets cancelled on the server.
         /// </summary>
         public static Reply CheckIn(ServerRequest request)
         {
+            DateTime previousCheckIn = DateTime.MinValue;
             var device = Device(request, d =>
             {
+                previousCheckIn = Nodes.ParseDate(Nodes.Text(d, "LastCheckIn")) ?? DateTime.MinValue;
                 int count;
                 int.TryParse(Nodes.Text(d, "CheckIns"), out count);
                 d["CheckIns"] = (count + 1).ToString(CultureInfo.InvariantCulture);
                 d["LastCheckIn"] = Nodes.Date(DateTime.UtcNow);
-                foreach (var header in new[] { "c3-capabilities", "c3-language", "c3-inregions", "c3-diagnostics" })
+                foreach (var header in new[] { "c3-capabilities", "c3-language", "c3-inregions" })
                     if (request.Header(header).Length > 0) d[header.Substring(3)] = request.Header(header);
+                // The app's diagnostics are JSON ({"nodestore":{"count","bytelength"}}); unreadable ones are not kept.
+                d.Remove("diagnostics");
+                try { if (request.Header("c3-diagnostics").Length > 0) d["diagnostics"] = JObject.Parse(request.Header("c3-diagnostics")); }
+                catch (JsonReaderException) { }
                 if (request["c3-userlat"].Length > 0) d["Location"] = request["c3-userlat"] + "," + request["c3-userlong"];
             });
             request.Server.Store.Append("checkins", new JObject
@@ -63,12 +72,25 @@ namespace Server
 
             var reply = Nodes.Simple("OK", "Check-in " + Nodes.Text(device, "CheckIns"));
             var tags = Nodes.Tags(reply);
-            if (request.AuthRejected) tags["ClientAction.Session.Logout"] = "1";
+            if (request.AuthRejected && request.AuthRevoked == "pin-changed")
+            {
+                reply["Name"] = "Your PIN was changed on another device. Please log in again.";
+                tags["ClientAction.Session.Reset"] = "1";
+            }
+            else if (request.AuthRejected) tags["ClientAction.Session.Logout"] = "1";
             if (request.User != null)
             {
                 var holder = request.User.TicketDeviceID;
                 var elsewhere = !string.IsNullOrEmpty(holder) && request.DeviceID.Length > 0 && holder != request.DeviceID;
                 tags["ClientAction.ShowTicketUnlockRequest"] = elsewhere ? "1" : "0";
+                if (!elsewhere) Tickets.AddCancellations(request, tags);
+                // Moved away from this device since it last checked in: its copies go.
+                if (elsewhere && request.Server.Store.ReadLog("unlocks").Any(e => Nodes.Text(e, "UserID") == request.User.ID
+                    && Nodes.Text(e, "From") == request.DeviceID && (Nodes.ParseDate(Nodes.Text(e, "ServerTime")) ?? DateTime.MinValue) >= previousCheckIn))
+                {
+                    reply["Name"] = "Your tickets have been moved to another device.";
+                    tags["ClientAction.Session.ResetVouchers"] = "1";
+                }
             }
             return Reply.Nodes(reply);
         }
@@ -125,9 +147,12 @@ namespace Server
 
         /// <summary>
         /// Galnora/ClientSupport/RegisterRegionEvent (eventtype, at, id, uuid, major, minor, type):
-        /// records it; when the region has a message for that event, answers a Node.Link (title,
-        /// text, where a tap leads), which the app shows as a notification; else "OK".
+        /// records it; when the region has a message for that event and the event is not late,
+        /// answers a Node.Link (title, text, where a tap leads), which the app shows as a
+        /// notification; else "OK".
         /// </summary>
+        static readonly TimeSpan LateRegionEvent = TimeSpan.FromSeconds(30);
+
         public static Reply RegisterRegionEvent(ServerRequest request)
         {
             var id = request["id"];
@@ -146,6 +171,10 @@ namespace Server
                 ["Device"] = request.DeviceID,
                 ["UserID"] = request.User?.ID,
             });
+            // An event sent late (kept by the app while it was offline) is recorded, but its moment
+            // has passed: no message for it.
+            var at = Nodes.ParseDate(request["at"]);
+            if (at != null && DateTime.UtcNow - at.Value > LateRegionEvent) return Reply.Nodes(Nodes.Simple("OK"));
             var message = region[eventType == "enter" ? "OnEnter" : eventType == "exit" ? "OnExit" : "OnDwell"] as JObject;
             if (message == null) return Reply.Nodes(Nodes.Simple("OK"));
             var brand = request.Brand;

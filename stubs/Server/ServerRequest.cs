@@ -32,6 +32,8 @@ namespace Server
         public string AuthToken { get; set; }
         /// <summary>True when a c3-userauth header came but did not match a live token.</summary>
         public bool AuthRejected { get; set; }
+        /// <summary>Why the token c3-userauth named was revoked, when it was (AuthTokenRecord.Revoked).</summary>
+        public string AuthRevoked { get; set; }
 
         public string BaseAddress => Server.BaseAddress;
 

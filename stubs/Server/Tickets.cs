@@ -17,7 +17,7 @@ namespace Server
     public static class Tickets
     {
         /// <summary>Keys of a kept ticket that stay on the server.</summary>
-        static readonly string[] ServerOnlyKeys = { "Code", "Parts", "OwnerID", "Updated" };
+        static readonly string[] ServerOnlyKeys = { "Code", "Parts", "OwnerID", "Updated", "Cancelled" };
 
         /// <summary>Allowance for the device's clock when it asks for the tickets changed since a time.</summary>
         static readonly TimeSpan ClockAllowance = TimeSpan.FromMinutes(5);
@@ -40,19 +40,42 @@ namespace Server
             ticket["OwnerID"] = request.User.ID;
             ticket["Code"] = code;
             ticket["Updated"] = Nodes.Date(DateTime.UtcNow);
+            ticket["Parts"] = IssueParts(type["Parts"] as JArray, id, code);
+            return ticket;
+        }
+
+        /// <summary>
+        /// The parts of a new ticket from the type's templates (a part may hold parts of its own,
+        /// e.g. a drawer holding the code): each gets an ID from the ticket's and its kind, a
+        /// flash pass its seed, a barcode the script that gives the ticket's code.
+        /// </summary>
+        static JArray IssueParts(JArray templates, string id, string code)
+        {
             var parts = new JArray();
-            foreach (JObject template in (type["Parts"] as JArray ?? new JArray()))
+            foreach (JObject template in (templates ?? new JArray()))
             {
                 var part = (JObject)template.DeepClone();
                 var kind = Nodes.Text(part, "Type").Split('.').Last();
                 part["ID"] = id + "-" + kind.ToLowerInvariant();
                 if (part["Tags"] == null) part["Tags"] = new JObject();
                 if (kind == "FlashPass") part["Seed"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
-                if (kind == "BarCode") part["Logic"] = code;
+                if (kind == "BarCode") part["Logic"] = "'" + code + "'";
+                if (part["Parts"] is JArray inner) part["Parts"] = IssueParts(inner, part["ID"].ToString(), code);
                 parts.Add(part);
             }
-            ticket["Parts"] = parts;
-            return ticket;
+            return parts;
+        }
+
+        /// <summary>A kept ticket's parts, each with the node it sits under, its own parts after it.</summary>
+        static IEnumerable<KeyValuePair<JObject, JObject>> PartsUnder(JObject parent, JToken parts)
+        {
+            foreach (JObject part in (parts as JArray ?? new JArray()))
+            {
+                var copy = (JObject)part.DeepClone();
+                copy.Remove("Parts");
+                yield return new KeyValuePair<JObject, JObject>(copy, parent);
+                foreach (var inner in PartsUnder(copy, part["Parts"])) yield return inner;
+            }
         }
 
         static DateTime? Expiry(JObject ticket) => Nodes.ParseDate(Nodes.Text(ticket, "Expiry"));
@@ -112,8 +135,7 @@ namespace Server
                 var copy = (JObject)ticket.DeepClone();
                 foreach (var key in ServerOnlyKeys) copy.Remove(key);
                 pairs.Add(new KeyValuePair<JObject, JObject>(copy, root));
-                foreach (JObject part in (ticket["Parts"] as JArray ?? new JArray()))
-                    pairs.Add(new KeyValuePair<JObject, JObject>((JObject)part.DeepClone(), copy));
+                pairs.AddRange(PartsUnder(copy, ticket["Parts"]));
             }
             return Reply.Nodes(Nodes.Flat(root, pairs));
         }
@@ -126,10 +148,10 @@ namespace Server
             {
                 var copy = (JObject)ticket.DeepClone();
                 foreach (var key in ServerOnlyKeys) copy.Remove(key);
-                var parts = (ticket["Parts"] as JArray ?? new JArray()).OfType<JObject>().Select(p => (JObject)p.DeepClone()).ToList();
-                if (Nodes.Text(ticket, "ID") == id) return Reply.Nodes(Nodes.Page(copy, parts));
-                var part = parts.FirstOrDefault(p => Nodes.Text(p, "ID") == id);
-                if (part != null) return Reply.Nodes(Nodes.Page(part, new JObject[0]));
+                var parts = PartsUnder(copy, ticket["Parts"]).ToList();
+                if (Nodes.Text(ticket, "ID") == id) return Reply.Nodes(Nodes.Flat(copy, parts));
+                var part = parts.FirstOrDefault(p => Nodes.Text(p.Key, "ID") == id).Key;
+                if (part != null) return Reply.Nodes(Nodes.Flat(part, parts.Where(p => p.Value == part)));
             }
             return null;
         }
@@ -191,6 +213,22 @@ namespace Server
                 Nodes.Tags(reply)["Notification.SetAlert"] = new JArray(alert).ToString(Formatting.None);
             }
             return Reply.Nodes(reply);
+        }
+
+        /// <summary>
+        /// For a check-in: the user's tickets cancelled on the server ("Cancelled", e.g. refunded)
+        /// that are not yet used up, as ClientAction.Tickets.ForceExpiry (IDs joined by "|"). The
+        /// app expires them at once and reports it as an activation ending now, which takes them
+        /// off the list.
+        /// </summary>
+        public static void AddCancellations(ServerRequest request, JObject tags)
+        {
+            if (request.User == null) return;
+            var now = DateTime.UtcNow;
+            var ids = request.Server.Store.LoadTickets(request.User.ID)
+                .Where(t => Nodes.Text(t, "Cancelled").Length > 0 && (Expiry(t) ?? DateTime.MaxValue) > now)
+                .Select(t => Nodes.Text(t, "ID")).ToList();
+            if (ids.Count > 0) tags["ClientAction.Tickets.ForceExpiry"] = string.Join("|", ids);
         }
 
         /// <summary>Galnora/ClientSupport/SetTicketTimeout (ticketid, todt, atdt): the ticket's Ticket.Timeout tag.</summary>

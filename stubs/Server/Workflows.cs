@@ -68,8 +68,18 @@ namespace Server
                     return request.User == null ? Reply.Error("You are not logged in") : Accounts.LogOut(request);
                 case "add-wallet-item":
                     return AddWalletItem(request, workflow, id);
+                case "remove-wallet-item":
+                    return RemoveWalletItem(request, workflow, id);
+                case "clear-wallet":
+                    return ClearWallet(request, workflow);
+                case "fill-from-account":
+                    return FillFromAccount(request, control, workflow);
+                case "set-start-page":
+                    return SetStartPage(request, workflow, id);
                 case "request-unlock":
                     return Tickets.RequestVoucherUnlock(request);
+                case "reorder":
+                    return Reorder(request, workflow);
                 case "":
                     break;
                 default:
@@ -145,6 +155,13 @@ namespace Server
             var root = Nodes.Make(receiptID, "Node", title.Length == 0 ? "Thank you" : title + (who.Length > 0 ? ", " + who : string.Empty),
                 lines.Count == 1 ? "We received 1 answer" : "We received " + lines.Count + " answers");
             var message = Nodes.Text(workflow, "Message");
+            // The sent form is done with: the app goes back to the page it came from (the reply
+            // shows over it), and the form's page loads afresh next time (its count of messages).
+            var formPage = brand.ParentOf(button);
+            var from = brand.ParentOf(formPage);
+            while (from != null && Nodes.Text(from, "Type") == "Node.Group") from = brand.ParentOf(from);
+            if (from != null) Nodes.Tags(root)["ClientAction.Navigate.Back.ToID"] = Nodes.Text(from, "ID");
+            Nodes.Tags(root)["ClientAction.Nodes.ForceExpiry"] = Nodes.Text(formPage, "ID");
             Nodes.Tags(root)["ClientAction.Forms.ClearCache"] = "1";
             Nodes.Tags(root)["ClientAction.ShowMessage.Toast"] = message.Length > 0 ? message : "Sent";
             var reference = Nodes.Label(receiptID + "-ref", "Reference " + receiptID.Substring("receipt-".Length).ToUpperInvariant());
@@ -267,6 +284,9 @@ namespace Server
 
             var root = Nodes.Make("wallet-added-" + Nodes.Text(item, "token"), "Node", "Card added", description);
             Nodes.Tags(root)["ClientAction.Wallet.Add"] = item.ToString(Newtonsoft.Json.Formatting.None);
+            // The addition form leaves the back stack: back from this reply returns to the page
+            // that asked for a new card.
+            Nodes.Tags(root)["ClientAction.Navigate.Back"] = "1";
             Nodes.Tags(root)["ClientAction.Forms.ClearCache"] = "1";
             Nodes.Tags(root)["ClientAction.ShowMessage.Toast"] = description + " added";
             return Reply.Nodes(Nodes.Page(root, new[]
@@ -274,6 +294,79 @@ namespace Server
                 Nodes.KeyValue(Nodes.Text(root, "ID") + "-card", "Card", description),
                 Nodes.KeyValue(Nodes.Text(root, "ID") + "-expiry", "Expires", Nodes.Text(item, "expiry")),
             }));
+        }
+
+        /// <summary>
+        /// A wallet picker's chosen item (its JSON, as the picker keeps it) is removed: the server
+        /// forgets the token and tells the app to remove the item and show the page again.
+        /// </summary>
+        static Reply RemoveWalletItem(ServerRequest request, JObject workflow, string buttonID)
+        {
+            JObject item = null;
+            try
+            {
+                var chosen = request.Control(Nodes.Text(workflow, "Picker"));
+                if (chosen.Length > 0) item = Nodes.ParseObject(chosen);
+            }
+            catch (Newtonsoft.Json.JsonException)
+            {
+            }
+            var token = item == null ? string.Empty : Nodes.Text(item, "token");
+            if (token.Length == 0) return Refuse(buttonID, "Please choose a card first");
+            var key = request.User != null ? request.User.ID : "device-" + request.DeviceID;
+            request.Server.Store.UpdateList("wallet", key, list => list.RemoveAll(i => Nodes.Text(i, "token") == token));
+
+            var reply = Nodes.Simple(Nodes.Text(item, "desc") + " removed");
+            Nodes.Tags(reply)["ClientAction.Wallet.Remove"] = token;
+            Nodes.Tags(reply)["ClientAction.View.Refresh"] = "1";
+            return Reply.Nodes(reply);
+        }
+
+        /// <summary>Every saved item of the workflow's type goes, on the server and on the phone; the alert closes the page.</summary>
+        static Reply ClearWallet(ServerRequest request, JObject workflow)
+        {
+            var itemType = Nodes.Text(workflow, "ItemType");
+            var key = request.User != null ? request.User.ID : "device-" + request.DeviceID;
+            int removed = request.Server.Store.UpdateList("wallet", key, list => list.RemoveAll(i => itemType.Length == 0 || Nodes.Text(i, "type") == itemType));
+
+            var reply = Nodes.Simple(removed == 1 ? "1 card removed" : removed + " cards removed");
+            Nodes.Tags(reply)["ClientAction.Wallet.Clear"] = "1";
+            Nodes.Tags(reply)["ClientAction.ShowMessage.Alert"] = removed == 0 ? "There were no saved cards to remove" : "Your saved cards have been removed from this phone";
+            return Reply.Nodes(reply);
+        }
+
+        /// <summary>
+        /// The signed-in user's name and email go into the form's fields: the form comes back
+        /// in place of the one shown, with the values set.
+        /// </summary>
+        static Reply FillFromAccount(ServerRequest request, JObject button, JObject workflow)
+        {
+            if (request.User == null) return Reply.Nodes(Nodes.AuthenticationRequired());
+            var page = request.Brand.ParentOf(button);
+            var nodes = request.Brand.Subtree(Nodes.Text(page, "ID"), request);
+            var tags = Nodes.Tags(nodes[0]);
+            tags["ClientAction.Forms.SetValue." + Nodes.Text(workflow, "Name")] = request.User.Name ?? string.Empty;
+            tags["ClientAction.Forms.SetValue." + Nodes.Text(workflow, "Email")] = request.User.Email ?? string.Empty;
+            tags["ClientAction.View.Replace"] = "1";
+            return Reply.Nodes(nodes);
+        }
+
+        /// <summary>
+        /// The page chosen in the workflow's list box (one of its options) becomes the app's root:
+        /// its content comes back with ClientAction.Navigate.ReplaceRoot.
+        /// </summary>
+        static Reply SetStartPage(ServerRequest request, JObject workflow, string buttonID)
+        {
+            var listID = Nodes.Text(workflow, "Page");
+            var chosen = request.Control(listID);
+            var option = request.Brand.ChildrenOf(listID).FirstOrDefault(o => Nodes.Text(o, "Value") == chosen);
+            var page = option == null ? null : request.Brand.Find(chosen);
+            if (page == null) return Refuse(buttonID, "Please choose a start page");
+            var nodes = request.Brand.Subtree(chosen, request);
+            var tags = Nodes.Tags(nodes[0]);
+            tags["ClientAction.Navigate.ReplaceRoot"] = "1";
+            tags["ClientAction.ShowMessage.Toast"] = "The app now starts with " + request.Brand.Translate(request.Language, Nodes.Text(option, "Name"));
+            return Reply.Nodes(nodes);
         }
 
         static bool Luhn(string digits)
@@ -294,7 +387,8 @@ namespace Server
         /// Workflows/HandleEvent (ControlNodeID = the basket's ID, Event = Checkout): prices each
         /// item from the brand's own data (the product and the options chosen), checks each
         /// option group's minimum and maximum, records the order, issues the tickets the products
-        /// stand for, and answers with the order and ClientAction.Bucket.Clear.
+        /// stand for, and answers with the order and ClientAction.Bucket.Clear. An item no longer
+        /// on sale stops the order and goes from the basket (ClientAction.Bucket.RemoveItem).
         /// </summary>
         public static Reply HandleEvent(ServerRequest request)
         {
@@ -305,52 +399,30 @@ namespace Server
             if (bucketID.Length == 0 || xml.Length == 0) return Reply.Error("Your basket is empty");
             if (request.User == null) return Reply.Nodes(Nodes.AuthenticationRequired());
 
-            JObject bucket;
-            try
-            {
-                bucket = Nodes.FromXml(System.Xml.Linq.XElement.Parse(xml));
-            }
-            catch (System.Xml.XmlException)
-            {
-                return Reply.Error("The basket could not be read");
-            }
-            var items = Nodes.PostedChildren(bucket).ToList();
+            var items = BasketItems(xml);
+            if (items == null) return Reply.Error("The basket could not be read");
             if (items.Count == 0) return Reply.Error("Your basket is empty");
 
             var brand = request.Brand;
             var lines = new List<Tuple<JObject, string, decimal>>();
+            var options = new List<List<string>>();
             foreach (var item in items)
             {
-                var productID = Nodes.Text(item, "OriginalID");
-                if (productID.Length == 0) productID = Nodes.Text(item, "ID");
-                var product = brand.Find(productID);
-                if (product == null || !Nodes.Text(product, "Type").StartsWith("Node.Orderable"))
-                    return Reply.Error("\"" + Nodes.Text(item, "Name") + "\" is no longer on sale");
-                decimal price = Nodes.Price(product);
-                var chosenNames = new List<string>();
-                var chosen = Nodes.PostedChildren(item).ToList();
-                foreach (var group in brand.ChildrenOf(productID).Where(g => Nodes.Text(g, "Type") == "Node.Orderable.Option"))
+                JObject product;
+                string name;
+                decimal price;
+                List<string> chosenIDs;
+                var problem = PriceItem(brand, item, out product, out name, out price, out chosenIDs);
+                if (product == null)
                 {
-                    var groupID = Nodes.Text(group, "ID");
-                    var picks = chosen.Where(c => Original(c) == groupID).SelectMany(Nodes.PostedChildren)
-                                      .Select(p => brand.Find(Original(p)))
-                                      .Where(p => p != null && Nodes.Text(p, "ParentID") == groupID).ToList();
-                    int min, max;
-                    int.TryParse(Nodes.Text(group, "MinimumChoices"), out min);
-                    if (!int.TryParse(Nodes.Text(group, "MaximumChoices"), out max) || max == 0) max = int.MaxValue;
-                    if (picks.Count < min || picks.Count > max)
-                    {
-                        var rule = min == max ? "exactly " + min : picks.Count < min ? "at least " + min : "at most " + max;
-                        return Reply.Error("Please choose " + rule + " of \"" + Nodes.Text(group, "Name") + "\" for " + Nodes.Text(product, "Name"));
-                    }
-                    foreach (var pick in picks)
-                    {
-                        price += Nodes.Price(pick);
-                        chosenNames.Add(Nodes.Text(pick, "Name"));
-                    }
+                    // The basket copy goes from the app's basket; the rest stays for another try.
+                    var refusal = Nodes.Error(problem, "Validation");
+                    Nodes.Tags(refusal)["ClientAction.Bucket.RemoveItem"] = Nodes.Text(item, "ID");
+                    return Reply.Nodes(refusal);
                 }
-                var name = Nodes.Text(product, "Name") + (chosenNames.Count > 0 ? " (" + string.Join(", ", chosenNames) + ")" : string.Empty);
+                if (problem != null) return Reply.Error(problem);
                 lines.Add(Tuple.Create(product, name, price));
+                options.Add(chosenIDs);
             }
 
             var total = lines.Sum(l => l.Item3);
@@ -371,16 +443,18 @@ namespace Server
                     store.SaveTickets(request.User.ID, tickets);
                 }
             }
-            request.Server.Store.Append("orders", new JObject
+            var order = new JObject
             {
                 ["OrderID"] = orderID,
                 ["UserID"] = request.User.ID,
                 ["Device"] = request.DeviceID,
                 ["BucketID"] = bucketID,
-                ["Lines"] = new JArray(lines.Select(l => new JObject { ["ProductID"] = Nodes.Text(l.Item1, "ID"), ["Name"] = l.Item2, ["Price"] = l.Item3.ToString("0.00", CultureInfo.InvariantCulture) })),
+                ["Lines"] = new JArray(lines.Select((l, i) => new JObject { ["ProductID"] = Nodes.Text(l.Item1, "ID"), ["Name"] = l.Item2, ["Price"] = l.Item3.ToString("0.00", CultureInfo.InvariantCulture), ["Options"] = new JArray(options[i]) })),
                 ["Total"] = total.ToString("0.00", CultureInfo.InvariantCulture),
                 ["Tickets"] = new JArray(issued.Select(t => Nodes.Text(t, "ID"))),
-            });
+            };
+            request.Server.Store.UpdateList("orders", request.User.ID, list => { list.Add((JObject)order.DeepClone()); return list.Count; });
+            request.Server.Store.Append("orders", order);
 
             string Money(decimal amount) => brand.Currency + amount.ToString("0.00", CultureInfo.InvariantCulture);
             var root = Nodes.Make("order-" + orderID, "Node", "Order " + orderID + " confirmed", "Total " + Money(total));
@@ -390,7 +464,6 @@ namespace Server
             if (issued.Count > 0)
             {
                 tags["ClientAction.Tickets.Update"] = "1";
-                tags["ClientAction.Tickets.ForceUpdate"] = "1";
             }
             var children = new List<JObject>();
             int n = 0;
@@ -407,10 +480,173 @@ namespace Server
             return Reply.Nodes(nodes);
         }
 
+        /// <summary>The items of a basket as the app posts it (c3-bucket-&lt;id&gt;); null when it cannot be read.</summary>
+        static List<JObject> BasketItems(string xml)
+        {
+            if (string.IsNullOrEmpty(xml)) return new List<JObject>();
+            try
+            {
+                return Nodes.PostedChildren(Nodes.FromXml(System.Xml.Linq.XElement.Parse(xml))).ToList();
+            }
+            catch (System.Xml.XmlException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Prices one basket item from the brand's own data: the product and the options chosen,
+        /// each option group's minimum and maximum checked. Returns what is wrong with it (null
+        /// when nothing is); product is null when the item is no longer on sale.
+        /// </summary>
+        static string PriceItem(Brand brand, JObject item, out JObject product, out string name, out decimal price, out List<string> chosenIDs)
+        {
+            var productID = Original(item);
+            product = brand.Find(productID);
+            name = Nodes.Text(item, "Name");
+            price = 0m;
+            chosenIDs = new List<string>();
+            if (product == null || !Nodes.Text(product, "Type").StartsWith("Node.Orderable") || Nodes.Text(product, "Type") == "Node.Orderable.Option")
+            {
+                product = null;
+                return name + " is no longer on sale";
+            }
+            price = Nodes.Price(product);
+            var chosenNames = new List<string>();
+            // The chosen options: under their group (as the option screen adds them) or anywhere
+            // below the item (as a basket filled by the server holds them).
+            var chosen = PostedDescendants(item).ToList();
+            foreach (var group in brand.ChildrenOf(productID).Where(g => Nodes.Text(g, "Type") == "Node.Orderable.Option"))
+            {
+                var groupID = Nodes.Text(group, "ID");
+                var picks = chosen.Select(p => brand.Find(Original(p)))
+                                  .Where(p => p != null && Nodes.Text(p, "ParentID") == groupID)
+                                  .GroupBy(p => Nodes.Text(p, "ID")).Select(g => g.First()).ToList();
+                int min, max;
+                int.TryParse(Nodes.Text(group, "MinimumChoices"), out min);
+                if (!int.TryParse(Nodes.Text(group, "MaximumChoices"), out max) || max == 0) max = int.MaxValue;
+                if (picks.Count < min || picks.Count > max)
+                {
+                    var rule = min == max ? "exactly " + min : picks.Count < min ? "at least " + min : "at most " + max;
+                    return "Please choose " + rule + " of \"" + Nodes.Text(group, "Name") + "\" for " + Nodes.Text(product, "Name");
+                }
+                foreach (var pick in picks)
+                {
+                    price += Nodes.Price(pick);
+                    chosenNames.Add(Nodes.Text(pick, "Name"));
+                    chosenIDs.Add(Nodes.Text(pick, "ID"));
+                }
+            }
+            name = Nodes.Text(product, "Name") + (chosenNames.Count > 0 ? " (" + string.Join(", ", chosenNames) + ")" : string.Empty);
+            return null;
+        }
+
+        /// <summary>
+        /// part://Brand.Basket?bucket=&lt;id&gt;: the basket the app sends (c3-bucket-&lt;id&gt;), one
+        /// row per item that the user can take out of it (Bucket.RemovableItem, the row's ID being
+        /// the item's), each priced from the brand's data, and the total.
+        /// </summary>
+        public static Reply BasketPage(ServerRequest request)
+        {
+            var bucketID = request["bucket"];
+            var items = BasketItems(request["c3-bucket-" + bucketID]);
+            if (items == null) return Reply.Error("The basket could not be read");
+            var brand = request.Brand;
+            var rows = new List<JObject>();
+            decimal total = 0m;
+            foreach (var item in items)
+            {
+                JObject product;
+                string name;
+                decimal price;
+                List<string> chosenIDs;
+                var problem = PriceItem(brand, item, out product, out name, out price, out chosenIDs);
+                var row = Nodes.Make(Nodes.Text(item, "ID"), "Node", name, problem ?? brand.Currency + price.ToString("0.00", CultureInfo.InvariantCulture));
+                var rowTags = Nodes.Tags(row);
+                rowTags["Bucket.RemovableItem"] = "1";
+                rowTags["Bucket.RemovableItem.BucketID"] = bucketID;
+                rows.Add(row);
+                total += price;
+            }
+            // A page of its own for each content of the basket, so an earlier one kept on the phone never shows.
+            var root = Nodes.Make("basket-" + bucketID + "-" + Convert.ToHexString(SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(string.Join(",", rows.Select(r => Nodes.Text(r, "ID")))))).Substring(0, 12).ToLowerInvariant(),
+                "Node", "Your basket", items.Count == 0 ? "Your basket is empty" : "Total " + brand.Currency + total.ToString("0.00", CultureInfo.InvariantCulture));
+            Nodes.Tags(root)["Bucket.ID"] = bucketID;
+            Nodes.Tags(root)["Bucket.Name"] = "Basket";
+            return Reply.Nodes(Nodes.Page(root, rows));
+        }
+
+        /// <summary>The brand's node a basket copy was made from ("id|n" when the server filled the basket).</summary>
         static string Original(JObject posted)
         {
             var original = Nodes.Text(posted, "OriginalID");
-            return original.Length > 0 ? original : Nodes.Text(posted, "ID");
+            return (original.Length > 0 ? original : Nodes.Text(posted, "ID")).Split('|')[0];
+        }
+
+        static IEnumerable<JObject> PostedDescendants(JObject posted)
+        {
+            foreach (var child in Nodes.PostedChildren(posted))
+            {
+                yield return child;
+                foreach (var below in PostedDescendants(child)) yield return below;
+            }
+        }
+
+        /// <summary>
+        /// "Buy again": the user's last order goes back into the basket (ClientAction.Bucket.Clear,
+        /// then ClientAction.Bucket.Populate.&lt;basket&gt;: a header node, then each line's
+        /// product, its option groups and its options, flat, each naming its ancestors).
+        /// </summary>
+        static Reply Reorder(ServerRequest request, JObject workflow)
+        {
+            if (request.User == null) return Reply.Nodes(Nodes.AuthenticationRequired());
+            var bucketID = Nodes.Text(workflow, "Bucket");
+            var order = request.Server.Store.LoadList("orders", request.User.ID).LastOrDefault();
+            if (order == null) return Reply.Error("You have not ordered anything yet");
+
+            var brand = request.Brand;
+            var fill = new JArray { Nodes.Make(bucketID, "Node", "Basket") };
+            var rows = new List<JObject>();
+            int n = 0;
+            foreach (JObject line in (order["Lines"] as JArray ?? new JArray()))
+            {
+                var suffix = "|" + (n++).ToString(CultureInfo.InvariantCulture);
+                var productID = Nodes.Text(line, "ProductID");
+                var product = brand.Find(productID);
+                // A product no longer on sale goes in as the order recorded it.
+                var copy = product != null ? brand.ForApp(product, request) : Nodes.Make(productID, "Node.Orderable.Purchaseable", Nodes.Text(line, "Name"));
+                if (product == null) copy["Price"] = Nodes.Text(line, "Price");
+                copy["ID"] = productID + suffix;
+                copy["AncestorIDArray"] = new JArray();
+                fill.Add(copy);
+                foreach (var optionID in (line["Options"] as JArray ?? new JArray()).Select(t => t.ToString()))
+                {
+                    var option = brand.Find(optionID);
+                    var group = option == null ? null : brand.ParentOf(option);
+                    if (group == null) continue;
+                    var groupID = Nodes.Text(group, "ID") + suffix;
+                    if (!fill.OfType<JObject>().Any(f => Nodes.Text(f, "ID") == groupID))
+                    {
+                        var groupCopy = brand.ForApp(group, request);
+                        groupCopy["ID"] = groupID;
+                        groupCopy["AncestorIDArray"] = new JArray(productID + suffix);
+                        fill.Add(groupCopy);
+                    }
+                    var optionCopy = brand.ForApp(option, request);
+                    optionCopy["ID"] = optionID + suffix;
+                    optionCopy["AncestorIDArray"] = new JArray(productID + suffix, groupID);
+                    fill.Add(optionCopy);
+                }
+                rows.Add(Nodes.KeyValue("reorder-" + Nodes.Text(order, "OrderID") + "-line" + n, Nodes.Text(line, "Name"), brand.Currency + Nodes.Text(line, "Price")));
+            }
+
+            var root = Nodes.Make("reorder-" + Nodes.Text(order, "OrderID"), "Node", "Buy again", "Order " + Nodes.Text(order, "OrderID"));
+            var tags = Nodes.Tags(root);
+            tags["Bucket.ID"] = bucketID;
+            tags["Bucket.Name"] = "Basket";
+            tags["ClientAction.Bucket.Clear"] = bucketID;
+            tags["ClientAction.Bucket.Populate." + bucketID] = fill.ToString(Newtonsoft.Json.Formatting.None);
+            return Reply.Nodes(Nodes.Page(root, rows));
         }
 
         #endregion

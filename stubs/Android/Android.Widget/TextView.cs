@@ -194,9 +194,10 @@ namespace Android.Widget
 
 	public class EditText : TextView
 	{
-		public EditText (Context context) : base (context) { Focusable = true; FocusableInTouchMode = true; }
-		public EditText (Context context, IAttributeSet attrs) : base (context, attrs) { Focusable = true; FocusableInTouchMode = true; }
-		public EditText (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { Focusable = true; FocusableInTouchMode = true; }
+		// As on Android, a text field comes with the theme's field background (its underline).
+		public EditText (Context context) : base (context) { Focusable = true; FocusableInTouchMode = true; Background = new Android.Graphics.Drawables.GradientDrawable (); }
+		public EditText (Context context, IAttributeSet attrs) : base (context, attrs) { Focusable = true; FocusableInTouchMode = true; Background = new Android.Graphics.Drawables.GradientDrawable (); }
+		public EditText (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { Focusable = true; FocusableInTouchMode = true; Background = new Android.Graphics.Drawables.GradientDrawable (); }
 		protected EditText (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public int SelectionStart { get; private set; }

@@ -161,6 +161,9 @@ namespace Com.Creditcall
 				throw new CardEaseXMLRequestException ("TerminalID and TransactionKey are required");
 			if (request.RequestType == null)
 				throw new CardEaseXMLRequestException ("RequestType is required");
+			// amounts go to the gateway in minor units (pence, cents): digits only
+			if (request.Amount != null && (request.Amount.Length == 0 || !request.Amount.All (char.IsAsciiDigit)))
+				throw new CardEaseXMLRequestException ("Amount must be a whole number of minor units: " + request.Amount);
 
 			var response = new Response { ResultCode = ResultCodeAnswer };
 			if (ResultCodeAnswer == ResultCode.Approved) {

@@ -1,0 +1,160 @@
+// Browsing: each kind of node on a screen (labels with markdown and scripts, images and their taps, rows,
+// section headers, collapsible sets, data dictionaries, tabs, links to other screens and to the web view),
+// the drawer, iterators, paging, both refreshes, the node cache across a restart, the hide rules; search
+// and the bookmarks page; the language picker.
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+	public class BrowseTests
+	{
+		/// <summary>The screen shown after the nth time this command was typed.</summary>
+		static string After (DeviceRun run, string command, int nth = 1) =>
+			run.Screens.Where (s => s.StartsWith (command + "\n")).Skip (nth - 1).First ();
+
+		static string Label (string text) => "TextView #browser_label_text_textview \"" + text + "\"";
+
+		[Fact]
+		public void A_page_shows_markdown_scripts_hide_rules_a_collapsible_set_and_a_row_of_pictures_that_go_back_and_home ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap Charging guide", "tap Steps", "tap Refresh", "tap Back",
+				"tap Search", "type Search guide", "wait 2", "tap Charging guide", "tap Home");
+			var guide = After (run, "tap Charging guide");
+			Assert.Contains (Label ("Plug in, then show your pass."), guide);
+			// A javascript: name runs through the script engine, with the functions of utilities.js.
+			Assert.Contains (Label ("Passes from 5.00"), guide);
+			Assert.Contains (Label ("Our charge points are open day and night."), guide);
+			Assert.DoesNotContain ("Opening in 2019.", guide);
+			Assert.DoesNotContain ("As a member", guide);
+			Assert.Contains ("\"Log in for members' prices\"", guide);
+			// The steps start collapsed; tapping their header shows them.
+			Assert.DoesNotContain ("Park next to a free charge point", guide);
+			Assert.Contains ("\"Steps\"", guide);
+			Assert.Contains (Label ("1. Park next to a free charge point"), After (run, "tap Steps"));
+			// Three pictures whose widths add up to 100% share a row.
+			Assert.Contains ("LinearLayout #layout_root\n              LinearLayout #m_layout_width\n                ImageView #m_imageView_image desc \"Back\"\n"
+				+ "              LinearLayout #m_layout_width\n                ImageView #m_imageView_image desc \"Home\"\n"
+				+ "              LinearLayout #m_layout_width\n                ImageView #m_imageView_image desc \"Refresh\"", guide);
+			// "refresh" loads the page again; its label's script runs again.
+			Assert.Contains (Label ("Passes from 5.00"), After (run, "tap Refresh"));
+			Assert.StartsWith ("tap Back\n== ABS_Browser_Activity ==", After (run, "tap Back"));
+			// Two screens up, "home" goes back to the root.
+			Assert.StartsWith ("tap Charging guide\n== ABS_Browser_Activity (over ABS_Browser_Activity > ABS_Browser_Activity) ==", After (run, "tap Charging guide", 2));
+			Assert.StartsWith ("tap Home\n== ABS_Browser_Activity ==", run.Last);
+			Assert.Contains ("\"Welcome to Galnora Charge\"", run.Last);
+			Assert.DoesNotContain ("crash:", run.Output);
+		}
+
+		[Fact]
+		public void Data_dictionaries_rows_tabs_and_a_web_link_with_its_script_rules_show_on_their_screens ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap About us", "tap Staffed hours by site", "tap Waterloo", "back", "tap How to charge");
+			var about = After (run, "tap About us");
+			Assert.Contains ("TextView #txtSectionName \"STAFFED SITES ARE OPEN\"", about);
+			Assert.Contains ("TextView #title \"Monday to Friday\"\n              TextView #subtitle_one \"09:00 to 17:00\"", about);
+			Assert.Contains ("TextView #title \"Phone\"\n              TextView #subtitle_one \"020 7946 0000\"", about);
+			// The logo and the text beside it, 50% each, make a row.
+			Assert.Contains ("LinearLayout #layout_root\n              LinearLayout #container\n                " + Label ("Since 2019"), about);
+			var tabs = After (run, "tap Staffed hours by site");
+			Assert.Contains ("TabLayout #tabLayout\n        TextView \"King's Cross\"\n        TextView \"Waterloo\"\n      ViewPager #viewpager\n        TextView \"Every day 07:00 to 22:00\"", tabs);
+			Assert.Contains ("ViewPager #viewpager\n        TextView \"Weekdays 08:00 to 18:00\"", After (run, "tap Waterloo"));
+			Assert.Matches ("== WebViewActivity .*\nWebView #webview1 http://127\\.0\\.0\\.1:\\d+/media/guide\\.html ran \"document\\.body\\.className = 'in-app';\"", run.Last);
+			Assert.DoesNotContain ("crash:", run.Output);
+		}
+
+		[Fact]
+		public void The_drawer_opens_a_page_whose_iterator_says_there_are_no_tickets_and_paging_shows_more_at_the_end ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap Open menu", "tap My tickets", "wait 2", "back", "tap Charging guide", "tap Questions and answers", "scroll");
+			var drawer = After (run, "tap Open menu");
+			Assert.Contains ("FrameLayout #navigation_drawer\n    FlowLayout #flowLayout\n      LinearLayout #layoutTextHolder\n        TextView #title \"Home\"", drawer);
+			Assert.Contains ("TextView #title \"Language\"", drawer);
+			// The "no tickets" content stays once the tickets have come (and the iterators are made again).
+			Assert.Contains (Label ("You have no tickets yet"), After (run, "wait 2"));
+			var first = After (run, "tap Questions and answers");
+			Assert.Contains ("\"Can I share a pass?\"", first);
+			Assert.DoesNotContain ("More questions", first);
+			Assert.DoesNotContain ("What if a charger is broken?", first);
+			Assert.Contains ("TextView #title \"Can I share a pass?\"\n              TextView #subtitle_one \"One car per pass\"\n            LinearLayout #layoutTextHolder\n"
+				+ "              TextView #title \"What if a charger is broken?\"", run.Last);
+			Assert.Contains ("\"Can I get a refund?\"", run.Last);
+			Assert.DoesNotContain ("More questions", run.Last);
+		}
+
+		/// <summary>The server's time on the screen ("{Time}" in the guide's nodes).</summary>
+		static string Checked (string screen) => System.Text.RegularExpressions.Regex.Match (screen, "(Charger status checked at|Answers as of) [0-9:]+").Value;
+
+		[Fact]
+		public void A_pull_to_refresh_and_the_stores_refresh_of_an_expired_page_show_what_the_server_says_now ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap Charging guide", "tap Questions and answers", "wait 2", "refresh", "back", "wait 8");
+			var faq = After (run, "tap Questions and answers");
+			Assert.StartsWith ("Answers as of ", Checked (faq));
+			Assert.NotEqual (Checked (faq), Checked (After (run, "refresh")));
+			// The guide lives 2 seconds: while it shows, the store asks for it again by itself.
+			var guide = After (run, "back");
+			Assert.StartsWith ("Charger status checked at ", Checked (guide));
+			Assert.NotEqual (Checked (guide), Checked (run.Last));
+			// The script of a label is run again for its new content.
+			Assert.Contains (Label ("Passes from 5.00"), run.Last);
+			Assert.DoesNotContain ("javascript:", run.Output);
+		}
+
+		[Fact]
+		public void Pages_seen_once_open_from_the_cache_when_the_app_restarts_without_a_server ()
+		{
+			string data = DeviceRun.NewDataFolder ();
+			try {
+				DeviceRun.RunIn (data, "tap OK", "tap About us");
+				var offline = DeviceRun.RunIn (data, null, new[] { "--server", "http://127.0.0.1:9" }, "tap About us");
+				Assert.Contains ("\"Welcome to Galnora Charge\"", offline.Screens[0]);
+				Assert.Contains ("toast: Unable to contact the server.", offline.Output);
+				Assert.StartsWith ("tap About us\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", offline.Last);
+				Assert.Contains ("\"Monday to Friday\"", offline.Last);
+			} finally {
+				try { Directory.Delete (data, true); } catch (IOException) { }
+			}
+		}
+
+		[Fact]
+		public void Logging_in_hides_what_is_for_visitors_and_shows_what_is_for_members ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap Charging guide", "tap Log in for members' prices",
+				"type formTextbox 07700 900123", "type formTextbox#2 1234", "tap cell_button_title_text_view", "back");
+			Assert.StartsWith ("tap cell_button_title_text_view\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[6]);
+			Assert.Contains (Label ("As a member you charge at the standard price."), run.Screens[6]);
+			Assert.DoesNotContain ("Log in for members' prices", run.Screens[6]);
+			Assert.DoesNotContain ("\"Log in\"", run.Last);
+		}
+
+		[Fact]
+		public void Typing_in_the_search_box_lists_what_matches_and_a_result_opens_its_page ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap Search", "type Search week pass", "wait 2", "tap Week pass", "back", "back", "tap My bookmarks");
+			var results = After (run, "wait 2");
+			Assert.Contains ("EditText #formTextbox \"week pass\" (focus)\n            LinearLayout #layoutTextHolder\n              TextView #title \"Week pass\"", results);
+			Assert.DoesNotContain ("\"Day pass\"", results);
+			Assert.Contains ("TextView \"Week pass\"", After (run, "tap Week pass"));
+			Assert.Contains (Label ("You have not bookmarked anything yet"), run.Last);
+		}
+
+		[Fact]
+		public void The_language_picker_switches_the_content_and_the_apps_own_strings ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap Open menu", "tap Language", "tap Français", "tap Open menu", "tap Language", "tap Português (Brasil)",
+				"tap Open menu", "tap Language");
+			Assert.Contains ("-- dialog \"Select language\" --", After (run, "tap Language"));
+			var french = After (run, "tap Français");
+			Assert.Contains ("\"Bienvenue chez Galnora Charge\"", french);
+			Assert.Contains ("TextView #title \"Boutique\"", french);
+			Assert.Contains ("Button #button2 \"Annuler\"", After (run, "tap Language", 2));
+			// A language whose code is not all lower case.
+			Assert.Contains ("\"Bem-vindo à Galnora Charge\"", After (run, "tap Português (Brasil)"));
+			Assert.Contains ("-- dialog \"Escolha o idioma\" --", run.Last);
+			Assert.Contains ("Button #button2 \"Cancelar\"", run.Last);
+		}
+	}
+}
