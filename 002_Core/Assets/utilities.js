@@ -1,6 +1,7 @@
 // Helpers for node scripts. The app loads this once, after it has registered its own functions
 // (getStateValue, setStateValue, getTagValue, setTagValue, getTagValueForNode, setTagValueForNode,
-// log, alert, confirm, refresh, toast, getFormControlValue, getFormControlWithFocus, byteProcessor).
+// log, alert, confirm, refresh, toast, getFormControlValue, getFormControlWithFocus, byteProcessor,
+// scanBarcode, getNode, saveNode, activateVoucher).
 
 function padLeft(value, length, fill) {
   var s = String(value);

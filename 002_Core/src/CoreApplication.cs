@@ -1631,6 +1631,11 @@ namespace Core
 					byteProcessor = new JSByteProcessor(this);
 					jsEngine.SetValue("byteProcessor", byteProcessor);
 
+					jsEngine.SetValue("scanBarcode", new Func<string, string>(CoreApplication.ScanBarcode));
+					jsEngine.SetValue("getNode", new Func<string, string>(CoreApplication.GetNode));
+					jsEngine.SetValue("saveNode", new Func<string, bool>(CoreApplication.SaveNode));
+					jsEngine.SetValue("activateVoucher", new Func<object, bool>(CoreApplication.ActivateVoucher));
+
 					// Runs after every host function is registered, so utilities.js can call them
 					// while it loads.
 					string strUtilities = Utilities.ReadTextAsset(this, "utilities.js");
