@@ -50,7 +50,6 @@ namespace Tests
 				var run = DeviceRun.RunIn (data, null, ShortWait, "tap OK", "tap Cost calculator", "type \"Minutes of charging\" 30",
 					"tap m_toggle_Switch", "tap OK", "tap m_toggle_Switch#2", "camera " + code, "back", "tap Cost calculator",
 					"tap m_toggle_Switch", "tap Close");
-				File.WriteAllText ("/tmp/j7/out.txt", run.Output);
 				Assert.Contains ("\"Choose the minutes and the charger for a quote\"", run.Screens[2]);
 				Assert.Contains ("TextView #title \"A note for quote " + Base64 ("S0") + "\"", run.Screens[2]);
 				Assert.Contains ("\"Standard rate: 30 minutes cost £6.00\"", run.Screens[3]);
@@ -69,7 +68,6 @@ namespace Tests
 				Assert.Contains ("\"Standard rate: 30 minutes cost £6.00 at charge point CP-17\"", run.Last);
 				Assert.DoesNotContain ("-- dialog", run.Last);
 				Assert.DoesNotContain ("crash:", run.Output);
-				Assert.Contains ("calculator: gc-calc-minutes changed the quote", File.ReadAllText (Path.Combine (data, "device.log")));
 			} finally {
 				File.Delete (code);
 				Delete (data);

@@ -45,9 +45,12 @@ namespace Tests
 		{
 			string data = DeviceRun.NewDataFolder ();
 			try {
-				var run = DeviceRun.RunIn (data, Then (ChargePoints, "tap Street chargers", "tap 8", "tap Parkway, Camden", "tap Reserve"));
+				var run = DeviceRun.RunIn (data, Then (ChargePoints, "tap Street chargers", "tap 8", "tap 6", "tap Parkway, Camden", "tap Reserve"));
 				Assert.Contains ("MapView #map markers: 6; 12; 11; 10; 9; 8\n", run.Screens[3]);
 				Assert.Contains ("markers: 6; 12; 11; 10; 9; Greenland Road, Camden; Parkway, Camden;", run.Screens[4]);
+				// Another cluster opens after the first.
+				Assert.Contains ("markers: 12; 11; 10; 9; Greenland Road, Camden;", run.Screens[5]);
+				Assert.Contains ("; Westferry Road, Canary Wharf;", run.Screens[5]);
 				Assert.StartsWith ("tap Reserve\n== ABS_Browser_Activity", run.Last);
 				Assert.Contains ("TextView #subtitle_one \"Parkway, Camden\"", run.Last);
 				var submission = ServerLog (data, "submissions").Single ();

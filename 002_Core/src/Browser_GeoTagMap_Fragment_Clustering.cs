@@ -1472,7 +1472,8 @@ namespace Core
             // The cluster's entry is found through the marker before it is removed from the list.
             // Marker.Id stays readable after Remove.
             var clusterNodeID = listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault().nodeID;
-            listGeoPoints.Remove(listGeoPoints.Where(item => item.nodeID == clusterNodeID).FirstOrDefault());
+            // Every cluster has the same empty nodeID, so the tapped one is taken by its marker.
+            listGeoPoints.Remove(listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault());
 
             List<GeoPoint> listClusteredGeoPointsToShow = new List<GeoPoint>(); 
 

@@ -2101,7 +2101,8 @@ namespace Core
 							// a missing defaulttheme element throws at ToLowerInvariant, and the
 							// action bar theme and the voucher fetch interval then keep their
 							// earlier values.
-							ShowAppReviewDialog = libUIVariables.FirstOrDefault().showappratingdialog;
+							// A "false" kept from the user's answer to the rating dialog stays.
+							if (ShowAppReviewDialog != "false") ShowAppReviewDialog = libUIVariables.FirstOrDefault().showappratingdialog;
 							SuppressRelativePriceDisplay = Convert.ToBoolean(libUIVariables.FirstOrDefault().suppressrelativepricedisplay);
 							ShowVoucherLargeExpiry = Convert.ToBoolean(libUIVariables.FirstOrDefault().showvoucherlargeexpiry);
 							ShowVoucherRoundDownExpiry = Convert.ToBoolean(libUIVariables.FirstOrDefault().showvoucherrounddownexpiry);

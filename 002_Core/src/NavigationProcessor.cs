@@ -474,7 +474,9 @@ namespace Core
                         {
                             var intent = new Intent();
                             intent.SetClass(act, typeof(AppboyNewsFeedActivity));
-                            intent.PutExtra("NewsFeedUri", u);
+                            // The feed looks for category words (news, announcements, ...) and "modal" in
+                            // this: what follows "newsfeed", which would itself read as "news".
+                            intent.PutExtra("NewsFeedUri", arg + (query.Length > 0 ? "?" + query : string.Empty));
                             act.StartActivity(intent);
                             return;
                         }

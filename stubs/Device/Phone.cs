@@ -185,8 +185,9 @@ namespace Device
 			"commands: tap <id|text>[#n] | type <id|label> <text> | enter | back | home | resume | scroll [id] | refresh [id]\n" +
 			"  wait [seconds] | screen | pan <lat> <lon> [zoom] | network on|off | location <lat> <lon> | camera <png> | push <key=value...> | token\n" +
 			"  pick image <file> | pick contact <name> <number> | answer ok [uri] | answer cancel\n" +
-			"  pay ok | pay cancel | card <number> <mm/yy> | card none\n" +
-			"  notification <id> | alarm | start <activity> | quit";
+			"  pay ok | pay cancel | card <number> <mm/yy> | card none | signin <email> | signin cancel | permission allow|deny\n" +
+			"  notification <id> | alarm | clock <minutes> | start <activity> | widget add | widget tap [view]\n" +
+			"  query <content-uri> from <package> | quit";
 
 		/// <summary>Runs one command line. Returns an error to show, or null.</summary>
 		public string Run (string line)
@@ -224,6 +225,11 @@ namespace Device
 				case "card": return Card (rest);
 				case "notification": return TapNotification (rest);
 				case "alarm": return Alarm ();
+				case "clock": return Clock (rest);
+				case "signin": return SignIn (rest);
+				case "permission": return PermissionAnswer (rest);
+				case "widget": return Widget (rest);
+				case "query": return Query (rest);
 				case "start": return StartScreen (Unquote (rest));
 				case "help": return Help;
 				default: return "unknown command: " + verb + "\n" + Help;
@@ -623,6 +629,115 @@ namespace Device
 				return "no alarm is set";
 			AlarmManager.Fire (next);
 			return null;
+		}
+
+		/// <summary>The phone's clock moves on this many minutes: the app's minute timer (CoreApplication.AppTimer)
+		/// goes off once for each, on a worker thread as a timer does, the app settling after each.</summary>
+		string Clock (string rest)
+		{
+			if (!int.TryParse (rest, out int minutes) || minutes < 1)
+				return "clock <minutes>";
+			var timer = (Application.Context as Core.CoreApplication)?.AppTimer;
+			var handlers = typeof (System.Timers.Timer).GetField ("_onIntervalElapsed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue (timer) as System.Timers.ElapsedEventHandler;
+			if (timer == null || handlers == null)
+				return "the app has no timer running";
+			var start = DateTime.Now;
+			for (int i = 1; i <= minutes && !ActivityThread.ProcessKilled; i++) {
+				var signal = new System.Timers.ElapsedEventArgs (start.AddMinutes (i));
+				System.Threading.Tasks.Task.Run (() => {
+					foreach (System.Timers.ElapsedEventHandler handler in handlers.GetInvocationList ())
+						try {
+							handler (timer, signal);
+						} catch (Exception e) {
+							// A timer swallows what its handlers throw.
+							Log.WriteLine ("the app's timer: " + e);
+						}
+				}).Wait ();
+				WaitIdle ();
+			}
+			return null;
+		}
+
+		/// <summary>Who the Google sign-in page signs in from then on ("cancel": nobody, as at the start).</summary>
+		static string SignIn (string rest)
+		{
+			if (rest.Length == 0 || rest.Contains (' '))
+				return "signin <email> | signin cancel";
+			Android.Gms.Auth.Api.Auth.SignInEmailAnswer = rest == "cancel" ? null : rest;
+			// The code the page hands over names the account, for the server to find it.
+			Android.Gms.Auth.Api.Auth.ServerAuthCodeAnswer = rest == "cancel" ? "test-server-auth-code" : "code-for-" + rest;
+			return null;
+		}
+
+		/// <summary>How the user answers the app's permission prompts from then on (allow, as at the start, or deny).</summary>
+		static string PermissionAnswer (string rest)
+		{
+			if (rest != "allow" && rest != "deny")
+				return "permission allow|deny";
+			bool allow = rest == "allow";
+			ActivityThread.PermissionAnswer = p => allow;
+			return null;
+		}
+
+		int nextWidget = 1;
+
+		/// <summary>The home screen: "add" puts the app's widget on it (the widget host asks the app's provider to
+		/// draw it); "tap [view]" taps the widget's view that sends an intent (the first one, or the one named).</summary>
+		string Widget (string rest)
+		{
+			var args = rest.Split (' ', StringSplitOptions.RemoveEmptyEntries);
+			if (args.Length == 1 && args[0] == "add") {
+				var update = new Android.Content.Intent (Android.Appwidget.AppWidgetManager.ActionAppwidgetUpdate);
+				update.PutExtra (Android.Appwidget.AppWidgetManager.ExtraAppwidgetIds, new[] { nextWidget++ });
+				ActivityThread.SendBroadcast (Application.Context, update);
+				return null;
+			}
+			if (args.Length >= 1 && args.Length <= 2 && args[0] == "tap") {
+				foreach (var widget in Android.Appwidget.AppWidgetManager.Widgets.Values)
+					foreach (var click in widget.ClickIntents)
+						if (args.Length == 1 || ScreenText.IdName (click.Key) == args[1]) {
+							click.Value.Send ();
+							return null;
+						}
+				return "no widget view to tap";
+			}
+			return "widget add | widget tap [view]";
+		}
+
+		readonly Dictionary<string, int> otherApps = new Dictionary<string, int> ();
+
+		/// <summary>Installs another app beside this one: "package" (another maker's) or "package:same-key"
+		/// (signed with the app's key).</summary>
+		public void Install (string spec)
+		{
+			bool sameKey = spec.EndsWith (":same-key", StringComparison.Ordinal);
+			string package = sameKey ? spec.Substring (0, spec.Length - ":same-key".Length) : spec;
+			otherApps[package] = ActivityThread.InstallOtherApp (package, sameKey);
+		}
+
+		/// <summary>Another app on the phone queries a content provider: what it reads (each row), or why it is refused.</summary>
+		string Query (string rest)
+		{
+			int from = rest.LastIndexOf (" from ", StringComparison.Ordinal);
+			if (from < 0)
+				return "query <content-uri> from <package>";
+			string uri = rest.Substring (0, from).Trim (), package = rest.Substring (from + 6).Trim ();
+			if (!otherApps.TryGetValue (package, out int uid))
+				return "no app " + package + " on the phone (--install it)";
+			// The call arrives on one of the app's binder threads, not on its UI thread.
+			return System.Threading.Tasks.Task.Run (() => Android.OS.Binder.CallFrom (uid, () => {
+				try {
+					using var cursor = Application.Context.ContentResolver.Query (Android.Net.Uri.Parse (uri), null, null, null, null);
+					if (cursor == null)
+						return package + " read nothing: no provider for " + uri;
+					var rows = new List<string> ();
+					while (cursor.MoveToNext ())
+						rows.Add (string.Join (" ", Enumerable.Range (0, cursor.ColumnCount).Select (c => cursor.GetColumnName (c) + "=" + cursor.GetString (c))));
+					return package + " read " + rows.Count + " row(s)" + string.Concat (rows.Select (r => "\n  " + r));
+				} catch (Exception e) {
+					return package + " was refused: " + e.GetType ().Name + ": " + e.Message;
+				}
+			})).Result;
 		}
 
 		string TapNotification (string rest)

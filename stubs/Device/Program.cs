@@ -1,5 +1,7 @@
 // Stand-in for the phone: the command line.
-//   Device [--data FOLDER] [--server URL] [--timeout SECONDS]
+//   Device [--data FOLDER] [--server URL] [--timeout SECONDS] [--package NAME] [--install PACKAGE[:same-key]]...
+// --package: the app is installed under this package (built for that brand); --install: another app is on
+// the phone beside it (signed by another maker, or with the app's own key).
 // Starts the content server in-process (data in FOLDER/server) unless --server names a running one,
 // starts the app (data in FOLDER/app), shows the screen, and then takes one command a line from the
 // terminal or from standard input, showing the screen after each and whenever the app settles on a
@@ -16,13 +18,16 @@ namespace Device
 		{
 			string data = "device-data", server = null;
 			int timeout = 30;
+			var others = new System.Collections.Generic.List<string> ();
 			for (int i = 0; i < args.Length; i++) {
 				switch (args[i]) {
 				case "--data" when i + 1 < args.Length: data = args[++i]; break;
 				case "--server" when i + 1 < args.Length: server = args[++i]; break;
 				case "--timeout" when i + 1 < args.Length && int.TryParse (args[i + 1], out timeout): i++; break;
+				case "--package" when i + 1 < args.Length: Android.App.ActivityThread.InstalledAs = args[++i]; break;
+				case "--install" when i + 1 < args.Length: others.Add (args[++i]); break;
 				default:
-					Console.Error.WriteLine ("usage: Device [--data FOLDER] [--server URL] [--timeout SECONDS]");
+					Console.Error.WriteLine ("usage: Device [--data FOLDER] [--server URL] [--timeout SECONDS] [--package NAME] [--install PACKAGE[:same-key]]...");
 					return 2;
 				}
 			}
@@ -34,6 +39,8 @@ namespace Device
 			Console.SetError (log);
 
 			using var phone = new Phone (data, server, log) { TimeoutMs = timeout * 1000 };
+			foreach (var other in others)
+				phone.Install (other);
 			var gate = new object ();
 			string last = null;
 

@@ -46,6 +46,9 @@ namespace Device
 				sb.AppendLine ("request to another app: " + r.Intent);
 			foreach (var kv in ActivityThread.Notifications)
 				sb.AppendLine ("notification " + kv.Key + ": " + Clip (kv.Value.ContentTitle) + (string.IsNullOrEmpty (kv.Value.ContentText) ? "" : " - " + Clip (kv.Value.ContentText)));
+			foreach (var kv in Android.Appwidget.AppWidgetManager.Widgets)
+				sb.AppendLine ("widget " + kv.Key + " on the home screen: " + string.Join (", ", kv.Value.Texts.Select (t => "#" + IdName (t.Key) + " " + Quote (t.Value))
+					.Concat (kv.Value.ClickIntents.Keys.Select (k => "#" + IdName (k) + " (tap)"))));
 			foreach (var e in events)
 				sb.AppendLine (Clip (e, 300));
 			return sb.ToString ();

@@ -213,6 +213,13 @@ namespace Server
                 return null;
             }
 
+            return StartSession(request, user, "ok");
+        }
+
+        /// <summary>The user is logged in (how: the login's result as logged): a fresh auth token, in the User node.</summary>
+        public static JObject StartSession(ServerRequest request, UserRecord user, string how)
+        {
+            var store = request.Server.Store;
             var now = DateTime.UtcNow;
             var token = new AuthTokenRecord { Token = NewToken(), Issued = Nodes.Date(now), Expires = Nodes.Date(now + TokenLifetime) };
             lock (store)
@@ -223,7 +230,7 @@ namespace Server
                 if (user.Tokens.Count > TokensKept) user.Tokens.RemoveRange(0, user.Tokens.Count - TokensKept);
                 store.SaveUser(user);
             }
-            store.Append("logins", new JObject { ["UserID"] = user.ID, ["Device"] = request.DeviceID, ["Result"] = "ok" });
+            store.Append("logins", new JObject { ["UserID"] = user.ID, ["Device"] = request.DeviceID, ["Result"] = how });
             return UserNode(user, token, request.Brand);
         }
 

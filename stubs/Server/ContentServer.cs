@@ -84,6 +84,8 @@ namespace Server
             routes["ep/galnora/register-user"] = Accounts.RegisterUser;
             routes["Galnora/Accounts/GetAccountEditor"] = Accounts.GetAccountEditor;
             routes["Galnora/ClientSupport/GetAuthenticationForm"] = Accounts.GetAuthenticationForm;
+            routes["Clients/Sample/GoogleOAuth2Test"] = SocialLogin.GoogleToken;
+            routes["Galnora/Authentication/GoogleSignIn"] = SocialLogin.GoogleSignIn;
 
             routes["Galnora/ClientSupport/GetBrandContent"] = ContentEndpoints.GetBrandContent;
             routes["Galnora/ClientSupport/GetNodesWithNode"] = ContentEndpoints.GetNodesWithNode;

@@ -50,8 +50,16 @@ namespace Android.App
 
 		public static Assembly AppAssembly { get; private set; }
 		public static Application Application => Application.Current;
-		public static string PackageName => Manifest.Package ?? AppAssembly?.GetName ().Name?.ToLowerInvariant () ?? "app";
+		public static string PackageName => InstalledAs ?? Manifest.Package ?? AppAssembly?.GetName ().Name?.ToLowerInvariant () ?? "app";
 		public static PackageManager PackageManager { get; } = new AppPackageManager ();
+
+		/// <summary>The package the app is installed under when it is built for another brand than its manifest
+		/// names (set before Launch); null: the manifest's.</summary>
+		public static string InstalledAs { get; set; }
+
+		/// <summary>Installs another app on the device beside this one (signed with this app's key, or another
+		/// maker's); returns its uid, with which it calls into this app (Binder.CallFrom).</summary>
+		public static int InstallOtherApp (string packageName, bool signedWithAppsKey) => AppPackageManager.InstallOther (packageName, signedWithAppsKey);
 
 		/// <summary>True once the app's process has been killed (Process.KillProcess).</summary>
 		public static bool ProcessKilled { get; private set; }

@@ -1,5 +1,5 @@
-// Stand-in for Android's PackageManager service as the device has it: one app installed (this one, described by its
-// AndroidManifest.xml), the hardware the device has, and the activities the app can start.
+// Stand-in for Android's PackageManager service as the device has it: this app (described by its AndroidManifest.xml)
+// and the other apps the device installs beside it, the hardware the device has, and the activities the app can start.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,6 +29,31 @@ namespace Android.App
 
 		static readonly long installed = Java.Lang.JavaSystem.CurrentTimeMillis ();
 
+		// The other apps on the device: uid -> package, and whether the app's maker signed it with the app's key.
+		static readonly Dictionary<int, (string package, bool appsKey)> others = new Dictionary<int, (string, bool)> ();
+
+		/// <summary>Installs another app on the device (its package only), signed with this app's key or another
+		/// maker's. Returns its uid.</summary>
+		public static int InstallOther (string packageName, bool signedWithAppsKey)
+		{
+			lock (others) {
+				int uid = others.FirstOrDefault (o => o.Value.package == packageName).Key;
+				if (uid == 0)
+					uid = Process.MyUid () + 1 + others.Count;
+				others[uid] = (packageName, signedWithAppsKey);
+				return uid;
+			}
+		}
+
+		static bool IsOther (string packageName, out bool appsKey)
+		{
+			lock (others) {
+				var found = others.Values.FirstOrDefault (o => o.package == packageName);
+				appsKey = found.appsKey;
+				return found.package != null;
+			}
+		}
+
 		void Require (string packageName)
 		{
 			if (packageName != ActivityThread.PackageName)
@@ -57,6 +82,11 @@ namespace Android.App
 
 		public override PackageInfo GetPackageInfo (string packageName, PackageInfoFlags flags)
 		{
+			if (IsOther (packageName, out bool appsKey))
+				return new PackageInfo {
+					PackageName = packageName,
+					Signatures = new List<Signature> { new Signature (System.Text.Encoding.UTF8.GetBytes (appsKey ? ActivityThread.PackageName : packageName)) },
+				};
 			Require (packageName);
 			return new PackageInfo {
 				PackageName = packageName,
@@ -70,17 +100,34 @@ namespace Android.App
 			};
 		}
 
-		public override string GetNameForUid (int uid) => uid == Process.MyUid () ? ActivityThread.PackageName : null;
-
-		public override SignatureResult CheckSignatures (int uid1, int uid2)
+		public override string GetNameForUid (int uid)
 		{
-			if (GetNameForUid (uid1) == null || GetNameForUid (uid2) == null)
-				return SignatureResult.UnknownPackage;
-			return SignatureResult.Match;
+			if (uid == Process.MyUid ())
+				return ActivityThread.PackageName;
+			lock (others)
+				return others.TryGetValue (uid, out var other) ? other.package : null;
 		}
 
+		public override SignatureResult CheckSignatures (int uid1, int uid2)
+			=> CheckSignatures (GetNameForUid (uid1), GetNameForUid (uid2));
+
 		public override SignatureResult CheckSignatures (string pkg1, string pkg2)
-			=> pkg1 == ActivityThread.PackageName && pkg2 == ActivityThread.PackageName ? SignatureResult.Match : SignatureResult.UnknownPackage;
+		{
+			string key1 = SignerOf (pkg1), key2 = SignerOf (pkg2);
+			if (key1 == null || key2 == null)
+				return SignatureResult.UnknownPackage;
+			return key1 == key2 ? SignatureResult.Match : SignatureResult.NoMatch;
+		}
+
+		// Whose key signed the package: the app's, or (for another maker's app) its own.
+		static string SignerOf (string packageName)
+		{
+			if (packageName == null)
+				return null;
+			if (packageName == ActivityThread.PackageName)
+				return packageName;
+			return IsOther (packageName, out bool appsKey) ? (appsKey ? ActivityThread.PackageName : packageName) : null;
+		}
 
 		public override bool HasSystemFeature (string name)
 		{

@@ -1,5 +1,5 @@
-// Stand-in for Android's IBinder and Binder: what a bound service hands to its clients. All calls come
-// from this one app, so the calling uid is the app's own.
+// Stand-in for Android's IBinder and Binder: what a bound service hands to its clients. Calls come from
+// this app (the calling uid is its own), unless the device makes a call from another app on the phone.
 using System;
 using Android.Runtime;
 
@@ -17,7 +17,22 @@ namespace Android.OS
 
 		public virtual bool IsBinderAlive => true;
 
-		public static int CallingUid => Process.MyUid ();
+		[ThreadStatic] static int? callingUid;
+
+		public static int CallingUid => callingUid ?? Process.MyUid ();
+
+		/// <summary>Runs a call that another app of the device (its uid) makes into this app, e.g. a query of
+		/// one of its content providers: meanwhile CallingUid is that app's.</summary>
+		public static T CallFrom<T> (int uid, Func<T> call)
+		{
+			var before = callingUid;
+			callingUid = uid;
+			try {
+				return call ();
+			} finally {
+				callingUid = before;
+			}
+		}
 	}
 
 	public static class Process

@@ -125,12 +125,14 @@ namespace ZXing.Mobile
 			}
 			if (tcs == null)
 				return;
+			// The result reaches the caller before the scanner's screen closes (as on a phone, where
+			// the screen below resumes only after the system has closed the scanner).
 			Looper.MainLooper.Enqueue (() => {
 				var activity = screen;
 				screen = null;
+				tcs.TrySetResult (result);
 				if (activity != null && !activity.IsFinishing)
 					activity.Finish ();
-				tcs.TrySetResult (result);
 			}, 0);
 		}
 
