@@ -109,6 +109,12 @@ namespace Core
                     Toast(activity, root.Name);
                     return;
                 }
+                // A question for the user: a dialog made of the answer (its text boxes and links).
+                if (root is Node.Internal.SimpleRequest && activity is Base_ActionBarActivity asking)
+                {
+                    asking.ShowSimpleRequest(results);
+                    return;
+                }
                 if (root is Node.Internal.User)
                 {
                     return;

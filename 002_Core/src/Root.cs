@@ -39,9 +39,8 @@ namespace Core
 
         public bool checkRootMethod3()
         {
-            // Any process result, even an empty list, counts as rooted; only a failed start gives
-            // null.
-            return new ExecShell().executeCommand(ExecShell.SHELL_CMD.check_su_binary) != null;
+            // `which su` prints where su is: no line (or no which at all) means no su.
+            return new ExecShell().executeCommand(ExecShell.SHELL_CMD.check_su_binary)?.Count > 0;
         }
 
         private bool checkRootMethod4(Context context)

@@ -632,7 +632,8 @@ namespace Device
 		}
 
 		/// <summary>The phone's clock moves on this many minutes: the app's minute timer (CoreApplication.AppTimer)
-		/// goes off once for each, on a worker thread as a timer does, the app settling after each.</summary>
+		/// goes off once for each, on a worker thread as a timer does, the app settling after each. From the
+		/// first such command on, only this command moves that timer.</summary>
 		string Clock (string rest)
 		{
 			if (!int.TryParse (rest, out int minutes) || minutes < 1)
@@ -641,6 +642,8 @@ namespace Device
 			var handlers = typeof (System.Timers.Timer).GetField ("_onIntervalElapsed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue (timer) as System.Timers.ElapsedEventHandler;
 			if (timer == null || handlers == null)
 				return "the app has no timer running";
+			// From now on the device's clock alone moves the timer: no tick of real time comes between.
+			timer.Enabled = false;
 			var start = DateTime.Now;
 			for (int i = 1; i <= minutes && !ActivityThread.ProcessKilled; i++) {
 				var signal = new System.Timers.ElapsedEventArgs (start.AddMinutes (i));

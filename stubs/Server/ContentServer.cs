@@ -105,6 +105,7 @@ namespace Server
             routes["Brand/Basket"] = Workflows.BasketPage;
             routes["Brand/Pay"] = Payments.Pay;
             routes["Brand/PaymentSetup"] = Payments.PaymentSetup;
+            routes["Brand/ReportFault"] = FaultReports.ReportFault;
 
             routes["Workflows/HandleEventWithNode"] = Workflows.HandleEventWithNode;
             routes["Workflows/HandleEvent"] = Workflows.HandleEvent;
