@@ -6,25 +6,15 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.DeviceRun;
 
 namespace Tests
 {
 	public class AccountsTests
 	{
-		// The test user (stubs/Server/Data/users/u-1001.json).
-		static readonly string[] LogInOnTheRoot = { "tap OK", "tap Log in", "type formTextbox 07700 900123", "type formTextbox#2 1234", "tap Log in" };
+		static readonly string[] LogInOnTheRoot = Then ("tap OK", LogIn);
 
 		static readonly string[] LoginScreen = { "tap OK", "start ABS_Login_Activity" };
-
-		static string[] Then (string[] first, params string[] more) => first.Concat (more).ToArray ();
-
-		static JObject ServerFile (string data, params string[] path) => JObject.Parse (File.ReadAllText (Path.Combine (new[] { data, "server" }.Concat (path).ToArray ())));
-
-		static void Delete (params string[] folders)
-		{
-			foreach (var folder in folders)
-				try { Directory.Delete (folder, true); } catch (IOException) { }
-		}
 
 		[Fact]
 		public void Logging_in_on_the_login_screen_opens_the_users_content_root ()
@@ -39,32 +29,19 @@ namespace Tests
 		}
 
 		[Fact]
-		public void A_wrong_PIN_keeps_the_login_screen_and_shows_the_servers_error ()
-		{
-			var run = DeviceRun.Run (Then (LoginScreen, "type fragment_login_edit_phone 07700900123", "type fragment_login_edit_pin 9999", "tap fragment_login_button_login"));
-			Assert.StartsWith ("tap fragment_login_button_login\n== ABS_Login_Activity", run.Last);
-			Assert.Contains ("toast: The PIN is not correct", run.Last);
-			Assert.Contains ("Button #fragment_login_button_login \"Log in\"", run.Last);
-		}
-
-		[Fact]
 		public void Signing_up_registers_the_user_and_logs_them_in ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, Then (LoginScreen, "tap Sign up", "type fragment_signup_text_phone 07700900789", "type fragment_signup_text_pin 4321",
-					"type fragment_signup_text_name Sam Newby", "type fragment_signup_text_email sam@example.com", "tap fragment_signup_button_confirm"));
-				Assert.StartsWith ("tap fragment_signup_button_confirm\n== ABS_Browser_Activity", run.Last);
-				Assert.Contains ("toast: Welcome Sam Newby!", run.Last);
-				Assert.DoesNotContain ("\"Log in\"", run.Last);
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, Then (LoginScreen, "tap Sign up", "type fragment_signup_text_phone 07700900789", "type fragment_signup_text_pin 4321",
+				"type fragment_signup_text_name Sam Newby", "type fragment_signup_text_email sam@example.com", "tap fragment_signup_button_confirm"));
+			Assert.StartsWith ("tap fragment_signup_button_confirm\n== ABS_Browser_Activity", run.Last);
+			Assert.Contains ("toast: Welcome Sam Newby!", run.Last);
+			Assert.DoesNotContain ("\"Log in\"", run.Last);
 
-				var user = Directory.GetFiles (Path.Combine (data, "server", "users")).Select (f => JObject.Parse (File.ReadAllText (f)))
-					.Single (u => (string) u["PhoneNumber"] == "447700900789");
-				Assert.Equal ("Sam Newby", (string) user["Name"]);
-				Assert.Single (user["Tokens"]);
-			} finally {
-				Delete (data);
-			}
+			var user = Directory.GetFiles (Path.Combine (data, "server", "users")).Select (f => JObject.Parse (File.ReadAllText (f)))
+				.Single (u => (string) u["PhoneNumber"] == "447700900789");
+			Assert.Equal ("Sam Newby", (string) user["Name"]);
+			Assert.Single (user["Tokens"]);
 		}
 
 		[Fact]
@@ -77,26 +54,22 @@ namespace Tests
 		[Fact]
 		public void The_session_outlives_a_restart_until_the_user_logs_out ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				// Back on the root from the login form, the root no longer offers to log in.
-				var first = DeviceRun.RunIn (data, LogInOnTheRoot);
-				Assert.StartsWith ("tap Log in\n== ABS_Browser_Activity ==", first.Last);
-				Assert.DoesNotContain ("\"Log in\"", first.Last);
+			using var data = new DataFolder ();
+			// Back on the root from the login form, the root no longer offers to log in.
+			var first = DeviceRun.RunIn (data, LogInOnTheRoot);
+			Assert.StartsWith ("tap cell_button_title_text_view\n== ABS_Browser_Activity ==", first.Last);
+			Assert.DoesNotContain ("\"Log in\"", first.Last);
 
-				var again = DeviceRun.RunIn (data, "tap My account", "tap Log out", "back", "back");
-				Assert.DoesNotContain ("\"Log in\"", again.Screens[0]);
-				Assert.Contains ("EditText #formTextbox \"Alex Tester\"", again.Screens[1]);
-				Assert.Contains ("toast: You have been logged out", again.Screens[2]);
+			var again = DeviceRun.RunIn (data, "tap My account", "tap Log out", "back", "back");
+			Assert.DoesNotContain ("\"Log in\"", again.Screens[0]);
+			Assert.Contains ("EditText #formTextbox \"Alex Tester\"", again.Screens[1]);
+			Assert.Contains ("toast: You have been logged out", again.Screens[2]);
 
-				// Logged out for good: the next start is anonymous, and the wallet asks for a login.
-				var after = DeviceRun.RunIn (data, "tap My tickets", "tap Ticket wallet");
-				Assert.Contains ("\"Log in\"", after.Screens[0]);
-				Assert.Contains ("toast: You need to be logged in to download tickets.", after.Last);
-				Assert.Contains ("\"Log in with your phone number and PIN.\"", after.Last);
-			} finally {
-				Delete (data);
-			}
+			// Logged out for good: the next start is anonymous, and the wallet asks for a login.
+			var after = DeviceRun.RunIn (data, "tap My tickets", "tap Ticket wallet");
+			Assert.Contains ("\"Log in\"", after.Screens[0]);
+			Assert.Contains ("toast: You need to be logged in to download tickets.", after.Last);
+			Assert.Contains ("\"Log in with your phone number and PIN.\"", after.Last);
 		}
 
 		[Fact]
@@ -111,72 +84,60 @@ namespace Tests
 		[Fact]
 		public void The_account_editor_saves_the_users_details ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, Then (LogInOnTheRoot, "tap My account", "type Name Alex Smith", "tap Save"));
-				Assert.Contains ("toast: Your name has been saved", run.Last);
-				Assert.Equal ("Alex Smith", (string) ServerFile (data, "users", "u-1001.json")["Name"]);
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, Then (LogInOnTheRoot, "tap My account", "type Name Alex Smith", "tap Save"));
+			Assert.Contains ("toast: Your name has been saved", run.Last);
+			Assert.Equal ("Alex Smith", (string) JObject.Parse (File.ReadAllText (Path.Combine (data, "server", "users", "u-1001.json")))["Name"]);
 		}
 
 		[Fact]
 		public void Check_in_at_start_and_on_return_ends_a_sign_in_the_server_no_longer_knows ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				DeviceRun.RunIn (data, LogInOnTheRoot);
+			using var data = new DataFolder ();
+			DeviceRun.RunIn (data, LogInOnTheRoot);
 
-				// The user's sign-in runs out on the server.
-				string file = Path.Combine (data, "server", "users", "u-1001.json");
-				var user = JObject.Parse (File.ReadAllText (file));
-				foreach (var token in user["Tokens"])
-					token["Expires"] = "2020-01-01 00:00:00Z";
-				File.WriteAllText (file, user.ToString ());
+			// The user's sign-in runs out on the server.
+			string file = Path.Combine (data, "server", "users", "u-1001.json");
+			var user = JObject.Parse (File.ReadAllText (file));
+			foreach (var token in user["Tokens"])
+				token["Expires"] = "2020-01-01 00:00:00Z";
+			File.WriteAllText (file, user.ToString ());
 
-				var run = DeviceRun.RunIn (data, "home", "wait 3", "resume");
-				Assert.Contains ("\"Log in\"", run.Last);
-				Assert.DoesNotContain ("crash:", run.Output);
+			var run = DeviceRun.RunIn (data, "home", "wait 3", "resume");
+			Assert.Contains ("\"Log in\"", run.Last);
+			Assert.DoesNotContain ("crash:", run.Output);
 
-				var device = JObject.Parse (File.ReadAllText (Directory.GetFiles (Path.Combine (data, "server", "devices")).Single ()));
-				Assert.Equal ("3", (string) device["CheckIns"]);
-				Assert.True ((int) device["diagnostics"]["nodestore"]["count"] > 0);
-			} finally {
-				Delete (data);
-			}
+			var device = JObject.Parse (File.ReadAllText (Directory.GetFiles (Path.Combine (data, "server", "devices")).Single ()));
+			Assert.Equal ("3", (string) device["CheckIns"]);
+			Assert.True ((int) device["diagnostics"]["nodestore"]["count"] > 0);
 		}
 
 		[Fact]
 		public void Another_phone_taking_the_tickets_or_changing_the_PIN_ends_what_this_one_had ()
 		{
-			string a = DeviceRun.NewDataFolder (), b = DeviceRun.NewDataFolder ();
-			try {
-				var first = DeviceRun.RunIn (a, Then (LogInOnTheRoot, "tap My tickets"));
-				Assert.Contains ("\"Day pass\"", first.Last);
+			using DataFolder a = new (), b = new ();
+			var first = DeviceRun.RunIn (a, Then (LogInOnTheRoot, "tap My tickets"));
+			Assert.Contains ("\"Day pass\"", first.Last);
 
-				// Phone B shares phone A's server: the user moves the tickets there, then changes the PIN.
-				Directory.CreateDirectory (b);
-				Directory.CreateSymbolicLink (Path.Combine (b, "server"), Path.Combine (a, "server"));
-				var other = DeviceRun.RunIn (b, Then (LogInOnTheRoot, "home", "wait 3", "resume", "tap My tickets", "tap Move my tickets to this phone"));
-				Assert.Contains ("toast: Your tickets have been moved to this device", other.Last);
+			// Phone B shares phone A's server: the user moves the tickets there, then changes the PIN.
+			Directory.CreateDirectory (b);
+			Directory.CreateSymbolicLink (Path.Combine (b, "server"), Path.Combine (a, "server"));
+			var other = DeviceRun.RunIn (b, Then (LogInOnTheRoot, "home", "wait 3", "resume", "tap My tickets", "tap Move my tickets to this phone"));
+			Assert.Contains ("toast: Your tickets have been moved to this device", other.Last);
 
-				var moved = DeviceRun.RunIn (a, "back", "tap My tickets");
-				Assert.Contains ("\"Your tickets have been moved to another device.\"", moved.Screens[0]);
-				Assert.DoesNotContain ("\"Day pass\"", moved.Last);
-				Assert.Contains ("\"Move my tickets to this phone\"", moved.Last);
+			var moved = DeviceRun.RunIn (a, "back", "tap My tickets");
+			Assert.Contains ("\"Your tickets have been moved to another device.\"", moved.Screens[0]);
+			Assert.DoesNotContain ("\"Day pass\"", moved.Last);
+			Assert.Contains ("\"Move my tickets to this phone\"", moved.Last);
 
-				var pin = DeviceRun.RunIn (b, "tap My account", "type \"New PIN\" 5678", "tap Save");
-				Assert.Contains ("dialog \"Information\"", pin.Last);
-				Assert.Contains ("\"Your PIN has been saved\"", pin.Last);
+			var pin = DeviceRun.RunIn (b, "tap My account", "type \"New PIN\" 5678", "tap Save");
+			Assert.Contains ("dialog \"Information\"", pin.Last);
+			Assert.Contains ("\"Your PIN has been saved\"", pin.Last);
 
-				var reset = DeviceRun.RunIn (a, "back", "tap Log in", "type formTextbox 07700 900123", "type formTextbox#2 5678", "tap Log in");
-				Assert.Contains ("\"Your PIN was changed on another device. Please log in again.\"", reset.Screens[0]);
-				Assert.Contains ("\"Log in\"", reset.Screens[1]);
-				Assert.DoesNotContain ("\"Log in\"", reset.Last);
-			} finally {
-				Delete (b, a);
-			}
+			var reset = DeviceRun.RunIn (a, Then ("back", LogInAs ("07700 900123", "5678")));
+			Assert.Contains ("\"Your PIN was changed on another device. Please log in again.\"", reset.Screens[0]);
+			Assert.Contains ("\"Log in\"", reset.Screens[1]);
+			Assert.DoesNotContain ("\"Log in\"", reset.Last);
 		}
 
 		[Fact]
@@ -189,9 +150,12 @@ namespace Tests
 				"type fragment_signup_text_email alex@", "tap fragment_signup_button_confirm", "tap OK",
 				"type fragment_signup_text_pin 1234", "type fragment_signup_text_email alex@example.com", "tap fragment_signup_button_confirm"));
 
-			// The phone number must be digits only; the server knows no account for an unknown one.
+			// The phone number must be digits only; the server knows no account for an unknown one,
+			// and the login screen stays.
 			Assert.Contains ("toast: Please enter your phone number and PIN.", run.Screens[5]);
+			Assert.StartsWith ("tap fragment_login_button_login\n== ABS_Login_Activity", run.Screens[7]);
 			Assert.Contains ("toast: There is no account for 447700900999", run.Screens[7]);
+			Assert.Contains ("Button #fragment_login_button_login \"Log in\"", run.Screens[7]);
 
 			// Sign-up lists what is missing, and the server refuses a number that has an account.
 			Assert.Contains ("A 4-digit PIN", run.Screens[13]);

@@ -10,36 +10,12 @@ using System.Text;
 using System.Xml.Linq;
 using Core;
 using Xunit;
+using static Tests.DeviceRun;
 
 namespace Tests
 {
 	public class AppTests
 	{
-		static string After (DeviceRun run, string command) => run.Screens.First (s => s.StartsWith (command + "\n"));
-
-		static void Delete (string folder)
-		{
-			try { Directory.Delete (folder, true); } catch (IOException) { }
-		}
-
-		/// <summary>A PNG picture of a QR code holding the text, made with ZXing.Net's writer.</summary>
-		static string QrCode (string text)
-		{
-			string path = Path.Combine (Path.GetTempPath (), "app-code-" + Guid.NewGuid ().ToString ("N").Substring (0, 8) + ".png");
-			var writer = new ZXing.BarcodeWriterPixelData {
-				Format = ZXing.BarcodeFormat.QR_CODE,
-				Options = new ZXing.Common.EncodingOptions { Width = 300, Height = 300, Margin = 2 },
-			};
-			var pixels = writer.Write (text);
-			var argb = new int[pixels.Width * pixels.Height];
-			Buffer.BlockCopy (pixels.Pixels, 0, argb, 0, pixels.Pixels.Length);
-			var bitmap = Android.Graphics.Bitmap.CreateBitmap (pixels.Width, pixels.Height, Android.Graphics.Bitmap.Config.Argb8888);
-			bitmap.SetPixels (argb, 0, pixels.Width, 0, 0, pixels.Width, pixels.Height);
-			using var file = File.Create (path);
-			bitmap.Compress (Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
-			return path;
-		}
-
 		// A screen whose script waits for the user keeps a thread busy until the answer: the device
 		// shows it when its wait runs out, so these runs wait less.
 		static readonly string[] ShortWait = { "--timeout", "12" };
@@ -47,40 +23,32 @@ namespace Tests
 		[Fact]
 		public void A_pages_script_asks_the_user_scans_a_code_and_writes_the_quote_into_the_page ()
 		{
-			string data = DeviceRun.NewDataFolder (), code = QrCode ("CP-17");
-			try {
-				var run = DeviceRun.RunIn (data, null, ShortWait, "tap OK", "tap Cost calculator", "type \"Minutes of charging\" 30",
-					"tap m_toggle_Switch", "tap OK", "tap m_toggle_Switch#2", "camera " + code, "back", "tap Cost calculator",
-					"tap m_toggle_Switch", "tap Close");
-				Assert.Contains ("\"Choose the minutes and the charger for a quote\"", run.Screens[2]);
-				Assert.Contains ("TextView #title \"A note for quote " + Base64 ("S0") + "\"", run.Screens[2]);
-				Assert.Contains ("\"Standard rate: 30 minutes cost £6.00\"", run.Screens[3]);
-				// confirm: a question that waits for OK or Cancel; OK takes the rapid rate (toast).
-				Assert.Contains ("TextView #message \"Rapid chargers cost more. Use the rapid rate?\"", run.Screens[4]);
-				Assert.Contains ("toast: Rapid rate applied", run.Screens[5]);
-				Assert.Contains ("\"Rapid rate: 30 minutes cost £10.50\"", run.Screens[5]);
-				// scanBarcode: the scanner opens and its code comes back to the script.
-				Assert.StartsWith ("tap m_toggle_Switch#2\n== ZxingActivity", run.Screens[6]);
-				Assert.Contains ("\"Rapid rate: 30 minutes cost £10.50 at charge point CP-17\"", run.Screens[7]);
-				// Opened again: the page's saved quote, and the note's title made with byteProcessor.
-				Assert.Contains ("\"Rapid rate: 30 minutes cost £10.50 at charge point CP-17\"", run.Screens[9]);
-				Assert.Contains ("TextView #title \"A note for quote " + Base64 ("R30CP-17") + "\"", run.Screens[9]);
-				// alert: a message that waits for Close.
-				Assert.Contains ("TextView #message \"Back to the standard rate\"", run.Screens[10]);
-				Assert.Contains ("\"Standard rate: 30 minutes cost £6.00 at charge point CP-17\"", run.Last);
-				Assert.DoesNotContain ("-- dialog", run.Last);
-				Assert.DoesNotContain ("crash:", run.Output);
-			} finally {
-				File.Delete (code);
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			string code = data.QrCode ("CP-17");
+			var run = DeviceRun.RunIn (data, null, ShortWait, "tap OK", "tap Cost calculator", "type \"Minutes of charging\" 30",
+				"tap m_toggle_Switch", "tap OK", "tap m_toggle_Switch#2", "camera " + code, "back", "tap Cost calculator",
+				"tap m_toggle_Switch", "tap Close");
+			Assert.Contains ("\"Choose the minutes and the charger for a quote\"", run.Screens[2]);
+			Assert.Contains ("TextView #title \"A note for quote " + Base64 ("S0") + "\"", run.Screens[2]);
+			Assert.Contains ("\"Standard rate: 30 minutes cost £6.00\"", run.Screens[3]);
+			// confirm: a question that waits for OK or Cancel; OK takes the rapid rate (toast).
+			Assert.Contains ("TextView #message \"Rapid chargers cost more. Use the rapid rate?\"", run.Screens[4]);
+			Assert.Contains ("toast: Rapid rate applied", run.Screens[5]);
+			Assert.Contains ("\"Rapid rate: 30 minutes cost £10.50\"", run.Screens[5]);
+			// scanBarcode: the scanner opens and its code comes back to the script.
+			Assert.StartsWith ("tap m_toggle_Switch#2\n== ZxingActivity", run.Screens[6]);
+			Assert.Contains ("\"Rapid rate: 30 minutes cost £10.50 at charge point CP-17\"", run.Screens[7]);
+			// Opened again: the page's saved quote, and the note's title made with byteProcessor.
+			Assert.Contains ("\"Rapid rate: 30 minutes cost £10.50 at charge point CP-17\"", run.Screens[9]);
+			Assert.Contains ("TextView #title \"A note for quote " + Base64 ("R30CP-17") + "\"", run.Screens[9]);
+			// alert: a message that waits for Close.
+			Assert.Contains ("TextView #message \"Back to the standard rate\"", run.Screens[10]);
+			Assert.Contains ("\"Standard rate: 30 minutes cost £6.00 at charge point CP-17\"", run.Last);
+			Assert.DoesNotContain ("-- dialog", run.Last);
+			Assert.DoesNotContain ("crash:", run.Output);
 		}
 
 		static string Base64 (string text) => Convert.ToBase64String (Encoding.UTF8.GetBytes (text));
-
-		static readonly string[] LogIn = { "tap Log in", "type formTextbox 07700 900123", "type formTextbox#2 1234", "tap Log in" };
-
-		static string[] Then (params object[] parts) => parts.SelectMany (p => p is string s ? new[] { s } : (string[]) p).ToArray ();
 
 		static string Prefs (string data, string package = "net.galnora.zenlalor") => Path.Combine (data, "app", "shared_prefs", package + "_preferences.xml");
 
@@ -97,63 +65,43 @@ namespace Tests
 			map.Save (Prefs (data));
 		}
 
-		/// <summary>A run on a fresh phone started with these device options.</summary>
-		static DeviceRun Fresh (string[] options, params string[] commands)
-		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				return DeviceRun.RunIn (data, null, options, commands);
-			} finally {
-				Delete (data);
-			}
-		}
-
-		static int Count (string text, string what) => (text.Length - text.Replace (what, "").Length) / what.Length;
-
 		const string AppState = "content://net.galnora.zenlalor.AppStateProvider/AppState";
 
 		[Fact]
 		public void Another_app_reads_the_login_from_the_content_provider_only_when_it_is_the_brands_and_signed_alike ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var options = new[] { "--package", "com.ixnotia.first.mtickets", "--install", "com.ixnotia.first.wallet:same-key",
-					"--install", "com.ixnotia.first.copycat", "--install", "com.example.reader:same-key" };
-				var run = DeviceRun.RunIn (data, null, options, Then ("tap OK", "query " + AppState + " from com.ixnotia.first.wallet", LogIn,
-					"query " + AppState + "/1 from com.ixnotia.first.wallet", "query " + AppState + " from com.ixnotia.first.copycat",
-					"query " + AppState + " from com.example.reader"));
-				Assert.Contains ("com.ixnotia.first.wallet read 1 row(s)\n  _id=1 Name=no auth token", run.Screens[2]);
-				string header = Setting (data, "AuthHeader", "com.ixnotia.first.mtickets");
-				Assert.EndsWith ("|u-1001", header);
-				Assert.Contains ("com.ixnotia.first.wallet read 1 row(s)\n  _id=1 Name=" + header + "\n", run.Screens[7]);
-				Assert.Contains ("com.ixnotia.first.copycat was refused: SecurityException: Unknown packagename", run.Screens[8]);
-				Assert.Contains ("com.example.reader was refused: SecurityException: Unknown packagename", run.Screens[9]);
+			using var data = new DataFolder ();
+			var options = new[] { "--package", "com.ixnotia.first.mtickets", "--install", "com.ixnotia.first.wallet:same-key",
+				"--install", "com.ixnotia.first.copycat", "--install", "com.example.reader:same-key" };
+			var run = DeviceRun.RunIn (data, null, options, Then ("tap OK", "query " + AppState + " from com.ixnotia.first.wallet", LogIn,
+				"query " + AppState + "/1 from com.ixnotia.first.wallet", "query " + AppState + " from com.ixnotia.first.copycat",
+				"query " + AppState + " from com.example.reader"));
+			Assert.Contains ("com.ixnotia.first.wallet read 1 row(s)\n  _id=1 Name=no auth token", run.Screens[2]);
+			string header = Setting (data, "AuthHeader", "com.ixnotia.first.mtickets");
+			Assert.EndsWith ("|u-1001", header);
+			Assert.Contains ("com.ixnotia.first.wallet read 1 row(s)\n  _id=1 Name=" + header + "\n", run.Screens[7]);
+			Assert.Contains ("com.ixnotia.first.copycat was refused: SecurityException: Unknown packagename", run.Screens[8]);
+			Assert.Contains ("com.example.reader was refused: SecurityException: Unknown packagename", run.Screens[9]);
 
-				// The app built under its own package shares nothing.
-				var own = Fresh (new[] { "--install", "com.ixnotia.first.wallet:same-key" }, "tap OK", "query " + AppState + " from com.ixnotia.first.wallet");
-				Assert.Contains ("com.ixnotia.first.wallet was refused: SecurityException: Unknown packagename", own.Last);
-			} finally {
-				Delete (data);
-			}
+			// The app built under its own package shares nothing.
+			using var phone = new DataFolder ();
+			var own = DeviceRun.RunIn (phone, null, new[] { "--install", "com.ixnotia.first.wallet:same-key" }, "tap OK", "query " + AppState + " from com.ixnotia.first.wallet");
+			Assert.Contains ("com.ixnotia.first.wallet was refused: SecurityException: Unknown packagename", own.Last);
 		}
 
 		[Fact]
 		public void Logging_in_with_google_trades_the_accounts_code_for_a_token_and_logs_that_user_in ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, "tap OK", "tap Log in", "tap Log in with Google", "signin alex.tester@example.com", "tap Log in with Google");
-				// At first the sign-in page signs nobody in: the login form stays.
-				Assert.StartsWith ("tap Log in with Google\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[3]);
-				Assert.Contains ("\"Log in with your phone number and PIN.\"", run.Screens[3]);
-				Assert.Contains ("toast: You have been logged in.", run.Last);
-				Assert.StartsWith ("tap Log in with Google\n== ABS_Browser_Activity ==", run.Last);
-				Assert.DoesNotContain ("\"See your tickets and your account\"", run.Last);
-				Assert.Equal ("alex.tester@example.com", Setting (data, "Email"));
-				Assert.Contains ("\"ok (Google)\"", File.ReadAllText (Path.Combine (data, "server", "logs", "logins.jsonl")));
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, "tap OK", "tap Log in", "tap Log in with Google", "signin alex.tester@example.com", "tap Log in with Google");
+			// At first the sign-in page signs nobody in: the login form stays.
+			Assert.StartsWith ("tap Log in with Google\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[3]);
+			Assert.Contains ("\"Log in with your phone number and PIN.\"", run.Screens[3]);
+			Assert.Contains ("toast: You have been logged in.", run.Last);
+			Assert.StartsWith ("tap Log in with Google\n== ABS_Browser_Activity ==", run.Last);
+			Assert.DoesNotContain ("\"See your tickets and your account\"", run.Last);
+			Assert.Equal ("alex.tester@example.com", Setting (data, "Email"));
+			Assert.Contains (data.ServerLog ("logins"), l => (string) l["Result"] == "ok (Google)");
 		}
 
 		[Fact]
@@ -168,46 +116,38 @@ namespace Tests
 		[Fact]
 		public void A_question_from_the_server_is_asked_in_a_dialog_and_its_answer_sent_back ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, "tap OK", "tap Report a fault", "tap Send", "tap OK", "tap Report a fault", "type \"Charge point number\" 17", "tap Send");
-				Assert.Contains ("-- dialog \"Report a fault\" --", run.Screens[2]);
-				Assert.Contains ("TextView #message \"Which charge point does not work?\"", run.Screens[2]);
-				Assert.Contains ("EditText \"\" hint \"Charge point number\"", run.Screens[2]);
-				Assert.Contains ("Button #button1 \"Send\"", run.Screens[2]);
-				Assert.Contains ("Button #button3 \"Cancel\"", run.Screens[2]);
-				Assert.Contains ("\"Please give the number of the charge point\"", run.Screens[3]);
-				Assert.Contains ("toast: Thank you. We will look at charge point 17 today.", run.Last);
-				Assert.DoesNotContain ("-- dialog", run.Last);
-				Assert.Contains ("\"ChargePoint\":\"17\"", File.ReadAllText (Path.Combine (data, "server", "logs", "faults.jsonl")));
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, "tap OK", "tap Report a fault", "tap Send", "tap OK", "tap Report a fault", "type \"Charge point number\" 17", "tap Send");
+			Assert.Contains ("-- dialog \"Report a fault\" --", run.Screens[2]);
+			Assert.Contains ("TextView #message \"Which charge point does not work?\"", run.Screens[2]);
+			Assert.Contains ("EditText \"\" hint \"Charge point number\"", run.Screens[2]);
+			Assert.Contains ("Button #button1 \"Send\"", run.Screens[2]);
+			Assert.Contains ("Button #button3 \"Cancel\"", run.Screens[2]);
+			Assert.Contains ("\"Please give the number of the charge point\"", run.Screens[3]);
+			Assert.Contains ("toast: Thank you. We will look at charge point 17 today.", run.Last);
+			Assert.DoesNotContain ("-- dialog", run.Last);
+			Assert.Contains (data.ServerLog ("faults"), f => (string) f["ChargePoint"] == "17");
 		}
 
 		[Fact]
 		public void The_rating_dialog_comes_after_five_days_every_fifth_time_until_the_user_answers_it ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				Assert.DoesNotContain ("Rate this app", DeviceRun.RunIn (data, "tap OK").Last);
-				SetSetting (data, "AppFirstLaunchTimestamp", DateTime.UtcNow.AddDays (-6).ToString ("u"));
-				var later = DeviceRun.RunIn (data, "tap Remind me later");
-				Assert.Contains ("-- dialog \"Rate this app\" --\n  TextView #title \"Rate this app\"\n  TextView #message \"If you like this app, please rate it.\"", later.Screens[0]);
-				Assert.DoesNotContain ("-- dialog", later.Last);
-				Assert.DoesNotContain ("Rate this app", DeviceRun.RunIn (data).Last);
+			using var data = new DataFolder ();
+			Assert.DoesNotContain ("Rate this app", DeviceRun.RunIn (data, "tap OK").Last);
+			SetSetting (data, "AppFirstLaunchTimestamp", DateTime.UtcNow.AddDays (-6).ToString ("u"));
+			var later = DeviceRun.RunIn (data, "tap Remind me later");
+			Assert.Contains ("-- dialog \"Rate this app\" --\n  TextView #title \"Rate this app\"\n  TextView #message \"If you like this app, please rate it.\"", later.Screens[0]);
+			Assert.DoesNotContain ("-- dialog", later.Last);
+			Assert.DoesNotContain ("Rate this app", DeviceRun.RunIn (data).Last);
 
-				SetSetting (data, "AppRateDialogCount", "5");
-				var rate = DeviceRun.RunIn (data, "tap Rate it now");
-				Assert.Contains ("-- dialog \"Rate this app\"", rate.Screens[0]);
-				Assert.Contains ("request to another app: Intent { act=android.intent.action.VIEW dat=market://details?id=net.galnora.zenlalor", rate.Last);
+			SetSetting (data, "AppRateDialogCount", "5");
+			var rate = DeviceRun.RunIn (data, "tap Rate it now");
+			Assert.Contains ("-- dialog \"Rate this app\"", rate.Screens[0]);
+			Assert.Contains ("request to another app: Intent { act=android.intent.action.VIEW dat=market://details?id=net.galnora.zenlalor", rate.Last);
 
-				// Answered: not asked again, even on the fifth time.
-				SetSetting (data, "AppRateDialogCount", "10");
-				Assert.DoesNotContain ("Rate this app", DeviceRun.RunIn (data).Last);
-			} finally {
-				Delete (data);
-			}
+			// Answered: not asked again, even on the fifth time.
+			SetSetting (data, "AppRateDialogCount", "10");
+			Assert.DoesNotContain ("Rate this app", DeviceRun.RunIn (data).Last);
 		}
 
 		[Fact]
@@ -225,71 +165,55 @@ namespace Tests
 		[Fact]
 		public void The_app_notes_an_update_at_its_first_start_and_when_its_version_grows ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				DeviceRun.RunIn (data, "tap OK");
-				Assert.Equal ("True", Setting (data, "AppHasUpdatedSinceLastLaunch"));
-				Assert.Equal ("1", Setting (data, "PreviousAppVersionAtLaunch"));
-				SetSetting (data, "AppHasUpdatedSinceLastLaunch", "False");
-				DeviceRun.RunIn (data);
-				Assert.Equal ("False", Setting (data, "AppHasUpdatedSinceLastLaunch"));
-				SetSetting (data, "PreviousAppVersionAtLaunch", "0");
-				DeviceRun.RunIn (data);
-				Assert.Equal ("True", Setting (data, "AppHasUpdatedSinceLastLaunch"));
-				Assert.Equal ("1", Setting (data, "PreviousAppVersionAtLaunch"));
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			DeviceRun.RunIn (data, "tap OK");
+			Assert.Equal ("True", Setting (data, "AppHasUpdatedSinceLastLaunch"));
+			Assert.Equal ("1", Setting (data, "PreviousAppVersionAtLaunch"));
+			SetSetting (data, "AppHasUpdatedSinceLastLaunch", "False");
+			DeviceRun.RunIn (data);
+			Assert.Equal ("False", Setting (data, "AppHasUpdatedSinceLastLaunch"));
+			SetSetting (data, "PreviousAppVersionAtLaunch", "0");
+			DeviceRun.RunIn (data);
+			Assert.Equal ("True", Setting (data, "AppHasUpdatedSinceLastLaunch"));
+			Assert.Equal ("1", Setting (data, "PreviousAppVersionAtLaunch"));
 		}
 
 		[Fact]
 		public void The_apps_minute_timer_fetches_tickets_checks_in_every_fifteen_minutes_and_closes_the_app_left_idle ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, Then ("tap OK", LogIn, "tap My tickets", "clock 15", "home", "clock 31", "clock 1"));
-				string log = File.ReadAllText (Path.Combine (data, "device.log"));
-				// The tickets page downloads the tickets when it opens, then once a minute while it shows.
-				Assert.Equal (16, Count (log, "POST /Galnora/ClientSupport/GetTickets"));
-				// The start's check-in, and one after fifteen minutes in the foreground (none in the background).
-				Assert.Equal (2, File.ReadAllLines (Path.Combine (data, "server", "logs", "checkins.jsonl")).Length);
-				Assert.DoesNotContain ("the app is not running", After (run, "clock 31"));
-				Assert.Contains ("== (the app is not running) ==", run.Last);
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, Then ("tap OK", LogIn, "tap My tickets", "clock 15", "home", "clock 31", "clock 1"));
+			string log = File.ReadAllText (Path.Combine (data, "device.log"));
+			// The tickets page downloads the tickets when it opens, then once a minute while it shows.
+			Assert.Equal (16, Count (log, "POST /Galnora/ClientSupport/GetTickets"));
+			// The start's check-in, and one after fifteen minutes in the foreground (none in the background).
+			Assert.Equal (2, data.ServerLog ("checkins").Count);
+			Assert.DoesNotContain ("the app is not running", After (run, "clock 31"));
+			Assert.Contains ("== (the app is not running) ==", run.Last);
 		}
 
 		[Fact]
 		public void A_phone_with_superuser_installed_reports_itself_rooted ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				DeviceRun.RunIn (data, null, new[] { "--install", "eu.chainfire.supersu" }, "tap OK");
-				Assert.Contains (",rooted,", File.ReadAllText (Path.Combine (data, "server", "logs", "checkins.jsonl")));
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			DeviceRun.RunIn (data, null, new[] { "--install", "eu.chainfire.supersu" }, "tap OK");
+			Assert.Contains (data.ServerLog ("checkins"), c => ((string) c["Capabilities"]).Contains (",rooted,"));
 		}
 
 		[Fact]
 		public void The_images_of_the_brands_pages_are_fetched_ahead_into_the_apps_files ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, "tap OK");
-				Assert.DoesNotContain ("rate_on", run.Output);
-				string server = run.Output.Split ('\n').First (l => l.StartsWith ("Content server: ")).Split (' ')[2];
-				// A picture on the contact page, which has not been opened: its cache file is named after its address.
-				string uri = server + "media/rate_on.png?1";
-				string name = string.Concat (System.Security.Cryptography.MD5.HashData (Encoding.UTF8.GetBytes (uri)).Select (b => b.ToString ("x2"))) + ".png";
-				string cached = Path.Combine (data, "app", "files", name);
-				Assert.True (File.Exists (cached), "no " + cached + " for " + uri);
-				string shipped = Path.Combine (AppContext.BaseDirectory, "Data", "brands", "net.galnora.core", "media", "rate_on.png.b64");
-				Assert.Equal (Convert.FromBase64String (File.ReadAllText (shipped).Trim ()), File.ReadAllBytes (cached));
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, "tap OK");
+			Assert.DoesNotContain ("rate_on", run.Output);
+			string server = run.Output.Split ('\n').First (l => l.StartsWith ("Content server: ")).Split (' ')[2];
+			// A picture on the contact page, which has not been opened: its cache file is named after its address.
+			string uri = server + "media/rate_on.png?1";
+			string name = string.Concat (System.Security.Cryptography.MD5.HashData (Encoding.UTF8.GetBytes (uri)).Select (b => b.ToString ("x2"))) + ".png";
+			string cached = Path.Combine (data, "app", "files", name);
+			Assert.True (File.Exists (cached), "no " + cached + " for " + uri);
+			string shipped = Path.Combine (AppContext.BaseDirectory, "Data", "brands", "net.galnora.core", "media", "rate_on.png.b64");
+			Assert.Equal (Convert.FromBase64String (File.ReadAllText (shipped).Trim ()), File.ReadAllBytes (cached));
 		}
 
 		[Fact]

@@ -7,19 +7,12 @@ using System.Linq;
 using Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.DeviceRun;
 
 namespace Tests
 {
 	public class BasketTests
 	{
-		static readonly string[] LogIn = { "tap OK", "tap Log in", "type formTextbox 07700 900123", "type formTextbox#2 1234", "tap cell_button_title_text_view" };
-
-		static string[] Then (string[] first, params string[] more) => first.Concat (more).ToArray ();
-
-		/// <summary>The screen shown after the nth time this command was typed.</summary>
-		static string After (DeviceRun run, string command, int nth = 1) =>
-			run.Screens.Where (s => s.StartsWith (command + "\n")).Skip (nth - 1).First ();
-
 		static string Bar (string items, string total) =>
 			"TextView #textViewBucketItems \"" + items + " item(s)\"\n      TextView #textViewBucketValue \"£" + total + "\"";
 
@@ -88,33 +81,29 @@ namespace Tests
 		[Fact]
 		public void A_checkout_asks_for_a_login_then_orders_issues_the_ticket_and_empties_the_basket ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, "tap OK", "tap Shop", "tap Day pass", "tap chkOptionChoice#2", "tap chkOptionChoice#3", "tap Add to basket", "back",
-					"tap Complete", "type formTextbox 07700 900123", "type formTextbox#2 1234", "tap cell_button_title_text_view", "back");
-				Assert.Contains (Bar ("1", "8.50"), After (run, "back"));
-				Assert.Contains ("TextView \"Log in\"", After (run, "tap Complete"));
-				var order = After (run, "tap cell_button_title_text_view");
-				Assert.Contains ("\"Day pass (Rapid (50 kW), Coffee while you wait)\"\n              TextView #subtitle_one \"£8.50\"", order);
-				Assert.Contains ("\"1 ticket has been added to your wallet\"", order);
-				Assert.Contains ("toast: Thank you for your order", order + run.Last);
-				Assert.Contains (Bar ("0", "0.00"), run.Last);
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, "tap OK", "tap Shop", "tap Day pass", "tap chkOptionChoice#2", "tap chkOptionChoice#3", "tap Add to basket", "back",
+				"tap Complete", "type formTextbox 07700 900123", "type formTextbox#2 1234", "tap cell_button_title_text_view", "back");
+			Assert.Contains (Bar ("1", "8.50"), After (run, "back"));
+			Assert.Contains ("TextView \"Log in\"", After (run, "tap Complete"));
+			var order = After (run, "tap cell_button_title_text_view");
+			Assert.Contains ("\"Day pass (Rapid (50 kW), Coffee while you wait)\"\n              TextView #subtitle_one \"£8.50\"", order);
+			Assert.Contains ("\"1 ticket has been added to your wallet\"", order);
+			Assert.Contains ("toast: Thank you for your order", order + run.Last);
+			Assert.Contains (Bar ("0", "0.00"), run.Last);
 
-				var orders = JArray.Parse (string.Join ("\n", File.ReadAllLines (Path.Combine (data, "server", "orders", "u-1001.json")).Where (l => !l.TrimStart ().StartsWith ("//"))));
-				var placed = (JObject) orders.Last;
-				Assert.Equal ("8.50", (string) placed["Total"]);
-				Assert.Equal (new[] { "gc-opt-speed-rapid", "gc-opt-extras-coffee" }, placed["Lines"][0]["Options"].Select (o => (string) o));
-				string ticket = (string) placed["Tickets"][0];
-				Assert.Contains (JArray.Parse (File.ReadAllText (Path.Combine (data, "server", "tickets", "u-1001.json"))), t => (string) t["ID"] == ticket);
-			} finally {
-				try { Directory.Delete (data, true); } catch (IOException) { }
-			}
+			var orders = JArray.Parse (string.Join ("\n", File.ReadAllLines (Path.Combine (data, "server", "orders", "u-1001.json")).Where (l => !l.TrimStart ().StartsWith ("//"))));
+			var placed = (JObject) orders.Last;
+			Assert.Equal ("8.50", (string) placed["Total"]);
+			Assert.Equal (new[] { "gc-opt-speed-rapid", "gc-opt-extras-coffee" }, placed["Lines"][0]["Options"].Select (o => (string) o));
+			string ticket = (string) placed["Tickets"][0];
+			Assert.Contains (JArray.Parse (File.ReadAllText (Path.Combine (data, "server", "tickets", "u-1001.json"))), t => (string) t["ID"] == ticket);
 		}
 
 		[Fact]
 		public void Buy_again_fills_the_basket_with_the_last_order_and_checkout_takes_out_what_is_no_longer_sold ()
 		{
-			var run = DeviceRun.Run (Then (LogIn, "tap Shop", "tap Buy again", "tap Complete", "tap OK", "tap Complete"));
+			var run = DeviceRun.Run (Then ("tap OK", LogIn, "tap Shop", "tap Buy again", "tap Complete", "tap OK", "tap Complete"));
 			var filled = After (run, "tap Buy again");
 			// The day pass's chosen option is part of the day pass, not an item of its own.
 			Assert.Contains (Bar ("3", "85.00"), filled);
@@ -147,34 +136,30 @@ namespace Tests
 		[Fact]
 		public void Each_payment_picker_hands_the_payment_to_the_server_when_the_user_pays ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, "tap OK", "tap Shop", "tap Charge bundle", "pay ok", "card 4111111111111111 12/30",
-					"tap Pay by card", "back", "tap Google Pay", "back", "tap Google Pay (CardEase)", "back", "tap Android Pay", "back",
-					"tap Android Pay (CardEase)", "tap Buy with Android Pay", "back", "tap Pay with Adyen", "tap Pay", "back", "tap Scan your card");
-				var paidWith = new[] {
-					("tap Pay by card", "Card (Braintree)"), ("tap Google Pay", "Google Pay"), ("tap Google Pay (CardEase)", "Google Pay (CardEase)"),
-					("tap Android Pay", "Android Pay"), ("tap Buy with Android Pay", "Android Pay (CardEase)"), ("tap Pay", "Adyen"),
-					("tap Scan your card", "Visa ending 1111"),
-				};
-				foreach (var (command, method) in paidWith) {
-					var receipt = After (run, command);
-					Assert.Contains ("TextView \"Payment received\"", receipt);
-					Assert.Contains ("\"Amount\"\n              TextView #subtitle_one \"£12.50\"", receipt);
-					Assert.Contains ("\"Paid with\"\n              TextView #subtitle_one \"" + method + "\"", receipt);
-				}
-				// What each provider gave went to the server under the picker's ID (the scanned card as its parts).
-				var payments = File.ReadAllLines (Path.Combine (data, "server", "logs", "payments.jsonl")).Select (JObject.Parse).ToList ();
-				Assert.Equal (new[] { "gc-pay-card", "gc-pay-gpay", "gc-pay-gpay-cc", "gc-pay-apay", "gc-pay-apay-cc", "gc-pay-adyen", "gc-pay-scan" }, payments.Select (p => (string) p["PickerID"]));
-				Assert.Equal ("fake-valid-nonce", (string) payments[0]["Token"]);
-				Assert.Equal ("fake-google-pay-nonce", (string) payments[1]["Token"]);
-				Assert.Equal ("test-payment-token", (string) payments[2]["Token"]);
-				Assert.Equal ("fake-android-pay-nonce", (string) payments[3]["Token"]);
-				Assert.StartsWith ("creditcall:", (string) payments[4]["Token"]);
-				Assert.StartsWith ("adyen-payload-", (string) payments[5]["Token"]);
-			} finally {
-				try { Directory.Delete (data, true); } catch (IOException) { }
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, "tap OK", "tap Shop", "tap Charge bundle", "pay ok", "card 4111111111111111 12/30",
+				"tap Pay by card", "back", "tap Google Pay", "back", "tap Google Pay (CardEase)", "back", "tap Android Pay", "back",
+				"tap Android Pay (CardEase)", "tap Buy with Android Pay", "back", "tap Pay with Adyen", "tap Pay", "back", "tap Scan your card");
+			var paidWith = new[] {
+				("tap Pay by card", "Card (Braintree)"), ("tap Google Pay", "Google Pay"), ("tap Google Pay (CardEase)", "Google Pay (CardEase)"),
+				("tap Android Pay", "Android Pay"), ("tap Buy with Android Pay", "Android Pay (CardEase)"), ("tap Pay", "Adyen"),
+				("tap Scan your card", "Visa ending 1111"),
+			};
+			foreach (var (command, method) in paidWith) {
+				var receipt = After (run, command);
+				Assert.Contains ("TextView \"Payment received\"", receipt);
+				Assert.Contains ("\"Amount\"\n              TextView #subtitle_one \"£12.50\"", receipt);
+				Assert.Contains ("\"Paid with\"\n              TextView #subtitle_one \"" + method + "\"", receipt);
 			}
+			// What each provider gave went to the server under the picker's ID (the scanned card as its parts).
+			var payments = data.ServerLog ("payments");
+			Assert.Equal (new[] { "gc-pay-card", "gc-pay-gpay", "gc-pay-gpay-cc", "gc-pay-apay", "gc-pay-apay-cc", "gc-pay-adyen", "gc-pay-scan" }, payments.Select (p => (string) p["PickerID"]));
+			Assert.Equal ("fake-valid-nonce", (string) payments[0]["Token"]);
+			Assert.Equal ("fake-google-pay-nonce", (string) payments[1]["Token"]);
+			Assert.Equal ("test-payment-token", (string) payments[2]["Token"]);
+			Assert.Equal ("fake-android-pay-nonce", (string) payments[3]["Token"]);
+			Assert.StartsWith ("creditcall:", (string) payments[4]["Token"]);
+			Assert.StartsWith ("adyen-payload-", (string) payments[5]["Token"]);
 		}
 
 		// ---------------------------------------------------------------- the rules underneath

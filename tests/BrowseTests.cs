@@ -6,15 +6,12 @@ using System;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Tests.DeviceRun;
 
 namespace Tests
 {
 	public class BrowseTests
 	{
-		/// <summary>The screen shown after the nth time this command was typed.</summary>
-		static string After (DeviceRun run, string command, int nth = 1) =>
-			run.Screens.Where (s => s.StartsWith (command + "\n")).Skip (nth - 1).First ();
-
 		static string Label (string text) => "TextView #browser_label_text_textview \"" + text + "\"";
 
 		[Fact]
@@ -106,17 +103,13 @@ namespace Tests
 		[Fact]
 		public void Pages_seen_once_open_from_the_cache_when_the_app_restarts_without_a_server ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				DeviceRun.RunIn (data, "tap OK", "tap About us");
-				var offline = DeviceRun.RunIn (data, null, new[] { "--server", "http://127.0.0.1:9" }, "tap About us");
-				Assert.Contains ("\"Welcome to Galnora Charge\"", offline.Screens[0]);
-				Assert.Contains ("toast: Unable to contact the server.", offline.Output);
-				Assert.StartsWith ("tap About us\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", offline.Last);
-				Assert.Contains ("\"Monday to Friday\"", offline.Last);
-			} finally {
-				try { Directory.Delete (data, true); } catch (IOException) { }
-			}
+			using var data = new DataFolder ();
+			DeviceRun.RunIn (data, "tap OK", "tap About us");
+			var offline = DeviceRun.RunIn (data, null, new[] { "--server", "http://127.0.0.1:9" }, "tap About us");
+			Assert.Contains ("\"Welcome to Galnora Charge\"", offline.Screens[0]);
+			Assert.Contains ("toast: Unable to contact the server.", offline.Output);
+			Assert.StartsWith ("tap About us\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", offline.Last);
+			Assert.Contains ("\"Monday to Friday\"", offline.Last);
 		}
 
 		[Fact]

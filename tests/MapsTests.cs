@@ -8,26 +8,13 @@ using System.Linq;
 using Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.DeviceRun;
 
 namespace Tests
 {
 	public class MapsTests
 	{
 		static readonly string[] ChargePoints = { "tap OK", "tap Charge points" };
-
-		static string[] Then (string[] first, params string[] more) => first.Concat (more).ToArray ();
-
-		/// <summary>The lines of one of the server's logs (server/logs/name.jsonl), or none.</summary>
-		static List<JObject> ServerLog (string data, string name)
-		{
-			string file = Path.Combine (data, "server", "logs", name + ".jsonl");
-			return File.Exists (file) ? File.ReadAllLines (file).Where (l => l.Trim ().Length > 0).Select (JObject.Parse).ToList () : new List<JObject> ();
-		}
-
-		static void Delete (string folder)
-		{
-			try { Directory.Delete (folder, true); } catch (IOException) { }
-		}
 
 		[Fact]
 		public void The_list_map_shows_the_geo_tags_points_and_an_info_window_opens_its_point ()
@@ -43,21 +30,17 @@ namespace Tests
 		[Fact]
 		public void Over_fifty_points_the_map_clusters_them_and_a_tapped_point_becomes_the_forms_value ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, Then (ChargePoints, "tap Street chargers", "tap 8", "tap 6", "tap Parkway, Camden", "tap Reserve"));
-				Assert.Contains ("MapView #map markers: 6; 12; 11; 10; 9; 8\n", run.Screens[3]);
-				Assert.Contains ("markers: 6; 12; 11; 10; 9; Greenland Road, Camden; Parkway, Camden;", run.Screens[4]);
-				// Another cluster opens after the first.
-				Assert.Contains ("markers: 12; 11; 10; 9; Greenland Road, Camden;", run.Screens[5]);
-				Assert.Contains ("; Westferry Road, Canary Wharf;", run.Screens[5]);
-				Assert.StartsWith ("tap Reserve\n== ABS_Browser_Activity", run.Last);
-				Assert.Contains ("TextView #subtitle_one \"Parkway, Camden\"", run.Last);
-				var submission = ServerLog (data, "submissions").Single ();
-				Assert.Equal ("Parkway, Camden", (string) submission["Values"]["gc-street-choice"]);
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, Then (ChargePoints, "tap Street chargers", "tap 8", "tap 6", "tap Parkway, Camden", "tap Reserve"));
+			Assert.Contains ("MapView #map markers: 6; 12; 11; 10; 9; 8\n", run.Screens[3]);
+			Assert.Contains ("markers: 6; 12; 11; 10; 9; Greenland Road, Camden; Parkway, Camden;", run.Screens[4]);
+			// Another cluster opens after the first.
+			Assert.Contains ("markers: 12; 11; 10; 9; Greenland Road, Camden;", run.Screens[5]);
+			Assert.Contains ("; Westferry Road, Canary Wharf;", run.Screens[5]);
+			Assert.StartsWith ("tap Reserve\n== ABS_Browser_Activity", run.Last);
+			Assert.Contains ("TextView #subtitle_one \"Parkway, Camden\"", run.Last);
+			var submission = data.ServerLog ("submissions").Single ();
+			Assert.Equal ("Parkway, Camden", (string) submission["Values"]["gc-street-choice"]);
 		}
 
 		[Fact]
@@ -122,91 +105,71 @@ namespace Tests
 		[Fact]
 		public void Entering_and_leaving_a_watched_region_shows_the_servers_messages_and_a_tap_opens_the_page ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, "tap OK", "location 51.5308 -0.1238", "tap Rapid chargers nearby", "location 51.6000 -0.1238");
-				Assert.Contains (": Rapid chargers nearby\n", run.Screens[2]);
-				Assert.StartsWith ("tap Rapid chargers nearby\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[3]);
-				Assert.Contains ("TextView \"Charge points\"", run.Screens[3]);
-				Assert.Contains (": Thanks for charging with us\n", run.Last);
-				var events = ServerLog (data, "regionevents").Where (e => (string) e["RegionID"] == "gc-region-kingscross").Select (e => (string) e["Event"]);
-				Assert.Equal (new[] { "enter", "exit" }, events);
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, "tap OK", "location 51.5308 -0.1238", "tap Rapid chargers nearby", "location 51.6000 -0.1238");
+			Assert.Contains (": Rapid chargers nearby\n", run.Screens[2]);
+			Assert.StartsWith ("tap Rapid chargers nearby\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[3]);
+			Assert.Contains ("TextView \"Charge points\"", run.Screens[3]);
+			Assert.Contains (": Thanks for charging with us\n", run.Last);
+			var events = data.ServerLog ("regionevents").Where (e => (string) e["RegionID"] == "gc-region-kingscross").Select (e => (string) e["Event"]);
+			Assert.Equal (new[] { "enter", "exit" }, events);
 		}
 
 		[Fact]
 		public void With_a_single_region_to_watch_the_app_still_watches_it ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				string server = Path.Combine (data, "server");
-				foreach (var file in Directory.GetFiles (Server.ContentServer.ShippedDataFolder, "*", SearchOption.AllDirectories)) {
-					string target = Path.Combine (server, Path.GetRelativePath (Server.ContentServer.ShippedDataFolder, file));
-					Directory.CreateDirectory (Path.GetDirectoryName (target));
-					File.Copy (file, target);
-				}
-				File.WriteAllText (Path.Combine (server, "brands", "net.galnora.core", "regions.json"),
-					"[{ \"id\": \"gc-region-kingscross\", \"type\": \"region\", \"latitude\": 51.5308, \"longitude\": -0.1238, \"radius\": 300," +
-					" \"OnEnter\": { \"Title\": \"Rapid chargers nearby\", \"Text\": \"Six 50 kW chargers.\", \"TargetID\": \"gc-map\" } }]");
-				var run = DeviceRun.RunIn (data, "tap OK", "location 51.5308 -0.1238");
-				Assert.Contains (": Rapid chargers nearby\n", run.Last);
-				Assert.DoesNotContain ("crash:", run.Output);
-			} finally {
-				Delete (data);
+			using var data = new DataFolder ();
+			string server = Path.Combine (data, "server");
+			foreach (var file in Directory.GetFiles (Server.ContentServer.ShippedDataFolder, "*", SearchOption.AllDirectories)) {
+				string target = Path.Combine (server, Path.GetRelativePath (Server.ContentServer.ShippedDataFolder, file));
+				Directory.CreateDirectory (Path.GetDirectoryName (target));
+				File.Copy (file, target);
 			}
+			File.WriteAllText (Path.Combine (server, "brands", "net.galnora.core", "regions.json"),
+				"[{ \"id\": \"gc-region-kingscross\", \"type\": \"region\", \"latitude\": 51.5308, \"longitude\": -0.1238, \"radius\": 300," +
+				" \"OnEnter\": { \"Title\": \"Rapid chargers nearby\", \"Text\": \"Six 50 kW chargers.\", \"TargetID\": \"gc-map\" } }]");
+			var run = DeviceRun.RunIn (data, "tap OK", "location 51.5308 -0.1238");
+			Assert.Contains (": Rapid chargers nearby\n", run.Last);
+			Assert.DoesNotContain ("crash:", run.Output);
 		}
 
 		[Fact]
 		public void A_region_event_made_offline_reaches_the_server_once_the_network_is_back ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				// The app sends what it kept on its minute timer.
-				var run = DeviceRun.RunIn (data, "tap OK", "network off", "location 51.5308 -0.1238", "wait 1", "network on", "wait 65");
-				Assert.DoesNotContain ("Rapid chargers nearby", run.Output);
-				var sent = ServerLog (data, "regionevents").Single ();
-				Assert.Equal ("gc-region-kingscross", (string) sent["RegionID"]);
-				Assert.Equal ("enter", (string) sent["Event"]);
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			// The app sends what it kept on its minute timer.
+			var run = DeviceRun.RunIn (data, "tap OK", "network off", "location 51.5308 -0.1238", "wait 1", "network on", "wait 65");
+			Assert.DoesNotContain ("Rapid chargers nearby", run.Output);
+			var sent = data.ServerLog ("regionevents").Single ();
+			Assert.Equal ("gc-region-kingscross", (string) sent["RegionID"]);
+			Assert.Equal ("enter", (string) sent["Event"]);
 		}
 
 		[Fact]
 		public void A_geolocation_alert_the_server_sets_goes_off_on_arrival_and_is_reported ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, Then (ChargePoints, "tap info King's Cross", "tap Remind me when I get there", "location 51.5309 -0.1239"));
-				Assert.Contains ("TextView \"Reminder set\"", run.Screens[4]);
-				Assert.Contains ("notification 7301: You are at King's Cross - The rapid chargers are on level 1 of the car park.", run.Last);
-				Assert.Equal ("kx-arrival", (string) ServerLog (data, "alerts").Single ()["AlertID"]);
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, Then (ChargePoints, "tap info King's Cross", "tap Remind me when I get there", "location 51.5309 -0.1239"));
+			Assert.Contains ("TextView \"Reminder set\"", run.Screens[4]);
+			Assert.Contains ("notification 7301: You are at King's Cross - The rapid chargers are on level 1 of the car park.", run.Last);
+			Assert.Equal ("kx-arrival", (string) data.ServerLog ("alerts").Single ()["AlertID"]);
 		}
 
 		[Fact]
 		public void A_push_messages_notification_opens_its_page_and_a_new_token_reaches_the_server ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				// The app shows the message's notification part; of its data it reads only "url".
-				var run = DeviceRun.RunIn (data, "tap OK", "push url=part://Brand.Node?id=gc-about", "push body=\"New passes in the shop\" url=part://Brand.Node?id=gc-shop",
-					"tap New passes in the shop", "token");
-				Assert.DoesNotContain ("notification", run.Screens[2]);
-				Assert.Contains (" - New passes in the shop\n", run.Screens[3]);
-				Assert.StartsWith ("tap New passes in the shop\n== ABS_Browser_Activity", run.Screens[4]);
-				Assert.Contains ("TextView \"Shop\"", run.Screens[4]);
-				Assert.Contains ("\"Day pass\"", run.Screens[4]);
-				var device = Directory.GetFiles (Path.Combine (data, "server", "devices")).Select (f => JObject.Parse (File.ReadAllText (f))).Single (d => d["PushToken"] != null);
-				Assert.Contains (":APA91b", (string) device["PushToken"]);
-				Assert.Equal ("Android", (string) device["PushPlatform"]);
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			// The app shows the message's notification part; of its data it reads only "url".
+			var run = DeviceRun.RunIn (data, "tap OK", "push url=part://Brand.Node?id=gc-about", "push body=\"New passes in the shop\" url=part://Brand.Node?id=gc-shop",
+				"tap New passes in the shop", "token");
+			Assert.DoesNotContain ("notification", run.Screens[2]);
+			Assert.Contains (" - New passes in the shop\n", run.Screens[3]);
+			Assert.StartsWith ("tap New passes in the shop\n== ABS_Browser_Activity", run.Screens[4]);
+			Assert.Contains ("TextView \"Shop\"", run.Screens[4]);
+			Assert.Contains ("\"Day pass\"", run.Screens[4]);
+			var device = Directory.GetFiles (Path.Combine (data, "server", "devices")).Select (f => JObject.Parse (File.ReadAllText (f))).Single (d => d["PushToken"] != null);
+			Assert.Contains (":APA91b", (string) device["PushToken"]);
+			Assert.Equal ("Android", (string) device["PushPlatform"]);
 		}
 
 		[Fact]

@@ -6,29 +6,23 @@ namespace Tests
 	public class StartTests
 	{
 		[Fact]
-		public void The_app_starts_to_the_brands_root_nodes_on_the_browser_screen ()
+		public void The_app_starts_to_the_brands_root_nodes_where_a_tap_opens_a_nodes_children_and_back_returns ()
 		{
 			// A fresh phone: the app explains why it asks for the phone state first.
-			var run = DeviceRun.Run ("tap OK");
+			var run = DeviceRun.Run ("tap OK", "tap Shop", "back");
 			Assert.Contains ("dialog \"Information\"", run.Screens[0]);
 
-			var root = run.Last;
+			var root = run.Screens[1];
 			Assert.StartsWith ("tap OK\n== ABS_Browser_Activity ==", root);
 			foreach (var node in new[] { "Welcome to Galnora Charge", "Log in", "Charge points", "Shop", "My tickets", "About us" })
 				Assert.Contains ("\"" + node + "\"", root);
-			Assert.DoesNotContain ("request elsewhere", run.Output);
-			Assert.DoesNotContain ("crash:", run.Output);
-		}
-
-		[Fact]
-		public void A_tap_on_a_root_node_opens_its_children_and_back_returns ()
-		{
-			var run = DeviceRun.Run ("tap OK", "tap Shop", "back");
 			Assert.Contains ("== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[2]);
 			Assert.Contains ("\"Day pass\"", run.Screens[2]);
 			Assert.DoesNotContain ("\"Charge points\"", run.Screens[2]);
 			Assert.StartsWith ("back\n== ABS_Browser_Activity ==", run.Last);
 			Assert.Contains ("\"Charge points\"", run.Last);
+			Assert.DoesNotContain ("request elsewhere", run.Output);
+			Assert.DoesNotContain ("crash:", run.Output);
 		}
 	}
 }

@@ -11,35 +11,23 @@ using System.Text;
 using Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.DeviceRun;
 
 namespace Tests
 {
 	public class TicketsTests
 	{
-		// The test user and the second user (stubs/Server/Data/users).
-		static readonly string[] LogIn = LogInAs ("07700 900123", "1234");
-		static readonly string[] LogInSecondUser = LogInAs ("07700 900456", "4321");
-
-		static string[] LogInAs (string phone, string pin) =>
-			new[] { "tap OK", "tap Log in", "type \"Phone number\" " + phone, "type PIN " + pin, "tap cell_button_title_text_view", "wait 1" };
-
-		static string[] Then (string[] first, params string[] more) => first.Concat (more).ToArray ();
-
-		/// <summary>The screen after the last command given as this one.</summary>
-		static string After (DeviceRun run, string command) => run.Screens.Last (s => s.StartsWith (command + "\n", StringComparison.Ordinal));
+		// The test user and the second user (stubs/Server/Data/users), from the start.
+		static readonly string[] LogInFirstUser = Then ("tap OK", LogIn, "wait 1");
+		static readonly string[] LogInSecondUser = Then ("tap OK", LogInAs ("07700 900456", "4321"), "wait 1");
 
 		static JObject ServerTicket (string data, string user, string id) =>
 			JArray.Parse (File.ReadAllText (Path.Combine (data, "server", "tickets", user + ".json"))).OfType<JObject> ().Single (t => (string) t["ID"] == id);
 
-		static void Delete (string folder)
-		{
-			try { Directory.Delete (folder, true); } catch (IOException) { }
-		}
-
 		[Fact]
 		public void Opening_My_tickets_downloads_the_users_tickets_and_lists_them ()
 		{
-			var run = DeviceRun.Run (Then (LogIn, "tap My tickets"));
+			var run = DeviceRun.Run (Then (LogInFirstUser, "tap My tickets"));
 			Assert.Contains ("\"Day pass\"\n              TextView #subtitle_one \"Tap to activate\"", run.Last);
 			Assert.Contains ("\"Charge pack (2 of 2)\"\n              TextView #subtitle_one \"Tap to activate\"", run.Last);
 			Assert.Contains ("\"Month pass\"\n              TextView #subtitle_one \"Expired Saturday, 03 February 2024\"", run.Last);
@@ -51,7 +39,7 @@ namespace Tests
 		[Fact]
 		public void The_wallet_sorts_the_tickets_into_three_tabs_and_opens_a_ticket ()
 		{
-			var run = DeviceRun.Run (Then (LogIn, "tap My tickets", "tap Ticket wallet", "tap Expired (1)", "tap Available (5)", "tap Week pass"));
+			var run = DeviceRun.Run (Then (LogInFirstUser, "tap My tickets", "tap Ticket wallet", "tap Expired (1)", "tap Available (5)", "tap Week pass"));
 			var wallet = After (run, "tap Ticket wallet");
 			Assert.Contains ("== TicketWalletActivity", wallet);
 			foreach (var tab in new[] { "Active (0)", "Available (5)", "Expired (1)" })
@@ -68,49 +56,41 @@ namespace Tests
 		[Fact]
 		public void Activating_a_ticket_starts_its_countdown_shows_its_code_tells_the_server_and_sets_an_alert ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, Then (LogIn, "tap My tickets", "tap Week pass", "tap Activate now", "tap OK", "wait 1", "alarm", "back", "tap Ticket wallet"));
-				Assert.Contains ("-- dialog \"Are you sure?\" --\n  TextView #title \"Are you sure?\"\n  TextView #message \"If you activate this now it will expire on ",
-					After (run, "tap Activate now"));
-				var active = After (run, "wait 1");
-				Assert.Contains ("TextView #tvCountdownDays \"6\"", active);
-				Assert.DoesNotContain ("Activate now", active);
-				// The code (a script the app runs) shows in the drawer once the ticket is active.
-				Assert.Contains ("FrameLayout #navigation_drawer", active);
-				Assert.Contains ("\"Hold this code to the charger's reader\"", active);
-				Assert.DoesNotContain ("-- dialog", active);
-				Assert.DoesNotContain ("EXPIRED", active);
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, Then (LogInFirstUser, "tap My tickets", "tap Week pass", "tap Activate now", "tap OK", "wait 1", "alarm", "back", "tap Ticket wallet"));
+			Assert.Contains ("-- dialog \"Are you sure?\" --\n  TextView #title \"Are you sure?\"\n  TextView #message \"If you activate this now it will expire on ",
+				After (run, "tap Activate now"));
+			var active = After (run, "wait 1", 2);
+			Assert.Contains ("TextView #tvCountdownDays \"6\"", active);
+			Assert.DoesNotContain ("Activate now", active);
+			// The code (a script the app runs) shows in the drawer once the ticket is active.
+			Assert.Contains ("FrameLayout #navigation_drawer", active);
+			Assert.Contains ("\"Hold this code to the charger's reader\"", active);
+			Assert.DoesNotContain ("-- dialog", active);
+			Assert.DoesNotContain ("EXPIRED", active);
 
-				var expiry = DateTime.Parse ((string) ServerTicket (data, "u-1001", "T-SEED0WEEK")["Expiry"]).ToUniversalTime ();
-				Assert.InRange (expiry, DateTime.UtcNow.AddDays (7).AddMinutes (-10), DateTime.UtcNow.AddDays (7));
-				Assert.Matches ("notification \\d+: Week pass runs out soon - It runs out at " + expiry.ToString ("HH:mm") + " UTC", After (run, "alarm"));
+			var expiry = DateTime.Parse ((string) ServerTicket (data, "u-1001", "T-SEED0WEEK")["Expiry"]).ToUniversalTime ();
+			Assert.InRange (expiry, DateTime.UtcNow.AddDays (7).AddMinutes (-10), DateTime.UtcNow.AddDays (7));
+			Assert.Matches ("notification \\d+: Week pass runs out soon - It runs out at " + expiry.ToString ("HH:mm") + " UTC", After (run, "alarm"));
 
-				Assert.Contains ("TextView #action_item \"Active (1)\"", run.Last);
-				Assert.Contains ("\"Week pass\"\n        TextView #txtView_CellTimeStamp \"Purchased Tue 2 Jan 2024 at 09:05\"\n        TextView #txtView_CellExpiry \"Expires in 6 days,  23 hours,  ",
-					run.Last);
-				Assert.DoesNotContain ("crash:", run.Output);
-			} finally {
-				Delete (data);
-			}
+			Assert.Contains ("TextView #action_item \"Active (1)\"", run.Last);
+			Assert.Contains ("\"Week pass\"\n        TextView #txtView_CellTimeStamp \"Purchased Tue 2 Jan 2024 at 09:05\"\n        TextView #txtView_CellExpiry \"Expires in 6 days,  23 hours,  ",
+				run.Last);
+			Assert.DoesNotContain ("crash:", run.Output);
 		}
 
 		[Fact]
 		public void An_activation_made_offline_is_sent_when_the_wallet_opens ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, Then (LogIn, "tap My tickets", "network off", "tap Day pass", "tap Activate now", "tap OK", "wait 1"));
-				Assert.Contains ("TextView #tvCountdownHours \"23\"", run.Last);
-				Assert.Null (ServerTicket (data, "u-1001", "T-SEED0DAY1")["Expiry"]);
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, Then (LogInFirstUser, "tap My tickets", "network off", "tap Day pass", "tap Activate now", "tap OK", "wait 1"));
+			Assert.Contains ("TextView #tvCountdownHours \"23\"", run.Last);
+			Assert.Null (ServerTicket (data, "u-1001", "T-SEED0DAY1")["Expiry"]);
 
-				var later = DeviceRun.RunIn (data, "tap My tickets", "tap Ticket wallet", "wait 1");
-				Assert.Contains ("TextView #action_item \"Active (1)\"", later.Last);
-				var expiry = DateTime.Parse ((string) ServerTicket (data, "u-1001", "T-SEED0DAY1")["Expiry"]).ToUniversalTime ();
-				Assert.InRange (expiry, DateTime.UtcNow.AddDays (1).AddMinutes (-10), DateTime.UtcNow.AddDays (1));
-			} finally {
-				Delete (data);
-			}
+			var later = DeviceRun.RunIn (data, "tap My tickets", "tap Ticket wallet", "wait 1");
+			Assert.Contains ("TextView #action_item \"Active (1)\"", later.Last);
+			var expiry = DateTime.Parse ((string) ServerTicket (data, "u-1001", "T-SEED0DAY1")["Expiry"]).ToUniversalTime ();
+			Assert.InRange (expiry, DateTime.UtcNow.AddDays (1).AddMinutes (-10), DateTime.UtcNow.AddDays (1));
 		}
 
 		[Fact]
@@ -145,36 +125,28 @@ namespace Tests
 		[Fact]
 		public void A_ticket_refunded_on_the_server_is_expired_at_the_next_check_in ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, Then (LogIn, "tap My tickets", "home", "wait 3", "resume", "wait 1", "tap Ticket wallet", "tap Expired (2)"));
-				Assert.Contains ("TextView #action_item \"Available (4)\"", run.Last);
-				Assert.Matches ("\"Weekend pass\"\n.*\n        TextView #txtView_CellExpiry \"Expired [^\"]*\\. Expired due to Cancellation\"", run.Last);
-				var expiry = DateTime.Parse ((string) ServerTicket (data, "u-1001", "T-SEED0WKND")["Expiry"]).ToUniversalTime ();
-				Assert.InRange (expiry, DateTime.UtcNow.AddMinutes (-10), DateTime.UtcNow);
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, Then (LogInFirstUser, "tap My tickets", "home", "wait 3", "resume", "wait 1", "tap Ticket wallet", "tap Expired (2)"));
+			Assert.Contains ("TextView #action_item \"Available (4)\"", run.Last);
+			Assert.Matches ("\"Weekend pass\"\n.*\n        TextView #txtView_CellExpiry \"Expired [^\"]*\\. Expired due to Cancellation\"", run.Last);
+			var expiry = DateTime.Parse ((string) ServerTicket (data, "u-1001", "T-SEED0WKND")["Expiry"]).ToUniversalTime ();
+			Assert.InRange (expiry, DateTime.UtcNow.AddMinutes (-10), DateTime.UtcNow);
 		}
 
 		[Fact]
 		public void Activating_the_first_day_of_a_pack_gives_the_second_its_deadline ()
 		{
-			string data = DeviceRun.NewDataFolder ();
-			try {
-				var run = DeviceRun.RunIn (data, Then (LogIn, "tap My tickets", "tap Charge pack (2 of 2)", "tap Activate now", "tap OK", "back",
-					"tap Charge pack (1 of 2)", "tap Activate now", "tap OK", "wait 1", "back", "tap Ticket wallet", "tap Available (4)"));
-				Assert.Contains ("TextView #message \"You must activate this ticket first: /  / Charge pack (1 of 2)\"", run.Screens.First (s => s.StartsWith ("tap Activate now\n")));
-				var deadline = DateTime.UtcNow.AddDays (30).ToLocalTime ().ToString ("ddd d MMM yyyy", System.Globalization.CultureInfo.InvariantCulture);
-				Assert.Contains ("\"Charge pack (2 of 2)\"\n        TextView #txtView_CellTimeStamp \"Purchased Tue 2 Jan 2024 at 09:05\"\n        TextView #txtView_CellExpiry \"Available until " + deadline,
-					run.Last);
-				Assert.NotNull (ServerTicket (data, "u-1001", "T-SEED0PK02")["Tags"]["Ticket.Timeout"]);
-				// The server took the deadline, so the phone keeps no deadline waiting to be sent.
-				var waiting = File.ReadAllText (Path.Combine (data, "app", "files", ".config", "ticket_timeouts"), Encoding.Latin1);
-				Assert.DoesNotContain ("T-SEED0PK02", waiting);
-			} finally {
-				Delete (data);
-			}
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, Then (LogInFirstUser, "tap My tickets", "tap Charge pack (2 of 2)", "tap Activate now", "tap OK", "back",
+				"tap Charge pack (1 of 2)", "tap Activate now", "tap OK", "wait 1", "back", "tap Ticket wallet", "tap Available (4)"));
+			Assert.Contains ("TextView #message \"You must activate this ticket first: /  / Charge pack (1 of 2)\"", After (run, "tap Activate now"));
+			var deadline = DateTime.UtcNow.AddDays (30).ToLocalTime ().ToString ("ddd d MMM yyyy", System.Globalization.CultureInfo.InvariantCulture);
+			Assert.Contains ("\"Charge pack (2 of 2)\"\n        TextView #txtView_CellTimeStamp \"Purchased Tue 2 Jan 2024 at 09:05\"\n        TextView #txtView_CellExpiry \"Available until " + deadline,
+				run.Last);
+			Assert.NotNull (ServerTicket (data, "u-1001", "T-SEED0PK02")["Tags"]["Ticket.Timeout"]);
+			// The server took the deadline, so the phone keeps no deadline waiting to be sent.
+			var waiting = File.ReadAllText (Path.Combine (data, "app", "files", ".config", "ticket_timeouts"), Encoding.Latin1);
+			Assert.DoesNotContain ("T-SEED0PK02", waiting);
 		}
 
 		[Fact]
@@ -193,38 +165,18 @@ namespace Tests
 		[Fact]
 		public void Scanning_a_ticket_code_from_the_scan_a_code_picker_and_from_the_scan_action_checks_the_ticket ()
 		{
-			string picture = Path.Combine (Path.GetTempPath (), "ticket-code-" + Guid.NewGuid ().ToString ("N").Substring (0, 8) + ".png");
-			try {
-				WriteQrCode ("GC771204", picture);
-				var run = DeviceRun.Run ("tap OK", "tap Scan a code", "camera " + picture, "back", "tap My tickets", "tap Check a ticket", "camera " + picture);
-				Assert.StartsWith ("tap Scan a code\n== ZxingActivity", After (run, "tap Scan a code"));
-				Assert.Contains ("TextView #textViewTop \"Check a ticket or open a poster's link\"", After (run, "tap Scan a code"));
-				Assert.StartsWith ("tap Check a ticket\n== ZxingActivity", After (run, "tap Check a ticket"));
-				foreach (var result in run.Screens.Where (s => s.StartsWith ("camera ")))
-				{
-					Assert.Contains ("TextView \"Ticket not activated yet\"", result);
-					Assert.Contains ("\"Ticket\"\n              TextView #subtitle_one \"Week pass\"", result);
-					Assert.Contains ("\"Holder\"\n              TextView #subtitle_one \"Alex\"", result);
-				}
-			} finally {
-				File.Delete (picture);
+			using var data = new DataFolder ();
+			string picture = data.QrCode ("GC771204");
+			var run = DeviceRun.RunIn (data, "tap OK", "tap Scan a code", "camera " + picture, "back", "tap My tickets", "tap Check a ticket", "camera " + picture);
+			Assert.StartsWith ("tap Scan a code\n== ZxingActivity", After (run, "tap Scan a code"));
+			Assert.Contains ("TextView #textViewTop \"Check a ticket or open a poster's link\"", After (run, "tap Scan a code"));
+			Assert.StartsWith ("tap Check a ticket\n== ZxingActivity", After (run, "tap Check a ticket"));
+			foreach (var result in run.Screens.Where (s => s.StartsWith ("camera ")))
+			{
+				Assert.Contains ("TextView \"Ticket not activated yet\"", result);
+				Assert.Contains ("\"Ticket\"\n              TextView #subtitle_one \"Week pass\"", result);
+				Assert.Contains ("\"Holder\"\n              TextView #subtitle_one \"Alex\"", result);
 			}
-		}
-
-		/// <summary>A PNG picture of a QR code holding the text, made with ZXing.Net's writer.</summary>
-		static void WriteQrCode (string text, string path)
-		{
-			var writer = new ZXing.BarcodeWriterPixelData {
-				Format = ZXing.BarcodeFormat.QR_CODE,
-				Options = new ZXing.Common.EncodingOptions { Width = 300, Height = 300, Margin = 2 },
-			};
-			var pixels = writer.Write (text);
-			var argb = new int[pixels.Width * pixels.Height];
-			Buffer.BlockCopy (pixels.Pixels, 0, argb, 0, pixels.Pixels.Length);
-			var bitmap = Android.Graphics.Bitmap.CreateBitmap (pixels.Width, pixels.Height, Android.Graphics.Bitmap.Config.Argb8888);
-			bitmap.SetPixels (argb, 0, pixels.Width, 0, 0, pixels.Width, pixels.Height);
-			using var file = File.Create (path);
-			bitmap.Compress (Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
 		}
 
 		[Fact]

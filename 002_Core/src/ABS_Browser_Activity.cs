@@ -158,24 +158,12 @@ namespace Core
 		{
 			ShowProgress(app.Localisation.GetStringWithKey("PleaseWait"));
 
-			INode query = nodeRoot;
-			if (query == null)
+			FetchAndStore(nodeRoot ?? NodeFactory.BareNode(nodeID), (root, results) =>
 			{
-				query = new Node();
-				query.Initialize();
-				query.ID = nodeID ?? string.Empty;
-				query.Type = "Node";
-			}
-
-			NodeFactory.FetchWithNode(this, query, nodes =>
-			{
-				List<INode> results = nodes.ToList();
-				NodeStore.Add(results, !activityIsRoot, false, false, true).GetAwaiter().GetResult();
-				NavigationProcessor.ProcessImagesAndPrefetch(results, this);
 				RunOnUiThread(() =>
 				{
 					HideProgress();
-					nodeRoot = results.FirstOrDefault(n => n.ID == nodeID) ?? results.First();
+					nodeRoot = root;
 					LoadChildren();
 					BuildScreen();
 				});
@@ -197,10 +185,26 @@ namespace Core
 			});
 		}
 
-		/// <summary>The root's children from the store, by SortOrder then Name, each ID once.</summary>
+		/// <summary>
+		/// Asks the server for the query node's content. The answer is stored (temporary unless
+		/// this is the root screen) and its images queued; answered then gets, on a worker thread,
+		/// the answer's node with the query's ID (else its first node) and the whole answer.
+		/// </summary>
+		void FetchAndStore(INode query, Action<INode, List<INode>> answered, Action<Exception> failed)
+		{
+			NodeFactory.FetchWithNode(this, query, nodes =>
+			{
+				List<INode> results = nodes.ToList();
+				NodeStore.Add(results, !activityIsRoot, false, false, true).GetAwaiter().GetResult();
+				NavigationProcessor.ProcessImagesAndPrefetch(results, this);
+				answered(results.FirstOrDefault(n => n.ID == query.ID) ?? results.First(), results);
+			}, failed);
+		}
+
+		/// <summary>The root's children from the store (by SortOrder then Name).</summary>
 		void LoadChildren()
 		{
-			listChildren = NodeStore.Children(nodeRoot.ID).OrderBy(n => n.SortOrder).ThenBy(n => n.Name).ToList().DistinctBy(n => n.ID).ToList();
+			listChildren = NodeStore.Children(nodeRoot.ID);
 		}
 
 		void BuildScreen()
@@ -520,7 +524,7 @@ namespace Core
 				SetActivityProperties(nodeRoot);
 
 				// The new list sets up its own bucket bar in the footer: the old one goes.
-				var oldList = SupportFragmentManager.FindFragmentByTag("list") as CoreListFragment;
+				var oldList = HostListFragment;
 				foreach (View bar in new View[] { oldList?.layoutBucketBar, oldList?.layoutDisabledBucketBar })
 					(bar?.Parent as ViewGroup)?.RemoveView(bar);
 
@@ -640,14 +644,10 @@ namespace Core
 			}
 
 			RunOnUiThread(() => refresher.Refreshing = true);
-			INode query = nodeRoot;
-			NodeFactory.FetchWithNode(this, query, nodes =>
+			FetchAndStore(nodeRoot, (root, results) =>
 			{
-				List<INode> results = nodes.ToList();
-				NodeStore.Add(results, !activityIsRoot, false, false, true).GetAwaiter().GetResult();
-				NavigationProcessor.ProcessImagesAndPrefetch(results, this);
-				nodeRoot = results.FirstOrDefault(n => n.ID == query.ID) ?? results.First();
-				listChildren = results.Where(n => n.ParentID == nodeRoot.ID).OrderBy(n => n.SortOrder).ThenBy(n => n.Name).ToList().DistinctBy(n => n.ID).ToList();
+				nodeRoot = root;
+				listChildren = results.Where(n => n.ParentID == nodeRoot.ID).OrderBy(n => n.SortOrder).ThenBy(n => n.Name).DistinctBy(n => n.ID).ToList();
 				UpdateUIOnRefreshNode();
 			}, ex =>
 			{
@@ -709,13 +709,15 @@ namespace Core
 			RunOnUiThread(Finish);
 		}
 
-		/// <summary>Signs the user out: the session is cleared and the screen loads again.</summary>
+		/// <summary>
+		/// Signs the user out once the session is cleared (its one caller, the LogOutUser client
+		/// action, has run ResetSessionData already): the screen loads again.
+		/// </summary>
 		public void LogOutUser()
 		{
 			app.DisableBucketSubmission = string.Empty;
 			app.AllowScreenCapture = false;
 
-			ResetSessionData();
 			ReturnToRootAndRefresh();
 			SupportInvalidateOptionsMenu();
 
@@ -810,7 +812,7 @@ namespace Core
 			{
 				// Coming back from another screen: content past its cache time loads again.
 				INode stored = NodeStore.NodeWithID(nodeRoot.ID);
-				if (stored != null && stored.CacheExpires != DateTime.MinValue && DateTime.UtcNow > stored.CacheExpires)
+				if (stored != null && NodeStore.IsExpired(stored))
 				{
 					RefreshView();
 				}

@@ -54,9 +54,6 @@ namespace Core
 		/// </summary>
 		public View InitialiseBaseLayout(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			if (app == null) app = (CoreApplication)Activity.Application;
-			if (baseActivity == null) baseActivity = Activity as Base_ActionBarActivity;
-
 			if (node == null && savedInstanceState != null)
 			{
 				node = app.NodeStore.NodeWithID(savedInstanceState.GetString("nodeID"));

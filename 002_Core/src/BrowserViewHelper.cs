@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Graphics;
 using Android.Graphics.Drawables;
+using Android.Util;
 using Android.Views;
 using Android.Widget;
 
@@ -24,10 +25,10 @@ namespace Core
         /// Width in pixels that spacing values are written for: a spacing of 10 is 10 px on a
         /// container this wide and scales with the container.
         /// </summary>
-        public const float ReferenceWidthPx = 320f;
+        const float ReferenceWidthPx = 320f;
 
         /// <summary>Font size used when a size text cannot be read.</summary>
-        public const float DefaultFontSizeSp = 16f;
+        const float DefaultFontSizeSp = 16f;
 
         /// <summary>
         /// A node's cell styles, read once from its tags (empty when absent).
@@ -45,10 +46,6 @@ namespace Core
             public string strStyleCellHideAccessory = string.Empty;
             public string strStyleCellHideLabel = string.Empty;
             public string strStyleCellHideNativeWidgets = string.Empty;
-
-            public CellStyle()
-            {
-            }
 
             public CellStyle(INode node)
             {
@@ -145,6 +142,49 @@ namespace Core
             float f;
             if (float.TryParse(t, NumberStyles.Float, CultureInfo.InvariantCulture, out f) && f > 0) return f;
             return DefaultFontSizeSp;
+        }
+
+        /// <summary>
+        /// The cell's foreground colour, else the screen's body colour, on the text views; with
+        /// neither they keep their own.
+        /// </summary>
+        public static void SetForegroundColour(ABS_Browser_Activity activity, CellStyle cellStyle, params TextView[] views)
+        {
+            string colour = !string.IsNullOrEmpty(cellStyle.strStyleCellForegroundColor) ? cellStyle.strStyleCellForegroundColor : activity.styleBodyForegroundColor;
+            if (string.IsNullOrEmpty(colour)) return;
+            Color parsed = Utilities.GetColorFromHexString(colour);
+            foreach (TextView view in views) view.SetTextColor(parsed);
+        }
+
+        /// <summary>A font size text (see SetFontSizeInSp) on the text views; an empty one leaves their size.</summary>
+        public static void SetFontSize(string fontSize, params TextView[] views)
+        {
+            if (string.IsNullOrEmpty(fontSize)) return;
+            foreach (TextView view in views) view.SetTextSize(ComplexUnitType.Sp, SetFontSizeInSp(fontSize));
+        }
+
+        /// <summary>
+        /// The font the node's tag names (Style.Cell.FontName and the like; the app's assets hold
+        /// it as name.ttf) on the text views; without the tag or the font they keep their own.
+        /// </summary>
+        public static void SetTypeface(Activity activity, INode node, string fontNameTag, params TextView[] views)
+        {
+            if (!node.HasTag(fontNameTag)) return;
+            Typeface typeface = ((CoreApplication)activity.Application).GetTypeFace(activity, node.GetTag(fontNameTag) + ".ttf");
+            if (typeface == null) return;
+            foreach (TextView view in views) view.SetTypeface(typeface, TypefaceStyle.Normal);
+        }
+
+        /// <summary>The gravity of a Style.Cell.TextAlign ("left", "center", "right"); null for any other text.</summary>
+        public static GravityFlags? TextAlignGravity(string textAlign)
+        {
+            switch (textAlign)
+            {
+                case "left": return GravityFlags.Left | GravityFlags.CenterVertical;
+                case "center": return GravityFlags.Center;
+                case "right": return GravityFlags.Right | GravityFlags.CenterVertical;
+                default: return null;
+            }
         }
 
         /// <summary>
@@ -248,7 +288,7 @@ namespace Core
         /// The local file for an image: a local path as it is, or the cached download of an http(s)
         /// URI (downloaded now when not cached). Null when there is none.
         /// </summary>
-        public static async Task<string> GetCachedImageFile(string uri)
+        static async Task<string> GetCachedImageFile(string uri)
         {
             if (string.IsNullOrWhiteSpace(uri)) return null;
             string trimmed = uri.Trim();
@@ -317,11 +357,6 @@ namespace Core
             return bitmap;
         }
 
-        static CoreApplication AppOf(object activity)
-        {
-            return ((activity as Activity)?.Application as CoreApplication) ?? (Application.Context as CoreApplication);
-        }
-
         static void OnUiThread(object activity, Action action)
         {
             var act = activity as Activity;
@@ -340,7 +375,7 @@ namespace Core
             try
             {
                 string file = await GetCachedImageFile(uri).ConfigureAwait(false);
-                Bitmap bitmap = file == null ? null : await DecodeCachedBitmap(AppOf(activity), file, width, height).ConfigureAwait(false);
+                Bitmap bitmap = file == null ? null : await DecodeCachedBitmap(NodeFactory.AppOf(activity), file, width, height).ConfigureAwait(false);
 
                 OnUiThread(activity, () =>
                 {
@@ -375,7 +410,7 @@ namespace Core
 
         static async Task<Drawable> GetBackgroundDrawable(Activity activity, string uri)
         {
-            var app = AppOf(activity);
+            var app = NodeFactory.AppOf(activity);
             if (app != null)
             {
                 lock (app.ActivityBackgroundBitmapCache)
@@ -444,7 +479,7 @@ namespace Core
         /// </summary>
         public static int AddUriToAppImagePrefetchUriHashSet(IEnumerable<INode> nodes, Activity activity)
         {
-            var app = AppOf(activity);
+            var app = NodeFactory.AppOf(activity);
             if (app == null || nodes == null || app.ImagePrefetchUriHashSet == null) return 0;
 
             var uris = new List<string>();

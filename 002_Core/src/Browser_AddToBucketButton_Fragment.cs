@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using Android.App;
 using Android.Graphics;
 using Android.OS;
 using Android.Views;
@@ -28,12 +26,6 @@ namespace Core
             return fragment;
         }
 
-        public override void OnAttach(Activity _activity)
-        {
-            base.OnAttach(_activity);
-            activity = (ABS_Browser_Activity)_activity;
-        }
-
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
         {
             app = (CoreApplication)activity.Application;
@@ -53,8 +45,7 @@ namespace Core
 
                 fragmentView.Click += btnAddToBucket_Click;
 
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+                TagView();
             }
 
             return fragmentView;
@@ -113,21 +104,7 @@ namespace Core
             if (nodeOrderable == null) return;
 
             CoreListFragment bucketFragment = HostListFragment;
-            if (bucketFragment == null) return;
-
-            // A maximum of 0 means no limit; reaching the maximum exactly is allowed.
-            if (app.MaximumBucketItems != 0)
-            {
-                IBucket nodeBucket = app.Buckets.FirstOrDefault(b => b.ID == node.GetTag("Bucket.ID"));
-                int pendingBucketItems = nodeBucket != null ? nodeBucket.Count() : 0;
-                if (pendingBucketItems + activity.orderableToAddCount > app.MaximumBucketItems)
-                {
-                    Android.Support.Design.Widget.Snackbar.Make(fragmentView, string.Format(app.Localisation.GetStringWithKey("MaxBucketItems"), app.MaximumBucketItems), Android.Support.Design.Widget.Snackbar.LengthIndefinite)
-                        .SetAction(app.Localisation.GetStringWithKey("OK"), (View view) => { })
-                        .Show();
-                    return;
-                }
-            }
+            if (bucketFragment == null || !FitsInBasket(node)) return;
 
             activity.ProcessAnalyticsNode(node);
             Bucket.AddOrderableToBasket(nodeOrderable, bucketFragment, app, activity, activity.orderableToAddCount);
@@ -135,20 +112,7 @@ namespace Core
 
         public override void UpdateContent(INode _node)
         {
-            try
-            {
-                node = _node;
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
-
-                activity.RunOnUiThread(() =>
-                {
-                    SetUpView();
-                });
-            }
-            catch
-            {
-            }
+            ShowRefreshedNode(_node, SetUpView);
         }
 
         public override void OnDestroy()

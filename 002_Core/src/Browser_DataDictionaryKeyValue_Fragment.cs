@@ -1,8 +1,5 @@
 using System;
-using Android.App;
-using Android.Graphics;
 using Android.OS;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 
@@ -26,12 +23,6 @@ namespace Core
             return fragment;
         }
 
-        public override void OnAttach(Activity _activity)
-        {
-            base.OnAttach(_activity);
-            activity = (ABS_Browser_Activity)_activity;
-        }
-
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
         {
             app = (CoreApplication)activity.Application;
@@ -43,8 +34,7 @@ namespace Core
                 SetUpView();
                 CheckPinning();
 
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+                TagView();
             }
 
             return fragmentView;
@@ -54,14 +44,14 @@ namespace Core
         {
             BrowserViewHelper.CellStyle cellStyles = new BrowserViewHelper.CellStyle(node);
             BrowserViewHelper.SetContainerStyles(activity, cellStyles, fragmentView, node.ID, parentWidthPx);
-            ShowKeyValue(activity, app, fragmentView, node, cellStyles);
+            ShowKeyValue(activity, fragmentView, node, cellStyles);
         }
 
         /// <summary>
         /// Fills a layout_node_fragment view with an entry: the key as title, the value as
         /// subtitle, no icon and no accessory. The dictionary fragment uses it for its rows.
         /// </summary>
-        internal static void ShowKeyValue(ABS_Browser_Activity activity, CoreApplication app, View view, INode entry, BrowserViewHelper.CellStyle cellStyles)
+        internal static void ShowKeyValue(ABS_Browser_Activity activity, View view, INode entry, BrowserViewHelper.CellStyle cellStyles)
         {
             TextView txtTitle = view.FindViewById<TextView>(Resource.Id.title);
             TextView txtSubtitleOne = view.FindViewById<TextView>(Resource.Id.subtitle_one);
@@ -73,53 +63,14 @@ namespace Core
             txtSubtitleOne.Text = string.IsNullOrEmpty(value) ? (entry.Subtitle ?? string.Empty) : value;
             txtSubtitleOne.Visibility = string.IsNullOrEmpty(txtSubtitleOne.Text) ? ViewStates.Gone : ViewStates.Visible;
 
-            string foregroundColour = !string.IsNullOrEmpty(cellStyles.strStyleCellForegroundColor) ? cellStyles.strStyleCellForegroundColor : activity.styleBodyForegroundColor;
-            if (!string.IsNullOrEmpty(foregroundColour))
-            {
-                Color colour = Utilities.GetColorFromHexString(foregroundColour);
-                txtTitle.SetTextColor(colour);
-                txtSubtitleOne.SetTextColor(colour);
-            }
-
-            if (!string.IsNullOrEmpty(cellStyles.strStyleCellFontSize))
-            {
-                txtTitle.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellFontSize));
-                txtSubtitleOne.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellFontSize));
-            }
-
-            try
-            {
-                if (entry.HasTag("Style.Cell.FontName"))
-                {
-                    var tf = app.GetTypeFace(activity, entry.Tags["Style.Cell.FontName"] + ".ttf");
-                    if (tf != null)
-                    {
-                        txtTitle.SetTypeface(tf, TypefaceStyle.Normal);
-                        txtSubtitleOne.SetTypeface(tf, TypefaceStyle.Normal);
-                    }
-                }
-            }
-            catch
-            {
-            }
+            BrowserViewHelper.SetForegroundColour(activity, cellStyles, txtTitle, txtSubtitleOne);
+            BrowserViewHelper.SetFontSize(cellStyles.strStyleCellFontSize, txtTitle, txtSubtitleOne);
+            BrowserViewHelper.SetTypeface(activity, entry, "Style.Cell.FontName", txtTitle, txtSubtitleOne);
         }
 
         public override void UpdateContent(INode _node)
         {
-            try
-            {
-                node = _node;
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
-
-                activity.RunOnUiThread(() =>
-                {
-                    SetUpView();
-                });
-            }
-            catch
-            {
-            }
+            ShowRefreshedNode(_node, SetUpView);
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using Android.App;
 using Android.OS;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 
@@ -26,12 +24,6 @@ namespace Core
             return fragment;
         }
 
-        public override void OnAttach(Activity _activity)
-        {
-            base.OnAttach(_activity);
-            activity = (ABS_Browser_Activity)_activity;
-        }
-
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
         {
             app = (CoreApplication)activity.Application;
@@ -44,8 +36,7 @@ namespace Core
                 SetUpView();
                 CheckPinning();
 
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+                TagView();
             }
 
             return fragmentView;
@@ -58,8 +49,7 @@ namespace Core
 
             txtSectionName = fragmentView.FindViewById<TextView>(Resource.Id.txtSectionName);
             txtSectionName.Text = node.Name.ToUpperInvariant();
-            if (!string.IsNullOrEmpty(cellStyle.strStyleCellFontSize))
-                txtSectionName.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyle.strStyleCellFontSize));
+            BrowserViewHelper.SetFontSize(cellStyle.strStyleCellFontSize, txtSectionName);
 
             // The header stays first; the entry rows are made again each time.
             while (layoutEntries.ChildCount > 1)
@@ -71,7 +61,7 @@ namespace Core
             foreach (INode entry in app.NodeStore.Children(node.ID).OrderBy(n => n.SortOrder).ThenBy(n => n.Name))
             {
                 View row = inflater.Inflate(Resource.Layout.layout_node_fragment, layoutEntries, false);
-                Browser_DataDictionaryKeyValue_Fragment.ShowKeyValue(activity, app, row, entry, new BrowserViewHelper.CellStyle(entry));
+                Browser_DataDictionaryKeyValue_Fragment.ShowKeyValue(activity, row, entry, new BrowserViewHelper.CellStyle(entry));
                 row.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(new FragmentViewTag(entry, tagName));
                 layoutEntries.AddView(row);
             }
@@ -79,20 +69,7 @@ namespace Core
 
         public override void UpdateContent(INode _node)
         {
-            try
-            {
-                node = _node;
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
-
-                activity.RunOnUiThread(() =>
-                {
-                    SetUpView();
-                });
-            }
-            catch
-            {
-            }
+            ShowRefreshedNode(_node, SetUpView);
         }
     }
 }

@@ -1,9 +1,6 @@
 using System;
 using Android.App;
-using Android.Graphics;
 using Android.OS;
-using Android.Text;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 
@@ -20,7 +17,6 @@ namespace Core
         public Node.FormControls.DateTimePicker pickerNode;
 
         public DateTime dateToSet;
-        public DatePickerDialogFragment dialog;
         public ImageView imgClearDate;
         public TextView title;
         public EditText editTextDateDialog;
@@ -33,12 +29,6 @@ namespace Core
             f.tagName = tag;
             f.parentWidthPx = width;
             return f;
-        }
-
-        public override void OnAttach(Activity _activity)
-        {
-            base.OnAttach(_activity);
-            activity = (ABS_Browser_Activity)_activity;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
@@ -54,8 +44,7 @@ namespace Core
                 editTextDateDialog.Focusable = false;
                 editTextDateDialog.Click += (sender, args) =>
                 {
-                    dialog = new DatePickerDialogFragment(activity, dateToSet, this);
-                    dialog.Show(FragmentManager, "");
+                    new DatePickerDialogFragment(activity, dateToSet, this).Show(FragmentManager, "");
                 };
 
                 imgClearDate.Click += (sender, args) =>
@@ -68,8 +57,7 @@ namespace Core
 
                 CheckPinning();
 
-                var fragViewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(fragViewTag);
+                TagView();
             }
 
             return fragmentView;
@@ -92,38 +80,9 @@ namespace Core
                 title.Visibility = ViewStates.Gone;
             }
 
-            string fgColour = String.Empty;
-            if (!String.IsNullOrEmpty(activity.styleBodyForegroundColor)) fgColour = activity.styleBodyForegroundColor;
-            if (!String.IsNullOrEmpty(cellStyle.strStyleCellForegroundColor)) fgColour = cellStyle.strStyleCellForegroundColor;
-            if (!String.IsNullOrEmpty(fgColour))
-            {
-                var fgColourParsed = Utilities.GetColorFromHexString(fgColour);
-                title.SetTextColor(fgColourParsed);
-                editTextDateDialog.SetTextColor(fgColourParsed);
-            }
-
-            if (!String.IsNullOrEmpty(cellStyle.strStyleCellFontSize))
-            {
-                title.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyle.strStyleCellFontSize));
-                editTextDateDialog.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyle.strStyleCellFontSize));
-            }
-
-            try
-            {
-                if (node.HasTag("Style.Cell.FontName"))
-                {
-                    var typeFace = app.GetTypeFace(activity, node.Tags["Style.Cell.FontName"] + ".ttf");
-                    if (typeFace != null)
-                    {
-                        title.SetTypeface(typeFace, TypefaceStyle.Normal);
-                        editTextDateDialog.SetTypeface(typeFace, TypefaceStyle.Normal);
-                    }
-                }
-            }
-            catch
-            {
-                //typeface assignment not essential
-            }
+            BrowserViewHelper.SetForegroundColour(activity, cellStyle, title, editTextDateDialog);
+            BrowserViewHelper.SetFontSize(cellStyle.strStyleCellFontSize, title, editTextDateDialog);
+            BrowserViewHelper.SetTypeface(activity, node, "Style.Cell.FontName", title, editTextDateDialog);
 
             title.LabelFor = editTextDateDialog.Id;
         }
@@ -186,23 +145,11 @@ namespace Core
 
         public override void UpdateContent(INode node)
         {
-            try
+            ShowRefreshedNode(node, () =>
             {
-                this.node = node;
-                pickerNode = node as Node.FormControls.DateTimePicker;
-
-                var fragViewTag = new FragmentViewTag(this.node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(fragViewTag);
-
-                activity.RunOnUiThread(() =>
-                {
-                    SetUpView();
-                    SetUpDate();
-                });
-            }
-            catch
-            {
-            }
+                SetUpView();
+                SetUpDate();
+            });
         }
 
         public override void OnResume()

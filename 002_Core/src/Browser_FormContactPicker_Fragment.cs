@@ -1,10 +1,8 @@
 using System;
 using Android.App;
 using Android.Content;
-using Android.Graphics;
 using Android.OS;
 using Android.Provider;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Newtonsoft.Json.Linq;
@@ -21,9 +19,7 @@ namespace Core
         public const int RequestPickContact = 0x3C1;
 
         public CoreApplication app;
-        public Node.FormControls.ContactPicker nodeContactPicker;
 
-        private LinearLayout layoutTextHolder;
         private ImageView icon;
         private TextView txtTitle;
         private TextView txtSubtitleOne;
@@ -38,12 +34,6 @@ namespace Core
             return fragment;
         }
 
-        public override void OnAttach(Activity _activity)
-        {
-            base.OnAttach(_activity);
-            activity = (ABS_Browser_Activity)_activity;
-        }
-
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
         {
             app = (CoreApplication)activity.Application;
@@ -52,7 +42,6 @@ namespace Core
 
             if (node != null)
             {
-                nodeContactPicker = node as Node.FormControls.ContactPicker;
                 try
                 {
                     SetUpView();
@@ -70,8 +59,7 @@ namespace Core
 
                 CheckPinning();
 
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+                TagView();
             }
 
             return fragmentView;
@@ -79,7 +67,6 @@ namespace Core
 
         public void SetUpView()
         {
-            layoutTextHolder = fragmentView.FindViewById<LinearLayout>(Resource.Id.layout_text_holder);
             icon = fragmentView.FindViewById<ImageView>(Resource.Id.icon);
             txtTitle = fragmentView.FindViewById<TextView>(Resource.Id.txtTitle);
             txtSubtitleOne = fragmentView.FindViewById<TextView>(Resource.Id.txtSubtitleOne);
@@ -90,18 +77,8 @@ namespace Core
             txtTitle.Text = node.Name;
             icon.SetImageResource(Resource.Drawable.contact_picker_item_check);
 
-            string foregroundColour = !string.IsNullOrEmpty(cellStyles.strStyleCellForegroundColor) ? cellStyles.strStyleCellForegroundColor : activity.styleBodyForegroundColor;
-            if (!string.IsNullOrEmpty(foregroundColour))
-            {
-                Color colour = Utilities.GetColorFromHexString(foregroundColour);
-                txtTitle.SetTextColor(colour);
-                txtSubtitleOne.SetTextColor(colour);
-            }
-
-            if (!string.IsNullOrEmpty(cellStyles.strStyleCellFontSize))
-            {
-                txtTitle.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellFontSize));
-            }
+            BrowserViewHelper.SetForegroundColour(activity, cellStyles, txtTitle, txtSubtitleOne);
+            BrowserViewHelper.SetFontSize(cellStyles.strStyleCellFontSize, txtTitle);
 
             if (cellStyles.strStyleCellHideLabel == "1")
             {
@@ -155,21 +132,7 @@ namespace Core
 
         public override void UpdateContent(INode _node)
         {
-            try
-            {
-                node = _node;
-                nodeContactPicker = node as Node.FormControls.ContactPicker;
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
-
-                activity.RunOnUiThread(() =>
-                {
-                    SetUpView();
-                });
-            }
-            catch
-            {
-            }
+            ShowRefreshedNode(_node, SetUpView);
         }
 
         public override void OnResume()

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
-using Android.Graphics;
 using Android.OS;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 
@@ -34,12 +32,6 @@ namespace Core
             fragment.tagName = tag;
             fragment.parentWidthPx = width;
             return fragment;
-        }
-
-        public override void OnAttach(Activity _activity)
-        {
-            base.OnAttach(_activity);
-            activity = (ABS_Browser_Activity)_activity;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
@@ -75,8 +67,7 @@ namespace Core
 
                 CheckPinning();
 
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+                TagView();
             }
 
             return fragmentView;
@@ -93,35 +84,9 @@ namespace Core
             title.Text = node.Name;
             if (cellStyles.strStyleCellHideLabel == "1") title.Visibility = ViewStates.Gone;
 
-            string cellForegroundColor = !string.IsNullOrEmpty(cellStyles.strStyleCellForegroundColor) ? cellStyles.strStyleCellForegroundColor : activity.styleBodyForegroundColor;
-            if (!string.IsNullOrEmpty(cellForegroundColor))
-            {
-                Color color = Utilities.GetColorFromHexString(cellForegroundColor);
-                title.SetTextColor(color);
-                editTextSelection.SetTextColor(color);
-            }
-
-            if (!string.IsNullOrEmpty(cellStyles.strStyleCellFontSize))
-            {
-                title.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellFontSize));
-                editTextSelection.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellFontSize));
-            }
-
-            try
-            {
-                if (node.HasTag("Style.Cell.FontName"))
-                {
-                    var tf = app.GetTypeFace(activity, node.Tags["Style.Cell.FontName"] + ".ttf");
-                    if (tf != null)
-                    {
-                        title.SetTypeface(tf, TypefaceStyle.Normal);
-                        editTextSelection.SetTypeface(tf, TypefaceStyle.Normal);
-                    }
-                }
-            }
-            catch
-            {
-            }
+            BrowserViewHelper.SetForegroundColour(activity, cellStyles, title, editTextSelection);
+            BrowserViewHelper.SetFontSize(cellStyles.strStyleCellFontSize, title, editTextSelection);
+            BrowserViewHelper.SetTypeface(activity, node, "Style.Cell.FontName", title, editTextSelection);
 
             if (node.HasTag("Style.Accessibility.Label"))
             {
@@ -183,21 +148,11 @@ namespace Core
 
         public override void UpdateContent(INode _node)
         {
-            try
+            ShowRefreshedNode(_node, () =>
             {
-                node = _node;
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
-
-                activity.RunOnUiThread(() =>
-                {
-                    SetUpView();
-                    ShowSelection();
-                });
-            }
-            catch
-            {
-            }
+                SetUpView();
+                ShowSelection();
+            });
         }
 
         public override void OnResume()

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Android.Graphics;
 using Android.OS;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 
@@ -37,12 +35,6 @@ namespace Core
             return fragment;
         }
 
-        public override void OnAttach(Activity _activity)
-        {
-            base.OnAttach(_activity);
-            activity = (ABS_Browser_Activity)_activity;
-        }
-
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
         {
             app = (CoreApplication)activity.Application;
@@ -64,8 +56,7 @@ namespace Core
 
                 CheckPinning();
 
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+                TagView();
             }
 
             return fragmentView;
@@ -84,18 +75,8 @@ namespace Core
             txtTitle.Text = node.Name;
             icon.Visibility = ViewStates.Gone;
 
-            string foregroundColour = !string.IsNullOrEmpty(cellStyles.strStyleCellForegroundColor) ? cellStyles.strStyleCellForegroundColor : activity.styleBodyForegroundColor;
-            if (!string.IsNullOrEmpty(foregroundColour))
-            {
-                Color colour = Utilities.GetColorFromHexString(foregroundColour);
-                txtTitle.SetTextColor(colour);
-                txtSubtitleOne.SetTextColor(colour);
-            }
-
-            if (!string.IsNullOrEmpty(cellStyles.strStyleCellFontSize))
-            {
-                txtTitle.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellFontSize));
-            }
+            BrowserViewHelper.SetForegroundColour(activity, cellStyles, txtTitle, txtSubtitleOne);
+            BrowserViewHelper.SetFontSize(cellStyles.strStyleCellFontSize, txtTitle);
 
             if (cellStyles.strStyleCellHideLabel == "1")
             {
@@ -203,20 +184,7 @@ namespace Core
 
         public override void UpdateContent(INode _node)
         {
-            try
-            {
-                node = _node;
-                FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
-
-                activity.RunOnUiThread(() =>
-                {
-                    SetUpView();
-                });
-            }
-            catch
-            {
-            }
+            ShowRefreshedNode(_node, SetUpView);
         }
 
         public override void OnResume()

@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
-using Android.Content;
-using Android.Graphics;
 using Android.OS;
 using Android.Util;
 using Android.Views;
@@ -23,26 +20,13 @@ namespace Core
 	{
 		public CoreApplication app;
 
-		private LinearLayout layoutTextHolder;
 		private ImageView icon;
 		private ImageView rightIcon;
 		private TextView txtTitle;
 		private TextView txtSubtitleOne;
 
-		private BrowserViewHelper.CellStyle cellStyles;
-
 		public float parentWidthPx = 0;
 		public bool isWide = false;
-
-		private AlertDialog.Builder dialog;
-
-		private bool renderIcon = false;
-		private bool isCollapseTrigger = false;
-		private bool isBucketRemovableItem = false;
-		private string bucketRemovableItemBucketID = string.Empty;
-		private bool disableOnClick = false;
-		private string strConfirmationTitle = string.Empty;
-		private string strConfirmationMessage = string.Empty;
 
 		/// <summary>
 		/// isWide: the node is a control drawn as a full-width cell (a button), so it shows no
@@ -56,12 +40,6 @@ namespace Core
 			fragment.parentWidthPx = width;
 			fragment.isWide = isWide;
 			return fragment;
-		}
-
-		public override void OnAttach(Activity _activity)
-		{
-			base.OnAttach(_activity);
-			activity = (ABS_Browser_Activity)_activity;
 		}
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
@@ -79,8 +57,6 @@ namespace Core
 					hasEvaluatedJavascript = true;
 				}
 
-				ReadTags();
-
 				try
 				{
 					SetUpView();
@@ -94,36 +70,34 @@ namespace Core
 
 				CheckPinning();
 
-				FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-				fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+				TagView();
 			}
 
 			return fragmentView;
 		}
 
-		void ReadTags()
+		bool IsCollapseTrigger
 		{
-			isCollapseTrigger = node.HasTag("Style.Cell.Collapse.SetID") && (node.GetTag("Style.Cell.Collapse.Type") == "parent" || node.GetTag("Style.Cell.Collapse.Type") == "hybrid");
-			disableOnClick = node.HasTag("DisableOnClick");
-			strConfirmationTitle = node.HasTag("ConfirmationTitle") ? node.GetTag("ConfirmationTitle") : string.Empty;
-			strConfirmationMessage = node.HasTag("ConfirmationMessage") ? node.GetTag("ConfirmationMessage") : string.Empty;
-			isBucketRemovableItem = node.HasTag("Bucket.RemovableItem") && !string.IsNullOrEmpty(node.GetTag("Bucket.RemovableItem"));
-			bucketRemovableItemBucketID = node.HasTag("Bucket.RemovableItem.BucketID") ? node.GetTag("Bucket.RemovableItem.BucketID") : string.Empty;
+			get { return node.HasTag("Style.Cell.Collapse.SetID") && (node.GetTag("Style.Cell.Collapse.Type") == "parent" || node.GetTag("Style.Cell.Collapse.Type") == "hybrid"); }
+		}
+
+		bool IsBucketRemovableItem
+		{
+			get { return node.HasTag("Bucket.RemovableItem") && !string.IsNullOrEmpty(node.GetTag("Bucket.RemovableItem")); }
 		}
 
 		public void SetUpView()
 		{
-			cellStyles = new BrowserViewHelper.CellStyle(node);
+			var cellStyles = new BrowserViewHelper.CellStyle(node);
 			BrowserViewHelper.SetContainerStyles(activity, cellStyles, fragmentView, node.ID, parentWidthPx);
 
-			layoutTextHolder = fragmentView.FindViewById<LinearLayout>(Resource.Id.layoutTextHolder);
 			icon = fragmentView.FindViewById<ImageView>(Resource.Id.icon);
 			rightIcon = fragmentView.FindViewById<ImageView>(Resource.Id.rightIcon);
 			txtTitle = fragmentView.FindViewById<TextView>(Resource.Id.title);
 			txtSubtitleOne = fragmentView.FindViewById<TextView>(Resource.Id.subtitle_one);
 
 			// Icon: 50 dp square unless Style.Icon.W and .H say otherwise; loaded off the UI thread.
-			renderIcon = false;
+			bool renderIcon = false;
 			string strStyleIcon = node.GetTag("Style.Icon");
 			if (!string.IsNullOrEmpty(strStyleIcon))
 			{
@@ -153,22 +127,13 @@ namespace Core
 			// A leaf, a control drawn as a cell, or a cell that asks for it has no accessory.
 			bool hideAccessory = isWide || cellStyles.strStyleCellHideAccessory == "1" || (node.TreeMode != null && node.TreeMode.ToLowerInvariant() == "leaf");
 			rightIcon.Visibility = hideAccessory ? ViewStates.Gone : ViewStates.Visible;
-			if (isBucketRemovableItem)
+			if (IsBucketRemovableItem)
 			{
 				rightIcon.SetImageResource(Resource.Drawable.browser_icon_delete);
 				rightIcon.Visibility = ViewStates.Visible;
 			}
 
-			txtTitle.Text = Utilities.StripTagsCharArray(Utilities.CleanText(node.Name));
-			if (!string.IsNullOrEmpty(node.Subtitle))
-			{
-				txtSubtitleOne.Text = Utilities.StripTagsCharArray(Utilities.CleanText(node.Subtitle));
-				txtSubtitleOne.Visibility = ViewStates.Visible;
-			}
-			else
-			{
-				txtSubtitleOne.Visibility = ViewStates.Gone;
-			}
+			ShowNameAndSubtitle(txtTitle, txtSubtitleOne);
 
 			if (cellStyles.strStyleCellHideLabel == "1")
 			{
@@ -187,40 +152,14 @@ namespace Core
 				txtSubtitleOne.SetTextSize(ComplexUnitType.Sp, BrowserViewHelper.SetFontSizeInSp(cellStyles.strStyleCellSubtitleFontSize));
 			}
 
-			// The cell's own colour wins over the screen's body colour.
-			string foregroundColour = !string.IsNullOrEmpty(cellStyles.strStyleCellForegroundColor) ? cellStyles.strStyleCellForegroundColor : activity.styleBodyForegroundColor;
-			if (!string.IsNullOrEmpty(foregroundColour))
-			{
-				Color textColour = Utilities.GetColorFromHexString(foregroundColour);
-				txtTitle.SetTextColor(textColour);
-				txtSubtitleOne.SetTextColor(textColour);
-			}
+			BrowserViewHelper.SetForegroundColour(activity, cellStyles, txtTitle, txtSubtitleOne);
 			if (node.HasTag("Style.Cell.Subtitle.ForegroundColor"))
 			{
 				txtSubtitleOne.SetTextColor(Utilities.GetColorFromHexString(node.GetTag("Style.Cell.Subtitle.ForegroundColor")));
 			}
 
-			try
-			{
-				if (node.HasTag("Style.Cell.FontName"))
-				{
-					Typeface fontCell = app.GetTypeFace(activity, node.GetTag("Style.Cell.FontName") + ".ttf");
-					if (fontCell != null)
-					{
-						txtTitle.SetTypeface(fontCell, TypefaceStyle.Normal);
-						txtSubtitleOne.SetTypeface(fontCell, TypefaceStyle.Normal);
-					}
-				}
-				if (node.HasTag("Style.Cell.Subtitle.FontName"))
-				{
-					Typeface fontSubtitle = app.GetTypeFace(activity, node.GetTag("Style.Cell.Subtitle.FontName") + ".ttf");
-					if (fontSubtitle != null) txtSubtitleOne.SetTypeface(fontSubtitle, TypefaceStyle.Normal);
-				}
-			}
-			catch
-			{
-				// the default typeface stays
-			}
+			BrowserViewHelper.SetTypeface(activity, node, "Style.Cell.FontName", txtTitle, txtSubtitleOne);
+			BrowserViewHelper.SetTypeface(activity, node, "Style.Cell.Subtitle.FontName", txtSubtitleOne);
 
 			// An orderable shows its price ("From" when cheaper and dearer items lie below it).
 			if (node is Node.Orderable.Purchaseable)
@@ -240,20 +179,11 @@ namespace Core
 				}
 			}
 
-			switch (cellStyles.strStyleCellTextAlign)
+			GravityFlags? textGravity = BrowserViewHelper.TextAlignGravity(cellStyles.strStyleCellTextAlign);
+			if (textGravity != null)
 			{
-				case "left":
-					txtTitle.Gravity = GravityFlags.Left | GravityFlags.CenterVertical;
-					txtSubtitleOne.Gravity = GravityFlags.Left | GravityFlags.CenterVertical;
-					break;
-				case "center":
-					txtTitle.Gravity = GravityFlags.Center;
-					txtSubtitleOne.Gravity = GravityFlags.Center;
-					break;
-				case "right":
-					txtTitle.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
-					txtSubtitleOne.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
-					break;
+				txtTitle.Gravity = textGravity.Value;
+				txtSubtitleOne.Gravity = textGravity.Value;
 			}
 
 			if (node.HasTag("Style.Accessibility.Label"))
@@ -266,13 +196,13 @@ namespace Core
 		{
 			if (node == null) return;
 
-			if (isBucketRemovableItem)
+			if (IsBucketRemovableItem)
 			{
 				ConfirmRemoveBasketItem();
 				return;
 			}
 
-			if (isCollapseTrigger)
+			if (IsCollapseTrigger)
 			{
 				AddCollapseTrigger(node.GetTag("Style.Cell.Collapse.SetID"));
 				return;
@@ -285,18 +215,7 @@ namespace Core
 				return;
 			}
 
-			if (!string.IsNullOrEmpty(strConfirmationMessage))
-			{
-				dialog = new AlertDialog.Builder(Activity);
-				dialog.SetTitle(!string.IsNullOrEmpty(strConfirmationTitle) ? strConfirmationTitle : app.Localisation.GetStringWithKey("AreYouSure"));
-				dialog.SetMessage(strConfirmationMessage);
-				dialog.SetPositiveButton(app.Localisation.GetStringWithKey("Yes"), (btn, de) => { Open(); });
-				dialog.SetNegativeButton(app.Localisation.GetStringWithKey("No"), (btn, de) => { ((AlertDialog)btn).Dismiss(); });
-				dialog.Show();
-				return;
-			}
-
-			Open();
+			ConfirmIfAsked("Yes", "No", Open);
 		}
 
 		/// <summary>
@@ -327,44 +246,10 @@ namespace Core
 				}
 			}
 
-			if (!(node is Node.FormControls.Button))
-			{
+			if (node is Node.FormControls.Button)
+				PostControlClick(fragmentView_Click);
+			else
 				NavigationProcessor.StartNavigationIntent(node, activity);
-				return;
-			}
-
-			switch (Utilities.DeviceIsConnected(activity))
-			{
-				case Utilities.DeviceConnectionStatus.Connected:
-					if (disableOnClick)
-					{
-						fragmentView.Enabled = false;
-						fragmentView.Click -= fragmentView_Click;
-					}
-					var initData = new Dictionary<string, string> {
-						{ "InitType", "HandleControlClickEvent" },
-						{ "ControlNodeID", node.ID }
-					};
-					if (node.HasTag("SlowRequestMessage")) initData["ProgressCaption"] = node.GetTag("SlowRequestMessage");
-					NavigationProcessor.GetNodeForNavAction(initData, activity, answer =>
-					{
-						if (answer == null) return;
-						activity.RunOnUiThread(() =>
-						{
-							if (answer is Node.Link)
-								NavigationProcessor.StartNavigationIntent(answer, activity);
-							else
-								activity.OpenBrowserActivity(answer.ID);
-						});
-					});
-					break;
-				case Utilities.DeviceConnectionStatus.Connecting:
-					Toast.MakeText(activity, app.Localisation.GetStringWithKey("NetworkConnecting"), ToastLength.Short).Show();
-					break;
-				default:
-					Toast.MakeText(activity, app.Localisation.GetStringWithKey("NetworkNotConnected"), ToastLength.Short).Show();
-					break;
-			}
 		}
 
 		/// <summary>
@@ -381,24 +266,14 @@ namespace Core
 			CoreListFragment list = HostListFragment;
 			if (orderable == null || list == null) return false;
 
-			IBucket bucket = app.Buckets.FirstOrDefault(b => b.ID == orderable.GetTag("Bucket.ID"));
-			int pendingBucketItems = bucket != null ? bucket.Count() : 0;
-
 			switch (link.Uri)
 			{
 				case "internal://bucketaction/add":
-					if (!string.IsNullOrEmpty(app.DisableBucketSubmission)) return true;
-					if (app.MaximumBucketItems != 0 && pendingBucketItems + activity.orderableToAddCount > app.MaximumBucketItems)
-					{
-						Android.Support.Design.Widget.Snackbar.Make(fragmentView, string.Format(app.Localisation.GetStringWithKey("MaxBucketItems"), app.MaximumBucketItems), Android.Support.Design.Widget.Snackbar.LengthIndefinite)
-							.SetAction(app.Localisation.GetStringWithKey("OK"), (View view) => { })
-							.Show();
-						return true;
-					}
-					Bucket.AddOrderableToBasket(orderable, list, app, activity, activity.orderableToAddCount);
+					if (string.IsNullOrEmpty(app.DisableBucketSubmission) && FitsInBasket(orderable))
+						Bucket.AddOrderableToBasket(orderable, list, app, activity, activity.orderableToAddCount);
 					return true;
 				case "internal://bucketaction/count/increment":
-					if (app.MaximumBucketItems == 0 || pendingBucketItems + activity.orderableToAddCount < app.MaximumBucketItems)
+					if (app.MaximumBucketItems == 0 || PendingBasketItems(orderable) + activity.orderableToAddCount < app.MaximumBucketItems)
 						Bucket.IncrementOrderableToAdd(orderable, list, app, activity);
 					return true;
 				case "internal://bucketaction/count/decrement":
@@ -410,12 +285,13 @@ namespace Core
 
 		void ConfirmRemoveBasketItem()
 		{
-			dialog = new AlertDialog.Builder(Activity);
+			string bucketID = node.HasTag("Bucket.RemovableItem.BucketID") ? node.GetTag("Bucket.RemovableItem.BucketID") : string.Empty;
+			var dialog = new AlertDialog.Builder(Activity);
 			dialog.SetTitle(app.Localisation.GetStringWithKey("Confirm"));
 			dialog.SetMessage(app.Localisation.GetStringWithKey("ConfirmBucketItemDelete"));
 			dialog.SetPositiveButton(app.Localisation.GetStringWithKey("OK"), (btn, ev) =>
 			{
-				IBucket bucket = app.Buckets.FirstOrDefault(b => b.ID == bucketRemovableItemBucketID);
+				IBucket bucket = app.Buckets.FirstOrDefault(b => b.ID == bucketID);
 				if (bucket == null) return;
 				bucket.removeItem(node.ID);
 				app.NodeStore.Remove(node.ID);
@@ -444,15 +320,12 @@ namespace Core
 				{
 					node = Utilities.EvaluateNodeJavascript(app, node, app.NodeStore.NodeWithID(node.ParentID), activity.orderableToAddCount);
 				}
-				ReadTags();
-
-				FragmentViewTag viewTag = new FragmentViewTag(node, tagName);
-				fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewTag);
+				TagView();
 
 				activity.RunOnUiThread(() =>
 				{
 					SetUpView();
-					ReEnableIfAsked();
+					ReEnableIfAsked(fragmentView_Click);
 				});
 			}
 			catch (Exception ex)
@@ -464,29 +337,8 @@ namespace Core
 		public override void OnResume()
 		{
 			base.OnResume();
-			ReEnableIfAsked();
+			ReEnableIfAsked(fragmentView_Click);
 			fragmentIsActive = true;
-		}
-
-		/// <summary>
-		/// The server re-enables a button disabled by DisableOnClick (ReEnableControl); the ID is
-		/// then taken off the list so this happens once.
-		/// </summary>
-		void ReEnableIfAsked()
-		{
-			try
-			{
-				if (node != null && disableOnClick && app.ControlsToReEnableByClientAction.Contains(node.ID))
-				{
-					fragmentView.Enabled = true;
-					fragmentView.Click -= fragmentView_Click;
-					fragmentView.Click += fragmentView_Click;
-					app.ControlsToReEnableByClientAction.Remove(node.ID);
-				}
-			}
-			catch
-			{
-			}
 		}
 
 		public override void OnDestroy()

@@ -12,15 +12,14 @@ namespace Core
     /// </summary>
     public class FlowLayout : ViewGroup
     {
-        public const int HORIZONTAL = 0;
-        public const int VERTICAL = 1;
+        /// <summary>orientation: lines run across (0); any other value, down.</summary>
+        const int HORIZONTAL = 0;
 
         const string AppNamespace = "http://schemas.android.com/apk/res-auto";
 
         public int horizontalSpacing = 0;
         public int verticalSpacing = 0;
         public int orientation = HORIZONTAL;
-        public bool debugDraw = false;
 
         public FlowLayout(Context context) : base(context)
         {
@@ -42,7 +41,6 @@ namespace Core
             horizontalSpacing = attrs.GetAttributeIntValue(AppNamespace, "horizontalSpacing", 0);
             verticalSpacing = attrs.GetAttributeIntValue(AppNamespace, "verticalSpacing", 0);
             orientation = attrs.GetAttributeIntValue(AppNamespace, "orientation", HORIZONTAL);
-            debugDraw = attrs.GetAttributeBooleanValue(AppNamespace, "debugDraw", false);
         }
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)

@@ -15,7 +15,6 @@ namespace Core
         string ToXml();
         void AddItem(INode item);
         void removeItem(string ID);
-        float TotalValue(INode node);
         float TotalValue();
         int Count();
     }

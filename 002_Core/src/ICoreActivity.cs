@@ -10,28 +10,20 @@ namespace Core
     {
         NodeStore NodeStore { get; }
 
-        bool activityCreated { get; set; }
         bool activityIsPaused { get; set; }
         string activityRefTrackingID { get; set; }
 
         float activityWidthPx { get; set; }
         float activityDensity { get; set; }
-        float activityWidthDp { get; set; }
-        float activityHeightDp { get; set; }
 
         string GetString(int ResId);
-        void GetMetrics();
 
         void ShowDialog(string title, string msg, bool finish = false);
         void ShowToast(string title);
         void ShowProgress(string Message);
-        void ShowProgress(string Message, bool IsCancelable);
-        void ShowProgress(string Message, string Title);
-        void ShowProgress(string Message, string Title, bool IsCancelable);
         void HideProgress();
 
         void SessionReset();
-        void ShowSessionReset(bool emptySessionResetDisplayMsg);
         void SessionResetVouchers();
         void SessionExpireVouchers(string voucherIDs);
         void ShowBlockingDialog(string msg);

@@ -14,16 +14,13 @@ namespace Core
         void Initialize();
         void Initialize(JObject obj);
 
-        INode Copy();
         INode JSONCopy();
 
-        JObject ToSafeJSONObject();
         JObject ToJsonObject();
         string ToXml();
         XElement ToXmlElement();
 
         string this[string Key] { get; set; }
-        T GetValue<T>(string Key);
 
         string ID { get; set; }
         string OriginalID { get; set; }
@@ -32,29 +29,23 @@ namespace Core
         List<string> AncestorIDs { get; set; }
         int TTL { get; set; }
         DateTime CacheExpires { get; set; }
-        DateTime TimeStamp { get; set; }
         int SortOrder { get; set; }
         string AliasUri { get; set; }
-        string AliasMode { get; set; }
-        string AliasContext { get; set; }
         string TreeMode { get; set; }
         string Name { get; set; }
         string Type { get; set; }
         string Subtitle { get; set; }
         string Desc { get; set; }
-        string URLRef { get; set; }
         bool IsTemp { get; set; }
         bool IsVoucher { get; set; }
 
         TagProxy Tags { get; }
         bool TagValueIsTrue(string Key);
         string GetTag(string Key);
-        string GetTagOrDefault(string Key);
         IDictionary<string, string> GetAllTags();
         void SetTag(string Key, string Value);
         bool HasTag(string Key);
         bool HasTags();
-        void RemoveAncestorID(string ID);
 
         IEnumerable<INode> Children { get; set; }
     }

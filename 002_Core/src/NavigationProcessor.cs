@@ -63,7 +63,7 @@ namespace Core
 
         static void Run(IDictionary<string, string> initValues, ICoreActivity activity, Action<INode> onRoot)
         {
-            var app = AppOf(activity);
+            var app = NodeFactory.AppOf(activity);
             string initType = Value(initValues, "InitType");
             bool showProgress = initValues == null || !initValues.ContainsKey("HideProgress");
 
@@ -179,7 +179,7 @@ namespace Core
                 case "HandleControlClickEvent":
                     {
                         string controlID = Value(values, "ControlNodeID");
-                        INode control = store?.NodeWithID(controlID) ?? BareNode(controlID);
+                        INode control = store?.NodeWithID(controlID) ?? NodeFactory.BareNode(controlID);
                         return (Communications.HandleControlClickEvent(caller, control) ?? Enumerable.Empty<INode>()).ToList();
                     }
 
@@ -218,15 +218,6 @@ namespace Core
             }
         }
 
-        static INode BareNode(string id)
-        {
-            var node = new Node();
-            node.Initialize();
-            node.ID = id ?? string.Empty;
-            node.Type = "Node";
-            return node;
-        }
-
         /// <summary>
         /// A node ID, "//@ID='id'" or a part URI: see the class summary.
         /// </summary>
@@ -246,13 +237,13 @@ namespace Core
             string id = match.Success ? match.Groups["id"].Value : q;
 
             INode stored = store?.NodeWithID(id);
-            if (!forceServer && stored != null && !store.IsExpired(stored) && (store.HasChildren(id) || stored is Node.Voucher))
+            if (!forceServer && IsFreshInStore(store, stored))
             {
                 fromStore = true;
                 return new List<INode> { stored }.Concat(store.Children(id)).ToList();
             }
 
-            var results = Communications.QueryWithNode(caller, stored ?? BareNode(id)).ToList();
+            var results = Communications.QueryWithNode(caller, stored ?? NodeFactory.BareNode(id)).ToList();
             if (results.Count == 0 && stored != null)
             {
                 // Offline: what the store has is better than nothing.
@@ -260,6 +251,15 @@ namespace Core
                 return new List<INode> { stored }.Concat(store.Children(id)).ToList();
             }
             return results;
+        }
+
+        /// <summary>
+        /// A stored node that has not expired and has its content with it (children, or it is a
+        /// voucher) is shown without asking the server.
+        /// </summary>
+        static bool IsFreshInStore(NodeStore store, INode stored)
+        {
+            return stored != null && !store.IsExpired(stored) && (store.HasChildren(stored.ID) || stored is Node.Voucher);
         }
 
         #endregion
@@ -276,7 +276,7 @@ namespace Core
         {
             if (node == null) return;
             var act = activity as Activity;
-            var app = AppOf(activity);
+            var app = NodeFactory.AppOf(activity);
             try
             {
                 switch (node)
@@ -391,7 +391,7 @@ namespace Core
         }
 
         /// <summary>Request code of the card scan; its result comes back to Base_ActionBarActivity.</summary>
-        public const int RequestCardScan = 0x2C1;
+        const int RequestCardScan = 0x2C1;
 
         static void OpenCardScanner(Activity act, Node.FormControls.PaymentCardPicker picker)
         {
@@ -422,7 +422,7 @@ namespace Core
         public static void NavigateToUri(string uri, INode node, ICoreActivity activity)
         {
             var act = activity as Activity;
-            var app = AppOf(activity);
+            var app = NodeFactory.AppOf(activity);
             string u = (uri ?? string.Empty).Trim();
 
             if (u.Length == 0)
@@ -554,10 +554,9 @@ namespace Core
         public static void OpenNode(ICoreActivity activity, string nodeID)
         {
             if (string.IsNullOrEmpty(nodeID)) return;
-            var app = AppOf(activity);
+            var app = NodeFactory.AppOf(activity);
             NodeStore store = app?.NodeStore;
-            INode stored = store?.NodeWithID(nodeID);
-            if (stored != null && !store.IsExpired(stored) && (store.HasChildren(nodeID) || stored is Node.Voucher))
+            if (IsFreshInStore(store, store?.NodeWithID(nodeID)))
             {
                 OpenBrowser(activity, nodeID);
                 return;
@@ -566,27 +565,20 @@ namespace Core
         }
 
         /// <summary>Opens ABS_Browser_Activity on the node (on the UI thread).</summary>
-        public static void OpenBrowser(ICoreActivity activity, string nodeID)
+        static void OpenBrowser(ICoreActivity activity, string nodeID)
         {
             if (string.IsNullOrEmpty(nodeID)) return;
             var act = activity as Activity;
-            var app = AppOf(activity);
+            // Without an activity the app starts the screen, in a task of its own.
+            Context context = (Context)act ?? NodeFactory.AppOf(activity);
+            if (context == null) return;
             Action start = () =>
             {
                 var intent = new Intent();
-                if (act != null)
-                {
-                    intent.SetClass(act, typeof(ABS_Browser_Activity));
-                    intent.PutExtra("NodeID", nodeID);
-                    act.StartActivity(intent);
-                }
-                else if (app != null)
-                {
-                    intent.SetClass(app, typeof(ABS_Browser_Activity));
-                    intent.PutExtra("NodeID", nodeID);
-                    intent.AddFlags(ActivityFlags.NewTask);
-                    app.StartActivity(intent);
-                }
+                intent.SetClass(context, typeof(ABS_Browser_Activity));
+                intent.PutExtra("NodeID", nodeID);
+                if (act == null) intent.AddFlags(ActivityFlags.NewTask);
+                context.StartActivity(intent);
             };
             if (act != null) act.RunOnUiThread(start);
             else start();
@@ -621,15 +613,10 @@ namespace Core
 
         #region Helpers
 
-        static CoreApplication AppOf(object activity)
-        {
-            return ((activity as Activity)?.Application as CoreApplication) ?? (Application.Context as CoreApplication);
-        }
-
         static void Toast(ICoreActivity activity, string message)
         {
             if (string.IsNullOrEmpty(message)) return;
-            var act = (activity as Activity) ?? AppOf(activity)?.CurrentActivity;
+            var act = (activity as Activity) ?? NodeFactory.AppOf(activity)?.CurrentActivity;
             if (act == null) return;
             act.RunOnUiThread(() => Android.Widget.Toast.MakeText(act, message, ToastLength.Long).Show());
         }

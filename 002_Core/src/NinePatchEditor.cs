@@ -16,20 +16,11 @@ namespace Core
         public NinePatchEditor(byte[] data)
         {
             this.data = data ?? new byte[0];
-            IsPng = CheckSignature();
-            NinePatchChunk = IsPng ? FindChunk("npTc") : null;
+            IsNinePatch = CheckSignature() && FindChunk("npTc") != null;
         }
 
-        /// <summary>True when the data is a PNG.</summary>
-        public bool IsPng { get; private set; }
-
-        /// <summary>The content of the nine-patch chunk, or null when there is none.</summary>
-        public byte[] NinePatchChunk { get; private set; }
-
-        public bool IsNinePatch
-        {
-            get { return NinePatchChunk != null; }
-        }
+        /// <summary>True when the data is a PNG with a nine-patch chunk.</summary>
+        public bool IsNinePatch { get; private set; }
 
         bool CheckSignature()
         {

@@ -20,11 +20,11 @@ namespace Core
     public static class NodeFactory
     {
         /// <summary>Ticket download: the tickets changed since "since" ("u" format, UTC).</summary>
-        public const string cstrGetTickets = "Galnora/ClientSupport/GetTickets";
+        const string cstrGetTickets = "Galnora/ClientSupport/GetTickets";
         /// <summary>Tells the server a ticket was activated (ticketid, todt, activateddt, ...).</summary>
-        public const string cstrActivateTicket = "Galnora/ClientSupport/ActivateTicket";
+        const string cstrActivateTicket = "Galnora/ClientSupport/ActivateTicket";
         /// <summary>Tells the server a ticket got a timeout (ticketid, todt, atdt).</summary>
-        public const string cstrSetTicketTimeout = "Galnora/ClientSupport/SetTicketTimeout";
+        const string cstrSetTicketTimeout = "Galnora/ClientSupport/SetTicketTimeout";
 
         static readonly ConcurrentDictionary<string, Type> typeCache = new ConcurrentDictionary<string, Type>();
 
@@ -154,6 +154,22 @@ namespace Core
                 rest = rest.Substring(0, q);
             }
             return rest.Replace('.', '/') + query;
+        }
+
+        /// <summary>The app of an activity; for anything else (or nothing), the running app.</summary>
+        internal static CoreApplication AppOf(object activity)
+        {
+            return ((activity as Android.App.Activity)?.Application as CoreApplication) ?? (Android.App.Application.Context as CoreApplication);
+        }
+
+        /// <summary>A plain node with only an ID: a query for that node's content.</summary>
+        internal static INode BareNode(string id)
+        {
+            var node = new Node();
+            node.Initialize();
+            node.ID = id ?? string.Empty;
+            node.Type = "Node";
+            return node;
         }
 
         /// <summary>

@@ -366,25 +366,30 @@ namespace Core
 
         List<INode> DescendantsOf(string ID)
         {
-            var result = new List<INode>();
-            if (string.IsNullOrEmpty(ID)) return result;
-            lock (sync)
+            if (string.IsNullOrEmpty(ID)) return new List<INode>();
+            lock (sync) return NodesBelow(new[] { ID });
+        }
+
+        /// <summary>
+        /// The nodes below the given IDs (their children, the children's children, ...), nearest
+        /// first, each once. The caller holds sync.
+        /// </summary>
+        List<INode> NodesBelow(IEnumerable<string> ids)
+        {
+            var byParent = nodes.Values.Where(n => !string.IsNullOrEmpty(n.ParentID)).ToLookup(n => n.ParentID);
+            var seen = new HashSet<string>(ids);
+            var queue = new Queue<string>(seen);
+            var below = new List<INode>();
+            while (queue.Count > 0)
             {
-                var byParent = nodes.Values.Where(n => !string.IsNullOrEmpty(n.ParentID)).ToLookup(n => n.ParentID);
-                var seen = new HashSet<string> { ID };
-                var queue = new Queue<string>();
-                queue.Enqueue(ID);
-                while (queue.Count > 0)
+                foreach (INode child in byParent[queue.Dequeue()])
                 {
-                    foreach (INode child in byParent[queue.Dequeue()])
-                    {
-                        if (!seen.Add(child.ID)) continue;
-                        result.Add(child);
-                        queue.Enqueue(child.ID);
-                    }
+                    if (!seen.Add(child.ID)) continue;
+                    below.Add(child);
+                    queue.Enqueue(child.ID);
                 }
             }
-            return result;
+            return below;
         }
 
         /// <summary>All nodes below ID (children, their children, ...) whose Type is exactly Type.</summary>
@@ -481,10 +486,9 @@ namespace Core
                 var incomingIDs = new HashSet<string>(list.Select(n => n.ID));
                 if (!isTicket && !isBanner && list.Skip(1).Any(n => n.ParentID == root.ID))
                 {
-                    var stale = nodes.Values
+                    RemoveWithDescendants(nodes.Values
                         .Where(n => n.ParentID == root.ID && !incomingIDs.Contains(n.ID) && !n.IsVoucher && !bannerIDs.Contains(n.ID))
-                        .Select(n => n.ID).ToList();
-                    foreach (string id in stale) RemoveWithDescendants(id);
+                        .Select(n => n.ID).ToList());
                 }
 
                 foreach (INode node in list)
@@ -542,7 +546,7 @@ namespace Core
             if (string.IsNullOrEmpty(_nodeID)) return;
             lock (sync)
             {
-                RemoveWithDescendants(_nodeID);
+                RemoveWithDescendants(new[] { _nodeID });
                 dirty = true;
             }
         }
@@ -552,19 +556,13 @@ namespace Core
             Remove(ID);
         }
 
-        void RemoveWithDescendants(string id)
+        /// <summary>Removes the nodes with the given IDs and everything below them. The caller holds sync.</summary>
+        void RemoveWithDescendants(IList<string> ids)
         {
-            var byParent = nodes.Values.Where(n => !string.IsNullOrEmpty(n.ParentID)).ToLookup(n => n.ParentID);
-            var queue = new Queue<string>();
-            var seen = new HashSet<string>();
-            queue.Enqueue(id);
-            while (queue.Count > 0)
+            foreach (string id in ids.Concat(NodesBelow(ids).Select(n => n.ID)).ToList())
             {
-                string current = queue.Dequeue();
-                if (!seen.Add(current)) continue;
-                foreach (INode child in byParent[current]) queue.Enqueue(child.ID);
-                nodes.Remove(current);
-                bannerIDs.Remove(current);
+                nodes.Remove(id);
+                bannerIDs.Remove(id);
             }
         }
 
@@ -573,8 +571,7 @@ namespace Core
         {
             lock (sync)
             {
-                var ticketIDs = nodes.Values.Where(n => n.IsVoucher).Select(n => n.ID).ToList();
-                foreach (string id in ticketIDs) RemoveWithDescendants(id);
+                RemoveWithDescendants(nodes.Values.Where(n => n.IsVoucher).Select(n => n.ID).ToList());
                 dirty = true;
             }
         }
@@ -585,10 +582,7 @@ namespace Core
             if (vouchers == null) return;
             lock (sync)
             {
-                foreach (var voucher in vouchers)
-                {
-                    if (voucher != null && !string.IsNullOrEmpty(voucher.ID)) RemoveWithDescendants(voucher.ID);
-                }
+                RemoveWithDescendants(vouchers.Where(v => v != null && !string.IsNullOrEmpty(v.ID)).Select(v => v.ID).ToList());
                 dirty = true;
             }
         }
@@ -608,20 +602,8 @@ namespace Core
                 }
                 else
                 {
-                    var keep = new HashSet<string>();
-                    foreach (INode ticket in nodes.Values.Where(n => n.IsVoucher).ToList())
-                    {
-                        keep.Add(ticket.ID);
-                    }
-                    var byParent = nodes.Values.Where(n => !string.IsNullOrEmpty(n.ParentID)).ToLookup(n => n.ParentID);
-                    var queue = new Queue<string>(keep);
-                    while (queue.Count > 0)
-                    {
-                        foreach (INode child in byParent[queue.Dequeue()])
-                        {
-                            if (keep.Add(child.ID)) queue.Enqueue(child.ID);
-                        }
-                    }
+                    var keep = new HashSet<string>(nodes.Values.Where(n => n.IsVoucher).Select(n => n.ID));
+                    keep.UnionWith(NodesBelow(keep).Select(n => n.ID));
                     foreach (string id in nodes.Keys.Where(k => !keep.Contains(k)).ToList()) nodes.Remove(id);
                     bannerIDs.Clear();
                 }

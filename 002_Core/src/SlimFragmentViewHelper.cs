@@ -18,37 +18,31 @@ namespace Core
 		/// </summary>
 		public class BaseLayoutObject
 		{
+			/// <summary>The cell's root (layoutRoot).</summary>
 			public View baseView;
-			public RelativeLayout layoutRoot;
-			public int fragIntWidthPx;
-			public int fragInnerHorizMargin;
-			public int fragInnerHorizPadding;
 
 			/// <summary>Width of the content inside the margin and padding.</summary>
 			public int innerWidthPx;
 
+			/// <summary>The sizes are worked out by SetUpBaseLayoutObject, which is given them again.</summary>
 			public BaseLayoutObject(RelativeLayout _layoutRoot, int _fragIntWidthPx, int _fragInnerHorizMargin, int _fragInnerHorizPadding)
 			{
-				layoutRoot = _layoutRoot;
 				baseView = _layoutRoot;
-				fragIntWidthPx = _fragIntWidthPx;
-				fragInnerHorizMargin = _fragInnerHorizMargin;
-				fragInnerHorizPadding = _fragInnerHorizPadding;
 			}
 
 			/// <summary>
 			/// Sizes the cell to nodePercentageWidth of the row (the screen when rowWidth is 0; a
-			/// percentage of 0 or less counts as 100) and applies the node's cell styles. Returns this
-			/// object, with the outer width and the horizontal margin and padding it worked out.
+			/// percentage of 0 or less counts as 100) unless _fragIntWidthPx gives its width, and
+			/// applies the node's cell styles. Returns this object with innerWidthPx set: that width
+			/// less the given and the styled horizontal margins and paddings.
 			/// </summary>
-			public BaseLayoutObject SetUpBaseLayoutObject(ICoreActivity activity, int _fragIntWidthPx, float rowWidth, int nodePercentageWidth, RelativeLayout _layoutRoot, RelativeLayout layoutInner, INode node, int _fragInnerHorizMargin, int _fragInnerHorizPadding)
+			public BaseLayoutObject SetUpBaseLayoutObject(ICoreActivity activity, int _fragIntWidthPx, float rowWidth, int nodePercentageWidth, RelativeLayout layoutRoot, RelativeLayout layoutInner, INode node, int _fragInnerHorizMargin, int _fragInnerHorizPadding)
 			{
-				layoutRoot = _layoutRoot;
-				baseView = _layoutRoot;
+				baseView = layoutRoot;
 
 				float parentWidthPx = rowWidth > 0 ? rowWidth : (activity != null ? activity.activityWidthPx : 0);
 				int percentage = nodePercentageWidth > 0 ? nodePercentageWidth : 100;
-				fragIntWidthPx = _fragIntWidthPx > 0 ? _fragIntWidthPx : (int)Math.Round(parentWidthPx * percentage / 100f);
+				int fragIntWidthPx = _fragIntWidthPx > 0 ? _fragIntWidthPx : (int)Math.Round(parentWidthPx * percentage / 100f);
 
 				if (layoutRoot.LayoutParameters != null)
 					layoutRoot.LayoutParameters.Width = fragIntWidthPx;
@@ -80,9 +74,9 @@ namespace Core
 				if (layoutInner != null)
 					layoutInner.SetPadding(padding.Item1, padding.Item2, padding.Item3, padding.Item4);
 
-				fragInnerHorizMargin = _fragInnerHorizMargin + margin.Item1 + margin.Item3;
-				fragInnerHorizPadding = _fragInnerHorizPadding + padding.Item1 + padding.Item3;
-				innerWidthPx = Math.Max(0, fragIntWidthPx - fragInnerHorizMargin - fragInnerHorizPadding);
+				int horizMargin = _fragInnerHorizMargin + margin.Item1 + margin.Item3;
+				int horizPadding = _fragInnerHorizPadding + padding.Item1 + padding.Item3;
+				innerWidthPx = Math.Max(0, fragIntWidthPx - horizMargin - horizPadding);
 
 				return this;
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -54,12 +53,6 @@ namespace Core
 		{
 		}
 
-		public override void OnAttach(Activity _activity)
-		{
-			base.OnAttach(_activity);
-			activity = _activity as ABS_Browser_Activity;
-		}
-
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
 		{
 			app = (CoreApplication)Activity.Application;
@@ -109,8 +102,7 @@ namespace Core
 
 				CheckPinning();
 
-				FragmentViewTag tag = new FragmentViewTag(node, tagName);
-				fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(tag);
+				TagView();
 			}
 
 			return fragmentView;
@@ -198,22 +190,12 @@ namespace Core
 		/// </summary>
 		public override void UpdateContent(INode _node)
 		{
-			try
+			ShowRefreshedNode(_node, () =>
 			{
-				node = _node;
-				FragmentViewTag tag = new FragmentViewTag(node, tagName);
-				fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(tag);
-
-				Activity.RunOnUiThread(() =>
-				{
-					SetUpCustomView();
-					SetUpToggleValue();
-					ToggleImageViews();
-				});
-			}
-			catch
-			{
-			}
+				SetUpCustomView();
+				SetUpToggleValue();
+				ToggleImageViews();
+			});
 		}
 
 		public override void OnResume()

@@ -167,10 +167,7 @@ namespace Core
 				RunOnUiThread(() =>
 				{
 					HideProgress();
-					Intent intent = new Intent();
-					intent.SetClass(this, typeof(ABS_Browser_Activity));
-					intent.PutExtra("NodeID", strNodeID);
-					StartActivity(intent);
+					OpenBrowserActivity(strNodeID);
 				});
 			});
 		}

@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -114,11 +115,15 @@ namespace Device
 		/// <summary>Nothing runs or is due soon on the UI thread, no request is in flight, no pool thread works.</summary>
 		public bool Quiet {
 			get {
-				if (!UI.IsIdle (100) || Requests.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0)
-					return false;
+				return UI.IsIdle (100) && Requests.InFlight == 0 && ThreadPool.PendingWorkItemCount == 0 && PoolThreadsBusy == 0;
+			}
+		}
+
+		static int PoolThreadsBusy {
+			get {
 				ThreadPool.GetMaxThreads (out int max, out _);
 				ThreadPool.GetAvailableThreads (out int available, out _);
-				return max - available == 0;
+				return max - available;
 			}
 		}
 
@@ -150,10 +155,8 @@ namespace Device
 					parts.Add ("UI thread");
 				if (Requests.InFlight > 0)
 					parts.Add (Requests.InFlight + " request(s)");
-				ThreadPool.GetMaxThreads (out int max, out _);
-				ThreadPool.GetAvailableThreads (out int available, out _);
-				if (max - available > 0 || ThreadPool.PendingWorkItemCount > 0)
-					parts.Add ((max - available) + " background thread(s)");
+				if (PoolThreadsBusy > 0 || ThreadPool.PendingWorkItemCount > 0)
+					parts.Add (PoolThreadsBusy + " background thread(s)");
 				return string.Join (", ", parts);
 			}
 		}
@@ -186,7 +189,7 @@ namespace Device
 			"  wait [seconds] | screen | pan <lat> <lon> [zoom] | network on|off | location <lat> <lon> | camera <png> | push <key=value...> | token\n" +
 			"  pick image <file> | pick contact <name> <number> | answer ok [uri] | answer cancel\n" +
 			"  pay ok | pay cancel | card <number> <mm/yy> | card none | signin <email> | signin cancel | permission allow|deny\n" +
-			"  notification <id> | alarm | clock <minutes> | start <activity> | widget add | widget tap [view]\n" +
+			"  notification <id> | alarm | clock <minutes> | start <activity> [key=value...] | widget add | widget tap [view]\n" +
 			"  query <content-uri> from <package> | quit";
 
 		/// <summary>Runs one command line. Returns an error to show, or null.</summary>
@@ -209,7 +212,7 @@ namespace Device
 				case "scroll": return Scroll (Unquote (rest));
 				case "refresh": return Refresh (Unquote (rest));
 				case "wait":
-					if (rest.Length > 0 && double.TryParse (rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double seconds))
+					if (rest.Length > 0 && double.TryParse (rest, NumberStyles.Float, CultureInfo.InvariantCulture, out double seconds))
 						Thread.Sleep ((int) (seconds * 1000));
 					return null;
 				case "screen": return null;
@@ -230,7 +233,7 @@ namespace Device
 				case "permission": return PermissionAnswer (rest);
 				case "widget": return Widget (rest);
 				case "query": return Query (rest);
-				case "start": return StartScreen (Unquote (rest));
+				case "start": return StartScreen (rest);
 				case "help": return Help;
 				default: return "unknown command: " + verb + "\n" + Help;
 				}
@@ -262,14 +265,7 @@ namespace Device
 				// "marker <title>": a map marker even when a view says the same.
 				if (target.StartsWith ("marker ", StringComparison.OrdinalIgnoreCase)) {
 					string title = target.Substring ("marker ".Length);
-					foreach (var map in ScreenText.Maps ()) {
-						var marker = map.Map.Markers.FirstOrDefault (m => m.Visible && Same (m.Title, title));
-						if (marker != null) {
-							map.Map.ClickMarker (marker);
-							return null;
-						}
-					}
-					return "no marker called \"" + title + "\"";
+					return TapMarker (title, false) ? null : "no marker called \"" + title + "\"";
 				}
 				var view = ScreenText.Find (target);
 				if (view is Android.Gms.Maps.MapView mapView) {
@@ -286,18 +282,8 @@ namespace Device
 					activity.OnMenuItemSelected (0, item);
 					return null;
 				}
-				foreach (var map in ScreenText.Maps ()) {
-					var marker = map.Map.Markers.FirstOrDefault (m => m.Visible && Same (m.Title, target));
-					if (marker != null) {
-						map.Map.ClickMarker (marker);
-						return null;
-					}
-					marker = map.Map.Markers.FirstOrDefault (m => m.Visible && Same ("info " + m.Title, target));
-					if (marker != null) {
-						map.Map.ClickInfoWindow (marker);
-						return null;
-					}
-				}
+				if (TapMarker (target, false) || target.StartsWith ("info ", StringComparison.OrdinalIgnoreCase) && TapMarker (target.Substring ("info ".Length), true))
+					return null;
 				foreach (var kv in ActivityThread.Notifications)
 					if (Same (kv.Value.ContentTitle, target) || Same (kv.Value.ContentText, target)) {
 						ActivityThread.TapNotification (kv.Key);
@@ -307,18 +293,30 @@ namespace Device
 			});
 		}
 
+		/// <summary>Taps the visible marker with this title (or its info window) on a map on the screen.</summary>
+		static bool TapMarker (string title, bool infoWindow)
+		{
+			foreach (var map in ScreenText.Maps ()) {
+				var marker = map.Map.Markers.FirstOrDefault (m => m.Visible && Same (m.Title, title));
+				if (marker == null)
+					continue;
+				if (infoWindow)
+					map.Map.ClickInfoWindow (marker);
+				else
+					map.Map.ClickMarker (marker);
+				return true;
+			}
+			return false;
+		}
+
 		static bool Same (string a, string b) => a != null && string.Equals (a.Trim (), b.Trim (), StringComparison.OrdinalIgnoreCase);
 
 		/// <summary>A finger on the view: the touch goes to the view and, while nobody takes it, to its parents (as on Android).</summary>
 		static void TapView (View view)
 		{
-			long t = SystemClock.UptimeMillis ();
-			for (var v = view; v != null; v = v.Parent as View) {
-				if (!v.DispatchTouchEvent (MotionEvent.Obtain (t, t, MotionEventActions.Down, 0, 0, MetaKeyStates.None)))
-					continue;
-				v.DispatchTouchEvent (MotionEvent.Obtain (t, t + 50, MotionEventActions.Up, 0, 0, MetaKeyStates.None));
-				return;
-			}
+			for (var v = view; v != null; v = v.Parent as View)
+				if (Touch (v))
+					return;
 			// Nothing takes touches on the way up: a click where there is a listener.
 			for (var v = view; v != null; v = v.Parent as View)
 				if (v.HasOnClickListeners && v.Enabled) {
@@ -327,12 +325,21 @@ namespace Device
 				}
 		}
 
+		/// <summary>A finger goes down on the view and lifts ms later, y pixels lower: true when the view took the touch.</summary>
+		static bool Touch (View v, long ms = 50, float y = 0)
+		{
+			long t = SystemClock.UptimeMillis ();
+			if (!v.DispatchTouchEvent (MotionEvent.Obtain (t, t, MotionEventActions.Down, 0, 0, MetaKeyStates.None)))
+				return false;
+			v.DispatchTouchEvent (MotionEvent.Obtain (t, t + ms, MotionEventActions.Up, 0, y, MetaKeyStates.None));
+			return true;
+		}
+
 		/// <summary>A finger on the middle of a map: the views laid over it (later siblings on the way up that
 		/// fill the FrameLayout they are in) see the touch first, the top one first, as on a phone; when none
 		/// takes it, the map has the tap.</summary>
 		static void TapMap (Android.Gms.Maps.MapView mapView)
 		{
-			long t = SystemClock.UptimeMillis ();
 			var overlays = new List<View> ();
 			for (View v = mapView; v.Parent is ViewGroup g; v = g)
 				for (int i = g.IndexOfChild (v) + 1; g is FrameLayout && i < g.ChildCount; i++) {
@@ -342,12 +349,9 @@ namespace Device
 						&& lp.Width == ViewGroup.LayoutParams.MatchParent && lp.Height == ViewGroup.LayoutParams.MatchParent)
 						overlays.Insert (0, above);
 				}
-			foreach (var overlay in overlays.AsEnumerable ().Reverse ()) {
-				if (!overlay.DispatchTouchEvent (MotionEvent.Obtain (t, t, MotionEventActions.Down, 0, 0, MetaKeyStates.None)))
-					continue;
-				overlay.DispatchTouchEvent (MotionEvent.Obtain (t, t + 50, MotionEventActions.Up, 0, 0, MetaKeyStates.None));
-				return;
-			}
+			foreach (var overlay in overlays.AsEnumerable ().Reverse ())
+				if (Touch (overlay))
+					return;
 			mapView.Map.ClickMap (mapView.Map.CameraPosition.Target);
 		}
 
@@ -355,12 +359,9 @@ namespace Device
 		string Pan (string rest)
 		{
 			var parts = rest.Split (new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
-			var inv = System.Globalization.CultureInfo.InvariantCulture;
-			var number = System.Globalization.NumberStyles.Float;
-			if (parts.Length < 2 || parts.Length > 3 || !double.TryParse (parts[0], number, inv, out double lat) || !double.TryParse (parts[1], number, inv, out double lon))
-				return "pan <lat> <lon> [zoom]";
 			float zoom = -1;
-			if (parts.Length == 3 && !float.TryParse (parts[2], number, inv, out zoom))
+			if (parts.Length > 3 || !LatLon (parts, out double lat, out double lon)
+				|| parts.Length == 3 && !float.TryParse (parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zoom))
 				return "pan <lat> <lon> [zoom]";
 			return OnUI (() => {
 				var map = ScreenText.Maps ().FirstOrDefault ()?.Map;
@@ -397,15 +398,15 @@ namespace Device
 		/// "yyyy-MM-dd" / "HH:mm". Returns an error to show, or null.</summary>
 		static string SetPicker (View picker, string target, string text)
 		{
-			var inv = System.Globalization.CultureInfo.InvariantCulture;
+			var inv = CultureInfo.InvariantCulture;
 			if (picker is DatePicker date) {
-				if (!DateTime.TryParseExact (text, "yyyy-MM-dd", inv, System.Globalization.DateTimeStyles.None, out DateTime d))
+				if (!DateTime.TryParseExact (text, "yyyy-MM-dd", inv, DateTimeStyles.None, out DateTime d))
 					return "type " + target + " yyyy-MM-dd";
 				date.UpdateDate (d.Year, d.Month - 1, d.Day);
 				return null;
 			}
 			if (picker is TimePicker time) {
-				if (!DateTime.TryParseExact (text, "HH:mm", inv, System.Globalization.DateTimeStyles.None, out DateTime t))
+				if (!DateTime.TryParseExact (text, "HH:mm", inv, DateTimeStyles.None, out DateTime t))
 					return "type " + target + " HH:mm";
 				time.Hour = t.Hour;
 				time.Minute = t.Minute;
@@ -434,18 +435,22 @@ namespace Device
 			var view = target.Length > 0 ? ScreenText.Find (target) : ScreenText.Find (v => v is Android.Support.V4.Widget.SwipeRefreshLayout);
 			if (view == null)
 				return "nothing to pull";
-			long t = SystemClock.UptimeMillis ();
-			view.DispatchTouchEvent (MotionEvent.Obtain (t, t, MotionEventActions.Down, 0, 0, MetaKeyStates.None));
-			view.DispatchTouchEvent (MotionEvent.Obtain (t, t + 300, MotionEventActions.Up, 0, 192, MetaKeyStates.None));
+			Touch (view, 300, 192);
 			return null;
 		});
+
+		/// <summary>A latitude and a longitude, the first two of the parts.</summary>
+		static bool LatLon (string[] parts, out double lat, out double lon)
+		{
+			lat = lon = 0;
+			return parts.Length >= 2 && double.TryParse (parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out lat)
+				&& double.TryParse (parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
+		}
 
 		string Location (string rest)
 		{
 			var parts = rest.Split (new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
-			var inv = System.Globalization.CultureInfo.InvariantCulture;
-			if (parts.Length != 2 || !double.TryParse (parts[0], System.Globalization.NumberStyles.Float, inv, out double lat)
-				|| !double.TryParse (parts[1], System.Globalization.NumberStyles.Float, inv, out double lon))
+			if (parts.Length != 2 || !LatLon (parts, out double lat, out double lon))
 				return "location <lat> <lon>";
 			Android.Locations.LocationManager.SetLocation (lat, lon);
 			Android.Gms.Location.LocationServices.SetLocation (lat, lon);
@@ -582,12 +587,17 @@ namespace Device
 			return "answer ok [uri] | answer cancel";
 		}
 
-		/// <summary>Starts one of the app's activities by its class name, over what shows (as `adb shell am start -n` does).</summary>
-		string StartScreen (string activity)
+		/// <summary>Starts one of the app's activities by its class name, over what shows (as `adb shell am start -n` does),
+		/// with the text extras given as key=value (as its `-e key value`).</summary>
+		string StartScreen (string rest)
 		{
-			if (activity.Length == 0)
-				return "start <activity>";
-			ActivityThread.StartActivity (Application.Context, new Android.Content.Intent ().SetClassName (Application.Context, activity), -1);
+			var args = SplitArgs (rest).ToList ();
+			if (args.Count == 0 || args.Skip (1).Any (a => a.IndexOf ('=') <= 0))
+				return "start <activity> [key=value...]";
+			var intent = new Android.Content.Intent ().SetClassName (Application.Context, args[0]);
+			foreach (var pair in args.Skip (1))
+				intent.PutExtra (pair.Substring (0, pair.IndexOf ('=')), pair.Substring (pair.IndexOf ('=') + 1));
+			ActivityThread.StartActivity (Application.Context, intent, -1);
 			return null;
 		}
 
@@ -668,7 +678,8 @@ namespace Device
 				return "signin <email> | signin cancel";
 			Android.Gms.Auth.Api.Auth.SignInEmailAnswer = rest == "cancel" ? null : rest;
 			// The code the page hands over names the account, for the server to find it.
-			Android.Gms.Auth.Api.Auth.ServerAuthCodeAnswer = rest == "cancel" ? "test-server-auth-code" : "code-for-" + rest;
+			if (rest != "cancel")
+				Android.Gms.Auth.Api.Auth.ServerAuthCodeAnswer = "code-for-" + rest;
 			return null;
 		}
 

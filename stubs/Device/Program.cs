@@ -74,7 +74,7 @@ namespace Device
 					if (!Monitor.TryEnter (gate))
 						continue;
 					try {
-						if (Volatile.Read (ref running) && phone.Quiet && phone.WaitIdle (0 + phone.SettleMs * 2))
+						if (Volatile.Read (ref running) && phone.Quiet && phone.WaitIdle (phone.SettleMs * 2))
 							Show (false);
 					} finally {
 						Monitor.Exit (gate);

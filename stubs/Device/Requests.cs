@@ -20,9 +20,6 @@ namespace Device
 		/// <summary>The requests sent and not yet answered (or failed).</summary>
 		public static int InFlight => Volatile.Read (ref inFlight);
 
-		/// <summary>Every request sent since the device started.</summary>
-		public static int Sent { get; private set; }
-
 		/// <summary>The content server's address ("http://127.0.0.1:port/"): requests elsewhere are noted.</summary>
 		public static string ServerAddress { get; set; }
 
@@ -61,7 +58,6 @@ namespace Device
 			{
 				if (e.Key == RequestEvent) {
 					Interlocked.Increment (ref inFlight);
-					Sent++;
 					var uri = (e.Value?.GetType ().GetProperty ("Request")?.GetValue (e.Value) as System.Net.Http.HttpRequestMessage)?.RequestUri;
 					var server = ServerAddress == null ? null : new Uri (ServerAddress);
 					if (uri != null && (server == null || uri.Host != server.Host || uri.Port != server.Port))

@@ -134,24 +134,19 @@ namespace Server
             var email = request["email"].Trim();
             if (email.Length > 0 && !EmailPattern.IsMatch(email)) return Reply.Error("Please enter a valid email address");
 
-            var store = request.Server.Store;
-            lock (store)
+            var user = new UserRecord
             {
-                if (store.FindUserByPhone(request.Brand.Key, phone) != null)
-                    return Reply.Error("An account already exists for this phone number");
-                var user = new UserRecord
-                {
-                    ID = "u-" + Convert.ToHexString(RandomNumberGenerator.GetBytes(5)).ToLowerInvariant(),
-                    Brand = request.Brand.Key,
-                    PhoneNumber = phone,
-                    Name = name,
-                    Email = email,
-                    Created = Nodes.Date(DateTime.UtcNow),
-                };
-                user.PinHash = HashPin(user.ID, pin);
-                store.SaveUser(user);
-                store.Append("registrations", new JObject { ["UserID"] = user.ID, ["Device"] = request.DeviceID, ["Package"] = request.Package });
-            }
+                ID = "u-" + Convert.ToHexString(RandomNumberGenerator.GetBytes(5)).ToLowerInvariant(),
+                Brand = request.Brand.Key,
+                PhoneNumber = phone,
+                Name = name,
+                Email = email,
+                Created = Nodes.Date(DateTime.UtcNow),
+            };
+            user.PinHash = HashPin(user.ID, pin);
+            var store = request.Server.Store;
+            if (!store.AddUser(user)) return Reply.Error("An account already exists for this phone number");
+            store.Append("registrations", new JObject { ["UserID"] = user.ID, ["Device"] = request.DeviceID, ["Package"] = request.Package });
             return Reply.Nodes(Nodes.Simple("User created OK"));
         }
 
@@ -193,7 +188,7 @@ namespace Server
             username = (username ?? string.Empty).Trim();
             if (username.Contains("@"))
             {
-                user = store.Keys("users").Select(store.LoadUser).FirstOrDefault(u => u != null && string.Equals(u.Email, username, StringComparison.OrdinalIgnoreCase));
+                user = store.FindUser(request.Brand.Key, u => string.Equals(u.Email, username, StringComparison.OrdinalIgnoreCase));
             }
             else
             {
@@ -222,14 +217,12 @@ namespace Server
             var store = request.Server.Store;
             var now = DateTime.UtcNow;
             var token = new AuthTokenRecord { Token = NewToken(), Issued = Nodes.Date(now), Expires = Nodes.Date(now + TokenLifetime) };
-            lock (store)
+            user = store.UpdateUser(user.ID, u =>
             {
-                user = store.LoadUser(user.ID);
-                user.Tokens.RemoveAll(t => (Nodes.ParseDate(t.Expires) ?? DateTime.MinValue) <= now);
-                user.Tokens.Add(token);
-                if (user.Tokens.Count > TokensKept) user.Tokens.RemoveRange(0, user.Tokens.Count - TokensKept);
-                store.SaveUser(user);
-            }
+                u.Tokens.RemoveAll(t => (Nodes.ParseDate(t.Expires) ?? DateTime.MinValue) <= now);
+                u.Tokens.Add(token);
+                if (u.Tokens.Count > TokensKept) u.Tokens.RemoveRange(0, u.Tokens.Count - TokensKept);
+            });
             store.Append("logins", new JObject { ["UserID"] = user.ID, ["Device"] = request.DeviceID, ["Result"] = how });
             return UserNode(user, token, request.Brand);
         }
@@ -259,11 +252,9 @@ namespace Server
             if (email.Length > 0 && !EmailPattern.IsMatch(email)) return Reply.Error("Please enter a valid email address");
             if (pin.Length > 0 && !PinPattern.IsMatch(pin)) return Reply.Error("Your PIN must be 4 to 12 letters or digits");
 
-            var store = request.Server.Store;
             var changes = new List<string>();
-            lock (store)
+            request.User = request.Server.Store.UpdateUser(request.User.ID, user =>
             {
-                var user = store.LoadUser(request.User.ID);
                 if (user.Name != name) changes.Add("name");
                 if (user.Email != email) changes.Add("email");
                 user.Name = name;
@@ -276,9 +267,7 @@ namespace Server
                     foreach (var other in user.Tokens.Where(t => t.Token != request.AuthToken && t.Revoked == null))
                         other.Revoked = "pin-changed";
                 }
-                store.SaveUser(user);
-                request.User = user;
-            }
+            });
             var message = changes.Count == 0 ? "Nothing has changed" : "Your " + string.Join(" and ", changes) + (changes.Count == 1 ? " has" : " have") + " been saved";
             var root = Nodes.Make("account-saved", "Node", "My account", message);
             // A new PIN is told in an alert (it ends the other phones' sessions); the rest in a toast.
@@ -295,12 +284,7 @@ namespace Server
         public static Reply LogOut(ServerRequest request)
         {
             var store = request.Server.Store;
-            lock (store)
-            {
-                var user = store.LoadUser(request.User.ID);
-                user.Tokens.RemoveAll(t => t.Token == request.AuthToken);
-                store.SaveUser(user);
-            }
+            store.UpdateUser(request.User.ID, user => user.Tokens.RemoveAll(t => t.Token == request.AuthToken));
             store.Append("logins", new JObject { ["UserID"] = request.User.ID, ["Device"] = request.DeviceID, ["Result"] = "logged out" });
             var root = Nodes.Make("logged-out", "Node", "You have been logged out");
             Nodes.Tags(root)["ClientAction.Session.Logout"] = "1";

@@ -20,8 +20,12 @@ namespace Server
         public string Key { get; private set; }
         public string Name { get; private set; }
         public string RootID { get; private set; }
+        /// <summary>The currency's symbol (in prices the app shows) and its ISO 4217 code.</summary>
         public string Currency { get; private set; }
+        public string CurrencyCode { get; private set; }
+        /// <summary>The country's name (for phone numbers) and its ISO 3166 code.</summary>
         public string Country { get; private set; }
+        public string CountryCode { get; private set; }
         /// <summary>The page that lists the user's tickets (links to it go in order confirmations).</summary>
         public string TicketsPageID { get; private set; }
         public string Folder { get; private set; }
@@ -44,7 +48,9 @@ namespace Server
                 Name = Nodes.Text(info, "Name"),
                 RootID = Nodes.Text(info, "RootID"),
                 Currency = Nodes.Text(info, "Currency"),
+                CurrencyCode = Nodes.Text(info, "CurrencyCode"),
                 Country = Nodes.Text(info, "Country"),
+                CountryCode = Nodes.Text(info, "CountryCode"),
                 TicketsPageID = Nodes.Text(info, "TicketsPageID"),
             };
             if (string.IsNullOrEmpty(brand.Key)) brand.Key = Path.GetFileName(folder);
@@ -169,7 +175,6 @@ namespace Server
         public List<JObject> Subtree(string id, ServerRequest request)
         {
             var root = Find(id);
-            var result = new List<JObject>();
             var rootCopy = ForApp(root, request);
             var pairs = new List<KeyValuePair<JObject, JObject>>();
             if (!RequiresLogin(root) || request.User != null)
@@ -231,13 +236,20 @@ namespace Server
             if (value.StartsWith("~/")) value = request.BaseAddress + value.Substring(2);
             if (value.IndexOf('{') < 0) return value;
             var user = request.User;
-            return value.Replace("{UserName}", user?.Name ?? string.Empty)
-                        .Replace("{UserEmail}", user?.Email ?? string.Empty)
-                        .Replace("{UserPhone}", user?.PhoneNumber ?? string.Empty)
-                        .Replace("{TicketCount}", user == null ? "0" : request.Server.Store.LoadTickets(user.ID).Count.ToString(CultureInfo.InvariantCulture))
-                        .Replace("{BrandName}", Name)
-                        .Replace("{Time}", DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture))
-                        .Replace("{MessagesSent}", value.Contains("{MessagesSent}") ? MessagesSent(request) : string.Empty);
+            var fields = new (string, Func<string>)[]
+            {
+                ("{UserName}", () => user?.Name),
+                ("{UserEmail}", () => user?.Email),
+                ("{UserPhone}", () => user?.PhoneNumber),
+                ("{TicketCount}", () => user == null ? "0" : request.Server.Store.LoadTickets(user.ID).Count.ToString(CultureInfo.InvariantCulture)),
+                ("{BrandName}", () => Name),
+                ("{Time}", () => DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture)),
+                ("{MessagesSent}", () => MessagesSent(request)),
+            };
+            // Each field is worked out only where a value names it.
+            foreach (var (field, text) in fields)
+                if (value.Contains(field)) value = value.Replace(field, text() ?? string.Empty);
+            return value;
         }
 
         /// <summary>How many forms this phone has sent (the server's log of submissions).</summary>
@@ -257,11 +269,6 @@ namespace Server
             if (!strings.TryGetValue(iso, out var dictionary)) return text;
             if (key != null && dictionary.TryGetValue(key, out var byKey)) return byKey;
             return dictionary.TryGetValue(text, out var byText) ? byText : text;
-        }
-
-        public bool HasLanguage(string iso)
-        {
-            return !string.IsNullOrEmpty(iso) && strings.ContainsKey(iso);
         }
 
         /// <summary>Types a search result can open; a match of another type (a label, an option...) leads to the page it is on.</summary>

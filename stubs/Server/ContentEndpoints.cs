@@ -15,12 +15,7 @@ namespace Server
         const int SearchLimit = 20;
 
         /// <summary>Galnora/ClientSupport/GetBrandContent: the whole tree, its root first and tagged IsRootContent="1".</summary>
-        public static Reply GetBrandContent(ServerRequest request)
-        {
-            var nodes = request.Brand.Subtree(request.Brand.RootID, request);
-            Nodes.Tags(nodes[0])["IsRootContent"] = "1";
-            return Reply.Nodes(nodes);
-        }
+        public static Reply GetBrandContent(ServerRequest request) => NodeReply(request, request.Brand.RootID);
 
         /// <summary>Galnora/ClientSupport/GetNodesWithNode (Node = the node's XML): that node, with no parent, and what is below it.</summary>
         public static Reply GetNodesWithNode(ServerRequest request)

@@ -51,7 +51,6 @@ namespace Server
         /// <summary>The user the shipped data folder holds, with two tickets ready to use and one expired.</summary>
         public const string TestPhoneNumber = "447700900123";
         public const string TestPin = "1234";
-        public const string TestUserName = "Alex Tester";
 
         readonly Dictionary<string, Func<ServerRequest, Reply>> routes = new Dictionary<string, Func<ServerRequest, Reply>>(StringComparer.OrdinalIgnoreCase);
         HttpListener listener;
@@ -123,9 +122,6 @@ namespace Server
             routes["Galnora/ClientSupport/RegisterRegionEvent"] = DeviceEndpoints.RegisterRegionEvent;
             routes["Clients/Telnovia/AlertTriggered"] = DeviceEndpoints.AlertTriggered;
         }
-
-        /// <summary>The endpoints the server answers (relative URLs, as the app posts them).</summary>
-        public IEnumerable<string> Endpoints => routes.Keys;
 
         /// <summary>The data that ships with the server: Data/ beside its assembly.</summary>
         public static string ShippedDataFolder
@@ -286,7 +282,7 @@ namespace Server
             var question = text.IndexOf('?');
             var path = question < 0 ? text : text.Substring(0, question);
             var query = question < 0 ? new NameValueCollection() : HttpUtility.ParseQueryString(text.Substring(question + 1));
-            return Dispatch(request.For(path.Replace('.', '/'), query));
+            return Dispatch(request.For(path, query));
         }
 
         Brand BrandFor(ServerRequest request)

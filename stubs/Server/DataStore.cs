@@ -82,7 +82,8 @@ namespace Server
             }
         }
 
-        public UserRecord FindUserByPhone(string brand, string phoneNumber)
+        /// <summary>The first user of the brand (or of no brand in particular) that matches.</summary>
+        public UserRecord FindUser(string brand, Func<UserRecord, bool> match)
         {
             lock (gate)
             {
@@ -91,9 +92,34 @@ namespace Server
                 foreach (var file in Directory.GetFiles(folder, "*.json"))
                 {
                     var user = JsonConvert.DeserializeObject<UserRecord>(File.ReadAllText(file));
-                    if (user.PhoneNumber == phoneNumber && (string.IsNullOrEmpty(user.Brand) || user.Brand == brand)) return user;
+                    if ((string.IsNullOrEmpty(user.Brand) || user.Brand == brand) && match(user)) return user;
                 }
                 return null;
+            }
+        }
+
+        public UserRecord FindUserByPhone(string brand, string phoneNumber) => FindUser(brand, u => u.PhoneNumber == phoneNumber);
+
+        /// <summary>Keeps a new user, unless the brand has one with that phone number already (false).</summary>
+        public bool AddUser(UserRecord user)
+        {
+            lock (gate)
+            {
+                if (FindUserByPhone(user.Brand, user.PhoneNumber) != null) return false;
+                SaveUser(user);
+                return true;
+            }
+        }
+
+        /// <summary>Reads, changes and writes one user under the store's lock; returns the user as written.</summary>
+        public UserRecord UpdateUser(string id, Action<UserRecord> change)
+        {
+            lock (gate)
+            {
+                var user = LoadUser(id);
+                change(user);
+                SaveUser(user);
+                return user;
             }
         }
 
@@ -160,8 +186,6 @@ namespace Server
         #endregion
 
         public List<JObject> LoadTickets(string userID) => LoadList("tickets", userID);
-
-        public void SaveTickets(string userID, IEnumerable<JObject> tickets) => SaveList("tickets", userID, tickets);
 
         /// <summary>Adds one line to logs/&lt;name&gt;.jsonl, stamped with the server's time.</summary>
         public void Append(string name, JObject entry)

@@ -145,14 +145,14 @@ namespace Server
             return Reply.Nodes(node);
         }
 
+        static readonly TimeSpan LateRegionEvent = TimeSpan.FromSeconds(30);
+
         /// <summary>
         /// Galnora/ClientSupport/RegisterRegionEvent (eventtype, at, id, uuid, major, minor, type):
         /// records it; when the region has a message for that event and the event is not late,
         /// answers a Node.Link (title, text, where a tap leads), which the app shows as a
         /// notification; else "OK".
         /// </summary>
-        static readonly TimeSpan LateRegionEvent = TimeSpan.FromSeconds(30);
-
         public static Reply RegisterRegionEvent(ServerRequest request)
         {
             var id = request["id"];

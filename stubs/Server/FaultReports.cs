@@ -20,13 +20,7 @@ namespace Server
                 var box = Nodes.Make(PointBox, "Node.FormControls.TextBox", "Charge point number");
                 var send = Nodes.Link("fault-send", "Send", "part://Brand.ReportFault?send=1");
                 var cancel = Nodes.Link("fault-cancel", "Cancel", "internal://null");
-                var order = 1;
-                foreach (var node in new[] { box, send, cancel })
-                {
-                    node["ParentID"] = "fault-report";
-                    node["SortOrder"] = (order++).ToString();
-                }
-                return Reply.Nodes(question, box, send, cancel);
+                return Reply.Nodes(Nodes.Page(question, new[] { box, send, cancel }));
             }
             var point = request.Control(PointBox).Trim();
             if (point.Length == 0) return Reply.Error("Please give the number of the charge point");

@@ -70,8 +70,8 @@ namespace Server
                         int.TryParse(request.Control(pickerID + "_CardExpiryMonth"), out month);
                         int.TryParse(request.Control(pickerID + "_CardExpiryYear"), out year);
                         if (year > 0 && year < 100) year += 2000;
-                        if (number.Length < 12 || number.Length > 19 || !Luhn(number)) return Refuse("The card number is not valid");
-                        if (month < 1 || month > 12 || year < 2000 || new DateTime(year, month, 1).AddMonths(1) <= DateTime.UtcNow) return Refuse("The card has expired");
+                        if (!ValidCardNumber(number)) return Refuse("The card number is not valid");
+                        if (CardExpired(month, year)) return Refuse("The card has expired");
                         var scheme = request.Control(pickerID + "_CardType");
                         method = (scheme.Length > 0 ? scheme : "Card") + " ending " + number.Substring(number.Length - 4);
                         token = "card-" + Hash(number + "/" + month + "/" + year);
@@ -125,8 +125,8 @@ namespace Server
             decimal.TryParse(Nodes.Text(picker, "Total"), NumberStyles.Number, CultureInfo.InvariantCulture, out amount);
             var setup = new JObject
             {
-                ["amount"] = new JObject { ["value"] = (long)Math.Round(amount * 100m), ["currency"] = "GBP" },
-                ["countryCode"] = "GB",
+                ["amount"] = new JObject { ["value"] = (long)Math.Round(amount * 100m), ["currency"] = request.Brand.CurrencyCode },
+                ["countryCode"] = request.Brand.CountryCode,
                 ["reference"] = "ADY" + Convert.ToHexString(RandomNumberGenerator.GetBytes(4)),
                 ["sdkToken"] = request.Control(Nodes.Text(picker, "ID")),
             };
@@ -148,6 +148,12 @@ namespace Server
         }
 
         static string Hash(string text) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).Substring(0, 16).ToLowerInvariant();
+
+        /// <summary>A card number (digits only) of a card's length whose check digit is right.</summary>
+        public static bool ValidCardNumber(string digits) => digits.Length >= 12 && digits.Length <= 19 && Luhn(digits);
+
+        /// <summary>True when the card's expiry month (four-digit year) has ended, or is no month at all.</summary>
+        public static bool CardExpired(int month, int year) => month < 1 || month > 12 || year < 2000 || new DateTime(year, month, 1).AddMonths(1) <= DateTime.UtcNow;
 
         static bool Luhn(string digits)
         {

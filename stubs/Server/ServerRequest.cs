@@ -54,11 +54,8 @@ namespace Server
                 request.InputStream.CopyTo(memory);
                 body = memory.ToArray();
             }
-            var encoding = request.Headers["Content-Encoding"] ?? string.Empty;
-            if (body.Length > 0 && encoding.IndexOf("deflate", StringComparison.OrdinalIgnoreCase) >= 0)
+            if (body.Length > 0 && (request.Headers["Content-Encoding"] ?? string.Empty).Equals("deflate", StringComparison.OrdinalIgnoreCase))
                 body = Inflate(body);
-            else if (body.Length > 0 && encoding.IndexOf("gzip", StringComparison.OrdinalIgnoreCase) >= 0)
-                body = Decompress(new GZipStream(new MemoryStream(body), CompressionMode.Decompress));
             result.Form = HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body));
             result.Controls = ParseControls(result.Form["c3-controlvals"]);
             return result;
@@ -85,19 +82,10 @@ namespace Server
             return path;
         }
 
-        /// <summary>Raw RFC 1951 as the app sends it; a zlib header is accepted too.</summary>
-        public static byte[] Inflate(byte[] body)
+        /// <summary>Raw RFC 1951, as the app sends it.</summary>
+        static byte[] Inflate(byte[] body)
         {
-            bool zlib = body.Length > 2 && (body[0] & 0x0F) == 8 && ((body[0] << 8) | body[1]) % 31 == 0;
-            Stream stream = zlib
-                ? (Stream)new ZLibStream(new MemoryStream(body), CompressionMode.Decompress)
-                : new DeflateStream(new MemoryStream(body), CompressionMode.Decompress);
-            return Decompress(stream);
-        }
-
-        static byte[] Decompress(Stream stream)
-        {
-            using (stream)
+            using (var stream = new DeflateStream(new MemoryStream(body), CompressionMode.Decompress))
             using (var output = new MemoryStream())
             {
                 stream.CopyTo(output);
@@ -123,8 +111,6 @@ namespace Server
         public string Header(string name) => Headers?[name] ?? string.Empty;
 
         public string Control(string id) => id != null && Controls.TryGetValue(id, out var value) ? value ?? string.Empty : string.Empty;
-
-        public bool WantsRaw => Header("format").Equals("raw", StringComparison.OrdinalIgnoreCase) || (Query["format"] ?? string.Empty).Equals("raw", StringComparison.OrdinalIgnoreCase);
 
         public string DeviceID => this["c3-deviceid"];
 

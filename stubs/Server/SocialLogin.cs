@@ -61,9 +61,7 @@ namespace Server
             if (issued == null || (Nodes.ParseDate(Nodes.Text(issued, "Expires")) ?? DateTime.MinValue) <= DateTime.UtcNow)
                 return Reply.Nodes(Nodes.Error("Your Google sign-in has expired. Please try again.", "Authentication"));
             var email = Nodes.Text(issued, "Email");
-            var store = request.Server.Store;
-            var user = store.Keys("users").Select(store.LoadUser)
-                .FirstOrDefault(u => u != null && u.Brand == request.Brand.Key && string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase));
+            var user = request.Server.Store.FindUser(request.Brand.Key, u => string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase));
             if (user == null) return Reply.Nodes(Nodes.Error("There is no account for " + email + ". Please sign up first.", "Authentication"));
             return Reply.Nodes(Accounts.StartSession(request, user, "ok (Google)"));
         }

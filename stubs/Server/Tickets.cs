@@ -78,6 +78,14 @@ namespace Server
             }
         }
 
+        /// <summary>A kept ticket as the app gets it: without the server's own keys.</summary>
+        static JObject ForApp(JObject ticket)
+        {
+            var copy = (JObject)ticket.DeepClone();
+            foreach (var key in ServerOnlyKeys) copy.Remove(key);
+            return copy;
+        }
+
         static DateTime? Expiry(JObject ticket) => Nodes.ParseDate(Nodes.Text(ticket, "Expiry"));
 
         /// <summary>The latest expiry a ticket activated at the given time may have: Lifetime in minutes or calendar months.</summary>
@@ -106,20 +114,16 @@ namespace Server
             }
             var store = request.Server.Store;
             var device = request.DeviceID;
-            bool elsewhere;
-            DateTime movedHere;
-            lock (store)
+            var holder = store.UpdateUser(request.User.ID, user =>
             {
-                var user = store.LoadUser(request.User.ID);
                 if (string.IsNullOrEmpty(user.TicketDeviceID) && device.Length > 0)
                 {
                     user.TicketDeviceID = device;
                     user.TicketDeviceSince = Nodes.Date(DateTime.UtcNow);
-                    store.SaveUser(user);
                 }
-                elsewhere = device.Length > 0 && user.TicketDeviceID != device;
-                movedHere = Nodes.ParseDate(user.TicketDeviceSince) ?? DateTime.MinValue;
-            }
+            });
+            var elsewhere = device.Length > 0 && holder.TicketDeviceID != device;
+            var movedHere = Nodes.ParseDate(holder.TicketDeviceSince) ?? DateTime.MinValue;
             var asked = Nodes.ParseDate(request["since"]);
             var since = asked == null || asked.Value.Year < 1971 ? DateTime.MinValue : asked.Value - ClockAllowance;
             var tickets = elsewhere ? new List<JObject>() : store.LoadTickets(request.User.ID)
@@ -132,8 +136,7 @@ namespace Server
             var pairs = new List<KeyValuePair<JObject, JObject>>();
             foreach (var ticket in tickets)
             {
-                var copy = (JObject)ticket.DeepClone();
-                foreach (var key in ServerOnlyKeys) copy.Remove(key);
+                var copy = ForApp(ticket);
                 pairs.Add(new KeyValuePair<JObject, JObject>(copy, root));
                 pairs.AddRange(PartsUnder(copy, ticket["Parts"]));
             }
@@ -146,8 +149,7 @@ namespace Server
             if (request.User == null || !id.StartsWith("T-")) return null;
             foreach (var ticket in request.Server.Store.LoadTickets(request.User.ID))
             {
-                var copy = (JObject)ticket.DeepClone();
-                foreach (var key in ServerOnlyKeys) copy.Remove(key);
+                var copy = ForApp(ticket);
                 var parts = PartsUnder(copy, ticket["Parts"]).ToList();
                 if (Nodes.Text(ticket, "ID") == id) return Reply.Nodes(Nodes.Flat(copy, parts));
                 var part = parts.FirstOrDefault(p => Nodes.Text(p.Key, "ID") == id).Key;
@@ -172,11 +174,10 @@ namespace Server
             var asked = Nodes.ParseDate(request["todt"]);
             var reason = request["Ticket_ExpiryReason"];
             var store = request.Server.Store;
-            JObject ticket;
-            DateTime expiry;
-            lock (store)
+            JObject ticket = null;
+            var expiry = DateTime.MinValue;
+            var refusal = store.UpdateList("tickets", request.User.ID, tickets =>
             {
-                var tickets = store.LoadTickets(request.User.ID);
                 ticket = tickets.FirstOrDefault(t => Nodes.Text(t, "ID") == id);
                 if (ticket == null) return Reply.Error("You have no ticket " + id);
                 var before = Expiry(ticket);
@@ -188,8 +189,9 @@ namespace Server
                 ticket["Expiry"] = Nodes.Date(expiry);
                 ticket["Updated"] = Nodes.Date(now);
                 if (reason.Length > 0) Nodes.Tags(ticket)["Ticket.ExpiryReason"] = reason;
-                store.SaveTickets(request.User.ID, tickets);
-            }
+                return null;
+            });
+            if (refusal != null) return refusal;
             store.Append("activations", new JObject { ["TicketID"] = id, ["UserID"] = request.User.ID, ["Device"] = request.DeviceID, ["Expiry"] = Nodes.Date(expiry), ["Reason"] = reason });
 
             var reply = Nodes.Simple("OK", "Valid until " + Nodes.Date(expiry));
@@ -238,16 +240,15 @@ namespace Server
             var id = request["ticketid"];
             var timeout = Nodes.ParseDate(request["todt"]);
             if (timeout == null) return Reply.Error("The timeout is missing");
-            var store = request.Server.Store;
-            lock (store)
+            var found = request.Server.Store.UpdateList("tickets", request.User.ID, tickets =>
             {
-                var tickets = store.LoadTickets(request.User.ID);
                 var ticket = tickets.FirstOrDefault(t => Nodes.Text(t, "ID") == id);
-                if (ticket == null) return Reply.Error("You have no ticket " + id);
+                if (ticket == null) return false;
                 Nodes.Tags(ticket)["Ticket.Timeout"] = Nodes.Date(timeout.Value);
                 ticket["Updated"] = Nodes.Date(DateTime.UtcNow);
-                store.SaveTickets(request.User.ID, tickets);
-            }
+                return true;
+            });
+            if (!found) return Reply.Error("You have no ticket " + id);
             return Reply.Nodes(Nodes.Simple("OK", "Times out at " + Nodes.Date(timeout.Value)));
         }
 
@@ -258,18 +259,16 @@ namespace Server
             var device = request.DeviceID;
             if (device.Length == 0) return Reply.Error("This device could not be identified");
             var store = request.Server.Store;
-            string previous;
-            lock (store)
+            var previous = string.Empty;
+            store.UpdateUser(request.User.ID, user =>
             {
-                var user = store.LoadUser(request.User.ID);
                 previous = user.TicketDeviceID ?? string.Empty;
                 if (previous != device)
                 {
                     user.TicketDeviceID = device;
                     user.TicketDeviceSince = Nodes.Date(DateTime.UtcNow);
-                    store.SaveUser(user);
                 }
-            }
+            });
             var moved = previous != device;
             if (moved) store.Append("unlocks", new JObject { ["UserID"] = request.User.ID, ["From"] = previous, ["To"] = device });
             var message = moved ? "Your tickets have been moved to this device" : "Your tickets are already on this device";

@@ -99,34 +99,28 @@ namespace Server
             return ContentEndpoints.NodeReply(request, id);
         }
 
-        /// <summary>The form controls that a button sends: every control on the button's page.</summary>
-        static List<JObject> FormControlsOf(Brand brand, JObject button)
-        {
-            var page = brand.ParentOf(button);
-            if (page == null) return new List<JObject>();
-            return brand.Descendants(Nodes.Text(page, "ID")).Where(n => ValueTypes.Contains(Nodes.Text(n, "Type"))).ToList();
-        }
-
         /// <summary>
-        /// A form's submit button: checks the required fields and each text box's ValidationRegex,
+        /// A form's submit button (it sends every control on its page): checks the required fields and each text box's ValidationRegex,
         /// keeps the submission, and answers with a receipt that shows what was received.
         /// </summary>
         static Reply SubmitForm(ServerRequest request, JObject button, JObject workflow)
         {
             var brand = request.Brand;
             var buttonID = Nodes.Text(button, "ID");
-            var controls = FormControlsOf(brand, button);
+            var formPage = brand.ParentOf(button);
+            var controls = brand.Descendants(Nodes.Text(formPage, "ID")).Where(n => ValueTypes.Contains(Nodes.Text(n, "Type"))).ToList();
             var required = (workflow["Required"] as JArray)?.Select(t => t.ToString()).ToList() ?? new List<string>();
+            string NameOf(JObject control) => brand.Translate(request.Language, Nodes.Text(control, "Name"));
 
             var missing = controls.Where(c => required.Contains(Nodes.Text(c, "ID")) && request.Control(Nodes.Text(c, "ID")).Trim().Length == 0)
-                                  .Select(c => brand.Translate(request.Language, Nodes.Text(c, "Name"))).ToList();
+                                  .Select(NameOf).ToList();
             if (missing.Count > 0) return Refuse(buttonID, "Please fill in: " + string.Join(", ", missing));
             foreach (var control in controls)
             {
                 var pattern = Nodes.Text(control, "ValidationRegex");
                 var value = request.Control(Nodes.Text(control, "ID"));
                 if (pattern.Length > 0 && value.Length > 0 && !Regex.IsMatch(value, pattern))
-                    return Refuse(buttonID, brand.Translate(request.Language, Nodes.Text(control, "Name")) + " is not valid");
+                    return Refuse(buttonID, NameOf(control) + " is not valid");
             }
 
             var receiptID = "receipt-" + DateTime.UtcNow.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + "-" + Convert.ToHexString(RandomNumberGenerator.GetBytes(2)).ToLowerInvariant();
@@ -138,12 +132,12 @@ namespace Server
                 var value = request.Control(controlID);
                 if (value.Length == 0) continue;
                 values[controlID] = value;
-                lines.Add(Nodes.KeyValue(receiptID + "-" + controlID, brand.Translate(request.Language, Nodes.Text(control, "Name")), Describe(brand, request, control, value)));
+                lines.Add(Nodes.KeyValue(receiptID + "-" + controlID, NameOf(control), Describe(brand, request, control, value)));
             }
             request.Server.Store.Append("submissions", new JObject
             {
                 ["ReceiptID"] = receiptID,
-                ["FormID"] = Nodes.Text(brand.ParentOf(button), "ID"),
+                ["FormID"] = Nodes.Text(formPage, "ID"),
                 ["UserID"] = request.User?.ID,
                 ["Device"] = request.DeviceID,
                 ["Values"] = values,
@@ -157,7 +151,6 @@ namespace Server
             var message = Nodes.Text(workflow, "Message");
             // The sent form is done with: the app goes back to the page it came from (the reply
             // shows over it), and the form's page loads afresh next time (its count of messages).
-            var formPage = brand.ParentOf(button);
             var from = brand.ParentOf(formPage);
             while (from != null && Nodes.Text(from, "Type") == "Node.Group") from = brand.ParentOf(from);
             if (from != null) Nodes.Tags(root)["ClientAction.Navigate.Back.ToID"] = Nodes.Text(from, "ID");
@@ -248,6 +241,9 @@ namespace Server
             }
         }
 
+        /// <summary>The saved cards are kept per user, or per phone for a visitor.</summary>
+        static string WalletKey(ServerRequest request) => request.User != null ? request.User.ID : "device-" + request.DeviceID;
+
         /// <summary>
         /// The wallet form's button: checks the card and answers ClientAction.Wallet.Add with its
         /// description; the card number itself is not kept, only a token for it.
@@ -258,12 +254,12 @@ namespace Server
             var number = new string(request.Control(Nodes.Text(workflow, "Number")).Where(char.IsDigit).ToArray());
             var expiry = request.Control(Nodes.Text(workflow, "Expiry")).Trim();
             var holder = request.Control(Nodes.Text(workflow, "Holder")).Trim();
-            if (number.Length < 12 || number.Length > 19 || !Luhn(number)) return Refuse(buttonID, "The card number is not valid");
+            if (!Payments.ValidCardNumber(number)) return Refuse(buttonID, "The card number is not valid");
             var match = Regex.Match(expiry, @"^(\d{1,2})\s*/\s*(\d{2}|\d{4})$");
             if (!match.Success) return Refuse(buttonID, "Please enter the expiry date as MM/YY");
             int month = int.Parse(match.Groups[1].Value), year = int.Parse(match.Groups[2].Value);
             if (year < 100) year += 2000;
-            if (month < 1 || month > 12 || new DateTime(year, month, 1).AddMonths(1) <= DateTime.UtcNow) return Refuse(buttonID, "The card has expired");
+            if (Payments.CardExpired(month, year)) return Refuse(buttonID, "The card has expired");
             if (holder.Length == 0) return Refuse(buttonID, "Please enter the name on the card");
 
             var scheme = number.StartsWith("4") ? "Visa" : Regex.IsMatch(number, "^5[1-5]") ? "Mastercard" : Regex.IsMatch(number, "^3[47]") ? "American Express" : "Card";
@@ -279,8 +275,7 @@ namespace Server
                 ["expiry"] = month.ToString("00") + "/" + (year % 100).ToString("00"),
                 ["holder"] = holder,
             };
-            var key = request.User != null ? request.User.ID : "device-" + request.DeviceID;
-            request.Server.Store.UpdateList("wallet", key, list => { list.Add((JObject)item.DeepClone()); return list.Count; });
+            request.Server.Store.UpdateList("wallet", WalletKey(request), list => { list.Add((JObject)item.DeepClone()); return list.Count; });
 
             var root = Nodes.Make("wallet-added-" + Nodes.Text(item, "token"), "Node", "Card added", description);
             Nodes.Tags(root)["ClientAction.Wallet.Add"] = item.ToString(Newtonsoft.Json.Formatting.None);
@@ -313,8 +308,7 @@ namespace Server
             }
             var token = item == null ? string.Empty : Nodes.Text(item, "token");
             if (token.Length == 0) return Refuse(buttonID, "Please choose a card first");
-            var key = request.User != null ? request.User.ID : "device-" + request.DeviceID;
-            request.Server.Store.UpdateList("wallet", key, list => list.RemoveAll(i => Nodes.Text(i, "token") == token));
+            request.Server.Store.UpdateList("wallet", WalletKey(request), list => list.RemoveAll(i => Nodes.Text(i, "token") == token));
 
             var reply = Nodes.Simple(Nodes.Text(item, "desc") + " removed");
             Nodes.Tags(reply)["ClientAction.Wallet.Remove"] = token;
@@ -326,8 +320,7 @@ namespace Server
         static Reply ClearWallet(ServerRequest request, JObject workflow)
         {
             var itemType = Nodes.Text(workflow, "ItemType");
-            var key = request.User != null ? request.User.ID : "device-" + request.DeviceID;
-            int removed = request.Server.Store.UpdateList("wallet", key, list => list.RemoveAll(i => itemType.Length == 0 || Nodes.Text(i, "type") == itemType));
+            int removed = request.Server.Store.UpdateList("wallet", WalletKey(request), list => list.RemoveAll(i => itemType.Length == 0 || Nodes.Text(i, "type") == itemType));
 
             var reply = Nodes.Simple(removed == 1 ? "1 card removed" : removed + " cards removed");
             Nodes.Tags(reply)["ClientAction.Wallet.Clear"] = "1";
@@ -367,18 +360,6 @@ namespace Server
             tags["ClientAction.Navigate.ReplaceRoot"] = "1";
             tags["ClientAction.ShowMessage.Toast"] = "The app now starts with " + request.Brand.Translate(request.Language, Nodes.Text(option, "Name"));
             return Reply.Nodes(nodes);
-        }
-
-        static bool Luhn(string digits)
-        {
-            int sum = 0;
-            for (int i = 0; i < digits.Length; i++)
-            {
-                int d = digits[digits.Length - 1 - i] - '0';
-                if (i % 2 == 1) { d *= 2; if (d > 9) d -= 9; }
-                sum += d;
-            }
-            return sum % 10 == 0;
         }
 
         #region Checkout
@@ -434,15 +415,7 @@ namespace Server
                 if (ticketType.Length > 0) issued.Add(Tickets.Issue(request, ticketType, orderID));
             }
             if (issued.Count > 0)
-            {
-                var store = request.Server.Store;
-                lock (store)
-                {
-                    var tickets = store.LoadTickets(request.User.ID);
-                    tickets.AddRange(issued);
-                    store.SaveTickets(request.User.ID, tickets);
-                }
-            }
+                request.Server.Store.UpdateList("tickets", request.User.ID, tickets => { tickets.AddRange(issued); return tickets.Count; });
             var order = new JObject
             {
                 ["OrderID"] = orderID,

@@ -3,8 +3,6 @@ namespace Android.App
 {
 	public enum ActionBarNavigationMode
 	{
-		Standard = 0,
-		List = 1,
 		Tabs = 2,
 	}
 }

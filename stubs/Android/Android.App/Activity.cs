@@ -26,7 +26,6 @@ namespace Android.App
 	{
 
 		public Activity () { }
-		public Activity (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		// ---- runtime state (ActivityThread sets and reads these) ----
 		internal ActivityState State = ActivityState.Initialized;
@@ -46,19 +45,11 @@ namespace Android.App
 		public virtual Intent Intent { get; set; }
 		public Application Application => Android.App.Application.Current;
 		public bool IsFinishing { get; internal set; }
-		public bool IsResumed => State == ActivityState.Resumed;
-		public ComponentName ComponentName => new ComponentName (PackageName, GetType ().FullName);
-		public Activity Parent => null;
 
 		public string Title {
 			get => title ?? ActivityThread.LabelOf (GetType ());
 			set => title = value;
 		}
-		public Java.Lang.ICharSequence TitleFormatted {
-			get => Title == null ? null : new Java.Lang.String (Title);
-			set => Title = value?.ToString ();
-		}
-		public void SetTitle (int titleId) => Title = GetString (titleId);
 
 		public virtual ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
 
@@ -85,15 +76,6 @@ namespace Android.App
 			OnContentChanged ();
 		}
 
-		public virtual void SetContentView (View view, ViewGroup.LayoutParams @params)
-		{
-			ContentFrame.RemoveAllViews ();
-			ContentFrame.AddView (view, @params);
-			OnContentChanged ();
-		}
-
-		public virtual void AddContentView (View view, ViewGroup.LayoutParams @params) => ContentFrame.AddView (view, @params);
-
 		public virtual void OnContentChanged () { }
 
 		public View FindViewById (int id) => ContentFrame.FindViewById (id);
@@ -112,13 +94,8 @@ namespace Android.App
 		protected virtual void OnSaveInstanceState (Bundle outState) { }
 		protected virtual void OnRestoreInstanceState (Bundle savedInstanceState) { }
 		protected virtual void OnNewIntent (Intent intent) { }
-		protected virtual void OnActivityResult (int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
+		protected virtual void OnActivityResult (int requestCode, Result resultCode, Intent data) { }
 		protected virtual void OnUserLeaveHint () { }
-		public virtual void OnAttachedToWindow () { }
-		public virtual void OnDetachedFromWindow () { }
-		public virtual void OnLowMemory () { }
-		public virtual void OnTrimMemory ([GeneratedEnum] TrimMemory level) { }
-		public virtual void OnConfigurationChanged (Android.Content.Res.Configuration newConfig) { }
 
 		internal void PerformCreate (Bundle state)
 		{
@@ -171,16 +148,14 @@ namespace Android.App
 		public override void StartActivity (Intent intent) => ActivityThread.StartActivity (this, intent, -1, null);
 		public override void StartActivity (Intent intent, Bundle options) => ActivityThread.StartActivity (this, intent, -1, options);
 		public virtual void StartActivityForResult (Intent intent, int requestCode) => ActivityThread.StartActivity (this, intent, requestCode, null);
-		public virtual void StartActivityForResult (Intent intent, int requestCode, Bundle options) => ActivityThread.StartActivity (this, intent, requestCode, options);
-		public void StartActivityForResult (Type activityType, int requestCode) => StartActivityForResult (new Intent (this, activityType), requestCode);
 
-		public void SetResult ([GeneratedEnum] Result resultCode)
+		public void SetResult (Result resultCode)
 		{
 			ResultCodeValue = resultCode;
 			ResultDataValue = null;
 		}
 
-		public void SetResult ([GeneratedEnum] Result resultCode, Intent data)
+		public void SetResult (Result resultCode, Intent data)
 		{
 			ResultCodeValue = resultCode;
 			ResultDataValue = data;
@@ -188,13 +163,11 @@ namespace Android.App
 
 		public virtual void Finish () => ActivityThread.Finish (this);
 		public virtual void FinishAffinity () => ActivityThread.FinishAffinity (this);
-		public virtual void FinishActivity (int requestCode) => ActivityThread.FinishActivity (this, requestCode);
-		public virtual bool MoveTaskToBack (bool nonRoot) => ActivityThread.MoveTaskToBack (this);
 		public virtual void Recreate () { }
 
 		public virtual void OnBackPressed () => Finish ();
 
-		public virtual bool OnKeyDown ([GeneratedEnum] Keycode keyCode, KeyEvent e)
+		public virtual bool OnKeyDown (Keycode keyCode, KeyEvent e)
 		{
 			if (keyCode == Keycode.Back) {
 				OnBackPressed ();
@@ -202,9 +175,6 @@ namespace Android.App
 			}
 			return false;
 		}
-		public virtual bool OnKeyUp ([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
-		public virtual bool OnTouchEvent (MotionEvent e) => false;
-		public virtual bool DispatchTouchEvent (MotionEvent ev) => ContentFrame.DispatchTouchEvent (ev) || OnTouchEvent (ev);
 
 		public virtual void OverridePendingTransition (int enterAnim, int exitAnim) { }
 
@@ -216,11 +186,9 @@ namespace Android.App
 				Looper.MainLooper.Enqueue (action, 0);
 		}
 
-		public void RunOnUiThread (Java.Lang.IRunnable action) => RunOnUiThread (action.Run);
-
 		// ---- permissions ----
 		public void RequestPermissions (string[] permissions, int requestCode) => ActivityThread.RequestPermissions (this, permissions, requestCode);
-		public virtual void OnRequestPermissionsResult (int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
+		public virtual void OnRequestPermissionsResult (int requestCode, string[] permissions, Permission[] grantResults) { }
 		public virtual bool ShouldShowRequestPermissionRationale (string permission) => ActivityThread.WasDenied (permission);
 
 		// ---- menus ----
@@ -241,56 +209,11 @@ namespace Android.App
 				optionsMenu = null;
 		}
 
-		readonly List<View> contextMenuViews = new List<View> ();
-		public virtual void RegisterForContextMenu (View view) { if (!contextMenuViews.Contains (view)) contextMenuViews.Add (view); }
-		public virtual void OnCreateContextMenu (IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
-		public virtual bool OnContextItemSelected (IMenuItem item) => false;
-
-		/// <summary>Builds the context menu the app gives for this view (what a long press shows).</summary>
-		public OptionsMenu OpenContextMenuFor (View view)
-		{
-			var menu = new OptionsMenu ();
-			OnCreateContextMenu (menu, view, null);
-			return menu;
-		}
-
 		// ---- framework fragments ----
 		internal FragmentManager FrameworkFragments => fragmentManager ??= new FragmentManager (this);
 		public virtual FragmentManager FragmentManager => FrameworkFragments;
 		public virtual void OnAttachFragment (Fragment fragment) { }
 
-		// ---- dialogs managed by the activity ----
-		readonly Dictionary<int, Dialog> managedDialogs = new Dictionary<int, Dialog> ();
-		protected virtual Dialog OnCreateDialog (int id) => null;
-		public void ShowDialog (int id)
-		{
-			if (!managedDialogs.TryGetValue (id, out var d) || d == null) {
-				d = OnCreateDialog (id);
-				if (d == null)
-					throw new ArgumentException ("Activity#onCreateDialog did not create a dialog for id " + id);
-				managedDialogs[id] = d;
-			}
-			d.Show ();
-		}
-		public void RemoveDialog (int id)
-		{
-			if (managedDialogs.TryGetValue (id, out var d)) {
-				d.Dismiss ();
-				managedDialogs.Remove (id);
-			}
-		}
-
 		public override string ToString () => GetType ().FullName + "@" + GetHashCode ().ToString ("x");
-	}
-
-	public enum TrimMemory
-	{
-		Complete = 80,
-		Moderate = 60,
-		Background = 40,
-		UiHidden = 20,
-		RunningCritical = 15,
-		RunningLow = 10,
-		RunningModerate = 5,
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for Android's ActivityOptions: how the next activity should appear (a scale-up from a view).
 // The device shows no animation; the options travel as a Bundle like on Android.
-using System;
 using Android.OS;
 using Android.Views;
 

@@ -49,7 +49,6 @@ namespace Android.App
 		public static string DataDirectory { get; private set; }
 
 		public static Assembly AppAssembly { get; private set; }
-		public static Application Application => Application.Current;
 		public static string PackageName => InstalledAs ?? Manifest.Package ?? AppAssembly?.GetName ().Name?.ToLowerInvariant () ?? "app";
 		public static PackageManager PackageManager { get; } = new AppPackageManager ();
 
@@ -667,20 +666,6 @@ namespace Android.App
 			});
 		}
 
-		internal static void FinishActivity (Activity from, int requestCode)
-		{
-			Post (() => {
-				foreach (var a in Activities.Where (x => x.ResultTo == from && x.RequestCode == requestCode).Reverse ())
-					Destroy (a, true);
-			});
-		}
-
-		internal static bool MoveTaskToBack (Activity a)
-		{
-			Post (Home);
-			return true;
-		}
-
 		/// <summary>The device's Back key: cancels the top dialog, or answers the top external request with
 		/// Canceled, or lets the top activity handle it (OnBackPressed, which finishes it by default).</summary>
 		public static void Back ()
@@ -868,14 +853,6 @@ namespace Android.App
 				toasts.Add (text ?? "");
 		}
 
-		/// <summary>The toasts shown since the device last took them.</summary>
-		public static IReadOnlyList<string> Toasts {
-			get {
-				lock (gate)
-					return toasts.ToList ();
-			}
-		}
-
 		/// <summary>Returns the toasts shown since the last call and forgets them.</summary>
 		public static IReadOnlyList<string> TakeToasts ()
 		{
@@ -967,14 +944,6 @@ namespace Android.App
 
 		static readonly Dictionary<Type, ServiceRecord> services = new Dictionary<Type, ServiceRecord> ();
 
-		/// <summary>The services running now.</summary>
-		public static IReadOnlyList<Service> Services {
-			get {
-				lock (gate)
-					return services.Values.Where (r => r.Service != null).Select (r => r.Service).ToList ();
-			}
-		}
-
 		static ServiceRecord CreateService (Type type)
 		{
 			var service = (Service) Create (type);
@@ -1005,19 +974,6 @@ namespace Android.App
 				rec.Service.OnStartCommand (copy, 0, ++rec.LastStartId);
 			});
 			return new ComponentName (PackageName, type.FullName);
-		}
-
-		internal static bool StopService (Context from, Intent intent)
-		{
-			var type = Resolve (intent, "service", typeof (Service));
-			var rec = type == null ? null : Record (type);
-			if (rec == null || !rec.Started)
-				return false;
-			Post (() => {
-				rec.Started = false;
-				MaybeDestroy (rec);
-			});
-			return true;
 		}
 
 		internal static bool StopSelf (Service service, int startId)
@@ -1076,53 +1032,10 @@ namespace Android.App
 			return true;
 		}
 
-		internal static void UnbindService (Context from, IServiceConnection conn)
-		{
-			Post (() => {
-				List<ServiceRecord> all;
-				lock (gate)
-					all = services.Values.ToList ();
-				foreach (var rec in all) {
-					if (rec.Connections.RemoveAll (c => c.conn == conn) == 0)
-						continue;
-					if (rec.Connections.Count == 0 && rec.BinderRequested && rec.Service != null) {
-						rec.Service.OnUnbind (rec.BindIntent);
-						rec.BinderRequested = false;
-						rec.Binder = null;
-					}
-					MaybeDestroy (rec);
-				}
-			});
-		}
-
 		// ------------------------------------------------------------------ broadcasts
 
 		static readonly List<(Context context, BroadcastReceiver receiver, IntentFilter filter)> receivers = new List<(Context, BroadcastReceiver, IntentFilter)> ();
-
-		/// <summary>Every broadcast the app has sent, oldest first.</summary>
-		public static IReadOnlyList<Intent> SentBroadcasts {
-			get {
-				lock (gate)
-					return sent.ToList ();
-			}
-		}
 		static readonly List<Intent> sent = new List<Intent> ();
-
-		internal static Intent RegisterReceiver (Context context, BroadcastReceiver receiver, IntentFilter filter)
-		{
-			if (receiver != null)
-				lock (gate)
-					receivers.Add ((context, receiver, filter));
-			return null;
-		}
-
-		internal static void UnregisterReceiver (BroadcastReceiver receiver)
-		{
-			lock (gate) {
-				if (receivers.RemoveAll (r => r.receiver == receiver) == 0)
-					throw new Java.Lang.IllegalArgumentException ("Receiver not registered: " + receiver);
-			}
-		}
 
 		/// <summary>Delivers a broadcast (from the app, the system or the device) to the receivers it reaches.</summary>
 		public static void SendBroadcast (Context from, Intent intent)

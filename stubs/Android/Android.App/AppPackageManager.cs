@@ -1,6 +1,5 @@
 // Stand-in for Android's PackageManager service as the device has it: this app (described by its AndroidManifest.xml)
 // and the other apps the device installs beside it, the hardware the device has, and the activities the app can start.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
@@ -15,17 +14,6 @@ namespace Android.App
 			FeatureCamera, FeatureCameraFront, FeatureCameraAny, FeatureLocation, FeatureLocationGps, FeatureLocationNetwork,
 			FeatureWifi, FeatureTouchscreen,
 		};
-
-		/// <summary>Adds or removes a hardware feature of the device (e.g. PackageManager.FeatureNfc).</summary>
-		public static void SetFeature (string name, bool present)
-		{
-			lock (features) {
-				if (present)
-					features.Add (name);
-				else
-					features.Remove (name);
-			}
-		}
 
 		static readonly long installed = Java.Lang.JavaSystem.CurrentTimeMillis ();
 
@@ -154,21 +142,7 @@ namespace Android.App
 			return list;
 		}
 
-		public override ResolveInfo ResolveActivity (Intent intent, PackageInfoFlags flags) => QueryIntentActivities (intent, flags).FirstOrDefault ();
-
 		public override Java.Lang.ICharSequence GetApplicationLabelFormatted (ApplicationInfo info)
 			=> info?.NonLocalizedLabelFormatted ?? new Java.Lang.String (info?.PackageName ?? "");
-
-		public override Intent GetLaunchIntentForPackage (string packageName)
-		{
-			if (packageName != ActivityThread.PackageName)
-				return null;
-			var i = new Intent (Intent.ActionMain);
-			i.AddCategory (Intent.CategoryLauncher);
-			i.SetPackage (packageName);
-			return i;
-		}
-
-		public override Permission CheckPermission (string permName, string pkgName) => ActivityThread.CheckPermission (permName);
 	}
 }

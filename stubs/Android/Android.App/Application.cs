@@ -12,8 +12,6 @@ namespace Android.App
 	public class Application : ContextWrapper
 	{
 		static Application current;
-
-		public Application () { current = this; }
 		public Application (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { current = this; }
 
 		/// <summary>The app's global context: the Application object.</summary>
@@ -22,9 +20,6 @@ namespace Android.App
 		internal static Application Current => current;
 
 		public virtual void OnCreate () { }
-		public virtual void OnLowMemory () { }
-		public virtual void OnTrimMemory ([GeneratedEnum] TrimMemory level) { }
-		public virtual void OnConfigurationChanged (Android.Content.Res.Configuration newConfig) { }
 
 		public override Context ApplicationContext => this;
 

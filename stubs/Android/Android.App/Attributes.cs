@@ -9,19 +9,10 @@ namespace Android.App
 	public sealed class ActivityAttribute : Attribute
 	{
 		public ConfigChanges ConfigurationChanges { get; set; }
-		public bool Enabled { get; set; } = true;
-		public bool Exported { get; set; }
-		public bool ExcludeFromRecents { get; set; }
-		public bool HardwareAccelerated { get; set; }
-		public string Icon { get; set; }
 		public string Label { get; set; }
-		public LaunchMode LaunchMode { get; set; }
 		public bool MainLauncher { get; set; }
 		public string Name { get; set; }
 		public bool NoHistory { get; set; }
-		public string Permission { get; set; }
-		public string Process { get; set; }
-		public string RoundIcon { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
 		public string Theme { get; set; }
 	}
@@ -29,27 +20,14 @@ namespace Android.App
 	[AttributeUsage (AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
 	public sealed class ApplicationAttribute : Attribute
 	{
-		public bool AllowBackup { get; set; } = true;
 		public bool Debuggable { get; set; }
-		public bool Enabled { get; set; } = true;
-		public bool HardwareAccelerated { get; set; }
-		public string Icon { get; set; }
 		public string Label { get; set; }
-		public string Name { get; set; }
-		public string RoundIcon { get; set; }
-		public string Theme { get; set; }
 	}
 
 	[AttributeUsage (AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
 	public sealed class ServiceAttribute : Attribute
 	{
-		public bool Enabled { get; set; } = true;
-		public bool Exported { get; set; }
-		public string Icon { get; set; }
-		public string Label { get; set; }
 		public string Name { get; set; }
-		public string Permission { get; set; }
-		public string Process { get; set; }
 	}
 
 	[AttributeUsage (AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
@@ -58,8 +36,5 @@ namespace Android.App
 		public IntentFilterAttribute (string[] actions) { Actions = actions; }
 		public string[] Actions { get; }
 		public string[] Categories { get; set; }
-		public string Icon { get; set; }
-		public string Label { get; set; }
-		public int Priority { get; set; }
 	}
 }

@@ -4,13 +4,10 @@
 // OnAttach -> OnCreate -> OnCreateView (its view goes into the container with that id) -> OnViewCreated ->
 // OnActivityCreated -> OnStart -> OnResume as far as the host activity has got, and the fragment then
 // follows the host's lifecycle.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Content.Res;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.App
@@ -23,25 +20,13 @@ namespace Android.App
 		internal bool removed;
 
 		public Fragment () { }
-		public Fragment (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public Activity Activity => manager?.Host;
-		public Context Context => manager?.Host;
-		public FragmentManager FragmentManager => manager;
-		public Resources Resources => (Activity ?? throw new Java.Lang.IllegalStateException ("Fragment " + this + " not attached to Activity")).Resources;
 		public View View { get; internal set; }
 		public int Id { get; internal set; }
 		public string Tag { get; internal set; }
-		public Bundle Arguments { get; set; }
-		public bool IsAdded => manager != null && !removed;
-		public bool IsResumed => state == Resumed;
-		public bool IsVisible => IsAdded && View != null && View.Visibility == ViewStates.Visible;
 		public bool RetainInstance { get; set; }
-		public bool UserVisibleHint { get; set; } = true;
 		public bool HasOptionsMenu { get; private set; }
-
-		public string GetString (int resId) => Resources.GetString (resId);
-		public string GetString (int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString (resId, formatArgs);
 
 		public virtual void OnAttach (Context context) { }
 		public virtual void OnAttach (Activity activity) { }
@@ -56,17 +41,8 @@ namespace Android.App
 		public virtual void OnDestroyView () { }
 		public virtual void OnDestroy () { }
 		public virtual void OnDetach () { }
-		public virtual void OnSaveInstanceState (Bundle outState) { }
-		public virtual void OnActivityResult (int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
 		public virtual void OnCreateContextMenu (IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
-		public virtual bool OnContextItemSelected (IMenuItem item) => false;
 		public virtual bool OnOptionsItemSelected (IMenuItem item) => false;
-		public virtual void OnRequestPermissionsResult (int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
-
-		public void RegisterForContextMenu (View view) => Activity?.RegisterForContextMenu (view);
-		public void StartActivity (Intent intent) => Activity.StartActivity (intent);
-		public void StartActivityForResult (Intent intent, int requestCode) => Activity.StartActivityForResult (intent, requestCode);
-		public void RequestPermissions (string[] permissions, int requestCode) => Activity.RequestPermissions (permissions, requestCode);
 
 		public override string ToString () => GetType ().Name + "{" + (Tag ?? Id.ToString ("x")) + "}";
 	}
@@ -82,11 +58,7 @@ namespace Android.App
 
 		internal Activity Host => host;
 
-		public IList<Fragment> Fragments => added.ToList ();
-
 		public FragmentTransaction BeginTransaction () => new FragmentTransaction (this);
-
-		public Fragment FindFragmentById (int id) => added.LastOrDefault (f => f.Id == id) ?? added.LastOrDefault (f => f.View != null && f.View.Id == id);
 		public Fragment FindFragmentByTag (string tag) => added.LastOrDefault (f => f.Tag == tag);
 
 		internal void Enqueue (FragmentTransaction t)
@@ -128,19 +100,6 @@ namespace Android.App
 			if (t.BackStackName != null || t.AddToBack)
 				backStack.Push ((t.BackStackName, t.Ops.ToList ()));
 		}
-
-		public bool PopBackStackImmediate ()
-		{
-			if (backStack.Count == 0)
-				return false;
-			var (_, ops) = backStack.Pop ();
-			foreach (var (op, f, container, tag) in Enumerable.Reverse (ops))
-				if (op == 'a' || op == 'r')
-					RemoveFragment (f);
-			return true;
-		}
-
-		public void PopBackStack () => Looper.MainLooper.Enqueue (() => PopBackStackImmediate (), 0);
 
 		void AddFragment (Fragment f, int container, string tag)
 		{
@@ -249,12 +208,6 @@ namespace Android.App
 		public FragmentTransaction Add (int containerViewId, Fragment fragment) => Add (containerViewId, fragment, null);
 		public FragmentTransaction Add (int containerViewId, Fragment fragment, string tag) { Ops.Add (('a', fragment, containerViewId, tag)); return this; }
 		public FragmentTransaction Add (Fragment fragment, string tag) => Add (0, fragment, tag);
-		public FragmentTransaction Replace (int containerViewId, Fragment fragment) => Replace (containerViewId, fragment, null);
-		public FragmentTransaction Replace (int containerViewId, Fragment fragment, string tag) { Ops.Add (('r', fragment, containerViewId, tag)); return this; }
-		public FragmentTransaction Remove (Fragment fragment) { Ops.Add (('d', fragment, 0, null)); return this; }
-		public FragmentTransaction AddToBackStack (string name) { AddToBack = true; BackStackName = name; return this; }
-		public FragmentTransaction SetTransition (int transit) => this;
-		public FragmentTransaction SetCustomAnimations (int enter, int exit) => this;
 
 		public int Commit ()
 		{
@@ -264,12 +217,5 @@ namespace Android.App
 			manager.Enqueue (this);
 			return 0;
 		}
-		public int CommitAllowingStateLoss () => Commit ();
-		public void CommitNow ()
-		{
-			committed = true;
-			manager.Run (this);
-		}
-		public void CommitNowAllowingStateLoss () => CommitNow ();
 	}
 }

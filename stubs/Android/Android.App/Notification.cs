@@ -15,61 +15,35 @@ namespace Android.App
 	[Flags]
 	public enum NotificationDefaults
 	{
-		All = -1,
 		Sound = 1,
 		Vibrate = 2,
-		Lights = 4,
 	}
 
 	[Flags]
 	public enum NotificationFlags
 	{
-		ShowLights = 1,
-		OngoingEvent = 2,
-		Insistent = 4,
-		OnlyAlertOnce = 8,
 		AutoCancel = 16,
-		NoClear = 32,
-		ForegroundService = 64,
-		HighPriority = 128,
-		GroupSummary = 512,
 	}
 
 	public enum NotificationPriority
 	{
-		Min = -2,
-		Low = -1,
-		Default = 0,
 		High = 1,
 		Max = 2,
 	}
 
 	public enum NotificationImportance
 	{
-		Unspecified = -1000,
-		None = 0,
-		Min = 1,
-		Low = 2,
-		Default = 3,
 		High = 4,
-		Max = 5,
 	}
 
 	public enum NotificationVisibility
 	{
-		Secret = -1,
-		Private = 0,
 		Public = 1,
 	}
 
 	public class Notification : Java.Lang.Object, IParcelable
 	{
-		public const string CategoryAlarm = "alarm";
-		public const string CategoryMessage = "msg";
-		public const string CategoryReminder = "reminder";
-
 		public Notification () { When = Java.Lang.JavaSystem.CurrentTimeMillis (); }
-		public Notification (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public string ContentTitle { get; set; }
 		public string ContentText { get; set; }
@@ -80,14 +54,11 @@ namespace Android.App
 		public string Category { get; set; }
 		public int Icon { get; set; }
 		public long When { get; set; }
-		public int Number { get; set; }
-		public int Color { get; set; }
 		public NotificationDefaults Defaults { get; set; }
 		public NotificationFlags Flags { get; set; }
 		public int Priority { get; set; }
 		public NotificationVisibility Visibility { get; set; }
 		public Android.Net.Uri Sound { get; set; }
-		public long[] Vibrate { get; set; }
 		public PendingIntent ContentIntent { get; set; }
 		public Bundle Extras { get; set; } = new Bundle ();
 		public IList<(int icon, string title, PendingIntent intent)> Actions { get; } = new List<(int, string, PendingIntent)> ();
@@ -97,18 +68,16 @@ namespace Android.App
 
 	public class NotificationChannel : Java.Lang.Object, IParcelable
 	{
-		public NotificationChannel (string id, string name, [GeneratedEnum] NotificationImportance importance)
+		public NotificationChannel (string id, string name, NotificationImportance importance)
 		{
 			Id = id;
 			Name = name;
 			Importance = importance;
 		}
-		public NotificationChannel (string id, Java.Lang.ICharSequence name, [GeneratedEnum] NotificationImportance importance) : this (id, name?.ToString (), importance) { }
 
 		public string Id { get; }
 		public string Name { get; set; }
 		public NotificationImportance Importance { get; set; }
-		public string Description { get; set; }
 	}
 
 	public class NotificationManager : Java.Lang.Object
@@ -116,8 +85,6 @@ namespace Android.App
 		static readonly Dictionary<string, NotificationChannel> channels = new Dictionary<string, NotificationChannel> ();
 
 		internal NotificationManager () { }
-
-		public static NotificationManager FromContext (Context context) => (NotificationManager) context.GetSystemService (Context.NotificationService);
 
 		internal static void Post (string tag, int id, Notification notification) => ActivityThread.PostNotification (id, notification);
 
@@ -127,9 +94,7 @@ namespace Android.App
 				throw new Java.Lang.IllegalArgumentException ("notification is null");
 			Post (null, id, notification);
 		}
-		public void Notify (string tag, int id, Notification notification) => Notify (id, notification);
 		public void Cancel (int id) => ActivityThread.CancelNotification (id);
-		public void Cancel (string tag, int id) => Cancel (id);
 
 		public void CreateNotificationChannel (NotificationChannel channel)
 		{
@@ -145,7 +110,6 @@ namespace Android.App
 		NoCreate = 0x20000000,
 		CancelCurrent = 0x10000000,
 		UpdateCurrent = 0x08000000,
-		Immutable = 0x04000000,
 	}
 
 	public sealed class PendingIntent : Java.Lang.Object, IParcelable
@@ -167,9 +131,6 @@ namespace Android.App
 			this.intent = intent;
 			this.flags = flags;
 		}
-
-		/// <summary>A copy of the Intent this pending intent will send.</summary>
-		public Intent Intent => new Intent (intent);
 
 		static PendingIntent Get (Kind kind, Context context, int requestCode, Intent intent, PendingIntentFlags flags)
 		{
@@ -194,12 +155,10 @@ namespace Android.App
 			}
 		}
 
-		public static PendingIntent GetActivity (Context context, int requestCode, Intent intent, [GeneratedEnum] PendingIntentFlags flags) => Get (Kind.Activity, context, requestCode, intent, flags);
+		public static PendingIntent GetActivity (Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get (Kind.Activity, context, requestCode, intent, flags);
 		public static PendingIntent GetActivity (Context context, int requestCode, Intent intent, int flags) => GetActivity (context, requestCode, intent, (PendingIntentFlags) flags);
-		public static PendingIntent GetBroadcast (Context context, int requestCode, Intent intent, [GeneratedEnum] PendingIntentFlags flags) => Get (Kind.Broadcast, context, requestCode, intent, flags);
-		public static PendingIntent GetBroadcast (Context context, int requestCode, Intent intent, int flags) => GetBroadcast (context, requestCode, intent, (PendingIntentFlags) flags);
-		public static PendingIntent GetService (Context context, int requestCode, Intent intent, [GeneratedEnum] PendingIntentFlags flags) => Get (Kind.Service, context, requestCode, intent, flags);
-		public static PendingIntent GetService (Context context, int requestCode, Intent intent, int flags) => GetService (context, requestCode, intent, (PendingIntentFlags) flags);
+		public static PendingIntent GetBroadcast (Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get (Kind.Broadcast, context, requestCode, intent, flags);
+		public static PendingIntent GetService (Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get (Kind.Service, context, requestCode, intent, flags);
 
 		public void Cancel ()
 		{
@@ -209,8 +168,7 @@ namespace Android.App
 		}
 
 		public void Send () => Send (null, Result.Canceled, null);
-		public void Send (int code) => Send (null, (Result) code, null);
-		public void Send (Context context, [GeneratedEnum] Result code, Intent fillIn)
+		public void Send (Context context, Result code, Intent fillIn)
 		{
 			if (cancelled)
 				throw new CanceledException ();
@@ -241,7 +199,6 @@ namespace Android.App
 		public class CanceledException : Android.Util.AndroidException
 		{
 			public CanceledException () { }
-			public CanceledException (string message) : base (message) { }
 		}
 	}
 
@@ -249,13 +206,10 @@ namespace Android.App
 	{
 		RtcWakeup = 0,
 		Rtc = 1,
-		ElapsedRealtimeWakeup = 2,
-		ElapsedRealtime = 3,
 	}
 
 	public class AlarmManager : Java.Lang.Object
 	{
-
 		/// <summary>An alarm set and not yet gone off or cancelled.</summary>
 		public sealed class Alarm
 		{
@@ -325,7 +279,7 @@ namespace Android.App
 			}
 		}
 
-		public void Set ([GeneratedEnum] AlarmType type, long triggerAtMillis, PendingIntent operation) => Schedule (type, triggerAtMillis, 0, operation);
+		public void Set (AlarmType type, long triggerAtMillis, PendingIntent operation) => Schedule (type, triggerAtMillis, 0, operation);
 
 		public void Cancel (PendingIntent operation)
 		{
@@ -350,14 +304,6 @@ namespace Android.App
 
 		internal DownloadManager () { }
 
-		/// <summary>The downloads the app asked for (the device may fetch them).</summary>
-		public IReadOnlyList<Request> Requests {
-			get {
-				lock (requests)
-					return requests.ToList ();
-			}
-		}
-
 		public long Enqueue (Request request)
 		{
 			lock (requests) {
@@ -370,14 +316,8 @@ namespace Android.App
 		{
 			public Request (Android.Net.Uri uri) { Uri = uri; }
 			public Android.Net.Uri Uri { get; }
-			public string Title { get; private set; }
-			public string Description { get; private set; }
 			public Android.Net.Uri Destination { get; private set; }
 			public DownloadVisibility NotificationVisibility { get; private set; }
-			public Dictionary<string, string> Headers { get; } = new Dictionary<string, string> ();
-
-			public Request SetTitle (string title) { Title = title; return this; }
-			public Request SetDescription (string description) { Description = description; return this; }
 			public Request SetDestinationInExternalPublicDir (string dirType, string subPath)
 			{
 				Destination = Android.Net.Uri.FromFile (new Java.IO.File (Android.OS.Environment.GetExternalStoragePublicDirectory (dirType), subPath));
@@ -391,8 +331,5 @@ namespace Android.App
 	public enum DownloadVisibility
 	{
 		Visible = 0,
-		VisibleNotifyCompleted = 1,
-		Hidden = 2,
-		VisibleNotifyOnlyCompletion = 3,
 	}
 }

@@ -13,7 +13,6 @@ namespace Android.App
 {
 	public enum StartCommandResult
 	{
-		StickyCompatibility = 0,
 		Sticky = 1,
 		NotSticky = 2,
 		RedeliverIntent = 3,
@@ -22,25 +21,18 @@ namespace Android.App
 	[Flags]
 	public enum StartCommandFlags
 	{
-		Redelivery = 1,
-		Retry = 2,
 	}
 
 	public abstract class Service : ContextWrapper
 	{
 		protected Service () { }
-		protected Service (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public Application Application => Android.App.Application.Current;
 
 		public virtual void OnCreate () { }
-		public virtual StartCommandResult OnStartCommand (Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+		public virtual StartCommandResult OnStartCommand (Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
 		public abstract IBinder OnBind (Intent intent);
-		public virtual bool OnUnbind (Intent intent) => false;
 		public virtual void OnDestroy () { }
-		public virtual void OnLowMemory () { }
-		public virtual void OnTrimMemory ([GeneratedEnum] TrimMemory level) { }
-		public virtual void OnConfigurationChanged (Android.Content.Res.Configuration newConfig) { }
 
 		public void StopSelf () => ActivityThread.StopSelf (this, -1);
 		public void StopSelf (int startId) => ActivityThread.StopSelf (this, startId);
@@ -57,7 +49,6 @@ namespace Android.App
 
 		protected IntentService () { }
 		protected IntentService (string name) { this.name = name; }
-		protected IntentService (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public bool IntentRedelivery { get; private set; }
 
@@ -71,7 +62,7 @@ namespace Android.App
 			base.OnDestroy ();
 		}
 
-		public override StartCommandResult OnStartCommand (Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId)
+		public override StartCommandResult OnStartCommand (Intent intent, StartCommandFlags flags, int startId)
 		{
 			lock (gate) {
 				queue.Enqueue ((intent, startId));

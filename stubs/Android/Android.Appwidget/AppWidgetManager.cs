@@ -1,6 +1,5 @@
 // Stand-in for Android's home-screen widgets (Android.Appwidget): AppWidgetProvider, the receiver that
 // updates widgets, and AppWidgetManager, which keeps the RemoteViews each widget shows (the device reads them).
-using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.Widget;
@@ -35,12 +34,6 @@ namespace Android.Appwidget
 		{
 			lock (widgets)
 				widgets[appWidgetId] = views;
-		}
-
-		public void UpdateAppWidget (int[] appWidgetIds, RemoteViews views)
-		{
-			foreach (var id in appWidgetIds)
-				UpdateAppWidget (id, views);
 		}
 	}
 

@@ -1,6 +1,5 @@
 // Stand-in for Android's BluetoothAdapter: the device's Bluetooth radio, which the device may switch on or
 // off (off unless it says otherwise) or take away (no adapter).
-using System;
 
 namespace Android.Bluetooth
 {
@@ -13,13 +12,6 @@ namespace Android.Bluetooth
 		/// <summary>The device's adapter, or null when the device has no Bluetooth.</summary>
 		public static BluetoothAdapter DefaultAdapter => adapter;
 
-		/// <summary>Gives the device Bluetooth (on or off) or none.</summary>
-		public static void SetDevice (bool present, bool enabled)
-		{
-			adapter = present ? new BluetoothAdapter { IsEnabled = enabled } : null;
-		}
-
 		public bool IsEnabled { get; private set; }
-		public string Name => "Stand-in Device";
 	}
 }

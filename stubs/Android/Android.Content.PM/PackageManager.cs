@@ -3,9 +3,7 @@
 // manager says about it comes from the app's AndroidManifest.xml.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Content.PM
 {
@@ -14,9 +12,6 @@ namespace Android.Content.PM
 	public enum SignatureResult
 	{
 		Match = 0,
-		NeitherSigned = 1,
-		FirstNotSigned = -1,
-		SecondNotSigned = -2,
 		NoMatch = -3,
 		UnknownPackage = -4,
 	}
@@ -24,77 +19,29 @@ namespace Android.Content.PM
 	public enum ScreenOrientation
 	{
 		Unspecified = -1,
-		Landscape = 0,
 		Portrait = 1,
-		User = 2,
-		Behind = 3,
-		Sensor = 4,
-		Nosensor = 5,
-		SensorLandscape = 6,
-		SensorPortrait = 7,
-		ReverseLandscape = 8,
-		ReversePortrait = 9,
-		FullSensor = 10,
-		Locked = 14,
 	}
 
 	[Flags]
 	public enum ConfigChanges
 	{
-		Mcc = 1,
-		Mnc = 2,
-		Locale = 4,
-		Touchscreen = 8,
-		Keyboard = 16,
 		KeyboardHidden = 32,
-		Navigation = 64,
 		Orientation = 128,
-		ScreenLayout = 256,
-		UiMode = 512,
 		ScreenSize = 1024,
-		SmallestScreenSize = 2048,
-		Density = 4096,
-		LayoutDirection = 8192,
-		FontScale = 1073741824,
-	}
-
-	public enum LaunchMode
-	{
-		Multiple = 0,
-		SingleTop = 1,
-		SingleTask = 2,
-		SingleInstance = 3,
 	}
 
 	[Flags]
 	public enum PackageInfoFlags
 	{
 		Activities = 1,
-		Receivers = 2,
-		Services = 4,
-		Providers = 8,
-		Instrumentation = 16,
-		IntentFilters = 32,
-		Signatures = 64,
-		ResolvedFilter = 64,
 		MetaData = 128,
-		Gids = 256,
-		DisabledComponents = 512,
-		SharedLibraryFiles = 1024,
-		UriPermissionPatterns = 2048,
-		Permissions = 4096,
-		UninstalledPackages = 8192,
-		Configurations = 16384,
 		MatchDefaultOnly = 65536,
 	}
 
 	[Flags]
 	public enum ApplicationInfoFlags
 	{
-		System = 1,
-		Debuggable = 2,
 		HasCode = 4,
-		Persistent = 8,
 		AllowBackup = 32768,
 		Installed = 8388608,
 	}
@@ -121,15 +68,11 @@ namespace Android.Content.PM
 		public abstract bool HasSystemFeature (string name);
 		public abstract string GetInstallerPackageName (string packageName);
 		public abstract IList<ResolveInfo> QueryIntentActivities (Intent intent, PackageInfoFlags flags);
-		public abstract ResolveInfo ResolveActivity (Intent intent, PackageInfoFlags flags);
 		public abstract Java.Lang.ICharSequence GetApplicationLabelFormatted (ApplicationInfo info);
 		public string GetApplicationLabel (ApplicationInfo info) => GetApplicationLabelFormatted (info)?.ToString ();
-		public abstract Intent GetLaunchIntentForPackage (string packageName);
-		public abstract Permission CheckPermission (string permName, string pkgName);
 
 		public class NameNotFoundException : Android.Util.AndroidException
 		{
-			public NameNotFoundException () { }
 			public NameNotFoundException (string name) : base (name) { }
 		}
 	}
@@ -139,7 +82,6 @@ namespace Android.Content.PM
 		public string Name { get; set; }
 		public string PackageName { get; set; }
 		public Java.Lang.ICharSequence NonLocalizedLabelFormatted { get; set; }
-		public int Icon { get; set; }
 		public Bundle MetaData { get; set; }
 	}
 
@@ -151,30 +93,19 @@ namespace Android.Content.PM
 		public ApplicationInfoFlags Flags { get; set; }
 		public int Uid { get; set; }
 		public int TargetSdkVersion { get; set; }
-		public int Theme { get; set; }
-		public bool Enabled { get; set; } = true;
 	}
 
 	public class ComponentInfo : PackageItemInfo
 	{
-		public ApplicationInfo ApplicationInfo { get; set; }
-		public bool Enabled { get; set; } = true;
-		public bool Exported { get; set; }
 	}
 
 	public class ActivityInfo : ComponentInfo
 	{
-		public ScreenOrientation ScreenOrientation { get; set; } = ScreenOrientation.Unspecified;
-		public LaunchMode LaunchMode { get; set; }
-		public ConfigChanges ConfigChanges { get; set; }
-		public int Theme { get; set; }
 	}
 
 	public class ResolveInfo : Java.Lang.Object
 	{
 		public ActivityInfo ActivityInfo { get; set; }
-		public IntentFilter Filter { get; set; }
-		public int Priority { get; set; }
 		public bool IsDefault { get; set; }
 	}
 
@@ -182,7 +113,6 @@ namespace Android.Content.PM
 	{
 		readonly byte[] bytes;
 		public Signature (byte[] signature) { bytes = signature; }
-		public byte[] ToByteArray () => (byte[]) bytes.Clone ();
 	}
 
 	public class PackageInfo : Java.Lang.Object

@@ -6,36 +6,18 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Android.App;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Runtime;
 using Android.Util;
 
 namespace Android.Content.Res
 {
-	public enum Orientation
-	{
-		Undefined = 0,
-		Portrait = 1,
-		Landscape = 2,
-	}
-
-	public class Configuration : Java.Lang.Object
-	{
-		public Orientation Orientation { get; set; } = Orientation.Portrait;
-		public int DensityDpi { get; set; } = 480;
-		public float FontScale { get; set; } = 1f;
-	}
-
 	public class Resources : Java.Lang.Object
 	{
 		internal static readonly Resources App = new Resources ();
-
-		public static Resources System => App;
 
 		sealed class Value
 		{
@@ -47,13 +29,10 @@ namespace Android.Content.Res
 
 		Dictionary<(string type, string name), Value> values;
 		readonly AssetManager assets = new AssetManager ();
-		readonly Configuration configuration = new Configuration ();
 
 		protected Resources () { }
-		public Resources (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public AssetManager Assets => assets;
-		public Configuration Configuration => configuration;
 
 		public DisplayMetrics DisplayMetrics {
 			get {
@@ -128,7 +107,6 @@ namespace Android.Content.Res
 
 		public class NotFoundException : Android.Util.AndroidException
 		{
-			public NotFoundException () { }
 			public NotFoundException (string name) : base (name) { }
 		}
 
@@ -196,24 +174,6 @@ namespace Android.Content.Res
 			return text;
 		}
 
-		public Java.Lang.ICharSequence GetTextFormatted (int id) => new Java.Lang.String (GetText (id));
-
-		public string GetQuantityString (int id, int quantity) => GetText (id);
-		public string GetQuantityString (int id, int quantity, params Java.Lang.Object[] formatArgs) => GetString (id, formatArgs);
-
-		public string[] GetStringArray (int id) => (Lookup (id).Items ?? new List<string> ()).Select (s => Resolve (s)).ToArray ();
-		public int[] GetIntArray (int id) => (Lookup (id).Items ?? new List<string> ()).Select (s => ParseInt (Resolve (s))).ToArray ();
-
-		public bool GetBoolean (int id) => string.Equals (Resolve (Lookup (id).Text)?.Trim (), "true", StringComparison.OrdinalIgnoreCase);
-
-		static int ParseInt (string s)
-		{
-			s = s.Trim ();
-			if (s.StartsWith ("0x", StringComparison.OrdinalIgnoreCase))
-				return Convert.ToInt32 (s.Substring (2), 16);
-			return int.Parse (s, CultureInfo.InvariantCulture);
-		}
-
 		static string NormalizeColorText (string text)
 		{
 			try {
@@ -240,7 +200,6 @@ namespace Android.Content.Res
 		}
 
 		public Color GetColor (int id) => new Color (ColorValue (id));
-		public Color GetColor (int id, Theme theme) => GetColor (id);
 
 		int ColorValue (int id)
 		{
@@ -288,7 +247,6 @@ namespace Android.Content.Res
 				return new ColorDrawable (GetColor (id));
 			return Drawable.FromResource (id);
 		}
-		public Drawable GetDrawable (int id, Theme theme) => GetDrawable (id);
 
 		public Theme NewTheme () => new Theme (this);
 
@@ -316,8 +274,6 @@ namespace Android.Content.Res
 			}
 			return result;
 		}
-
-		internal string ResolveText (string text) => Resolve (text);
 
 		/// <summary>Formats as java.lang.String.format does for the specifiers Android strings use (%s %d %f %1$s %%...).</summary>
 		internal static string JavaFormat (string format, object[] args)
@@ -361,20 +317,11 @@ namespace Android.Content.Res
 
 			internal Theme (Resources resources) { this.resources = resources; }
 
-			public Resources Resources => resources;
-
 			public void ApplyStyle (int resId, bool force)
 			{
 				foreach (var kv in resources.StyleItems (resId))
 					if (force || !items.ContainsKey (kv.Key))
 						items[kv.Key] = kv.Value;
-			}
-
-			public void SetTo (Theme other)
-			{
-				items.Clear ();
-				foreach (var kv in other.items)
-					items[kv.Key] = kv.Value;
 			}
 
 			/// <summary>Looks the attribute up in the theme; fills outValue with the resource it names or its text.</summary>
@@ -424,15 +371,5 @@ namespace Android.Content.Res
 				throw new Java.IO.FileNotFoundException (fileName);
 			return new FileStream (path, FileMode.Open, FileAccess.Read, FileShare.Read);
 		}
-
-		public string[] List (string path)
-		{
-			var dir = PathOf (path);
-			if (!Directory.Exists (dir))
-				return new string[0];
-			return Directory.GetFileSystemEntries (dir).Select (global::System.IO.Path.GetFileName).OrderBy (n => n, StringComparer.Ordinal).ToArray ();
-		}
-
-		public void Close () { }
 	}
 }

@@ -9,21 +9,13 @@ namespace Android.Content
 	{
 		public ContentProviderAttribute (string[] authorities) { Authorities = authorities; }
 		public string[] Authorities { get; }
-		public bool Enabled { get; set; } = true;
 		public bool Exported { get; set; }
-		public string Label { get; set; }
 		public string Name { get; set; }
-		public string Permission { get; set; }
 	}
 
 	[AttributeUsage (AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
 	public sealed class BroadcastReceiverAttribute : Attribute
 	{
-		public bool Enabled { get; set; } = true;
-		public bool Exported { get; set; }
-		public string Label { get; set; }
 		public string Name { get; set; }
-		public string Permission { get; set; }
-		public string Process { get; set; }
 	}
 }

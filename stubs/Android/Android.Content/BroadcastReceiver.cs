@@ -11,11 +11,8 @@ namespace Android.Content
 	public abstract class BroadcastReceiver : Java.Lang.Object
 	{
 		protected BroadcastReceiver () { }
-		protected BroadcastReceiver (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public abstract void OnReceive (Context context, Intent intent);
-
-		public int ResultCode { get; set; }
 	}
 
 	public class IntentFilter : Java.Lang.Object
@@ -23,22 +20,6 @@ namespace Android.Content
 		readonly List<string> actions = new List<string> ();
 		readonly List<string> categories = new List<string> ();
 		readonly List<string> schemes = new List<string> ();
-
-		public IntentFilter () { }
-		public IntentFilter (string action) { AddAction (action); }
-		public IntentFilter (IntentFilter o)
-		{
-			actions.AddRange (o.actions);
-			categories.AddRange (o.categories);
-			schemes.AddRange (o.schemes);
-		}
-
-		public int Priority { get; set; }
-
-		public void AddAction (string action) { if (action != null && !actions.Contains (action)) actions.Add (action); }
-		public void AddCategory (string category) { if (category != null && !categories.Contains (category)) categories.Add (category); }
-		public bool HasCategory (string category) => categories.Contains (category);
-		public IEnumerable<string> Actions => actions;
 
 		/// <summary>True when the intent's action is one of the filter's, its categories are all in the filter and its scheme (if the filter names schemes) is one of them.</summary>
 		public bool Matches (Intent intent)
@@ -56,18 +37,10 @@ namespace Android.Content
 	public interface IServiceConnection : IJavaObject
 	{
 		void OnServiceConnected (ComponentName name, IBinder service);
-		void OnServiceDisconnected (ComponentName name);
 	}
 
 	public interface IDialogInterface : IJavaObject
 	{
-		void Cancel ();
-		void Dismiss ();
-	}
-
-	public interface IDialogInterfaceOnClickListener : IJavaObject
-	{
-		void OnClick (IDialogInterface dialog, int which);
 	}
 
 	public interface IDialogInterfaceOnCancelListener : IJavaObject

@@ -7,14 +7,12 @@ using System.IO;
 using System.Linq;
 using Android.Database;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Content
 {
 	public abstract class ContentProvider : Java.Lang.Object
 	{
 		protected ContentProvider () { }
-		protected ContentProvider (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		Context context;
 		public Context Context => context;
@@ -64,17 +62,6 @@ namespace Android.Content
 		public ICursor Query (Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
 			=> Provider (uri)?.Query (uri, projection, selection, selectionArgs, sortOrder);
 
-		public string GetType (Android.Net.Uri url) => Provider (url)?.GetType (url);
-
-		public Android.Net.Uri Insert (Android.Net.Uri url, ContentValues values)
-			=> (Provider (url) ?? throw new Java.Lang.IllegalArgumentException ("Unknown URL " + url)).Insert (url, values);
-
-		public int Delete (Android.Net.Uri url, string where, string[] selectionArgs)
-			=> (Provider (url) ?? throw new Java.Lang.IllegalArgumentException ("Unknown URL " + url)).Delete (url, where, selectionArgs);
-
-		public int Update (Android.Net.Uri uri, ContentValues values, string where, string[] selectionArgs)
-			=> (Provider (uri) ?? throw new Java.Lang.IllegalArgumentException ("Unknown URI " + uri)).Update (uri, values, where, selectionArgs);
-
 		public Stream OpenInputStream (Android.Net.Uri uri)
 		{
 			if (uri == null)
@@ -95,24 +82,9 @@ namespace Android.Content
 		readonly Dictionary<string, object> values = new Dictionary<string, object> ();
 
 		public ContentValues () { }
-		public ContentValues (ContentValues from) { foreach (var kv in from.values) values[kv.Key] = kv.Value; }
-
-		public int Size () => values.Count;
-		public bool ContainsKey (string key) => values.ContainsKey (key);
-		public ICollection<string> KeySet () => values.Keys.ToList ();
-		public void Remove (string key) => values.Remove (key);
-		public void Clear () => values.Clear ();
 		internal IEnumerable<KeyValuePair<string, object>> Entries => values;
 
 		public void Put (string key, string value) => values[key] = value;
-		public void Put (string key, int value) => values[key] = value;
-		public void Put (string key, long value) => values[key] = value;
-		public void Put (string key, double value) => values[key] = value;
-		public void Put (string key, float value) => values[key] = value;
-		public void Put (string key, bool value) => values[key] = value;
-		public void Put (string key, byte[] value) => values[key] = value;
-
-		public Java.Lang.Object Get (string key) => values.TryGetValue (key, out var v) ? Java.Lang.JavaBox.Box (v) : null;
 
 		public override string ToString () => string.Join (" ", values.Select (kv => kv.Key + "=" + kv.Value));
 	}

@@ -2,7 +2,6 @@
 // assets, preferences, files and the system services, and the way it starts activities and services.
 // Every context of the app shares one implementation, kept by the runtime (Android.App.ActivityThread).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Android.App;
 using Android.Content.PM;
@@ -16,25 +15,12 @@ namespace Android.Content
 	public enum FileCreationMode
 	{
 		Private = 0,
-		WorldReadable = 1,
-		WorldWriteable = 2,
-		MultiProcess = 4,
-		EnableWriteAheadLogging = 8,
-		Append = 32768,
 	}
 
 	[Flags]
 	public enum Bind
 	{
-		None = 0,
 		AutoCreate = 1,
-		DebugUnbind = 2,
-		NotForeground = 4,
-		AboveClient = 8,
-		AllowOomManagement = 16,
-		WaivePriority = 32,
-		Important = 64,
-		AdjustWithActivity = 128,
 	}
 
 	public abstract partial class Context : Java.Lang.Object
@@ -57,12 +43,10 @@ namespace Android.Content
 
 		public virtual string PackageName => ActivityThread.PackageName;
 		public virtual Context ApplicationContext => Application.Context;
-		public virtual ApplicationInfo ApplicationInfo => ActivityThread.PackageManager.GetApplicationInfo (PackageName, 0);
 		public virtual PackageManager PackageManager => ActivityThread.PackageManager;
 		public virtual Resources Resources => Resources.App;
 		public virtual AssetManager Assets => Resources.Assets;
 		public virtual ContentResolver ContentResolver => ContentResolver.Instance;
-		public virtual Looper MainLooper => Looper.MainLooper;
 
 		// Files: the app's data folder, laid out as Android lays out /data/data/<package>/.
 		static Java.IO.File Dir (params string[] parts)
@@ -71,7 +55,6 @@ namespace Android.Content
 			Directory.CreateDirectory (path);
 			return new Java.IO.File (path);
 		}
-		public virtual Java.IO.File DataDir => Dir ();
 		public virtual Java.IO.File GetDatabasePath (string name) =>
 			Path.IsPathRooted (name) ? new Java.IO.File (name) : new Java.IO.File (Path.Combine (Dir ("databases").AbsolutePath, name));
 
@@ -97,26 +80,17 @@ namespace Android.Content
 
 		public string GetString (int resId) => Resources.GetString (resId);
 		public string GetString (int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString (resId, formatArgs);
-		public string GetText (int resId) => Resources.GetText (resId);
-		public Java.Lang.ICharSequence GetTextFormatted (int resId) => new Java.Lang.String (Resources.GetText (resId));
 
 		// Activities, services and broadcasts: the runtime does the work.
 		public virtual void StartActivity (Intent intent) => ActivityThread.StartActivity (this, intent, -1, null);
 		public virtual void StartActivity (Intent intent, Bundle options) => ActivityThread.StartActivity (this, intent, -1, options);
-		public void StartActivity (Type type) => StartActivity (new Intent (this, type));
 
 		public virtual ComponentName StartService (Intent service) => ActivityThread.StartService (this, service);
-		public virtual bool StopService (Intent name) => ActivityThread.StopService (this, name);
 		public virtual bool BindService (Intent service, IServiceConnection conn, Bind flags) => ActivityThread.BindService (this, service, conn, flags);
-		public virtual void UnbindService (IServiceConnection conn) => ActivityThread.UnbindService (this, conn);
 
 		public virtual void SendBroadcast (Intent intent) => ActivityThread.SendBroadcast (this, intent);
-		public virtual void SendBroadcast (Intent intent, string receiverPermission) => ActivityThread.SendBroadcast (this, intent);
-		public virtual Intent RegisterReceiver (BroadcastReceiver receiver, IntentFilter filter) => ActivityThread.RegisterReceiver (this, receiver, filter);
-		public virtual void UnregisterReceiver (BroadcastReceiver receiver) => ActivityThread.UnregisterReceiver (receiver);
 
 		public virtual Permission CheckSelfPermission (string permission) => ActivityThread.CheckPermission (permission);
-		public virtual Permission CheckPermission (string permission, int pid, int uid) => ActivityThread.CheckPermission (permission);
 		public virtual void GrantUriPermission (string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags) { }
 
 	}

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Content
 {
@@ -12,26 +11,11 @@ namespace Android.Content
 	{
 		GrantReadUriPermission = 0x1,
 		GrantWriteUriPermission = 0x2,
-		FromBackground = 0x4,
-		IncludeStoppedPackages = 0x20,
 		NoHistory = 0x40000000,
 		SingleTop = 0x20000000,
 		NewTask = 0x10000000,
-		MultipleTask = 0x08000000,
 		ClearTop = 0x04000000,
-		ForwardResult = 0x02000000,
-		PreviousIsTop = 0x01000000,
-		ExcludeFromRecents = 0x00800000,
-		BroughtToFront = 0x00400000,
-		ResetTaskIfNeeded = 0x00200000,
-		LaunchedFromHistory = 0x00100000,
-		ClearWhenTaskReset = 0x00080000,
-		NewDocument = 0x00080000,
-		NoUserAction = 0x00040000,
-		ReorderToFront = 0x00020000,
-		NoAnimation = 0x00010000,
 		ClearTask = 0x00008000,
-		TaskOnHome = 0x00004000,
 	}
 
 	public class Intent : Java.Lang.Object, IParcelable
@@ -43,7 +27,6 @@ namespace Android.Content
 		public const string ActionChooser = "android.intent.action.CHOOSER";
 		public const string CategoryLauncher = "android.intent.category.LAUNCHER";
 		public const string CategoryDefault = "android.intent.category.DEFAULT";
-		public const string ExtraEmail = "android.intent.extra.EMAIL";
 		public const string ExtraIntent = "android.intent.extra.INTENT";
 		public const string ExtraTitle = "android.intent.extra.TITLE";
 
@@ -51,11 +34,9 @@ namespace Android.Content
 		readonly List<string> categories = new List<string> ();
 
 		public Intent () { }
-		public Intent (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 		public Intent (string action) { Action = action; }
 		public Intent (string action, Android.Net.Uri uri) { Action = action; Data = uri; }
 		public Intent (Context packageContext, System.Type type) { SetClass (packageContext, type); }
-		public Intent (string action, Android.Net.Uri uri, Context packageContext, System.Type type) : this (packageContext, type) { Action = action; Data = uri; }
 		public Intent (Intent o)
 		{
 			if (o == null)
@@ -76,7 +57,6 @@ namespace Android.Content
 
 		public string Action { get; set; }
 		public Android.Net.Uri Data { get; set; }
-		public string Scheme => Data?.Scheme;
 		public string Type { get; set; }
 		public ActivityFlags Flags { get; set; }
 		public ComponentName Component { get; set; }
@@ -87,11 +67,9 @@ namespace Android.Content
 		public Intent SetAction (string action) { Action = action; return this; }
 		public Intent SetData (Android.Net.Uri data) { Data = data; Type = null; return this; }
 		public Intent SetType (string type) { Type = type; Data = null; return this; }
-		public Intent SetPackage (string packageName) { Package = packageName; return this; }
 		public Intent AddFlags (ActivityFlags flags) { Flags |= flags; return this; }
 		public Intent SetFlags (ActivityFlags flags) { Flags = flags; return this; }
 		public Intent AddCategory (string category) { if (!categories.Contains (category)) categories.Add (category); return this; }
-		public bool HasCategory (string category) => categories.Contains (category);
 
 		public Intent SetClass (Context packageContext, System.Type type)
 		{
@@ -100,7 +78,6 @@ namespace Android.Content
 			return this;
 		}
 		public Intent SetClassName (Context packageContext, string className) => SetComponent (new ComponentName (packageContext?.PackageName, className));
-		public Intent SetClassName (string packageName, string className) => SetComponent (new ComponentName (packageName, className));
 		public Intent SetComponent (ComponentName component)
 		{
 			Component = component;
@@ -116,7 +93,6 @@ namespace Android.Content
 				chooser.PutExtra (ExtraTitle, title);
 			return chooser;
 		}
-		public static Intent CreateChooser (Intent target, Java.Lang.ICharSequence title) => CreateChooser (target, title?.ToString ());
 
 		Bundle E => extras ??= new Bundle ();
 
@@ -124,23 +100,9 @@ namespace Android.Content
 		public Intent PutExtra (string name, string value) => Put (name, value);
 		public Intent PutExtra (string name, bool value) => Put (name, value);
 		public Intent PutExtra (string name, int value) => Put (name, value);
-		public Intent PutExtra (string name, long value) => Put (name, value);
 		public Intent PutExtra (string name, float value) => Put (name, value);
-		public Intent PutExtra (string name, double value) => Put (name, value);
-		public Intent PutExtra (string name, short value) => Put (name, value);
-		public Intent PutExtra (string name, byte value) => Put (name, value);
-		public Intent PutExtra (string name, char value) => Put (name, value);
-		public Intent PutExtra (string name, string[] value) => Put (name, value);
 		public Intent PutExtra (string name, int[] value) => Put (name, value);
-		public Intent PutExtra (string name, long[] value) => Put (name, value);
-		public Intent PutExtra (string name, byte[] value) => Put (name, value);
-		public Intent PutExtra (string name, Bundle value) => Put (name, value);
 		public Intent PutExtra (string name, IParcelable value) => Put (name, value);
-		public Intent PutExtra (string name, IParcelable[] value) => Put (name, value);
-		public Intent PutExtra (string name, Java.IO.ISerializable value) => Put (name, value);
-		public Intent PutExtra (string name, Java.Lang.ICharSequence value) => Put (name, value?.ToString ());
-		public Intent PutExtras (Bundle bundle) { if (bundle != null) E.PutAll (bundle); return this; }
-		public Intent PutExtras (Intent src) { if (src?.extras != null) E.PutAll (src.extras); return this; }
 		public bool HasExtra (string name) => extras != null && extras.ContainsKey (name);
 
 		object Raw (string name) => extras?.GetValue (name);
@@ -210,8 +172,6 @@ namespace Android.Content
 			PackageName = pkg;
 			ClassName = cls;
 		}
-		public ComponentName (Context pkg, string cls) : this (pkg?.PackageName, cls) { }
-		public ComponentName (Context pkg, Type cls) : this (pkg?.PackageName, cls.FullName) { }
 
 		public string PackageName { get; }
 		public string ClassName { get; }

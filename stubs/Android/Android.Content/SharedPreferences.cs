@@ -12,29 +12,16 @@ namespace Android.Content
 {
 	public interface ISharedPreferences : IJavaObject
 	{
-		IDictionary<string, object> All { get; }
-		bool Contains (string key);
 		ISharedPreferencesEditor Edit ();
 		string GetString (string key, string defValue);
-		ICollection<string> GetStringSet (string key, ICollection<string> defValues);
-		int GetInt (string key, int defValue);
-		long GetLong (string key, long defValue);
-		float GetFloat (string key, float defValue);
-		bool GetBoolean (string key, bool defValue);
 	}
 
 	public interface ISharedPreferencesEditor : IJavaObject
 	{
 		ISharedPreferencesEditor PutString (string key, string value);
-		ISharedPreferencesEditor PutStringSet (string key, ICollection<string> values);
-		ISharedPreferencesEditor PutInt (string key, int value);
-		ISharedPreferencesEditor PutLong (string key, long value);
-		ISharedPreferencesEditor PutFloat (string key, float value);
-		ISharedPreferencesEditor PutBoolean (string key, bool value);
 		ISharedPreferencesEditor Remove (string key);
 		ISharedPreferencesEditor Clear ();
 		bool Commit ();
-		void Apply ();
 	}
 
 	sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
@@ -114,19 +101,6 @@ namespace Android.Content
 			File.Move (tmp, path, true);
 		}
 
-		public IDictionary<string, object> All {
-			get {
-				lock (values)
-					return new Dictionary<string, object> (values);
-			}
-		}
-
-		public bool Contains (string key)
-		{
-			lock (values)
-				return values.ContainsKey (key);
-		}
-
 		T Read<T> (string key, T defValue)
 		{
 			lock (values) {
@@ -139,15 +113,6 @@ namespace Android.Content
 		}
 
 		public string GetString (string key, string defValue) => Read (key, defValue);
-		public ICollection<string> GetStringSet (string key, ICollection<string> defValues)
-		{
-			lock (values)
-				return values.TryGetValue (key, out var v) && v is ICollection<string> set ? new HashSet<string> (set) : defValues;
-		}
-		public int GetInt (string key, int defValue) => Read (key, defValue);
-		public long GetLong (string key, long defValue) => Read (key, defValue);
-		public float GetFloat (string key, float defValue) => Read (key, defValue);
-		public bool GetBoolean (string key, bool defValue) => Read (key, defValue);
 
 		public ISharedPreferencesEditor Edit () => new Editor (this);
 
@@ -177,11 +142,6 @@ namespace Android.Content
 
 			ISharedPreferencesEditor Put (string key, object value) { changes[key] = value; return this; }
 			public ISharedPreferencesEditor PutString (string key, string value) => Put (key, value);
-			public ISharedPreferencesEditor PutStringSet (string key, ICollection<string> values) => Put (key, values == null ? null : new HashSet<string> (values));
-			public ISharedPreferencesEditor PutInt (string key, int value) => Put (key, value);
-			public ISharedPreferencesEditor PutLong (string key, long value) => Put (key, value);
-			public ISharedPreferencesEditor PutFloat (string key, float value) => Put (key, value);
-			public ISharedPreferencesEditor PutBoolean (string key, bool value) => Put (key, value);
 			public ISharedPreferencesEditor Remove (string key) => Put (key, null);
 			public ISharedPreferencesEditor Clear () { clear = true; return this; }
 
@@ -192,8 +152,6 @@ namespace Android.Content
 				clear = false;
 				return ok;
 			}
-
-			public void Apply () => Commit ();
 		}
 	}
 }

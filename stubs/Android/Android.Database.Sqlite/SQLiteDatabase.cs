@@ -16,7 +16,6 @@ namespace Android.Database.Sqlite
 
 	public class SQLiteException : SQLException
 	{
-		public SQLiteException () { }
 		public SQLiteException (string message) : base (message) { }
 	}
 
@@ -28,11 +27,6 @@ namespace Android.Database.Sqlite
 	public enum Conflict
 	{
 		None = 0,
-		Rollback = 1,
-		Abort = 2,
-		Fail = 3,
-		Ignore = 4,
-		Replace = 5,
 	}
 
 	public sealed class SQLiteDatabase : Java.Lang.Object
@@ -185,17 +179,12 @@ namespace Android.Database.Sqlite
 		}
 
 		public void ExecSQL (string sql) => Run (sql, null, false);
-		public void ExecSQL (string sql, Java.Lang.Object[] bindArgs) => Run (sql, bindArgs, false);
-		public void ExecSQL (string sql, object[] bindArgs) => Run (sql, bindArgs, false);
 
 		public ICursor RawQuery (string sql, string[] selectionArgs)
 			=> (ICursor) Run (sql, selectionArgs, true) ?? new MatrixCursor (new string[0]);
 
 		public ICursor Query (string table, string[] columns, string selection, string[] selectionArgs, string groupBy, string having, string orderBy)
 			=> Query (false, table, columns, selection, selectionArgs, groupBy, having, orderBy, null);
-
-		public ICursor Query (string table, string[] columns, string selection, string[] selectionArgs, string groupBy, string having, string orderBy, string limit)
-			=> Query (false, table, columns, selection, selectionArgs, groupBy, having, orderBy, limit);
 
 		public ICursor Query (bool distinct, string table, string[] columns, string selection, string[] selectionArgs, string groupBy, string having, string orderBy, string limit)
 		{
@@ -243,20 +232,10 @@ namespace Android.Database.Sqlite
 			}
 		}
 
-
-		public long Replace (string table, string nullColumnHack, ContentValues initialValues)
-		{
-			try {
-				return DoInsert (table, nullColumnHack, initialValues, Conflict.Replace);
-			} catch (SQLException) {
-				return -1;
-			}
-		}
-
 		public int Update (string table, ContentValues values, string whereClause, string[] whereArgs)
 			=> UpdateWithOnConflict (table, values, whereClause, whereArgs, Conflict.None);
 
-		public int UpdateWithOnConflict (string table, ContentValues values, string whereClause, string[] whereArgs, [GeneratedEnum] Conflict conflictAlgorithm)
+		public int UpdateWithOnConflict (string table, ContentValues values, string whereClause, string[] whereArgs, Conflict conflictAlgorithm)
 		{
 			var entries = values?.Entries.ToList () ?? new List<KeyValuePair<string, object>> ();
 			if (entries.Count == 0)
@@ -345,7 +324,6 @@ namespace Android.Database.Sqlite
 			this.name = name;
 			this.version = version;
 		}
-		protected SQLiteOpenHelper (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 
 		public abstract void OnCreate (SQLiteDatabase db);
@@ -389,14 +367,6 @@ namespace Android.Database.Sqlite
 					throw;
 				}
 				return database = db;
-			}
-		}
-
-		public void Close ()
-		{
-			lock (gate) {
-				database?.Close ();
-				database = null;
 			}
 		}
 	}

@@ -8,45 +8,17 @@ using Android.Runtime;
 
 namespace Android.Database
 {
-	public enum FieldType
-	{
-		Null = 0,
-		Integer = 1,
-		Float = 2,
-		String = 3,
-		Blob = 4,
-	}
-
-	[Register ("android/database/Cursor", DoNotGenerateAcw = true)]
 	public interface ICursor : IJavaObject
 	{
 		int Count { get; }
-		int Position { get; }
 		int ColumnCount { get; }
-		bool IsClosed { get; }
-		bool IsFirst { get; }
-		bool IsLast { get; }
-		bool IsBeforeFirst { get; }
-		bool IsAfterLast { get; }
-		bool Move (int offset);
-		bool MoveToPosition (int position);
 		bool MoveToFirst ();
-		bool MoveToLast ();
 		bool MoveToNext ();
-		bool MoveToPrevious ();
 		int GetColumnIndex (string columnName);
 		int GetColumnIndexOrThrow (string columnName);
 		string GetColumnName (int columnIndex);
-		string[] GetColumnNames ();
-		byte[] GetBlob (int columnIndex);
 		string GetString (int columnIndex);
-		short GetShort (int columnIndex);
 		int GetInt (int columnIndex);
-		long GetLong (int columnIndex);
-		float GetFloat (int columnIndex);
-		double GetDouble (int columnIndex);
-		FieldType GetType (int columnIndex);
-		bool IsNull (int columnIndex);
 		void Close ();
 	}
 
@@ -57,7 +29,6 @@ namespace Android.Database
 
 	public class SQLException : Java.Lang.RuntimeException
 	{
-		public SQLException () { }
 		public SQLException (string message) : base (message) { }
 	}
 
@@ -70,7 +41,6 @@ namespace Android.Database
 		bool closed;
 
 		public MatrixCursor (string[] columnNames) { columns = columnNames ?? new string[0]; }
-		public MatrixCursor (string[] columnNames, int initialCapacity) : this (columnNames) { }
 
 		public void AddRow (object[] columnValues)
 		{
@@ -78,16 +48,9 @@ namespace Android.Database
 				throw new Java.Lang.IllegalArgumentException ("columnNames.length = " + columns.Length + ", columnValues.length = " + (columnValues?.Length ?? 0));
 			rows.Add (columnValues.Select (v => v is Java.Lang.Object o && o.boxed != null ? o.boxed : v).ToArray ());
 		}
-		public void AddRow (IEnumerable<object> columnValues) => AddRow (columnValues.ToArray ());
 
 		public int Count => rows.Count;
-		public int Position => position;
 		public int ColumnCount => columns.Length;
-		public bool IsClosed => closed;
-		public bool IsFirst => position == 0 && rows.Count > 0;
-		public bool IsLast => rows.Count > 0 && position == rows.Count - 1;
-		public bool IsBeforeFirst => rows.Count == 0 || position == -1;
-		public bool IsAfterLast => rows.Count == 0 || position == rows.Count;
 
 		public bool MoveToPosition (int p)
 		{
@@ -102,11 +65,8 @@ namespace Android.Database
 			position = p;
 			return true;
 		}
-		public bool Move (int offset) => MoveToPosition (position + offset);
 		public bool MoveToFirst () => MoveToPosition (0);
-		public bool MoveToLast () => MoveToPosition (rows.Count - 1);
 		public bool MoveToNext () => MoveToPosition (position + 1);
-		public bool MoveToPrevious () => MoveToPosition (position - 1);
 
 		public int GetColumnIndex (string columnName)
 		{
@@ -126,7 +86,6 @@ namespace Android.Database
 			return i;
 		}
 		public string GetColumnName (int columnIndex) => columns[columnIndex];
-		public string[] GetColumnNames () => (string[]) columns.Clone ();
 
 		object Value (int column)
 		{
@@ -148,11 +107,6 @@ namespace Android.Database
 			float f => f.ToString ("R", inv),
 			var v => Convert.ToString (v, inv),
 		};
-		public byte[] GetBlob (int columnIndex) => Value (columnIndex) switch {
-			null => null,
-			byte[] b => b,
-			var v => System.Text.Encoding.UTF8.GetBytes (Convert.ToString (v, inv)),
-		};
 		long Integer (int columnIndex) => Value (columnIndex) switch {
 			null => 0,
 			string s => long.TryParse (s, NumberStyles.Integer, inv, out long l) ? l : double.TryParse (s, NumberStyles.Float, inv, out double d) ? (long) d : 0,
@@ -161,26 +115,8 @@ namespace Android.Database
 			float f => (long) f,
 			var v => Convert.ToInt64 (v, inv),
 		};
-		double Real (int columnIndex) => Value (columnIndex) switch {
-			null => 0,
-			string s => double.TryParse (s, NumberStyles.Float, inv, out double d) ? d : 0,
-			bool b => b ? 1 : 0,
-			var v => Convert.ToDouble (v, inv),
-		};
-		public short GetShort (int columnIndex) => (short) Integer (columnIndex);
 		public int GetInt (int columnIndex) => (int) Integer (columnIndex);
 		public long GetLong (int columnIndex) => Integer (columnIndex);
-		public float GetFloat (int columnIndex) => (float) Real (columnIndex);
-		public double GetDouble (int columnIndex) => Real (columnIndex);
-		public bool IsNull (int columnIndex) => Value (columnIndex) == null;
-		public FieldType GetType (int columnIndex) => Value (columnIndex) switch {
-			null => FieldType.Null,
-			byte[] _ => FieldType.Blob,
-			string _ => FieldType.String,
-			double _ => FieldType.Float,
-			float _ => FieldType.Float,
-			_ => FieldType.Integer,
-		};
 
 		public void Close () => closed = true;
 		protected override void Dispose (bool disposing) => Close ();

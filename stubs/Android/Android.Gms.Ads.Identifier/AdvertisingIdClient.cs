@@ -6,12 +6,10 @@ using Android.Runtime;
 
 namespace Android.Gms.Ads.Identifier
 {
-	[Register ("com/google/android/gms/ads/identifier/AdvertisingIdClient", DoNotGenerateAcw = true)]
 	public class AdvertisingIdClient : Java.Lang.Object
 	{
 		public static Info GetAdvertisingIdInfo (Context context) => new Info ("00000000-0000-0000-0000-000000000000");
 
-		[Register ("com/google/android/gms/ads/identifier/AdvertisingIdClient$Info", DoNotGenerateAcw = true)]
 		public sealed class Info : Java.Lang.Object
 		{
 			internal Info (string advertisingId)

@@ -7,7 +7,6 @@ using Android.Runtime;
 
 namespace Android.Gms.Analytics.HitBuilders
 {
-	[Register ("com/google/android/gms/analytics/HitBuilders$ScreenViewBuilder", DoNotGenerateAcw = true)]
 	public class ScreenViewBuilder : Java.Lang.Object
 	{
 		readonly Dictionary<string, string> hit = new Dictionary<string, string> { ["&t"] = "screenview" };
@@ -21,7 +20,6 @@ namespace Android.Gms.Analytics.HitBuilders
 		public IDictionary<string, string> Build () => new Dictionary<string, string> (hit);
 	}
 
-	[Register ("com/google/android/gms/analytics/HitBuilders$EventBuilder", DoNotGenerateAcw = true)]
 	public class EventBuilder : Java.Lang.Object
 	{
 		readonly Dictionary<string, string> hit = new Dictionary<string, string> { ["&t"] = "event" };

@@ -1,13 +1,11 @@
 // Stands in for Google Analytics for Android (com.google.android.gms.analytics: GoogleAnalytics
 // and Tracker). Nothing is sent anywhere: a tracker keeps the hits it was given in Hits.
-using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.Runtime;
 
 namespace Android.Gms.Analytics
 {
-	[Register ("com/google/android/gms/analytics/GoogleAnalytics", DoNotGenerateAcw = true)]
 	public sealed class GoogleAnalytics : Java.Lang.Object
 	{
 		static GoogleAnalytics instance;
@@ -24,7 +22,6 @@ namespace Android.Gms.Analytics
 		public Tracker NewTracker (string trackingId) => new Tracker (trackingId);
 	}
 
-	[Register ("com/google/android/gms/analytics/Tracker", DoNotGenerateAcw = true)]
 	public class Tracker : Java.Lang.Object
 	{
 		readonly List<IDictionary<string, string>> hits = new List<IDictionary<string, string>> ();
@@ -33,11 +30,6 @@ namespace Android.Gms.Analytics
 
 		public string TrackingId { get; }
 		public string ScreenName { get; private set; }
-
-		/// <summary>The hits sent so far (each with the screen name current when it was sent).</summary>
-		public IList<IDictionary<string, string>> Hits {
-			get { lock (hits) return hits.ToArray (); }
-		}
 
 		public void SetScreenName (string screenName) => ScreenName = screenName;
 

@@ -2,7 +2,6 @@
 // GoogleSignInOptions and its Builder, GoogleSignInResult, GoogleSignInAccount). The sign-in page
 // opens as an activity and answers the caller's OnActivityResult: cancelled, unless a test set
 // Auth.SignInEmailAnswer.
-using System;
 using Android.App;
 using Android.Content;
 using Android.Gms.Common;
@@ -11,7 +10,6 @@ using Android.Runtime;
 
 namespace Android.Gms.Auth.Api.SignIn
 {
-	[Register ("com/google/android/gms/auth/api/signin/GoogleSignInApi", DoNotGenerateAcw = true)]
 	public interface IGoogleSignInApi : IJavaObject
 	{
 		Intent GetSignInIntent (GoogleApiClient client);
@@ -19,7 +17,6 @@ namespace Android.Gms.Auth.Api.SignIn
 		PendingResult SignOut (GoogleApiClient client);
 	}
 
-	[Register ("com/google/android/gms/auth/api/signin/GoogleSignInOptions", DoNotGenerateAcw = true)]
 	public sealed class GoogleSignInOptions : Java.Lang.Object, Android.Gms.Common.Apis.Api.IApiOptionsHasOptions
 	{
 		public static readonly GoogleSignInOptions DefaultSignIn = new GoogleSignInOptions (null, false);
@@ -33,7 +30,6 @@ namespace Android.Gms.Auth.Api.SignIn
 		internal string ServerClientId { get; }
 		internal bool RequestsEmail { get; }
 
-		[Register ("com/google/android/gms/auth/api/signin/GoogleSignInOptions$Builder", DoNotGenerateAcw = true)]
 		public sealed class Builder : Java.Lang.Object
 		{
 			string serverClientId;
@@ -61,7 +57,6 @@ namespace Android.Gms.Auth.Api.SignIn
 		}
 	}
 
-	[Register ("com/google/android/gms/auth/api/signin/GoogleSignInAccount", DoNotGenerateAcw = true)]
 	public sealed class GoogleSignInAccount : Java.Lang.Object
 	{
 		internal GoogleSignInAccount (string email, string serverAuthCode)
@@ -74,7 +69,6 @@ namespace Android.Gms.Auth.Api.SignIn
 		public string ServerAuthCode { get; }
 	}
 
-	[Register ("com/google/android/gms/auth/api/signin/GoogleSignInResult", DoNotGenerateAcw = true)]
 	public sealed class GoogleSignInResult : Java.Lang.Object
 	{
 		internal GoogleSignInResult (GoogleSignInAccount account, Statuses status)

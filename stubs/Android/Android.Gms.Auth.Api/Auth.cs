@@ -3,12 +3,10 @@
 // cancels) unless a test sets SignInEmailAnswer; then it signs that account in, with
 // ServerAuthCodeAnswer as the server auth code.
 using Android.Gms.Auth.Api.SignIn;
-using Android.Gms.Common.Apis;
 using Android.Runtime;
 
 namespace Android.Gms.Auth.Api
 {
-	[Register ("com/google/android/gms/auth/api/Auth", DoNotGenerateAcw = true)]
 	public sealed class Auth : Java.Lang.Object
 	{
 		Auth () { }

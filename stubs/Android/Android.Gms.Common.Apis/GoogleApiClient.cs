@@ -2,7 +2,6 @@
 // and its Builder, Api, callbacks). There is no Play Services process: Connect() reports the
 // connection to the registered callbacks on the UI thread, and the APIs added to the client
 // (LocationServices, Wallet, Auth) answer through their own stand-ins.
-using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
@@ -10,7 +9,6 @@ using Android.Runtime;
 
 namespace Android.Gms.Common.Apis
 {
-	[Register ("com/google/android/gms/common/api/Api", DoNotGenerateAcw = true)]
 	public sealed class Api : Java.Lang.Object
 	{
 		internal Api (string name) { Name = name; }
@@ -19,21 +17,16 @@ namespace Android.Gms.Common.Apis
 
 		public override string ToString () => Name;
 
-		[Register ("com/google/android/gms/common/api/Api$ApiOptions$HasOptions", DoNotGenerateAcw = true)]
 		public interface IApiOptionsHasOptions : IJavaObject { }
 	}
 
-	[Register ("com/google/android/gms/common/api/GoogleApiClient", DoNotGenerateAcw = true)]
 	public abstract class GoogleApiClient : Java.Lang.Object
 	{
-		[Register ("com/google/android/gms/common/api/GoogleApiClient$ConnectionCallbacks", DoNotGenerateAcw = true)]
 		public interface IConnectionCallbacks : IJavaObject
 		{
 			void OnConnected (Bundle connectionHint);
-			void OnConnectionSuspended (int cause);
 		}
 
-		[Register ("com/google/android/gms/common/api/GoogleApiClient$OnConnectionFailedListener", DoNotGenerateAcw = true)]
 		public interface IOnConnectionFailedListener : IJavaObject
 		{
 			void OnConnectionFailed (ConnectionResult result);
@@ -45,11 +38,8 @@ namespace Android.Gms.Common.Apis
 		public abstract void Connect ();
 		public abstract void Disconnect ();
 		public abstract Context Context { get; }
-
-		internal abstract bool HasApi (Api api);
 		internal abstract Api.IApiOptionsHasOptions OptionsOf (Api api);
 
-		[Register ("com/google/android/gms/common/api/GoogleApiClient$Builder", DoNotGenerateAcw = true)]
 		public sealed class Builder : Java.Lang.Object
 		{
 			readonly Context context;
@@ -123,8 +113,6 @@ namespace Android.Gms.Common.Apis
 
 			public override bool IsConnected => connected;
 			public override Context Context => context;
-
-			internal override bool HasApi (Api api) => apis.ContainsKey (api);
 			internal override Api.IApiOptionsHasOptions OptionsOf (Api api) => apis.TryGetValue (api, out var o) ? o : null;
 
 			public override void Connect ()

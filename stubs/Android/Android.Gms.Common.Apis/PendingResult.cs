@@ -2,7 +2,6 @@
 // PendingResult, ResultCallback, Result, Status, BooleanResult, ApiException). A PendingResult
 // holds the answer of a stand-in API call and hands it to its callback on the UI thread; it can
 // also be awaited.
-using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Android.OS;
@@ -10,14 +9,12 @@ using Android.Runtime;
 
 namespace Android.Gms.Common.Apis
 {
-	[Register ("com/google/android/gms/common/api/ResultCallback", DoNotGenerateAcw = true)]
 	public interface IResultCallback : IJavaObject
 	{
 		void OnResult (Java.Lang.Object result);
 	}
 
 	/// <summary>com.google.android.gms.common.api.Status (named Statuses in the C# binding).</summary>
-	[Register ("com/google/android/gms/common/api/Status", DoNotGenerateAcw = true)]
 	public sealed class Statuses : Java.Lang.Object
 	{
 		public Statuses (int statusCode) : this (statusCode, null) { }
@@ -34,7 +31,6 @@ namespace Android.Gms.Common.Apis
 		public override string ToString () => "Status{statusCode=" + StatusCode + (StatusMessage != null ? " (" + StatusMessage + ")" : "") + ", resolution=null}";
 	}
 
-	[Register ("com/google/android/gms/common/api/BooleanResult", DoNotGenerateAcw = true)]
 	public class BooleanResult : Java.Lang.Object
 	{
 		public BooleanResult (Statuses status, bool value)
@@ -47,7 +43,6 @@ namespace Android.Gms.Common.Apis
 		public bool Value { get; }
 	}
 
-	[Register ("com/google/android/gms/common/api/ApiException", DoNotGenerateAcw = true)]
 	public class ApiException : Java.Lang.Exception
 	{
 		public ApiException (Statuses status) : base (status.StatusCode + ": " + status.StatusMessage)
@@ -56,10 +51,8 @@ namespace Android.Gms.Common.Apis
 		}
 
 		public Statuses Status { get; }
-		public int StatusCode => Status.StatusCode;
 	}
 
-	[Register ("com/google/android/gms/common/api/PendingResult", DoNotGenerateAcw = true)]
 	public abstract class PendingResult : Java.Lang.Object
 	{
 		public abstract void SetResultCallback (IResultCallback callback);

@@ -8,7 +8,6 @@ using System.Collections.Concurrent;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Gms.Common
 {
@@ -18,7 +17,6 @@ namespace Android.Gms.Common
 		static readonly ConcurrentDictionary<string, Func<(Result code, Intent data)>> answers = new ConcurrentDictionary<string, Func<(Result, Intent)>> ();
 
 		public AnswerActivity () { }
-		public AnswerActivity (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		/// <summary>An Intent that opens the screen; when it closes it answers with what
 		/// <paramref name="answer"/> gives at the moment it opens.</summary>

@@ -1,14 +1,12 @@
 // Stands in for Google Play Services' availability check (com.google.android.gms.common:
 // GooglePlayServicesUtil and ConnectionResult). The stand-in services are always present, so the
 // check answers Success unless a test sets Availability to another ConnectionResult code.
-using System;
 using Android.App;
 using Android.Content;
 using Android.Runtime;
 
 namespace Android.Gms.Common
 {
-	[Register ("com/google/android/gms/common/ConnectionResult", DoNotGenerateAcw = true)]
 	public class ConnectionResult : Java.Lang.Object
 	{
 		public const int Success = 0;
@@ -16,8 +14,6 @@ namespace Android.Gms.Common
 		public const int ServiceVersionUpdateRequired = 2;
 		public const int ServiceDisabled = 3;
 		public const int ServiceInvalid = 9;
-
-		public ConnectionResult (int errorCode) : this (errorCode, null) { }
 		public ConnectionResult (int errorCode, string errorMessage)
 		{
 			ErrorCode = errorCode;
@@ -30,7 +26,6 @@ namespace Android.Gms.Common
 		public override string ToString () => "ConnectionResult{statusCode=" + GooglePlayServicesUtil.GetErrorString (ErrorCode) + ", message=" + ErrorMessage + "}";
 	}
 
-	[Register ("com/google/android/gms/common/GooglePlayServicesUtil", DoNotGenerateAcw = true)]
 	public sealed class GooglePlayServicesUtil : Java.Lang.Object
 	{
 		/// <summary>What IsGooglePlayServicesAvailable answers (a ConnectionResult code); Success by default.</summary>

@@ -5,7 +5,6 @@ using Android.Runtime;
 
 namespace Android.Gms.Identity.Intents.Model
 {
-	[Register ("com/google/android/gms/identity/intents/model/UserAddress", DoNotGenerateAcw = true)]
 	public sealed class UserAddress : Java.Lang.Object
 	{
 		internal UserAddress (string name) { Name = name; }

@@ -10,7 +10,6 @@ using Android.Runtime;
 
 namespace Android.Gms.Location
 {
-	[Register ("com/google/android/gms/location/Geofence", DoNotGenerateAcw = true)]
 	public interface IGeofence : IJavaObject
 	{
 		string RequestId { get; }
@@ -25,7 +24,6 @@ namespace Android.Gms.Location
 	}
 
 	/// <summary>com.google.android.gms.location.Geofence.Builder.</summary>
-	[Register ("com/google/android/gms/location/Geofence$Builder", DoNotGenerateAcw = true)]
 	public sealed class GeofenceBuilder : Java.Lang.Object
 	{
 		string requestId;
@@ -107,7 +105,6 @@ namespace Android.Gms.Location
 				RequestId, TransitionTypes, Latitude, Longitude, Radius);
 	}
 
-	[Register ("com/google/android/gms/location/GeofencingRequest", DoNotGenerateAcw = true)]
 	public sealed class GeofencingRequest : Java.Lang.Object
 	{
 		public const int InitialTriggerEnter = 1;
@@ -123,7 +120,6 @@ namespace Android.Gms.Location
 		public IList<IGeofence> Geofences { get; }
 		public int InitialTrigger { get; }
 
-		[Register ("com/google/android/gms/location/GeofencingRequest$Builder", DoNotGenerateAcw = true)]
 		public sealed class Builder : Java.Lang.Object
 		{
 			readonly List<IGeofence> geofences = new List<IGeofence> ();
@@ -163,15 +159,12 @@ namespace Android.Gms.Location
 	/// <summary>com.google.android.gms.location.GeofenceStatusCodes.</summary>
 	public static class GeofenceStatusCodes
 	{
-		public const int Success = 0;
-		public const int Error = 13;
 		public const int GeofenceNotAvailable = 1000;
 		public const int GeofenceTooManyGeofences = 1001;
 		public const int GeofenceTooManyPendingIntents = 1002;
 	}
 
 	/// <summary>The transition (or error) that Location Services puts into the geofence PendingIntent.</summary>
-	[Register ("com/google/android/gms/location/GeofencingEvent", DoNotGenerateAcw = true)]
 	public sealed class GeofencingEvent : Java.Lang.Object
 	{
 		internal const string ExtraTransition = "com.google.android.location.intent.extra.transition";

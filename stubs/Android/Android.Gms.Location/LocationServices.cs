@@ -19,7 +19,6 @@ namespace Android.Gms.Location
 	using ILocationListener = Android.Locations.ILocationListener;
 	using Location = Android.Locations.Location;
 
-	[Register ("com/google/android/gms/location/LocationRequest", DoNotGenerateAcw = true)]
 	public sealed class LocationRequest : Java.Lang.Object
 	{
 		public const int PriorityBalancedPowerAccuracy = 102;
@@ -46,7 +45,6 @@ namespace Android.Gms.Location
 		}
 	}
 
-	[Register ("com/google/android/gms/location/FusedLocationProviderApi", DoNotGenerateAcw = true)]
 	public interface IFusedLocationProviderApi : IJavaObject
 	{
 		Location GetLastLocation (GoogleApiClient client);
@@ -54,15 +52,12 @@ namespace Android.Gms.Location
 		PendingResult RemoveLocationUpdates (GoogleApiClient client, ILocationListener listener);
 	}
 
-	[Register ("com/google/android/gms/location/GeofencingApi", DoNotGenerateAcw = true)]
 	public interface IGeofencingApi : IJavaObject
 	{
 		PendingResult AddGeofences (GoogleApiClient client, GeofencingRequest geofencingRequest, PendingIntent pendingIntent);
 		PendingResult RemoveGeofences (GoogleApiClient client, IList<string> geofenceRequestIds);
-		PendingResult RemoveGeofences (GoogleApiClient client, PendingIntent pendingIntent);
 	}
 
-	[Register ("com/google/android/gms/location/LocationServices", DoNotGenerateAcw = true)]
 	public sealed class LocationServices : Java.Lang.Object
 	{
 		public static readonly Api API = new Api ("LocationServices.API");
@@ -99,36 +94,6 @@ namespace Android.Gms.Location
 						listener.OnLocationChanged (fix);
 				}, 0);
 			Looper.MainLooper.Enqueue (() => CheckGeofences (fix, null), 0);
-		}
-
-		/// <summary>The device's entry point for a geofence transition (Geofence.GeofenceTransitionEnter/Exit/Dwell)
-		/// of a geofence the app added; false when no such geofence is watched.</summary>
-		public static bool TriggerGeofence (string requestId, int transition)
-		{
-			Watched w;
-			lock (gate)
-				w = geofences.FirstOrDefault (g => g.Geofence.RequestId == requestId);
-			if (w == null)
-				return false;
-			lock (gate)
-				w.Inside = transition != Geofence.GeofenceTransitionExit;
-			Fire (w.Intent, transition, new[] { w.Geofence });
-			return true;
-		}
-
-		/// <summary>The geofences the app has added and not removed (for the device to list).</summary>
-		public static IList<IGeofence> MonitoredGeofences {
-			get {
-				lock (gate) {
-					DropExpired ();
-					return geofences.Select (g => (IGeofence) g.Geofence).ToList ();
-				}
-			}
-		}
-
-		/// <summary>The last fix the device gave, or null.</summary>
-		public static Location LastLocation {
-			get { lock (gate) return last; }
 		}
 
 		internal static Location NewLocation (double latitude, double longitude) =>
@@ -280,14 +245,6 @@ namespace Android.Gms.Location
 				RequireConnected (client);
 				lock (gate)
 					geofences.RemoveAll (w => geofenceRequestIds.Contains (w.Geofence.RequestId));
-				return PendingResult.Done (new Statuses (0));
-			}
-
-			public PendingResult RemoveGeofences (GoogleApiClient client, PendingIntent pendingIntent)
-			{
-				RequireConnected (client);
-				lock (gate)
-					geofences.RemoveAll (w => Equals (w.Intent, pendingIntent));
 				return PendingResult.Done (new Statuses (0));
 			}
 		}

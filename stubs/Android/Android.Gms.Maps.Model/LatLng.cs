@@ -6,7 +6,6 @@ using Android.Runtime;
 
 namespace Android.Gms.Maps.Model
 {
-	[Register ("com/google/android/gms/maps/model/LatLng", DoNotGenerateAcw = true)]
 	public sealed class LatLng : Java.Lang.Object
 	{
 		public LatLng (double latitude, double longitude)
@@ -24,7 +23,6 @@ namespace Android.Gms.Maps.Model
 		public override string ToString () => "lat/lng: (" + Latitude.ToString (CultureInfo.InvariantCulture) + "," + Longitude.ToString (CultureInfo.InvariantCulture) + ")";
 	}
 
-	[Register ("com/google/android/gms/maps/model/LatLngBounds", DoNotGenerateAcw = true)]
 	public sealed class LatLngBounds : Java.Lang.Object
 	{
 		public LatLngBounds (LatLng southwest, LatLng northeast)
@@ -38,18 +36,8 @@ namespace Android.Gms.Maps.Model
 		public LatLng Southwest { get; }
 		public LatLng Northeast { get; }
 
-		public LatLng Center {
-			get {
-				double lat = (Southwest.Latitude + Northeast.Latitude) / 2;
-				double west = Southwest.Longitude, east = Northeast.Longitude;
-				double lng = west <= east ? (west + east) / 2 : (west + east + 360) / 2;
-				return new LatLng (lat, lng);
-			}
-		}
-
 		public override string ToString () => "LatLngBounds{southwest=" + Southwest + ", northeast=" + Northeast + "}";
 
-		[Register ("com/google/android/gms/maps/model/LatLngBounds$Builder", DoNotGenerateAcw = true)]
 		public sealed class Builder : Java.Lang.Object
 		{
 			double south = double.PositiveInfinity, north = double.NegativeInfinity;
@@ -86,7 +74,6 @@ namespace Android.Gms.Maps.Model
 		}
 	}
 
-	[Register ("com/google/android/gms/maps/model/CameraPosition", DoNotGenerateAcw = true)]
 	public sealed class CameraPosition : Java.Lang.Object
 	{
 		public CameraPosition (LatLng target, float zoom)
@@ -100,7 +87,6 @@ namespace Android.Gms.Maps.Model
 
 		public override string ToString () => "CameraPosition{target=" + Target + ", zoom=" + Zoom.ToString (CultureInfo.InvariantCulture) + "}";
 
-		[Register ("com/google/android/gms/maps/model/CameraPosition$Builder", DoNotGenerateAcw = true)]
 		public sealed class Builder : Java.Lang.Object
 		{
 			LatLng target;
@@ -122,7 +108,6 @@ namespace Android.Gms.Maps.Model
 		}
 	}
 
-	[Register ("com/google/android/gms/maps/model/VisibleRegion", DoNotGenerateAcw = true)]
 	public sealed class VisibleRegion : Java.Lang.Object
 	{
 		public VisibleRegion (LatLng nearLeft, LatLng nearRight, LatLng farLeft, LatLng farRight, LatLngBounds latLngBounds)

@@ -2,7 +2,6 @@
 // Marker and MarkerOptions, Polyline and PolylineOptions, Circle and CircleOptions,
 // BitmapDescriptor and BitmapDescriptorFactory). Each object keeps what the app sets, so the
 // device can list the map's markers and lines; nothing is drawn.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Android.Graphics;
@@ -11,7 +10,6 @@ using Android.Runtime;
 namespace Android.Gms.Maps.Model
 {
 	/// <summary>An icon for a marker: a default pin of some hue, a drawable resource or a bitmap.</summary>
-	[Register ("com/google/android/gms/maps/model/BitmapDescriptor", DoNotGenerateAcw = true)]
 	public sealed class BitmapDescriptor : Java.Lang.Object
 	{
 		internal BitmapDescriptor (float? hue, int resourceId, Bitmap bitmap)
@@ -34,12 +32,9 @@ namespace Android.Gms.Maps.Model
 			: "bitmap";
 	}
 
-	[Register ("com/google/android/gms/maps/model/BitmapDescriptorFactory", DoNotGenerateAcw = true)]
 	public sealed class BitmapDescriptorFactory : Java.Lang.Object
 	{
 		BitmapDescriptorFactory () { }
-
-		public static BitmapDescriptor DefaultMarker () => new BitmapDescriptor (0f, 0, null);
 
 		public static BitmapDescriptor DefaultMarker (float hue)
 		{
@@ -58,7 +53,6 @@ namespace Android.Gms.Maps.Model
 		}
 	}
 
-	[Register ("com/google/android/gms/maps/model/MarkerOptions", DoNotGenerateAcw = true)]
 	public sealed class MarkerOptions : Java.Lang.Object
 	{
 		internal LatLng position;
@@ -102,7 +96,6 @@ namespace Android.Gms.Maps.Model
 
 	}
 
-	[Register ("com/google/android/gms/maps/model/Marker", DoNotGenerateAcw = true)]
 	public sealed class Marker : Java.Lang.Object
 	{
 		readonly GoogleMap map;
@@ -179,15 +172,12 @@ namespace Android.Gms.Maps.Model
 		public override string ToString () => Id + " \"" + Title + "\" " + Position;
 	}
 
-	[Register ("com/google/android/gms/maps/model/PolylineOptions", DoNotGenerateAcw = true)]
 	public sealed class PolylineOptions : Java.Lang.Object
 	{
 		internal readonly List<LatLng> points = new List<LatLng> ();
 		internal int color = unchecked ((int) 0xff000000);
 		internal float width = 10f;
 		internal bool visible = true;
-
-		public IList<LatLng> Points => points;
 
 		public PolylineOptions Add (LatLng point)
 		{
@@ -214,7 +204,6 @@ namespace Android.Gms.Maps.Model
 		}
 	}
 
-	[Register ("com/google/android/gms/maps/model/Polyline", DoNotGenerateAcw = true)]
 	public sealed class Polyline : Java.Lang.Object
 	{
 		readonly GoogleMap map;
@@ -234,11 +223,8 @@ namespace Android.Gms.Maps.Model
 		public int Color { get; set; }
 		public float Width { get; set; }
 		public bool Visible { get; set; }
-
-		public void Remove () => map.Removed (this);
 	}
 
-	[Register ("com/google/android/gms/maps/model/CircleOptions", DoNotGenerateAcw = true)]
 	public sealed class CircleOptions : Java.Lang.Object
 	{
 		public LatLng Center { get; private set; }

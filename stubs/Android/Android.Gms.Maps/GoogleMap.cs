@@ -13,13 +13,11 @@ using Android.Runtime;
 
 namespace Android.Gms.Maps
 {
-	[Register ("com/google/android/gms/maps/OnMapReadyCallback", DoNotGenerateAcw = true)]
 	public interface IOnMapReadyCallback : IJavaObject
 	{
 		void OnMapReady (GoogleMap googleMap);
 	}
 
-	[Register ("com/google/android/gms/maps/GoogleMap", DoNotGenerateAcw = true)]
 	public sealed class GoogleMap : Java.Lang.Object
 	{
 		public sealed class MarkerClickEventArgs : EventArgs
@@ -48,8 +46,6 @@ namespace Android.Gms.Maps
 
 		public sealed class MapLongClickEventArgs : EventArgs
 		{
-			public MapLongClickEventArgs (LatLng point) { Point = point; }
-			public LatLng Point { get; }
 		}
 
 		public sealed class CameraChangeEventArgs : EventArgs
@@ -78,7 +74,6 @@ namespace Android.Gms.Maps
 		public event EventHandler<MarkerClickEventArgs> MarkerClick;
 		public event EventHandler<InfoWindowClickEventArgs> InfoWindowClick;
 		public event EventHandler<MapClickEventArgs> MapClick;
-		public event EventHandler<MapLongClickEventArgs> MapLongClick;
 		public event EventHandler<CameraChangeEventArgs> CameraChange;
 
 		public bool MyLocationEnabled { get; set; }
@@ -88,8 +83,6 @@ namespace Android.Gms.Maps
 
 		/// <summary>The markers now on the map, in the order they were added.</summary>
 		public IList<Marker> Markers => markers.ToList ();
-		/// <summary>The lines now on the map.</summary>
-		public IList<Polyline> Polylines => polylines.ToList ();
 
 		internal int Width => View != null && View.Width > 0 ? View.Width : DefaultWidth;
 		internal int Height => View != null && View.Height > 0 ? View.Height : DefaultHeight;
@@ -130,7 +123,6 @@ namespace Android.Gms.Maps
 		}
 
 		internal void Removed (Marker marker) => markers.Remove (marker);
-		internal void Removed (Polyline line) => polylines.Remove (line);
 
 		internal void ShowingInfoWindow (Marker marker)
 		{
@@ -171,12 +163,8 @@ namespace Android.Gms.Maps
 				m.InfoWindowClosed ();
 			MapClick?.Invoke (this, new MapClickEventArgs (point));
 		}
-
-		/// <summary>Plays a long press on the map: raises MapLongClick.</summary>
-		public void LongClickMap (LatLng point) => MapLongClick?.Invoke (this, new MapLongClickEventArgs (point));
 	}
 
-	[Register ("com/google/android/gms/maps/UiSettings", DoNotGenerateAcw = true)]
 	public sealed class UiSettings : Java.Lang.Object
 	{
 		internal UiSettings () { }
@@ -185,7 +173,6 @@ namespace Android.Gms.Maps
 	}
 
 	/// <summary>Web Mercator between the map's camera and screen pixels (256 * 2^zoom pixels around the world).</summary>
-	[Register ("com/google/android/gms/maps/Projection", DoNotGenerateAcw = true)]
 	public sealed class Projection : Java.Lang.Object
 	{
 		readonly CameraPosition camera;
@@ -243,7 +230,6 @@ namespace Android.Gms.Maps
 		}
 	}
 
-	[Register ("com/google/android/gms/maps/CameraUpdate", DoNotGenerateAcw = true)]
 	public sealed class CameraUpdate : Java.Lang.Object
 	{
 		readonly Func<CameraPosition, int, int, CameraPosition> apply;
@@ -253,7 +239,6 @@ namespace Android.Gms.Maps
 		internal CameraPosition Apply (CameraPosition current, int width, int height) => apply (current, width, height);
 	}
 
-	[Register ("com/google/android/gms/maps/CameraUpdateFactory", DoNotGenerateAcw = true)]
 	public sealed class CameraUpdateFactory : Java.Lang.Object
 	{
 		CameraUpdateFactory () { }

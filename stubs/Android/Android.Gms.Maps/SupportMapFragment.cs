@@ -2,25 +2,17 @@
 // (com.google.android.gms.maps.SupportMapFragment and MapView). The fragment's view is a MapView,
 // an empty FrameLayout that holds the GoogleMap (the device finds the map there); GetMapAsync
 // hands the map to its callback on the UI thread, as the SDK does once the map is ready.
-using System;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 
 namespace Android.Gms.Maps
 {
-	[Register ("com/google/android/gms/maps/MapView", DoNotGenerateAcw = true)]
 	public class MapView : FrameLayout
 	{
 		public MapView (Context context) : base (context)
-		{
-			Map = new GoogleMap (this);
-		}
-
-		public MapView (Context context, IAttributeSet attrs) : base (context, attrs)
 		{
 			Map = new GoogleMap (this);
 		}
@@ -29,15 +21,11 @@ namespace Android.Gms.Maps
 		public GoogleMap Map { get; }
 	}
 
-	[Register ("com/google/android/gms/maps/SupportMapFragment", DoNotGenerateAcw = true)]
 	public class SupportMapFragment : Android.Support.V4.App.Fragment
 	{
 		MapView mapView;
 
 		public SupportMapFragment () { }
-		protected SupportMapFragment (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
-
-		public static SupportMapFragment NewInstance () => new SupportMapFragment ();
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{

@@ -9,25 +9,19 @@ using Android.Runtime;
 
 namespace Android.Gms.Tasks
 {
-	[Register ("com/google/android/gms/tasks/OnCompleteListener", DoNotGenerateAcw = true)]
 	public interface IOnCompleteListener : IJavaObject
 	{
 		void OnComplete (Task task);
 	}
 
-	[Register ("com/google/android/gms/tasks/Task", DoNotGenerateAcw = true)]
 	public abstract class Task : Java.Lang.Object
 	{
 		protected Task () { }
-
-		public abstract bool IsComplete { get; }
 		public abstract bool IsSuccessful { get; }
 		public abstract bool IsCanceled { get; }
 		public abstract Java.Lang.Exception Exception { get; }
 		/// <summary>The task's result; throws the task's exception when it failed.</summary>
 		public abstract Java.Lang.Object Result { get; }
-
-		public abstract Task AddOnCompleteListener (IOnCompleteListener listener);
 		public abstract Task AddOnCompleteListener (Activity activity, IOnCompleteListener listener);
 
 		internal static Task FromResult (Java.Lang.Object result)
@@ -44,13 +38,6 @@ namespace Android.Gms.Tasks
 			return t;
 		}
 
-		internal static Task Cancelled ()
-		{
-			var t = new Completion ();
-			t.SetCanceled ();
-			return t;
-		}
-
 		internal sealed class Completion : Task
 		{
 			readonly object gate = new object ();
@@ -58,8 +45,6 @@ namespace Android.Gms.Tasks
 			bool complete, canceled;
 			Java.Lang.Object result;
 			Java.Lang.Exception exception;
-
-			public override bool IsComplete { get { lock (gate) return complete; } }
 			public override bool IsSuccessful { get { lock (gate) return complete && !canceled && exception == null; } }
 			public override bool IsCanceled { get { lock (gate) return canceled; } }
 			public override Java.Lang.Exception Exception { get { lock (gate) return exception; } }
@@ -77,8 +62,6 @@ namespace Android.Gms.Tasks
 					}
 				}
 			}
-
-			public override Task AddOnCompleteListener (IOnCompleteListener listener) => Add (listener);
 			public override Task AddOnCompleteListener (Activity activity, IOnCompleteListener listener) => Add (listener);
 
 			Task Add (IOnCompleteListener listener)
@@ -96,7 +79,6 @@ namespace Android.Gms.Tasks
 
 			internal void SetResult (Java.Lang.Object value) => Finish (() => result = value);
 			internal void SetException (Java.Lang.Exception error) => Finish (() => exception = error);
-			internal void SetCanceled () => Finish (() => canceled = true);
 
 			void Finish (Action set)
 			{

@@ -4,7 +4,6 @@
 // "Buy with Android Pay" button; tapping it opens the Android Pay chooser for the masked wallet
 // request it was initialised with, whose answer (cancelled unless WalletClass.PayAnswer is set)
 // reaches the host activity's OnActivityResult with the masked-wallet request code.
-using System;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -12,31 +11,26 @@ using Android.Widget;
 
 namespace Android.Gms.Wallet.Fragment
 {
-	[Register ("com/google/android/gms/wallet/fragment/BuyButtonText", DoNotGenerateAcw = true)]
 	public static class BuyButtonText
 	{
 		public const int BuyWith = 5;
 	}
 
-	[Register ("com/google/android/gms/wallet/fragment/BuyButtonAppearance", DoNotGenerateAcw = true)]
 	public static class BuyButtonAppearance
 	{
 		public const int AndroidPayDark = 4;
 	}
 
-	[Register ("com/google/android/gms/wallet/fragment/Dimension", DoNotGenerateAcw = true)]
 	public static class Dimension
 	{
 		public const int MatchParent = -1;
 	}
 
-	[Register ("com/google/android/gms/wallet/fragment/WalletFragmentMode", DoNotGenerateAcw = true)]
 	public static class WalletFragmentMode
 	{
 		public const int BuyButton = 1;
 	}
 
-	[Register ("com/google/android/gms/wallet/fragment/WalletFragmentStyle", DoNotGenerateAcw = true)]
 	public sealed class WalletFragmentStyle : Java.Lang.Object
 	{
 		internal int buyButtonText;
@@ -61,7 +55,6 @@ namespace Android.Gms.Wallet.Fragment
 		}
 	}
 
-	[Register ("com/google/android/gms/wallet/fragment/WalletFragmentOptions", DoNotGenerateAcw = true)]
 	public sealed class WalletFragmentOptions : Java.Lang.Object
 	{
 		internal int environment = WalletConstants.EnvironmentProduction, theme, mode = WalletFragmentMode.BuyButton;
@@ -71,7 +64,6 @@ namespace Android.Gms.Wallet.Fragment
 
 		public static Builder NewBuilder () => new Builder (new WalletFragmentOptions ());
 
-		[Register ("com/google/android/gms/wallet/fragment/WalletFragmentOptions$Builder", DoNotGenerateAcw = true)]
 		public sealed class Builder : Java.Lang.Object
 		{
 			readonly WalletFragmentOptions r;
@@ -85,7 +77,6 @@ namespace Android.Gms.Wallet.Fragment
 		}
 	}
 
-	[Register ("com/google/android/gms/wallet/fragment/WalletFragmentInitParams", DoNotGenerateAcw = true)]
 	public sealed class WalletFragmentInitParams : Java.Lang.Object
 	{
 		internal MaskedWalletRequest maskedWalletRequest;
@@ -95,7 +86,6 @@ namespace Android.Gms.Wallet.Fragment
 
 		public static Builder NewBuilder () => new Builder (new WalletFragmentInitParams ());
 
-		[Register ("com/google/android/gms/wallet/fragment/WalletFragmentInitParams$Builder", DoNotGenerateAcw = true)]
 		public sealed class Builder : Java.Lang.Object
 		{
 			readonly WalletFragmentInitParams r;
@@ -107,7 +97,6 @@ namespace Android.Gms.Wallet.Fragment
 		}
 	}
 
-	[Register ("com/google/android/gms/wallet/fragment/SupportWalletFragment", DoNotGenerateAcw = true)]
 	public sealed class SupportWalletFragment : Android.Support.V4.App.Fragment
 	{
 		WalletFragmentOptions options;

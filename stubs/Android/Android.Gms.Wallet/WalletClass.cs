@@ -5,7 +5,6 @@
 // PayAnswer first. When PayAnswer is true the sheet returns the wallet objects with
 // PaymentTokenAnswer as the payment token.
 using System;
-using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Gms.Common;
@@ -14,7 +13,6 @@ using Android.Runtime;
 
 namespace Android.Gms.Wallet
 {
-	[Register ("com/google/android/gms/wallet/WalletConstants", DoNotGenerateAcw = true)]
 	public static class WalletConstants
 	{
 		public const int EnvironmentSandbox = 0;
@@ -46,7 +44,6 @@ namespace Android.Gms.Wallet
 	}
 
 	/// <summary>com.google.android.gms.wallet.Wallet.</summary>
-	[Register ("com/google/android/gms/wallet/Wallet", DoNotGenerateAcw = true)]
 	public sealed class WalletClass : Java.Lang.Object
 	{
 		WalletClass () { }
@@ -69,7 +66,6 @@ namespace Android.Gms.Wallet
 
 		public static PaymentsClient GetPaymentsClient (Activity activity, WalletOptions options) => new PaymentsClient (activity, options);
 
-		[Register ("com/google/android/gms/wallet/Wallet$WalletOptions", DoNotGenerateAcw = true)]
 		public sealed class WalletOptions : Java.Lang.Object, Api.IApiOptionsHasOptions
 		{
 			WalletOptions (int environment, int theme)
@@ -81,7 +77,6 @@ namespace Android.Gms.Wallet
 			public int Environment { get; }
 			public int Theme { get; }
 
-			[Register ("com/google/android/gms/wallet/Wallet$WalletOptions$Builder", DoNotGenerateAcw = true)]
 			public sealed class Builder : Java.Lang.Object
 			{
 				int environment = WalletConstants.EnvironmentProduction;
@@ -149,13 +144,12 @@ namespace Android.Gms.Wallet
 				if (!WalletClass.PayAnswer)
 					return WalletClass.Cancelled ();
 				var data = new Intent ();
-				data.PutExtra (WalletConstants.ExtraMaskedWallet, new MaskedWallet (Guid.NewGuid ().ToString ("N"), request?.MerchantTransactionId));
+				data.PutExtra (WalletConstants.ExtraMaskedWallet, new MaskedWallet (Guid.NewGuid ().ToString ("N"), null));
 				return (Result.Ok, data);
 			});
 		}
 	}
 
-	[Register ("com/google/android/gms/wallet/Payments", DoNotGenerateAcw = true)]
 	public interface IPayments : IJavaObject
 	{
 		PendingResult IsReadyToPay (GoogleApiClient client);
@@ -164,7 +158,6 @@ namespace Android.Gms.Wallet
 		void LoadFullWallet (GoogleApiClient client, FullWalletRequest request, int requestCode);
 	}
 
-	[Register ("com/google/android/gms/wallet/PaymentsClient", DoNotGenerateAcw = true)]
 	public sealed class PaymentsClient : Java.Lang.Object
 	{
 		internal PaymentsClient (Activity activity, WalletClass.WalletOptions options)
@@ -195,7 +188,6 @@ namespace Android.Gms.Wallet
 		internal PaymentDataRequest Request { get; }
 	}
 
-	[Register ("com/google/android/gms/wallet/AutoResolveHelper", DoNotGenerateAcw = true)]
 	public sealed class AutoResolveHelper : Java.Lang.Object
 	{
 		/// <summary>The AutoResolveHelper.RESULT_ERROR result code (Result.FirstUser).</summary>

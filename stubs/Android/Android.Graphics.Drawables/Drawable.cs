@@ -126,8 +126,6 @@ namespace Android.Graphics.Drawables
 	{
 		Rectangle = 0,
 		Oval = 1,
-		Line = 2,
-		Ring = 3,
 	}
 
 	public class GradientDrawable : Drawable
@@ -164,6 +162,5 @@ namespace Android.Graphics.Drawables
 		public void AddFrame (Drawable frame, int duration) => frames.Add ((frame, duration));
 
 		public void Start () => IsRunning = true;
-		public void Stop () => IsRunning = false;
 	}
 }

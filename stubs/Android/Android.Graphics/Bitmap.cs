@@ -3,7 +3,6 @@
 // nothing; Compress writes PNG (and a baseline JPEG for CompressFormat.Jpeg).
 using System;
 using System.IO;
-using System.Threading.Tasks;
 
 namespace Android.Graphics
 {
@@ -119,13 +118,6 @@ namespace Android.Graphics
 			var p = Pixels;
 			for (int row = 0; row < height; row++)
 				Array.Copy (pixels, offset + row * stride, p, (y + row) * Width + x, width);
-		}
-
-		public void GetPixels (int[] pixels, int offset, int stride, int x, int y, int width, int height)
-		{
-			var p = Pixels;
-			for (int row = 0; row < height; row++)
-				Array.Copy (p, (y + row) * Width + x, pixels, offset + row * stride, width);
 		}
 
 

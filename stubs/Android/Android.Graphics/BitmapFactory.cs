@@ -77,8 +77,6 @@ namespace Android.Graphics
 			return file == null || file.EndsWith (".xml", StringComparison.OrdinalIgnoreCase) ? null : DecodeFile (file, opts);
 		}
 
-		public static Bitmap DecodeStream (Stream stream) => DecodeStream (stream, null, null);
-
 		public static Bitmap DecodeStream (Stream stream, Rect outPadding, Options opts)
 		{
 			if (stream == null)

@@ -1,7 +1,6 @@
 // Image file formats for the Bitmap stand-in: PNG read and written in full, JPEG written as baseline
 // (4:4:4, standard tables) and read for its size only (its pixels are left blank).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 

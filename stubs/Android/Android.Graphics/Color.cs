@@ -9,10 +9,7 @@ namespace Android.Graphics
 		readonly int argb;
 
 		public Color (int argb) { this.argb = argb; }
-		public Color (byte r, byte g, byte b) : this (r, g, b, (byte) 255) { }
 		public Color (byte r, byte g, byte b, byte a) { argb = (a << 24) | (r << 16) | (g << 8) | b; }
-		public Color (int r, int g, int b) : this ((byte) r, (byte) g, (byte) b, (byte) 255) { }
-		public Color (int r, int g, int b, int a) : this ((byte) r, (byte) g, (byte) b, (byte) a) { }
 
 		public byte A => (byte) ((argb >> 24) & 0xff);
 		public byte R => (byte) ((argb >> 16) & 0xff);
@@ -65,7 +62,6 @@ namespace Android.Graphics
 		public static Color Transparent => new Color (0);
 
 		public static implicit operator int (Color color) => color.argb;
-		public static explicit operator Color (int argb) => new Color (argb);
 
 		public static bool operator == (Color a, Color b) => a.argb == b.argb;
 		public static bool operator != (Color a, Color b) => a.argb != b.argb;

@@ -5,7 +5,6 @@ namespace Android.Graphics
 {
 	public class Point : Java.Lang.Object
 	{
-		public Point () { }
 		public Point (int x, int y) { X = x; Y = y; }
 		public int X { get; set; }
 		public int Y { get; set; }
@@ -36,7 +35,6 @@ namespace Android.Graphics
 
 	public class RectF : Java.Lang.Object
 	{
-		public RectF () { }
 		public RectF (float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
 		public float Left { get; set; }
 		public float Top { get; set; }
@@ -59,8 +57,6 @@ namespace Android.Graphics
 		}
 
 		public bool IsIdentity => a == 1 && b == 0 && tx == 0 && c == 0 && d == 1 && ty == 0;
-
-		public void Reset () => (a, b, tx, c, d, ty) = (1, 0, 0, 0, 1, 0);
 
 		// this = m * this (post) or this * m (pre), with m given as (a,b,tx,c,d,ty)
 		void Post (double ma, double mb, double mtx, double mc, double md, double mty)

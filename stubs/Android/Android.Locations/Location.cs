@@ -1,7 +1,6 @@
 // Stand-in for Android's location framework (Android.Locations): Location, LocationManager, Criteria and
 // ILocationListener. The device gives fixes with LocationManager.SetLocation; listeners registered with
 // RequestLocationUpdates get them on the UI thread.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.OS;
@@ -11,27 +10,16 @@ namespace Android.Locations
 {
 	public enum Availability
 	{
-		OutOfService = 0,
-		TemporarilyUnavailable = 1,
-		Available = 2,
 	}
 
 	public enum Accuracy
 	{
 		NoRequirement = 0,
-		Fine = 1,
-		Coarse = 2,
-		Low = 1,
-		Medium = 2,
-		High = 3,
 	}
 
 	public enum Power
 	{
 		NoRequirement = 0,
-		Low = 1,
-		Medium = 2,
-		High = 3,
 	}
 
 	public class Location : Java.Lang.Object, IParcelable
@@ -48,7 +36,6 @@ namespace Android.Locations
 			Bearing = l.Bearing;
 			Time = l.Time;
 		}
-		public Location (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public string Provider { get; set; }
 		public double Latitude { get; set; }
@@ -60,18 +47,13 @@ namespace Android.Locations
 		public float Speed { get; set; }
 		public float Bearing { get; set; }
 		public long Time { get; set; }
-		public Bundle Extras { get; set; }
 
 		public override string ToString () => "Location[" + Provider + " " + Latitude.ToString (System.Globalization.CultureInfo.InvariantCulture) + "," + Longitude.ToString (System.Globalization.CultureInfo.InvariantCulture) + "]";
 	}
 
-	[Register ("android/location/LocationListener", DoNotGenerateAcw = true)]
 	public interface ILocationListener : IJavaObject
 	{
 		void OnLocationChanged (Location location);
-		void OnProviderDisabled (string provider) { }
-		void OnProviderEnabled (string provider) { }
-		void OnStatusChanged (string provider, [GeneratedEnum] Availability status, Bundle extras) { }
 	}
 
 	public class Criteria : Java.Lang.Object
@@ -138,8 +120,6 @@ namespace Android.Locations
 				if (!listeners.Contains ((provider, listener)))
 					listeners.Add ((provider, listener));
 		}
-
-		public void RequestLocationUpdates (string provider, long minTime, float minDistance, ILocationListener listener, Looper looper) => RequestLocationUpdates (provider, minTime, minDistance, listener);
 
 		public void RemoveUpdates (ILocationListener listener)
 		{

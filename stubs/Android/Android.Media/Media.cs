@@ -10,8 +10,6 @@ namespace Android.Media
 {
 	public enum RingerMode
 	{
-		Silent = 0,
-		Vibrate = 1,
 		Normal = 2,
 	}
 
@@ -32,18 +30,9 @@ namespace Android.Media
 	{
 		static readonly List<string> played = new List<string> ();
 
-		/// <summary>The sounds started so far (resource names), oldest first.</summary>
-		public static IReadOnlyList<string> Played {
-			get {
-				lock (played)
-					return played.ToArray ();
-			}
-		}
-
 		string source;
 
 		public MediaPlayer () { }
-		public MediaPlayer (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public static MediaPlayer Create (Context context, int resid)
 		{
@@ -52,8 +41,6 @@ namespace Android.Media
 				return null;
 			return new MediaPlayer { source = type + "/" + name };
 		}
-
-		public static MediaPlayer Create (Context context, Android.Net.Uri uri) => uri == null ? null : new MediaPlayer { source = uri.ToString () };
 
 		public bool IsPlaying { get; private set; }
 		public bool Looping { get; set; }
@@ -76,8 +63,6 @@ namespace Android.Media
 					Completion?.Invoke (this, EventArgs.Empty);
 				}, 0);
 		}
-
-		public void Pause () => IsPlaying = false;
 		public void Stop () => IsPlaying = false;
 		public void Reset ()
 		{
@@ -90,15 +75,13 @@ namespace Android.Media
 	[Flags]
 	public enum RingtoneType
 	{
-		Ringtone = 1,
 		Notification = 2,
 		Alarm = 4,
-		All = 7,
 	}
 
 	public class RingtoneManager : Java.Lang.Object
 	{
-		public static Android.Net.Uri GetDefaultUri ([GeneratedEnum] RingtoneType type) => type switch {
+		public static Android.Net.Uri GetDefaultUri (RingtoneType type) => type switch {
 			RingtoneType.Alarm => Android.Net.Uri.Parse ("content://settings/system/alarm_alert"),
 			RingtoneType.Notification => Android.Net.Uri.Parse ("content://settings/system/notification_sound"),
 			_ => Android.Net.Uri.Parse ("content://settings/system/ringtone"),

@@ -1,7 +1,5 @@
 // Stand-in for Android's ConnectivityManager and NetworkInfo: the device's networks. The stand-in
 // device is on Wi-Fi unless the device says otherwise (SetConnected).
-using System;
-using Android.Runtime;
 
 namespace Android.Net
 {
@@ -9,9 +7,6 @@ namespace Android.Net
 	{
 		Mobile = 0,
 		Wifi = 1,
-		Wimax = 6,
-		Ethernet = 9,
-		Bluetooth = 7,
 	}
 
 	public class ConnectivityManager : Java.Lang.Object
@@ -66,7 +61,6 @@ namespace Android.Net
 			public static readonly State Connecting = new State ("CONNECTING");
 			public static readonly State Connected = new State ("CONNECTED");
 			public static readonly State Disconnected = new State ("DISCONNECTED");
-			public static readonly State Unknown = new State ("UNKNOWN");
 			public override string ToString () => name;
 		}
 	}

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Net
 {
@@ -17,10 +16,6 @@ namespace Android.Net
 		readonly string text;
 		readonly string scheme, authority, path, query, fragment;
 		readonly bool hasAuthority, hasQuery, hasFragment;
-
-		public static readonly Uri Empty = new Uri ("");
-
-		protected Uri (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { text = ""; }
 
 		Uri (string uriString)
 		{
@@ -49,7 +44,6 @@ namespace Android.Net
 			=> baseUri.BuildUpon ().AppendEncodedPath (pathSegment).Build ();
 
 		public string Scheme => scheme;
-		public bool IsAbsolute => scheme != null;
 		public bool IsHierarchical => scheme == null || text.Length > scheme.Length + 1 && text[scheme.Length + 1] == '/';
 		public bool IsOpaque => !IsHierarchical;
 
@@ -63,36 +57,8 @@ namespace Android.Net
 
 		public string EncodedAuthority => IsHierarchical ? authority : null;
 		public string Authority => Decode (EncodedAuthority);
-		public string Host {
-			get {
-				var a = EncodedAuthority;
-				if (a == null)
-					return null;
-				int at = a.LastIndexOf ('@');
-				string h = at < 0 ? a : a.Substring (at + 1);
-				int colon = h.LastIndexOf (':');
-				if (colon >= 0 && !h.EndsWith ("]"))
-					h = h.Substring (0, colon);
-				return Decode (h);
-			}
-		}
-		public int Port {
-			get {
-				var a = EncodedAuthority;
-				if (a == null)
-					return -1;
-				int at = a.LastIndexOf ('@');
-				string h = at < 0 ? a : a.Substring (at + 1);
-				int colon = h.LastIndexOf (':');
-				return colon >= 0 && int.TryParse (h.Substring (colon + 1), out int p) ? p : -1;
-			}
-		}
 		public string EncodedPath => IsHierarchical ? path : null;
 		public string Path => Decode (EncodedPath);
-		public string EncodedQuery => IsHierarchical ? query : null;
-		public string Query => Decode (EncodedQuery);
-		public string EncodedFragment => fragment;
-		public string Fragment => Decode (fragment);
 
 		public IList<string> PathSegments =>
 			(EncodedPath ?? "").Split ('/').Where (s => s.Length > 0).Select (Decode).ToList ();
@@ -123,8 +89,6 @@ namespace Android.Net
 		public static bool operator != (Uri a, Uri b) => !(a == b);
 
 		const string Unreserved = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789_!.~'()*-";
-
-		public static string Encode (string s) => Encode (s, null);
 
 		public static string Encode (string s, string allow)
 		{
@@ -191,9 +155,7 @@ namespace Android.Net
 					path += segment.TrimStart ('/');
 				return this;
 			}
-			public Builder Query (string value) { opaque = null; query = Encode (value, "=&"); return this; }
 			public Builder EncodedQuery (string value) { opaque = null; query = value; return this; }
-			public Builder Fragment (string value) { fragment = Encode (value); return this; }
 			public Builder EncodedFragment (string value) { fragment = value; return this; }
 
 			public Uri Build ()

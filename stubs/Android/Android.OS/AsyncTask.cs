@@ -1,8 +1,6 @@
 // Stand-in for Android's AsyncTask: OnPreExecute on the UI thread, DoInBackground on a worker,
 // OnPostExecute with its result back on the UI thread.
-using System;
 using System.Threading.Tasks;
-using Android.Runtime;
 
 namespace Android.OS
 {
@@ -11,7 +9,6 @@ namespace Android.OS
 	public abstract class AsyncTask : Java.Lang.Object
 	{
 		protected AsyncTask () { }
-		protected AsyncTask (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		volatile bool cancelled;
 		AsyncTaskStatus status = AsyncTaskStatus.Pending;
@@ -20,14 +17,6 @@ namespace Android.OS
 		protected abstract Java.Lang.Object DoInBackground (params Java.Lang.Object[] @params);
 		protected virtual void OnPostExecute (Java.Lang.Object result) { }
 		protected virtual void OnCancelled () { }
-
-		public bool Cancel (bool mayInterruptIfRunning)
-		{
-			if (status == AsyncTaskStatus.Finished)
-				return false;
-			cancelled = true;
-			return true;
-		}
 
 		public AsyncTask Execute (params Java.Lang.Object[] @params)
 		{

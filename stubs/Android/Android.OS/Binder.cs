@@ -7,15 +7,11 @@ namespace Android.OS
 {
 	public interface IBinder : IJavaObject
 	{
-		bool IsBinderAlive { get; }
 	}
 
 	public class Binder : Java.Lang.Object, IBinder
 	{
 		public Binder () { }
-		public Binder (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
-
-		public virtual bool IsBinderAlive => true;
 
 		[ThreadStatic] static int? callingUid;
 
@@ -56,6 +52,5 @@ namespace Android.OS
 		static readonly System.Diagnostics.Stopwatch uptime = System.Diagnostics.Stopwatch.StartNew ();
 		public static long UptimeMillis () => uptime.ElapsedMilliseconds;
 		public static long ElapsedRealtime () => System.Environment.TickCount64;
-		public static void Sleep (long ms) => System.Threading.Thread.Sleep ((int) ms);
 	}
 }

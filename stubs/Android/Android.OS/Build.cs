@@ -1,25 +1,18 @@
 // Stand-in for Android's Build, Build.VERSION and BuildVersionCodes: what device and Android version
 // the app runs on. The stand-in device reports itself as a recent phone (API 28, Android 9).
-using System;
 
 namespace Android.OS
 {
 	public enum BuildVersionCodes
 	{
-		Base = 1,
 		Honeycomb = 11,
-		IceCreamSandwich = 14,
 		JellyBean = 16,
 		Jellybean = 16,
-		JellyBeanMr1 = 17,
-		JellyBeanMr2 = 18,
 		Kitkat = 19,
 		Lollipop = 21,
-		M = 23,
 		N = 24,
 		O = 26,
 		P = 28,
-		CurDevelopment = 10000,
 	}
 
 	public class Build : Java.Lang.Object
@@ -32,7 +25,6 @@ namespace Android.OS
 		{
 			public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.P;
 			public static string Release { get; set; } = "9";
-			public static string Sdk => ((int) SdkInt).ToString ();
 		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for Android's Bundle: a map of keys to values that activities and fragments pass and save.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Runtime;
@@ -13,21 +12,15 @@ namespace Android.OS
 		readonly Dictionary<string, object> map = new Dictionary<string, object> ();
 
 		public Bundle () { }
-		public Bundle (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 		public Bundle (Bundle b) { if (b != null) PutAll (b); }
-
-		public int Size () => map.Count;
 		public bool IsEmpty => map.Count == 0;
-		public ICollection<string> KeySet () => map.Keys.ToList ();
 		public bool ContainsKey (string key) => key != null && map.ContainsKey (key);
-		public void Remove (string key) { if (key != null) map.Remove (key); }
 		public void Clear () => map.Clear ();
 		public void PutAll (Bundle bundle) { foreach (var kv in bundle.map) map[kv.Key] = kv.Value; }
 		public Java.Lang.Object Clone () => new Bundle (this);
 
 		internal void PutValue (string key, object value) => map[key] = value;
 		internal object GetValue (string key) => key != null && map.TryGetValue (key, out var v) ? v : null;
-		internal IEnumerable<KeyValuePair<string, object>> Entries => map;
 
 		T Read<T> (string key, T defaultValue)
 		{
@@ -43,29 +36,17 @@ namespace Android.OS
 
 		public void PutString (string key, string value) => PutValue (key, value);
 		public string GetString (string key) => Read<string> (key, null);
-		public string GetString (string key, string defaultValue) => GetValue (key) is string s ? s : defaultValue;
 		public void PutInt (string key, int value) => PutValue (key, value);
 		public int GetInt (string key) => Read (key, 0);
 		public int GetInt (string key, int defaultValue) => Read (key, defaultValue);
-		public void PutLong (string key, long value) => PutValue (key, value);
-		public long GetLong (string key) => Read (key, 0L);
-		public long GetLong (string key, long defaultValue) => Read (key, defaultValue);
 		public void PutBoolean (string key, bool value) => PutValue (key, value);
 		public bool GetBoolean (string key) => Read (key, false);
-		public bool GetBoolean (string key, bool defaultValue) => Read (key, defaultValue);
 		public void PutFloat (string key, float value) => PutValue (key, value);
 		public float GetFloat (string key) => Read (key, 0f);
-		public float GetFloat (string key, float defaultValue) => Read (key, defaultValue);
-		public double GetDouble (string key) => Read (key, 0d);
-		public double GetDouble (string key, double defaultValue) => Read (key, defaultValue);
-		public string[] GetStringArray (string key) => Read<string[]> (key, null);
-		public int[] GetIntArray (string key) => Read<int[]> (key, null);
 		public void PutStringArrayList (string key, IList<string> value) => PutValue (key, value == null ? null : new List<string> (value));
 		public IList<string> GetStringArrayList (string key) => Read<IList<string>> (key, null);
 		public void PutParcelable (string key, IParcelable value) => PutValue (key, value);
 		public Java.Lang.Object GetParcelable (string key) => GetValue (key) as Java.Lang.Object;
-		public void PutCharSequence (string key, Java.Lang.ICharSequence value) => PutValue (key, value?.ToString ());
-		public void PutCharSequence (string key, string value) => PutValue (key, value);
 
 		public override string ToString () => "Bundle[{" + string.Join (", ", map.Select (kv => kv.Key + "=" + kv.Value)) + "}]";
 	}

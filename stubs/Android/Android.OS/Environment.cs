@@ -1,6 +1,5 @@
 // Stand-in for Android's Environment: where the shared ("external") storage is. It lies in the app's
 // data folder under "external", always mounted.
-using System;
 using System.IO;
 
 namespace Android.OS
@@ -20,7 +19,6 @@ namespace Android.OS
 
 		public static string ExternalStorageState => MediaMounted;
 		public static Java.IO.File ExternalStorageDirectory => new Java.IO.File (Root);
-		public static Java.IO.File DataDirectory => new Java.IO.File (Android.App.ActivityThread.DataDirectory);
 
 		public static Java.IO.File GetExternalStoragePublicDirectory (string type)
 			=> new Java.IO.File (Path.Combine (Root, type ?? ""));

@@ -30,10 +30,6 @@ namespace Android.OS
 			}
 		}
 
-		public static Looper MyLooper () => Thread.CurrentThread == MainLooper.thread ? main : null;
-
-		public Thread Thread => thread;
-
 		public bool IsCurrentThread => Thread.CurrentThread == thread;
 
 		static long Now => System.Environment.TickCount64;
@@ -44,12 +40,6 @@ namespace Android.OS
 				queue.Add ((Now + Math.Max (0, delayMillis), seq++, action));
 				Monitor.PulseAll (queue);
 			}
-		}
-
-		internal void RemoveAll (Func<Action, bool> match)
-		{
-			lock (queue)
-				queue.RemoveAll (e => match (e.action));
 		}
 
 		/// <summary>Runs the action on the UI thread and waits for it; rethrows what it throws.</summary>
@@ -134,8 +124,6 @@ namespace Android.OS
 
 		public Handler () : this (Looper.MainLooper) { }
 		public Handler (Looper looper) { this.looper = looper ?? Looper.MainLooper; }
-
-		public Looper Looper => looper;
 
 		public bool Post (Action action)
 		{

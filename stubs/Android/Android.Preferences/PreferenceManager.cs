@@ -1,6 +1,5 @@
 // Stand-in for Android's PreferenceManager: the app's default SharedPreferences, named
 // <package>_preferences as on Android.
-using System;
 using Android.Content;
 
 namespace Android.Preferences

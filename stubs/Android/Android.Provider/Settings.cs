@@ -1,7 +1,6 @@
 // Stand-in for the parts of Android.Provider the app uses: Settings (system settings: the device's id,
 // airplane mode, the location settings screen), MediaStore, DocumentsContract and ContactsContract
 // (the names and types of the contacts provider's columns; the device supplies the provider itself).
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -15,13 +14,6 @@ namespace Android.Provider
 		public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
 
 		static readonly Dictionary<string, string> values = new Dictionary<string, string> ();
-
-		/// <summary>Sets a system setting as the user would (e.g. Settings.Global.AirplaneModeOn to "1").</summary>
-		public static void Put (string name, string value)
-		{
-			lock (values)
-				values[name] = value;
-		}
 
 		static string Get (string name)
 		{
@@ -62,22 +54,12 @@ namespace Android.Provider
 		{
 			public const string AndroidId = "android_id";
 			public static string GetString (ContentResolver resolver, string name) => Get (name);
-			public static int GetInt (ContentResolver cr, string name) => Settings.GetInt (name);
-			public static int GetInt (ContentResolver cr, string name, int def) => int.TryParse (Get (name), out int v) ? v : def;
 		}
 
 		public sealed class Global : Java.Lang.Object
 		{
 			public const string AirplaneModeOn = "airplane_mode_on";
-			public static string GetString (ContentResolver resolver, string name) => Get (name) ?? (name == AirplaneModeOn ? "0" : null);
 			public static int GetInt (ContentResolver cr, string name) => name == AirplaneModeOn && Get (name) == null ? 0 : Settings.GetInt (name);
-			public static int GetInt (ContentResolver cr, string name, int def) => int.TryParse (GetString (cr, name), out int v) ? v : def;
-		}
-
-		public sealed class System : Java.Lang.Object
-		{
-			public static string GetString (ContentResolver resolver, string name) => Get (name);
-			public static int GetInt (ContentResolver cr, string name, int def) => int.TryParse (Get (name), out int v) ? v : def;
 		}
 	}
 
@@ -135,44 +117,14 @@ namespace Android.Provider
 
 	public enum AddressDataKind
 	{
-		Custom = 0,
-		Home = 1,
-		Work = 2,
-		Other = 3,
 	}
 
 	public enum EmailDataKind
 	{
-		Custom = 0,
-		Home = 1,
-		Work = 2,
-		Other = 3,
-		Mobile = 4,
 	}
 
 	public enum PhoneDataKind
 	{
-		Custom = 0,
-		Home = 1,
-		Mobile = 2,
-		Work = 3,
-		FaxWork = 4,
-		FaxHome = 5,
-		Pager = 6,
-		Other = 7,
-		Callback = 8,
-		Car = 9,
-		CompanyMain = 10,
-		Isdn = 11,
-		Main = 12,
-		OtherFax = 13,
-		Radio = 14,
-		Telex = 15,
-		TtyTdd = 16,
-		WorkMobile = 17,
-		WorkPager = 18,
-		Assistant = 19,
-		Mms = 20,
 	}
 
 	public sealed class ContactsContract : Java.Lang.Object

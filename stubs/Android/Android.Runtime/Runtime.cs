@@ -10,8 +10,6 @@ namespace Android.Runtime
 	{
 		DoNotTransfer = 0,
 		TransferLocalRef = 1,
-		TransferGlobalRef = 2,
-		DoNotRegister = 16,
 	}
 
 	public interface IJavaObject : IDisposable
@@ -19,35 +17,26 @@ namespace Android.Runtime
 		IntPtr Handle { get; }
 	}
 
+	// The Java names the bindings give: nothing here reads them.
 	[AttributeUsage (AttributeTargets.All, AllowMultiple = false)]
 	public sealed class RegisterAttribute : Attribute
 	{
-		public RegisterAttribute (string name) { Name = name; }
-		public RegisterAttribute (string name, string signature, string connector) : this (name)
-		{
-			Signature = signature;
-			Connector = connector;
-		}
-		public string Name { get; }
-		public string Signature { get; set; }
-		public string Connector { get; set; }
+		public RegisterAttribute (string name) { }
+		public RegisterAttribute (string name, string signature, string connector) { }
 		public bool DoNotGenerateAcw { get; set; }
-		public int ApiSince { get; set; }
 	}
 
 	[AttributeUsage (AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
 	public sealed class GeneratedEnumAttribute : Attribute { }
 
+	// An argument of a JNI call; no call reaches a Java VM, so the value is not kept.
 	public struct JValue
 	{
-		readonly long value;
-		readonly IntPtr handle;
-
-		public JValue (bool value) { this.value = value ? 1 : 0; handle = IntPtr.Zero; }
-		public JValue (int value) { this.value = value; handle = IntPtr.Zero; }
-		public JValue (long value) { this.value = value; handle = IntPtr.Zero; }
-		public JValue (IntPtr value) { this.value = 0; handle = value; }
-		public JValue (IJavaObject value) { this.value = 0; handle = value == null ? IntPtr.Zero : value.Handle; }
+		public JValue (bool value) { }
+		public JValue (int value) { }
+		public JValue (long value) { }
+		public JValue (IntPtr value) { }
+		public JValue (IJavaObject value) { }
 	}
 
 	public static class JNINativeWrapper
@@ -82,7 +71,6 @@ namespace Android.Runtime
 		public static int CallIntMethod (IntPtr jobject, IntPtr jmethod) => 0;
 		public static int CallIntMethod (IntPtr jobject, IntPtr jmethod, JValue* parms) => 0;
 		public static IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod) => IntPtr.Zero;
-		public static IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod, JValue* parms) => IntPtr.Zero;
 		public static IntPtr CallStaticObjectMethod (IntPtr jclass, IntPtr jmethod, JValue* parms) => IntPtr.Zero;
 
 		public static IntPtr GetObjectField (IntPtr jobject, IntPtr jfieldID) => IntPtr.Zero;
@@ -100,6 +88,5 @@ namespace Android.Runtime
 		public static string GetClassNameFromInstance (IntPtr jobject) => null;
 		public static IntPtr NewArray<T> (T[] value) => IntPtr.Zero;
 		public static void CopyArray<T> (IntPtr src, T[] dest) { }
-		public static void CopyArray<T> (T[] src, IntPtr dest) { }
 	}
 }

@@ -3,18 +3,13 @@
 // hidden) and tells its callback when the state changes; a hidden sheet's view is gone.
 using System;
 using System.Runtime.CompilerServices;
-using Android.Content;
 using Android.Runtime;
-using Android.Util;
 using Android.Views;
 
 namespace Android.Support.Design.Widget
 {
-	[Register ("android/support/design/widget/BottomSheetBehavior", DoNotGenerateAcw = true)]
 	public class BottomSheetBehavior : CoordinatorLayout.Behavior
 	{
-		public const int StateDragging = 1;
-		public const int StateSettling = 2;
 		public const int StateExpanded = 3;
 		public const int StateCollapsed = 4;
 		public const int StateHidden = 5;
@@ -26,9 +21,7 @@ namespace Android.Support.Design.Widget
 		BottomSheetCallback callback;
 
 		public BottomSheetBehavior () { }
-		public BottomSheetBehavior (Context context, IAttributeSet attrs) : base (context, attrs) { }
 
-		[Register ("android/support/design/widget/BottomSheetBehavior$BottomSheetCallback", DoNotGenerateAcw = true)]
 		public abstract class BottomSheetCallback : Java.Lang.Object
 		{
 			protected BottomSheetCallback () { }
@@ -51,8 +44,6 @@ namespace Android.Support.Design.Widget
 			behavior.sheet = view;
 			return behavior;
 		}
-
-		public int PeekHeight { get; set; }
 		public bool Hideable { get; set; }
 
 		public int State {

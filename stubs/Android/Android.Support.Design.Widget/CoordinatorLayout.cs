@@ -1,6 +1,5 @@
 // Stand-in for the Android Support Design library's CoordinatorLayout: a FrameLayout whose children's
 // layout parameters can carry a Behavior (such as a BottomSheetBehavior).
-using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -9,24 +8,18 @@ using Android.Widget;
 
 namespace Android.Support.Design.Widget
 {
-	[Register ("android/support/design/widget/CoordinatorLayout", DoNotGenerateAcw = true)]
 	public class CoordinatorLayout : FrameLayout
 	{
 		public CoordinatorLayout (Context context) : base (context) { }
-		public CoordinatorLayout (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		public CoordinatorLayout (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { }
-		protected CoordinatorLayout (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public override ViewGroup.LayoutParams GenerateLayoutParams (IAttributeSet attrs) => new LayoutParams (Context, attrs);
 		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams () => new LayoutParams (LayoutParams.WrapContent, LayoutParams.WrapContent);
 		protected override ViewGroup.LayoutParams GenerateLayoutParams (ViewGroup.LayoutParams p) => new LayoutParams (p);
 		protected override bool CheckLayoutParams (ViewGroup.LayoutParams p) => p is LayoutParams;
 
-		[Register ("android/support/design/widget/CoordinatorLayout$Behavior", DoNotGenerateAcw = true)]
 		public abstract class Behavior : Java.Lang.Object
 		{
 			protected Behavior () { }
-			protected Behavior (Context context, IAttributeSet attrs) { }
 		}
 
 		public new class LayoutParams : FrameLayout.LayoutParams

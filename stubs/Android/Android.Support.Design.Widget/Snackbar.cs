@@ -14,7 +14,6 @@ using Android.Widget;
 
 namespace Android.Support.Design.Widget
 {
-	[Register ("android/support/design/widget/Snackbar", DoNotGenerateAcw = true)]
 	public sealed class Snackbar : Java.Lang.Object
 	{
 		public const int LengthIndefinite = -2;
@@ -53,8 +52,6 @@ namespace Android.Support.Design.Widget
 			return snackbar;
 		}
 
-		public static Snackbar Make (View view, int resId, int duration) => Make (view, view.Context.Resources.GetString (resId), duration);
-
 		static ViewGroup FindSuitableParent (View view)
 		{
 			ViewGroup fallback = null;
@@ -69,11 +66,6 @@ namespace Android.Support.Design.Widget
 			}
 			return fallback ?? view?.RootView as ViewGroup;
 		}
-
-		public View View => view;
-		public int Duration => duration;
-		public bool IsShown => shown;
-		public string Text => text;
 
 		public Snackbar SetText (string message)
 		{
@@ -92,8 +84,6 @@ namespace Android.Support.Design.Widget
 			};
 			return this;
 		}
-
-		public Snackbar SetAction (int resId, Action<View> clickHandler) => SetAction (view.Context.Resources.GetString (resId), clickHandler);
 
 		public void Show ()
 		{

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
@@ -13,7 +12,6 @@ using Android.Widget;
 
 namespace Android.Support.Design.Widget
 {
-	[Register ("android/support/design/widget/TabLayout", DoNotGenerateAcw = true)]
 	public class TabLayout : FrameLayout
 	{
 		public const int GravityFill = 0;
@@ -30,10 +28,7 @@ namespace Android.Support.Design.Widget
 			strip = new LinearLayout (context) { Orientation = Orientation.Horizontal };
 			AddView (strip);
 		}
-		public TabLayout (Context context, IAttributeSet attrs, int defStyleAttr) : this (context, attrs) { }
-		protected TabLayout (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
-		[Register ("android/support/design/widget/TabLayout$OnTabSelectedListener", DoNotGenerateAcw = true)]
 		public interface IOnTabSelectedListener : IJavaObject
 		{
 			void OnTabSelected (Tab tab);
@@ -53,7 +48,6 @@ namespace Android.Support.Design.Widget
 
 		public void AddTab (Tab tab) => AddTab (tab, tabs.Count == 0);
 		public void AddTab (Tab tab, bool setSelected) => AddTab (tab, tabs.Count, setSelected);
-		public void AddTab (Tab tab, int position) => AddTab (tab, position, tabs.Count == 0);
 
 		public void AddTab (Tab tab, int position, bool setSelected)
 		{
@@ -106,7 +100,6 @@ namespace Android.Support.Design.Widget
 			}
 		}
 
-		[Register ("android/support/design/widget/TabLayout$Tab", DoNotGenerateAcw = true)]
 		public sealed class Tab : Java.Lang.Object
 		{
 			internal readonly TabLayout parent;
@@ -114,7 +107,6 @@ namespace Android.Support.Design.Widget
 			internal int position = -1;
 			TextView textView;
 			View customView;
-			string text;
 
 			internal Tab (TabLayout parent)
 			{
@@ -126,19 +118,6 @@ namespace Android.Support.Design.Widget
 			}
 
 			public int Position => position;
-			public Java.Lang.Object Tag { get; set; }
-			public View CustomView => customView;
-			public string Text => text;
-			public Android.Graphics.Drawables.Drawable Icon { get; private set; }
-
-			public Tab SetText (string text)
-			{
-				this.text = text;
-				textView.Text = text ?? "";
-				return this;
-			}
-
-			public Tab SetText (int resId) => SetText (parent.Context.Resources.GetString (resId));
 
 			public Tab SetCustomView (View view)
 			{
@@ -153,31 +132,9 @@ namespace Android.Support.Design.Widget
 				return this;
 			}
 
-			public Tab SetCustomView (int layoutResId) =>
-				SetCustomView (LayoutInflater.From (parent.Context).Inflate (layoutResId, view, false));
-
-			public Tab SetIcon (int resId)
-			{
-				Icon = resId == 0 ? null : Android.Graphics.Drawables.Drawable.FromResource (resId);
-				return this;
-			}
-
-			public Tab SetIcon (Android.Graphics.Drawables.Drawable icon)
-			{
-				Icon = icon;
-				return this;
-			}
-
-			public Tab SetTag (Java.Lang.Object tag)
-			{
-				Tag = tag;
-				return this;
-			}
-
 			public void Select () => parent.SelectTab (this);
 		}
 
-		[Register ("android/support/design/widget/TabLayout$TabLayoutOnPageChangeListener", DoNotGenerateAcw = true)]
 		public class TabLayoutOnPageChangeListener : Java.Lang.Object, Android.Support.V4.View.ViewPager.IOnPageChangeListener
 		{
 			readonly WeakReference<TabLayout> tabLayout;
@@ -186,9 +143,6 @@ namespace Android.Support.Design.Widget
 			{
 				this.tabLayout = new WeakReference<TabLayout> (tabLayout);
 			}
-
-			public virtual void OnPageScrollStateChanged (int state) { }
-			public virtual void OnPageScrolled (int position, float positionOffset, int positionOffsetPixels) { }
 
 			public virtual void OnPageSelected (int position)
 			{

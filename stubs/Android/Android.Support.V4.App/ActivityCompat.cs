@@ -1,12 +1,10 @@
 // Stand-in for the Android Support library's ActivityCompat (v4): runtime permission requests go to
 // the activity (the runtime asks the user and answers OnRequestPermissionsResult on the UI thread).
-using System;
 using Android.App;
 using Android.Runtime;
 
 namespace Android.Support.V4.App
 {
-	[Register ("android/support/v4/app/ActivityCompat", DoNotGenerateAcw = true)]
 	public class ActivityCompat : Android.Support.V4.Content.ContextCompat
 	{
 		protected ActivityCompat () { }

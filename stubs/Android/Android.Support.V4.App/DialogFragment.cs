@@ -11,9 +11,6 @@ using Android.Views;
 
 namespace Android.Support.V4.App
 {
-	using View = Android.Views.View;
-
-	[Register ("android/support/v4/app/DialogFragment", DoNotGenerateAcw = true)]
 	public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
 	{
 		const int StyleNormal = 0;
@@ -31,18 +28,9 @@ namespace Android.Support.V4.App
 		Dialog dialog;
 
 		public DialogFragment () { }
-		public DialogFragment (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public Dialog Dialog => dialog;
 		public int Theme => theme;
-
-		public bool Cancelable {
-			get => cancelable;
-			set {
-				cancelable = value;
-				dialog?.SetCancelable (value);
-			}
-		}
 
 		public void SetStyle (int style, int theme)
 		{
@@ -58,15 +46,6 @@ namespace Android.Support.V4.App
 			dismissed = false;
 			shownByMe = true;
 			manager.BeginTransaction ().Add (this, tag).Commit ();
-		}
-
-		public int Show (FragmentTransaction transaction, string tag)
-		{
-			dismissed = false;
-			shownByMe = true;
-			transaction.Add (this, tag);
-			viewDestroyed = false;
-			return transaction.Commit ();
 		}
 
 		public void Dismiss () => DismissInternal (false);
@@ -132,8 +111,6 @@ namespace Android.Support.V4.App
 					throw new InvalidOperationException ("DialogFragment can not be attached to a container view");
 				dialog.SetContentView (view);
 			}
-			if (Activity != null)
-				dialog.OwnerActivity = Activity;
 			dialog.SetCancelable (cancelable);
 			dialog.SetOnCancelListener (this);
 			dialog.SetOnDismissListener (this);

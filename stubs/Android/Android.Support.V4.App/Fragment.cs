@@ -12,7 +12,6 @@ namespace Android.Support.V4.App
 {
 	using View = Android.Views.View;
 
-	[Register ("android/support/v4/app/Fragment", DoNotGenerateAcw = true)]
 	public class Fragment : Java.Lang.Object
 	{
 		// The states a fragment moves through, in order.
@@ -46,7 +45,6 @@ namespace Android.Support.V4.App
 		Bundle arguments;
 
 		public Fragment () { }
-		public Fragment (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		internal static Fragment Instantiate (Context context, string fname, Bundle args)
 		{
@@ -89,8 +87,6 @@ namespace Android.Support.V4.App
 		internal LoaderManagerImpl loaderManager;
 		public LoaderManager LoaderManager => loaderManager ??= new LoaderManagerImpl ();
 		public View View => view;
-		public int Id => fragmentId;
-		public string Tag => tag;
 
 		public Bundle Arguments {
 			get => arguments;
@@ -101,8 +97,6 @@ namespace Android.Support.V4.App
 			}
 		}
 
-		public bool RetainInstance { get; set; }
-
 		public bool IsAdded => host != null && added;
 
 		public virtual bool UserVisibleHint {
@@ -111,10 +105,6 @@ namespace Android.Support.V4.App
 		}
 
 		public virtual void SetMenuVisibility (bool menuVisible) => this.menuVisible = menuVisible;
-
-		public string GetString (int resId) => Resources.GetString (resId);
-
-		public LayoutInflater LayoutInflater => LayoutInflater.From (host);
 
 		// The inflater handed to OnCreateView (a dialog fragment makes its dialog here first).
 		internal virtual LayoutInflater GetLayoutInflaterForView (Bundle savedInstanceState) =>

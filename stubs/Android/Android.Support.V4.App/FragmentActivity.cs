@@ -11,7 +11,6 @@ using Android.Runtime;
 
 namespace Android.Support.V4.App
 {
-	[Register ("android/support/v4/app/FragmentActivity", DoNotGenerateAcw = true)]
 	public class FragmentActivity : Android.App.Activity
 	{
 		FragmentManagerImpl fragments;
@@ -22,7 +21,6 @@ namespace Android.Support.V4.App
 		int nextRequestIndex;
 
 		public FragmentActivity () { }
-		public FragmentActivity (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public FragmentManager SupportFragmentManager => fragments ??= new FragmentManagerImpl (this);
 
@@ -129,7 +127,7 @@ namespace Android.Support.V4.App
 			StartActivityForResult (intent, ((requestIndex + 1) << 16) + (requestCode & 0xffff));
 		}
 
-		protected override void OnActivityResult (int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
+		protected override void OnActivityResult (int requestCode, Android.App.Result resultCode, Intent data)
 		{
 			int requestIndex = requestCode >> 16;
 			if (requestIndex != 0) {

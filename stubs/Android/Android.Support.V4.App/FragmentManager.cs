@@ -21,7 +21,6 @@ namespace Android.Support.V4.App
 {
 	using View = Android.Views.View;
 
-	[Register ("android/support/v4/app/FragmentManager", DoNotGenerateAcw = true)]
 	public abstract class FragmentManager : Java.Lang.Object
 	{
 		// The host: the activity, and the parent fragment for a child manager.
@@ -105,8 +104,6 @@ namespace Android.Support.V4.App
 			RunOnUiThread (() => ran = ExecPendingActions ());
 			return ran;
 		}
-
-		public void PopBackStack () => Enqueue (new BackStackRecord (this) { popOnly = true });
 
 		public bool PopBackStackImmediate ()
 		{
@@ -547,7 +544,6 @@ namespace Android.Support.V4.App
 		public FragmentManagerImpl (Fragment parent) : base (null, parent) { }
 	}
 
-	[Register ("android/support/v4/app/FragmentTransaction", DoNotGenerateAcw = true)]
 	public abstract class FragmentTransaction : Java.Lang.Object
 	{
 		public const int TransitFragmentFade = 4099;
@@ -566,9 +562,7 @@ namespace Android.Support.V4.App
 		public abstract FragmentTransaction Attach (Fragment fragment);
 		public abstract bool IsEmpty { get; }
 		public abstract FragmentTransaction SetCustomAnimations (int enter, int exit);
-		public abstract FragmentTransaction SetCustomAnimations (int enter, int exit, int popEnter, int popExit);
 		public abstract FragmentTransaction SetTransition (int transit);
-		public abstract FragmentTransaction AddToBackStack (string name);
 		public abstract FragmentTransaction DisallowAddToBackStack ();
 		public abstract int Commit ();
 		public abstract int CommitAllowingStateLoss ();
@@ -593,7 +587,6 @@ namespace Android.Support.V4.App
 		internal bool addToBackStack;
 		bool allowAddToBackStack = true;
 		bool committed;
-		internal string name;
 		int id = -1;
 		internal int transition;
 
@@ -645,17 +638,7 @@ namespace Android.Support.V4.App
 		public override bool IsEmpty => ops.Count == 0;
 
 		public override FragmentTransaction SetCustomAnimations (int enter, int exit) => this;
-		public override FragmentTransaction SetCustomAnimations (int enter, int exit, int popEnter, int popExit) => this;
 		public override FragmentTransaction SetTransition (int transit) { transition = transit; return this; }
-
-		public override FragmentTransaction AddToBackStack (string name)
-		{
-			if (!allowAddToBackStack)
-				throw new InvalidOperationException ("This FragmentTransaction is not allowed to be added to the back stack.");
-			addToBackStack = true;
-			this.name = name;
-			return this;
-		}
 
 		public override FragmentTransaction DisallowAddToBackStack ()
 		{

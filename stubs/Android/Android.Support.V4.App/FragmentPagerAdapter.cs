@@ -10,7 +10,6 @@ namespace Android.Support.V4.App
 {
 	using View = Android.Views.View;
 
-	[Register ("android/support/v4/app/FragmentPagerAdapter", DoNotGenerateAcw = true)]
 	public abstract class FragmentPagerAdapter : Android.Support.V4.View.PagerAdapter
 	{
 		readonly FragmentManager fragmentManager;
@@ -18,7 +17,6 @@ namespace Android.Support.V4.App
 		Fragment currentPrimaryItem;
 
 		protected FragmentPagerAdapter (FragmentManager fm) { fragmentManager = fm; }
-		protected FragmentPagerAdapter (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public abstract Fragment GetItem (int position);
 

@@ -10,10 +10,8 @@ using Android.Support.V4.Content;
 
 namespace Android.Support.V4.App
 {
-	[Register ("android/support/v4/app/LoaderManager", DoNotGenerateAcw = true)]
 	public abstract class LoaderManager : Java.Lang.Object
 	{
-		[Register ("android/support/v4/app/LoaderManager$LoaderCallbacks", DoNotGenerateAcw = true)]
 		public interface ILoaderCallbacks : IJavaObject
 		{
 			Loader OnCreateLoader (int id, Bundle args);

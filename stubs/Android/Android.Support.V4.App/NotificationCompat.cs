@@ -10,14 +10,10 @@ using Android.Runtime;
 
 namespace Android.Support.V4.App
 {
-	[Register ("android/support/v4/app/NotificationCompat", DoNotGenerateAcw = true)]
 	public class NotificationCompat : Java.Lang.Object
 	{
 		public const string CategoryAlarm = "alarm";
-		public const string CategoryMessage = "msg";
-		public const string CategoryReminder = "reminder";
 
-		[Register ("android/support/v4/app/NotificationCompat$Builder", DoNotGenerateAcw = true)]
 		public class Builder : Java.Lang.Object
 		{
 			readonly Context context;
@@ -32,7 +28,6 @@ namespace Android.Support.V4.App
 
 			[Obsolete ("deprecated")]
 			public Builder (Context context) { this.context = context; }
-			public Builder (Context context, string channelId) { this.context = context; this.channelId = channelId; }
 
 			public Builder SetContentTitle (string title) { this.title = title; return this; }
 			public Builder SetContentText (string text) { this.text = text; return this; }
@@ -88,14 +83,12 @@ namespace Android.Support.V4.App
 			}
 		}
 
-		[Register ("android/support/v4/app/NotificationCompat$Style", DoNotGenerateAcw = true)]
 		public abstract class Style : Java.Lang.Object
 		{
 			internal string bigContentTitle;
 			internal abstract string ExpandedText { get; }
 		}
 
-		[Register ("android/support/v4/app/NotificationCompat$BigTextStyle", DoNotGenerateAcw = true)]
 		public class BigTextStyle : Style
 		{
 			string bigText;
@@ -108,7 +101,6 @@ namespace Android.Support.V4.App
 			internal override string ExpandedText => bigText;
 		}
 
-		[Register ("android/support/v4/app/NotificationCompat$InboxStyle", DoNotGenerateAcw = true)]
 		public class InboxStyle : Style
 		{
 			readonly List<string> lines = new List<string> ();

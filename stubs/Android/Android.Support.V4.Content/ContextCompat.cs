@@ -7,7 +7,6 @@ using Android.Runtime;
 
 namespace Android.Support.V4.Content
 {
-	[Register ("android/support/v4/content/ContextCompat", DoNotGenerateAcw = true)]
 	public class ContextCompat : Java.Lang.Object
 	{
 		protected ContextCompat () { }
@@ -20,7 +19,5 @@ namespace Android.Support.V4.Content
 		}
 
 		public static int GetColor (Context context, int id) => (int) context.Resources.GetColor (id);
-
-		public static Android.Graphics.Drawables.Drawable GetDrawable (Context context, int id) => context.Resources.GetDrawable (id);
 	}
 }

@@ -9,7 +9,6 @@ using Android.Runtime;
 
 namespace Android.Support.V4.Content
 {
-	[Register ("android/support/v4/content/FileProvider", DoNotGenerateAcw = true)]
 	public class FileProvider : ContentProvider
 	{
 		public FileProvider () { }

@@ -10,7 +10,6 @@ using Android.Runtime;
 
 namespace Android.Support.V4.Content
 {
-	[Register ("android/support/v4/content/Loader", DoNotGenerateAcw = true)]
 	public class Loader : Java.Lang.Object
 	{
 		internal Action<Loader, Java.Lang.Object> onLoadComplete;
@@ -72,7 +71,6 @@ namespace Android.Support.V4.Content
 		internal int Generation => loadGeneration;
 	}
 
-	[Register ("android/support/v4/content/AsyncTaskLoader", DoNotGenerateAcw = true)]
 	public abstract class AsyncTaskLoader : Loader
 	{
 		protected AsyncTaskLoader (Context context) : base (context) { }
@@ -100,12 +98,9 @@ namespace Android.Support.V4.Content
 		}
 	}
 
-	[Register ("android/support/v4/content/CursorLoader", DoNotGenerateAcw = true)]
 	public class CursorLoader : AsyncTaskLoader
 	{
 		ICursor cursor;
-
-		public CursorLoader (Context context) : base (context) { }
 
 		public CursorLoader (Context context, Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) : base (context)
 		{

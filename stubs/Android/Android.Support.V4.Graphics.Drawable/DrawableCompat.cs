@@ -1,6 +1,5 @@
 // Stand-in for the Android Support library's DrawableCompat (v4): tinting a drawable (kept as its
 // colour filter).
-using System;
 using Android.Graphics;
 using Android.Runtime;
 
@@ -8,7 +7,6 @@ namespace Android.Support.V4.Graphics.Drawable
 {
 	using Drawable = Android.Graphics.Drawables.Drawable;
 
-	[Register ("android/support/v4/graphics/drawable/DrawableCompat", DoNotGenerateAcw = true)]
 	public static class DrawableCompat
 	{
 		public static Drawable Wrap (Drawable drawable) => drawable;

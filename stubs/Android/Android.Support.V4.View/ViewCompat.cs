@@ -9,7 +9,6 @@ using Android.Views;
 
 namespace Android.Support.V4.View
 {
-	[Register ("android/support/v4/view/ViewCompat", DoNotGenerateAcw = true)]
 	public static class ViewCompat
 	{
 		/// <summary>On the next frame the view computes its scroll (a settling drag helper moves on).</summary>
@@ -21,16 +20,13 @@ namespace Android.Support.V4.View
 		}
 	}
 
-	[Register ("android/support/v4/view/GravityCompat", DoNotGenerateAcw = true)]
 	public static class GravityCompat
 	{
-		public const int RelativeLayoutDirection = 8388608;
 		public const int Start = 8388611;
 		public const int End = 8388613;
 		public const int RelativeHorizontalGravityMask = 8388615;
 	}
 
-	[Register ("android/support/v4/view/MenuItemCompat", DoNotGenerateAcw = true)]
 	public static class MenuItemCompat
 	{
 		public const int ShowAsActionIfRoom = 1;
@@ -40,11 +36,8 @@ namespace Android.Support.V4.View
 		sealed class Box { public int value; }
 
 		public static void SetShowAsAction (IMenuItem item, int actionEnum) => showAsAction.GetOrCreateValue (item).value = actionEnum;
-
-		internal static int GetShowAsAction (IMenuItem item) => showAsAction.TryGetValue (item, out var b) ? b.value : 0;
 	}
 
-	[Register ("android/support/v4/view/MenuCompat", DoNotGenerateAcw = true)]
 	public static class MenuCompat
 	{
 		[Obsolete ("deprecated")]

@@ -14,7 +14,6 @@ using Android.Views;
 
 namespace Android.Support.V4.View
 {
-	[Register ("android/support/v4/view/PagerAdapter", DoNotGenerateAcw = true)]
 	public abstract class PagerAdapter : Java.Lang.Object
 	{
 		public const int PositionUnchanged = -1;
@@ -23,7 +22,6 @@ namespace Android.Support.V4.View
 		internal ViewPager pager;
 
 		protected PagerAdapter () { }
-		protected PagerAdapter (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public abstract int Count { get; }
 
@@ -48,7 +46,6 @@ namespace Android.Support.V4.View
 		public virtual void NotifyDataSetChanged () => pager?.DataSetChanged ();
 	}
 
-	[Register ("android/support/v4/view/ViewPager", DoNotGenerateAcw = true)]
 	public class ViewPager : ViewGroup
 	{
 		sealed class ItemInfo
@@ -67,15 +64,11 @@ namespace Android.Support.V4.View
 
 		public ViewPager (Context context) : base (context) { }
 		public ViewPager (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		protected ViewPager (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b) { }
 
-		[Register ("android/support/v4/view/ViewPager$OnPageChangeListener", DoNotGenerateAcw = true)]
 		public interface IOnPageChangeListener : IJavaObject
 		{
-			void OnPageScrollStateChanged (int state);
-			void OnPageScrolled (int position, float positionOffset, int positionOffsetPixels);
 			void OnPageSelected (int position);
 		}
 
@@ -117,11 +110,6 @@ namespace Android.Support.V4.View
 				if (populated)
 					Populate ();
 			}
-		}
-
-		public int CurrentItem {
-			get => curItem;
-			set => SetCurrentItem (value, !populated);
 		}
 
 		public void SetCurrentItem (int item, bool smoothScroll)

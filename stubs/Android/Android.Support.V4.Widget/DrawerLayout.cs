@@ -15,7 +15,6 @@ namespace Android.Support.V4.Widget
 {
 	using View = Android.Views.View;
 
-	[Register ("android/support/v4/widget/DrawerLayout", DoNotGenerateAcw = true)]
 	public class DrawerLayout : ViewGroup
 	{
 		public const int LockModeUnlocked = 0;
@@ -29,8 +28,6 @@ namespace Android.Support.V4.Widget
 
 		public DrawerLayout (Context context) : base (context) { }
 		public DrawerLayout (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		public DrawerLayout (Context context, IAttributeSet attrs, int defStyle) : base (context, attrs, defStyle) { }
-		protected DrawerLayout (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b) { }
 
@@ -39,7 +36,6 @@ namespace Android.Support.V4.Widget
 			void OnDrawerClosed (View drawerView);
 			void OnDrawerOpened (View drawerView);
 			void OnDrawerSlide (View drawerView, float slideOffset);
-			void OnDrawerStateChanged (int newState);
 		}
 
 		[Obsolete ("deprecated")]
@@ -158,7 +154,6 @@ namespace Android.Support.V4.Widget
 		}
 
 		public void OpenDrawer (int gravity) => OpenDrawer (RequireDrawer (gravity));
-		public void OpenDrawer (int gravity, bool animate) => OpenDrawer (gravity);
 
 		public void OpenDrawer (View drawerView)
 		{
@@ -175,7 +170,6 @@ namespace Android.Support.V4.Widget
 		}
 
 		public void CloseDrawer (int gravity) => CloseDrawer (RequireDrawer (gravity));
-		public void CloseDrawer (int gravity, bool animate) => CloseDrawer (gravity);
 
 		public void CloseDrawer (View drawerView)
 		{
@@ -204,7 +198,6 @@ namespace Android.Support.V4.Widget
 
 		public bool IsDrawerOpen (View drawer) => openDrawers.Contains (drawer);
 		public bool IsDrawerVisible (int drawerGravity) => IsDrawerOpen (drawerGravity);
-		public bool IsDrawerVisible (View drawer) => IsDrawerOpen (drawer);
 
 		public void SetDrawerLockMode (int lockMode)
 		{
@@ -219,21 +212,6 @@ namespace Android.Support.V4.Widget
 				if (e != null)
 					OpenDrawer (e);
 			}
-		}
-
-		public void SetDrawerLockMode (int lockMode, int edgeGravity)
-		{
-			if (Side (edgeGravity) == GravityCompat.End)
-				lockModeEnd = lockMode;
-			else
-				lockModeStart = lockMode;
-			var d = FindDrawer (edgeGravity);
-			if (d == null)
-				return;
-			if (lockMode == LockModeLockedClosed)
-				CloseDrawer (d);
-			else if (lockMode == LockModeLockedOpen)
-				OpenDrawer (d);
 		}
 
 		public int GetDrawerLockMode (int edgeGravity) => Side (edgeGravity) == GravityCompat.End ? lockModeEnd : lockModeStart;

@@ -2,7 +2,6 @@
 // child that a downward pull refreshes. A pull (touch down, move down far enough, lift) while enabled
 // and not refreshing sets Refreshing and tells the refresh listeners; the app clears Refreshing.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -10,9 +9,6 @@ using Android.Views;
 
 namespace Android.Support.V4.Widget
 {
-	using View = Android.Views.View;
-
-	[Register ("android/support/v4/widget/SwipeRefreshLayout", DoNotGenerateAcw = true)]
 	public class SwipeRefreshLayout : ViewGroup
 	{
 		const float PullDistance = 64f * 3;
@@ -22,7 +18,6 @@ namespace Android.Support.V4.Widget
 
 		public SwipeRefreshLayout (Context context) : base (context) { }
 		public SwipeRefreshLayout (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		protected SwipeRefreshLayout (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b) { }
 
@@ -36,8 +31,6 @@ namespace Android.Support.V4.Widget
 			public EventHandler Handler;
 			public void OnRefresh () => Handler?.Invoke (this, EventArgs.Empty);
 		}
-
-		public void SetOnRefreshListener (IOnRefreshListener listener) => this.listener = listener;
 
 		public event EventHandler Refresh {
 			add => listener = new RefreshListener { Handler = value };

@@ -9,7 +9,6 @@ namespace Android.Support.V4.Widget
 {
 	using View = Android.Views.View;
 
-	[Register ("android/support/v4/widget/ViewDragHelper", DoNotGenerateAcw = true)]
 	public class ViewDragHelper : Java.Lang.Object
 	{
 		public const int StateIdle = 0;
@@ -29,11 +28,8 @@ namespace Android.Support.V4.Widget
 			this.parent = parent ?? throw new ArgumentException ("Parent view may not be null");
 			this.callback = callback ?? throw new ArgumentException ("Callback may not be null");
 		}
-
-		public static ViewDragHelper Create (ViewGroup forParent, Callback cb) => new ViewDragHelper (forParent, cb);
 		public static ViewDragHelper Create (ViewGroup forParent, float sensitivity, Callback cb) => new ViewDragHelper (forParent, cb);
 
-		[Register ("android/support/v4/widget/ViewDragHelper$Callback", DoNotGenerateAcw = true)]
 		public abstract class Callback : Java.Lang.Object
 		{
 			public virtual void OnViewDragStateChanged (int state) { }

@@ -13,7 +13,6 @@ using Android.Widget;
 
 namespace Android.Support.V7.App
 {
-	[Register ("android/support/v7/app/ActionBar", DoNotGenerateAcw = true)]
 	public abstract class ActionBar : Java.Lang.Object
 	{
 		internal const int DisplayShowHome = 2;
@@ -149,7 +148,6 @@ namespace Android.Support.V7.App
 				((TabImpl) tabs[i]).position = i;
 		}
 
-		[Register ("android/support/v7/app/ActionBar$TabListener", DoNotGenerateAcw = true)]
 		public interface ITabListener : IJavaObject
 		{
 			void OnTabSelected (Tab tab, FragmentTransaction ft);
@@ -157,12 +155,10 @@ namespace Android.Support.V7.App
 			void OnTabReselected (Tab tab, FragmentTransaction ft);
 		}
 
-		[Register ("android/support/v7/app/ActionBar$Tab", DoNotGenerateAcw = true)]
 		public abstract class Tab : Java.Lang.Object
 		{
 			public abstract int Position { get; }
 			public abstract string Text { get; }
-			public abstract Java.Lang.Object Tag { get; }
 			public abstract Tab SetText (string text);
 			public abstract Tab SetTag (Java.Lang.Object obj);
 			public abstract Tab SetTabListener (ITabListener listener);
@@ -181,7 +177,6 @@ namespace Android.Support.V7.App
 
 			public override int Position => position;
 			public override string Text => text;
-			public override Java.Lang.Object Tag => tag;
 
 			public override Tab SetText (string text) { this.text = text; Changed (); return this; }
 			public override Tab SetTag (Java.Lang.Object obj) { tag = obj; return this; }

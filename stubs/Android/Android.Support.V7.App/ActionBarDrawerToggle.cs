@@ -10,7 +10,6 @@ using Android.Views;
 
 namespace Android.Support.V7.App
 {
-	[Register ("android/support/v7/app/ActionBarDrawerToggle", DoNotGenerateAcw = true)]
 	public class ActionBarDrawerToggle : Java.Lang.Object, DrawerLayout.IDrawerListener
 	{
 		readonly Activity activity;
@@ -19,9 +18,6 @@ namespace Android.Support.V7.App
 		readonly int openDrawerContentDescRes;
 		readonly int closeDrawerContentDescRes;
 		bool drawerIndicatorEnabled = true;
-
-		public ActionBarDrawerToggle (Activity activity, DrawerLayout drawerLayout, int openDrawerContentDescRes, int closeDrawerContentDescRes)
-			: this (activity, drawerLayout, null, openDrawerContentDescRes, closeDrawerContentDescRes) { }
 
 		public ActionBarDrawerToggle (Activity activity, DrawerLayout drawerLayout, Android.Support.V7.Widget.Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes)
 		{

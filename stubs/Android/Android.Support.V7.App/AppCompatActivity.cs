@@ -2,21 +2,17 @@
 // action bar. The action bar is either a Toolbar of the layout (SetSupportActionBar) or, when the app
 // asks for SupportActionBar without one, a bar of the window: a view put first in the activity's
 // content frame (title, up button, navigation tabs) so the device shows it.
-using System;
-using Android.OS;
 using Android.Runtime;
 using Android.Support.V4.App;
 using Android.Views;
 
 namespace Android.Support.V7.App
 {
-	[Register ("android/support/v7/app/AppCompatActivity", DoNotGenerateAcw = true)]
 	public class AppCompatActivity : FragmentActivity
 	{
 		ActionBar actionBar;
 
 		public AppCompatActivity () { }
-		public AppCompatActivity (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public ActionBar SupportActionBar {
 			get {
@@ -45,12 +41,6 @@ namespace Android.Support.V7.App
 		public override void SetContentView (View view)
 		{
 			base.SetContentView (view);
-			(actionBar as WindowDecorActionBar)?.AttachToContent ();
-		}
-
-		public override void SetContentView (View view, ViewGroup.LayoutParams @params)
-		{
-			base.SetContentView (view, @params);
 			(actionBar as WindowDecorActionBar)?.AttachToContent ();
 		}
 

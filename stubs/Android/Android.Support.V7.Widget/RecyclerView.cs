@@ -5,7 +5,6 @@
 // change.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -13,13 +12,10 @@ using Android.Views;
 
 namespace Android.Support.V7.Widget
 {
-	[Register ("android/support/v7/widget/RecyclerView", DoNotGenerateAcw = true)]
 	public class RecyclerView : ViewGroup
 	{
 		public const int NoPosition = -1;
 		public const long NoId = -1;
-		public const int Horizontal = 0;
-		public const int Vertical = 1;
 
 		Adapter adapter;
 		LayoutManager layoutManager;
@@ -27,12 +23,8 @@ namespace Android.Support.V7.Widget
 
 		public RecyclerView (Context context) : base (context) { }
 		public RecyclerView (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		public RecyclerView (Context context, IAttributeSet attrs, int defStyle) : base (context, attrs, defStyle) { }
-		protected RecyclerView (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b) { }
-
-		public Adapter GetAdapter () => adapter;
 
 		public virtual void SetAdapter (Adapter adapter)
 		{
@@ -43,8 +35,6 @@ namespace Android.Support.V7.Widget
 				adapter.recyclerViews.Add (this);
 			Rebuild ();
 		}
-
-		public LayoutManager GetLayoutManager () => layoutManager;
 
 		public virtual void SetLayoutManager (LayoutManager layout)
 		{
@@ -83,31 +73,11 @@ namespace Android.Support.V7.Widget
 			adapter.OnBindViewHolder (holder, position);
 		}
 
-		internal void ItemsChanged (int start, int count)
-		{
-			if (adapter == null)
-				return;
-			if (holders.Count != adapter.ItemCount) {
-				Rebuild ();
-				return;
-			}
-			for (int i = start; i < start + count && i < holders.Count; i++) {
-				var holder = holders[i];
-				if (holder.itemViewType != adapter.GetItemViewType (i)) {
-					Rebuild ();
-					return;
-				}
-				Bind (holder, i);
-			}
-		}
-
-		[Register ("android/support/v7/widget/RecyclerView$Adapter", DoNotGenerateAcw = true)]
 		public abstract class Adapter : Java.Lang.Object
 		{
 			internal readonly List<RecyclerView> recyclerViews = new List<RecyclerView> ();
 
 			protected Adapter () { }
-			protected Adapter (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 			public abstract int ItemCount { get; }
 			public abstract ViewHolder OnCreateViewHolder (ViewGroup parent, int viewType);
@@ -117,23 +87,8 @@ namespace Android.Support.V7.Widget
 
 			public bool HasStableIds { get; set; }
 
-			public void NotifyDataSetChanged ()
-			{
-				foreach (var rv in recyclerViews.ToList ())
-					rv.Rebuild ();
-			}
-
-			public void NotifyItemChanged (int position) => NotifyItemRangeChanged (position, 1);
-
-			public void NotifyItemRangeChanged (int positionStart, int itemCount)
-			{
-				foreach (var rv in recyclerViews.ToList ())
-					rv.ItemsChanged (positionStart, itemCount);
-			}
-
 		}
 
-		[Register ("android/support/v7/widget/RecyclerView$ViewHolder", DoNotGenerateAcw = true)]
 		public abstract class ViewHolder : Java.Lang.Object
 		{
 			internal int position = NoPosition;
@@ -144,37 +99,26 @@ namespace Android.Support.V7.Widget
 			{
 				ItemView = itemView ?? throw new ArgumentException ("itemView may not be null");
 			}
-			protected ViewHolder (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 			public View ItemView { get; }
-			public int AdapterPosition => position;
-			public int LayoutPosition => position;
 			public long ItemId { get; internal set; } = NoId;
-			public int ItemViewType => itemViewType;
 		}
 
-		[Register ("android/support/v7/widget/RecyclerView$LayoutManager", DoNotGenerateAcw = true)]
 		public abstract class LayoutManager : Java.Lang.Object
 		{
 			internal RecyclerView recyclerView;
 
 			protected LayoutManager () { }
-			protected LayoutManager (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		}
 
-		[Register ("android/support/v7/widget/RecyclerView$ItemDecoration", DoNotGenerateAcw = true)]
 		public abstract class ItemDecoration : Java.Lang.Object
 		{
-			protected ItemDecoration () { }
-			protected ItemDecoration (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 		}
 	}
 
-	[Register ("android/support/v7/widget/LinearLayoutManager", DoNotGenerateAcw = true)]
 	public class LinearLayoutManager : RecyclerView.LayoutManager
 	{
-		public const int Horizontal = 0;
 		public const int Vertical = 1;
 
 		public LinearLayoutManager (Context context) : this (context, Vertical, false) { }
@@ -183,24 +127,13 @@ namespace Android.Support.V7.Widget
 			Orientation = orientation;
 			ReverseLayout = reverseLayout;
 		}
-		protected LinearLayoutManager (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public int Orientation { get; set; }
 		public bool ReverseLayout { get; set; }
 
 	}
 
-	[Register ("android/support/v7/widget/DividerItemDecoration", DoNotGenerateAcw = true)]
 	public class DividerItemDecoration : RecyclerView.ItemDecoration
 	{
-		public const int Horizontal = 0;
-		public const int Vertical = 1;
-
-		public DividerItemDecoration (Context context, int orientation)
-		{
-			Orientation = orientation;
-		}
-
-		public int Orientation { get; set; }
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Android Support library's SearchView (v7): a search searchField (an EditText child)
 // whose text is the query; typing changes the query, submitting tells the query text listener.
-using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -9,7 +8,6 @@ using Android.Widget;
 
 namespace Android.Support.V7.Widget
 {
-	[Register ("android/support/v7/widget/SearchView", DoNotGenerateAcw = true)]
 	public class SearchView : LinearLayout
 	{
 		readonly EditText searchField;
@@ -29,24 +27,11 @@ namespace Android.Support.V7.Widget
 			};
 			AddView (searchField);
 		}
-		protected SearchView (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
-		[Register ("android/support/v7/widget/SearchView$OnQueryTextListener", DoNotGenerateAcw = true)]
 		public interface IOnQueryTextListener : IJavaObject
 		{
 			bool OnQueryTextChange (string newText);
 			bool OnQueryTextSubmit (string query);
-		}
-
-		public void SetOnQueryTextListener (IOnQueryTextListener listener) => queryTextListener = listener;
-
-		public string Query => searchField.Text;
-
-		public void SetQuery (string query, bool submit)
-		{
-			searchField.Text = query;
-			if (submit)
-				SubmitQuery ();
 		}
 
 		void SubmitQuery ()

@@ -15,7 +15,6 @@ using Android.Widget;
 
 namespace Android.Support.V7.Widget
 {
-	[Register ("android/support/v7/widget/Toolbar", DoNotGenerateAcw = true)]
 	public class Toolbar : ViewGroup
 	{
 		AppCompatImageButton navButton;
@@ -34,8 +33,6 @@ namespace Android.Support.V7.Widget
 			if (!string.IsNullOrEmpty (t))
 				Title = LayoutInflater.ResolveText (context, t);
 		}
-		public Toolbar (Context context, IAttributeSet attrs, int defStyleAttr) : this (context, attrs) { }
-		protected Toolbar (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b) { }
 
@@ -78,7 +75,6 @@ namespace Android.Support.V7.Widget
 		}
 
 		public void SetNavigationIcon (Drawable icon) => NavigationIcon = icon;
-		public void SetNavigationIcon (int resId) => NavigationIcon = resId == 0 ? null : Drawable.FromResource (resId);
 
 		internal string NavigationContentDescription { get; set; }
 
@@ -98,9 +94,6 @@ namespace Android.Support.V7.Widget
 			public EventHandler<NavigationClickEventArgs> Handler;
 			public void OnClick (View v) => Handler?.Invoke (v, new NavigationClickEventArgs (v));
 		}
-
-		/// <summary>The navigation button, when the toolbar shows one.</summary>
-		internal View NavigationButton => navButton != null && navButton.Parent == this ? navButton : null;
 
 		internal void SetActionBarHost (AppCompatActivity host) => actionBarHost = host;
 
@@ -143,11 +136,8 @@ namespace Android.Support.V7.Widget
 		public Drawable OverflowIcon { get; set; }
 	}
 
-	[Register ("android/support/v7/widget/AppCompatImageButton", DoNotGenerateAcw = true)]
 	public class AppCompatImageButton : ImageButton
 	{
 		public AppCompatImageButton (Context context) : base (context) { }
-		public AppCompatImageButton (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		public AppCompatImageButton (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { }
 	}
 }

@@ -6,7 +6,6 @@ namespace Android.Text.Style
 	public enum SpanAlign
 	{
 		Bottom = 0,
-		Baseline = 1,
 	}
 
 	public class ImageSpan : Java.Lang.Object

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Text;
 using System.Text.RegularExpressions;
 using Android.Runtime;
 using Java.Lang;
@@ -12,11 +11,6 @@ namespace Android.Text
 {
 	public interface IEditable : ICharSequence
 	{
-		IEditable Replace (int st, int en, string text);
-		IEditable Insert (int where, string text);
-		IEditable Delete (int st, int en);
-		IEditable Append (string text);
-		void Clear ();
 	}
 
 	public interface ITextWatcher : IJavaObject
@@ -51,11 +45,9 @@ namespace Android.Text
 	[Flags]
 	public enum InputTypes
 	{
-		Null = 0,
 		ClassText = 1,
 		ClassNumber = 2,
 		ClassPhone = 3,
-		ClassDatetime = 4,
 		TextVariationEmailAddress = 32,
 		TextVariationPassword = 128,
 		TextFlagCapCharacters = 4096,
@@ -90,10 +82,7 @@ namespace Android.Text
 	[Flags]
 	public enum SpanTypes
 	{
-		InclusiveExclusive = 17,
-		InclusiveInclusive = 18,
 		ExclusiveExclusive = 33,
-		ExclusiveInclusive = 34,
 	}
 
 	/// <summary>A text and the spans (styles, images) set on parts of it.</summary>
@@ -103,11 +92,8 @@ namespace Android.Text
 		readonly List<(Java.Lang.Object what, int start, int end)> spans = new List<(Java.Lang.Object, int, int)> ();
 
 		public SpannableString (string source) { text = source ?? ""; }
-		public SpannableString (ICharSequence source) { text = source?.ToString () ?? ""; }
 
 		public void SetSpan (Java.Lang.Object what, int start, int end, SpanTypes flags) => spans.Add ((what, start, end));
-
-		public char CharAt (int index) => text[index];
 		public int Length () => text.Length;
 		public ICharSequence SubSequenceFormatted (int start, int end) => new SpannableString (text.Substring (start, end - start));
 		public override string ToString () => text;

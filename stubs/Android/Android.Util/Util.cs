@@ -1,16 +1,11 @@
 // Stand-in for Android.Util: the screen's DisplayMetrics, TypedValue and dimension units, Log (to the
 // console's error stream) and Base64.
 using System;
-using Android.Runtime;
 
 namespace Android.Util
 {
 	public enum DisplayMetricsDensity
 	{
-		Low = 120,
-		Medium = 160,
-		High = 240,
-		Xhigh = 320,
 		Xxhigh = 480,
 	}
 
@@ -59,8 +54,6 @@ namespace Android.Util
 	public class TypedValue : Java.Lang.Object
 	{
 		public TypedValue () { }
-
-		public int Type { get; set; }
 		public int Data { get; set; }
 		public int ResourceId { get; set; }
 		public string String { get; set; }
@@ -86,7 +79,6 @@ namespace Android.Util
 		Info = 4,
 		Warn = 5,
 		Error = 6,
-		Assert = 7,
 	}
 
 	/// <summary>Android's log: lines go to standard error as "P/tag: message".</summary>
@@ -104,7 +96,6 @@ namespace Android.Util
 		}
 
 		public static int Debug (string tag, string msg) => WriteLine (LogPriority.Debug, tag, msg);
-		public static int Debug (string tag, string format, params object[] args) => WriteLine (LogPriority.Debug, tag, string.Format (format, args));
 		public static int Error (string tag, string msg) => WriteLine (LogPriority.Error, tag, msg);
 		public static int Error (string tag, string format, params object[] args) => WriteLine (LogPriority.Error, tag, string.Format (format, args));
 		public static int Info (string tag, string msg) => WriteLine (LogPriority.Info, tag, msg);

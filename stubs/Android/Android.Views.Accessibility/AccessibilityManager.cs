@@ -1,5 +1,4 @@
 // Stand-in for Android's AccessibilityManager: no accessibility service runs on the device.
-using System;
 
 namespace Android.Views.Accessibility
 {

@@ -7,25 +7,20 @@ using System.Xml;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Android.Views;
 
 namespace Android.Views.Animations
 {
 	public enum Dimension
 	{
-		Absolute = 0,
 		RelativeToSelf = 1,
-		RelativeToParent = 2,
 	}
 
 	public interface IInterpolator : IJavaObject
 	{
-		float GetInterpolation (float input);
 	}
 
 	public class LinearInterpolator : Java.Lang.Object, IInterpolator
 	{
-		public float GetInterpolation (float input) => input;
 	}
 
 	public class BounceInterpolator : Java.Lang.Object, IInterpolator
@@ -77,11 +72,6 @@ namespace Android.Views.Animations
 					AnimationEnd?.Invoke (this, new AnimationEndEventArgs (this));
 				}, Duration * (RepeatCount + 1));
 			}, 0);
-		}
-
-		public void Cancel ()
-		{
-			generation++;
 		}
 	}
 

@@ -1,28 +1,23 @@
 // Stand-in for Android's input-method types: the IME actions of a text field and the soft-keyboard
 // manager. The device has no on-screen keyboard; the manager remembers which view asked for it.
 using System;
-using Android.Views;
 
 namespace Android.Views.InputMethods
 {
 	[Flags]
 	public enum ImeAction
 	{
-		Unspecified = 0,
 		None = 1,
 		Go = 2,
 		Search = 3,
 		Send = 4,
 		Next = 5,
-		Done = 6,
-		Previous = 7,
 	}
 
 	[Flags]
 	public enum ShowFlags
 	{
 		Implicit = 1,
-		Forced = 2,
 	}
 
 	/// <summary>The device's input-method manager (what Context.InputMethodService gives).</summary>

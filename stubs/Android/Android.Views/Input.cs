@@ -13,9 +13,6 @@ namespace Android.Views
 		Up = 1,
 		Move = 2,
 		Cancel = 3,
-		Outside = 4,
-		PointerDown = 5,
-		PointerUp = 6,
 		Mask = 255,
 	}
 
@@ -37,45 +34,26 @@ namespace Android.Views
 		public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
 		public float GetX () => x;
 		public float GetY () => y;
-		public float RawX => rawX;
 		public float RawY => rawY;
-
-		public void SetLocation (float x, float y)
-		{
-			rawX += x - this.x;
-			rawY += y - this.y;
-			this.x = x;
-			this.y = y;
-		}
-
-		public void Recycle () { }
 	}
 
 	[Flags]
 	public enum MetaKeyStates
 	{
 		None = 0,
-		ShiftOn = 1,
-		AltOn = 2,
 	}
 
 	public enum KeyEventActions
 	{
 		Down = 0,
 		Up = 1,
-		Multiple = 2,
 	}
 
 	public enum Keycode
 	{
-		Unknown = 0,
-		Home = 3,
 		Back = 4,
 		DpadCenter = 23,
-		Menu = 82,
 		Enter = 66,
-		Del = 67,
-		Search = 84,
 	}
 
 	public class KeyEvent : Java.Lang.Object
@@ -99,15 +77,12 @@ namespace Android.Views
 		{
 			bool OnDown (MotionEvent e);
 			bool OnFling (MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
-			void OnLongPress (MotionEvent e);
 			bool OnScroll (MotionEvent e1, MotionEvent e2, float distanceX, float distanceY);
-			void OnShowPress (MotionEvent e);
 			bool OnSingleTapUp (MotionEvent e);
 		}
 
 		[Obsolete ("deprecated")]
 		public GestureDetector (IOnGestureListener listener) { this.listener = listener; }
-		public GestureDetector (Context context, IOnGestureListener listener) { this.listener = listener; }
 
 		/// <summary>Down -> OnDown; Move -> OnScroll; Up -> OnSingleTapUp when it did not move, else OnFling.</summary>
 		public virtual bool OnTouchEvent (MotionEvent e)

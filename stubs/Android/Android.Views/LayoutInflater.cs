@@ -12,7 +12,6 @@ using System.Linq;
 using System.Reflection;
 using System.Xml;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Widget;
 

@@ -1,6 +1,5 @@
 // Stand-in for Android's menus: the options menu an activity fills in OnCreateOptionsMenu, its items,
 // and the context-menu types that fragments override OnCreateContextMenu with.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Runtime;
@@ -16,16 +15,12 @@ namespace Android.Views
 	public interface IMenuItem : IJavaObject
 	{
 		int ItemId { get; }
-		int GroupId { get; }
 		Java.Lang.ICharSequence TitleFormatted { get; }
 		IMenuItem SetIcon (int iconRes);
 		IMenuItem SetIcon (Android.Graphics.Drawables.Drawable icon);
 		IMenuItem SetVisible (bool visible);
-		bool IsVisible { get; }
 		Android.Graphics.Drawables.Drawable Icon { get; }
 		IMenuItem SetActionView (View view);
-		IMenuItem SetActionView (int resId);
-		View ActionView { get; }
 	}
 
 	public interface IContextMenu : IMenu { }
@@ -47,8 +42,6 @@ namespace Android.Views
 		}
 
 		public IMenuItem FindItem (int id) => items.FirstOrDefault (i => i.ItemId == id);
-
-		public void Clear () => items.Clear ();
 	}
 
 	public sealed class MenuItem : Java.Lang.Object, IMenuItem
@@ -93,41 +86,9 @@ namespace Android.Views
 			ActionView = view;
 			return this;
 		}
-
-		public IMenuItem SetActionView (int resId) =>
-			SetActionView (resId == 0 ? null : LayoutInflater.From (Android.App.Application.Context).Inflate (resId, null));
 	}
 }
 
 namespace Android.Views
 {
-	/// <summary>Fills a menu from the app's Resources/menu/&lt;name&gt;.xml (its &lt;item&gt; elements).</summary>
-	public class MenuInflater : Java.Lang.Object
-	{
-		public MenuInflater (Android.Content.Context context) { }
-
-		public virtual void Inflate (int menuRes, IMenu menu)
-		{
-			var (_, name) = AppResources.ResourceName (menuRes);
-			string path = name == null ? null : System.IO.Path.Combine (AppResources.AppDirectory, "Resources", "menu", name + ".xml");
-			if (path == null || !System.IO.File.Exists (path))
-				return;
-			var doc = new System.Xml.XmlDocument ();
-			doc.Load (path);
-			foreach (System.Xml.XmlNode n in doc.GetElementsByTagName ("item")) {
-				if (!(n is System.Xml.XmlElement e))
-					continue;
-				string ns = LayoutInflater.AndroidNamespace;
-				int id = LayoutInflater.ResolveReference (e.GetAttribute ("id", ns));
-				int.TryParse (e.GetAttribute ("orderInCategory", ns), out int order);
-				string title = LayoutInflater.ResolveText (null, e.GetAttribute ("title", ns));
-				var item = menu.Add (0, id, order, title ?? "");
-				int icon = LayoutInflater.ResolveReference (e.GetAttribute ("icon", ns));
-				if (icon != 0)
-					item.SetIcon (icon);
-				if (e.GetAttribute ("visible", ns) == "false")
-					item.SetVisible (false);
-			}
-		}
-	}
 }

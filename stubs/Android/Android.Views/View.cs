@@ -10,7 +10,6 @@ using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
-using Android.Views.Animations;
 
 namespace Android.Views
 {
@@ -30,17 +29,12 @@ namespace Android.Views
 
 	public interface IViewParent : IJavaObject
 	{
-		IViewParent Parent { get; }
-		void RequestLayout ();
 		void RequestDisallowInterceptTouchEvent (bool disallowIntercept);
 	}
 
 	public enum FocusSearchDirection
 	{
-		Backward = 1,
 		Forward = 2,
-		Left = 17,
-		Up = 33,
 		Right = 66,
 		Down = 130,
 	}
@@ -51,7 +45,6 @@ namespace Android.Views
 
 		int id = -1;
 		Java.Lang.Object tag;
-		Dictionary<int, Java.Lang.Object> keyedTags;
 		ViewStates visibility = ViewStates.Visible;
 		bool enabled = true;
 		ViewGroup.LayoutParams layoutParams;
@@ -66,7 +59,6 @@ namespace Android.Views
 		public View (Context context) { Context = context; }
 		public View (Context context, IAttributeSet attrs) : this (context) { ApplyAttributes (attrs); }
 		public View (Context context, IAttributeSet attrs, int defStyleAttr) : this (context, attrs) { }
-		public View (Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this (context, attrs) { }
 		public View (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		void ApplyAttributes (IAttributeSet attrs)
@@ -113,15 +105,6 @@ namespace Android.Views
 			set => tag = value;
 		}
 
-		public virtual void SetTag (int key, Java.Lang.Object tag)
-		{
-			keyedTags ??= new Dictionary<int, Java.Lang.Object> ();
-			keyedTags[key] = tag;
-		}
-
-		public virtual Java.Lang.Object GetTag (int key) =>
-			keyedTags != null && keyedTags.TryGetValue (key, out var value) ? value : null;
-
 		public virtual ViewStates Visibility {
 			get => visibility;
 			set => visibility = value;
@@ -146,7 +129,6 @@ namespace Android.Views
 		public virtual bool Focusable { get; set; }
 		public virtual bool FocusableInTouchMode { get; set; }
 		public virtual bool Selected { get; set; }
-		public virtual bool Activated { get; set; }
 		public virtual string ContentDescription { get; set; }
 
 		public virtual ViewGroup.LayoutParams LayoutParameters {
@@ -351,12 +333,6 @@ namespace Android.Views
 			return true;
 		}
 
-		public bool PostDelayed (Action action, long delayMillis)
-		{
-			Looper.MainLooper.Enqueue (action, delayMillis);
-			return true;
-		}
-
 		// ---- animation ----
 
 		public Android.Views.Animations.Animation Animation { get; private set; }
@@ -473,13 +449,6 @@ namespace Android.Views
 			}
 		}
 
-		public virtual void SetOnClickListener (IOnClickListener l)
-		{
-			clickListener = l;
-			if (l != null)
-				Clickable = true;
-		}
-
 
 		public virtual void SetOnTouchListener (IOnTouchListener l) => touchListener = l;
 
@@ -547,10 +516,6 @@ namespace Android.Views
 		protected ViewGroup (Context context) : base (context) { }
 		protected ViewGroup (Context context, IAttributeSet attrs) : base (context, attrs) { }
 		protected ViewGroup (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { }
-		protected ViewGroup (Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base (context, attrs, defStyleAttr, defStyleRes) { }
-		protected ViewGroup (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
-
-		IViewParent IViewParent.Parent => Parent;
 
 		// ---- children ----
 
@@ -566,14 +531,6 @@ namespace Android.Views
 		{
 			var lp = child.LayoutParameters ?? GenerateDefaultLayoutParams ();
 			AddView (child, index, lp);
-		}
-
-		public virtual void AddView (View child, int width, int height)
-		{
-			var lp = GenerateDefaultLayoutParams ();
-			lp.Width = width;
-			lp.Height = height;
-			AddView (child, -1, lp);
 		}
 
 		public virtual void AddView (View child, LayoutParams @params) => AddView (child, -1, @params);
@@ -644,13 +601,6 @@ namespace Android.Views
 		protected virtual bool CheckLayoutParams (LayoutParams p) => p != null;
 
 		protected override abstract void OnLayout (bool changed, int l, int t, int r, int b);
-
-		protected void MeasureChildren (int widthMeasureSpec, int heightMeasureSpec)
-		{
-			foreach (var c in children)
-				if (c.Visibility != ViewStates.Gone)
-					c.Measure (widthMeasureSpec, heightMeasureSpec);
-		}
 
 		public virtual bool OnInterceptTouchEvent (MotionEvent ev) => false;
 

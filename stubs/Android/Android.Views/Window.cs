@@ -11,17 +11,12 @@ namespace Android.Views
 	[Flags]
 	public enum WindowManagerFlags
 	{
-		KeepScreenOn = 128,
-		Fullscreen = 1024,
 		Secure = 8192,
 	}
 
 	public enum WindowFeatures
 	{
-		OptionsPanel = 0,
 		NoTitle = 1,
-		Progress = 2,
-		ActionBar = 8,
 	}
 
 	public class Window : Java.Lang.Object

@@ -4,10 +4,8 @@
 using System;
 using System.Collections.Generic;
 using Android.Content;
-using Android.OS;
 using Android.Runtime;
 using Android.Util;
-using Android.Views;
 using Android.Widget;
 
 namespace Android.Webkit
@@ -20,8 +18,6 @@ namespace Android.Webkit
 
 		public WebView (Context context) : base (context) { }
 		public WebView (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		public WebView (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs) { }
-		protected WebView (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public WebSettings Settings { get; } = new WebSettings ();
 
@@ -56,14 +52,6 @@ namespace Android.Webkit
 				});
 		}
 
-		/// <summary>A tap on a link to this url in the page: the client may take it over, else the view loads it.</summary>
-		public void NavigateTo (string url)
-		{
-			if (client != null && client.ShouldOverrideUrlLoading (this, url))
-				return;
-			LoadUrl (url);
-		}
-
 		public bool CanGoBack () => history.Count > 1;
 
 		public void GoBack ()
@@ -87,7 +75,6 @@ namespace Android.Webkit
 	public class WebViewClient : Java.Lang.Object
 	{
 		public WebViewClient () { }
-		protected WebViewClient (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		[Obsolete ("deprecated")]
 		public virtual bool ShouldOverrideUrlLoading (WebView view, string url) => false;
@@ -97,7 +84,6 @@ namespace Android.Webkit
 	public class WebChromeClient : Java.Lang.Object
 	{
 		public WebChromeClient () { }
-		protected WebChromeClient (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public virtual void OnGeolocationPermissionsShowPrompt (string origin, GeolocationPermissions.ICallback callback) { }
 	}

@@ -2,9 +2,7 @@
 // TwoLineListItem): they keep their children and the layout parameters set on them; nothing is
 // measured on a screen.
 using System;
-using System.Collections.Generic;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 
@@ -21,7 +19,6 @@ namespace Android.Widget
 		public FrameLayout (Context context) : base (context) { }
 		public FrameLayout (Context context, IAttributeSet attrs) : base (context, attrs) { }
 		public FrameLayout (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { }
-		protected FrameLayout (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		protected override void OnLayout (bool changed, int left, int top, int right, int bottom) { }
 
@@ -34,10 +31,8 @@ namespace Android.Widget
 		public new class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams (int width, int height) : base (width, height) { }
-			public LayoutParams (int width, int height, GravityFlags gravity) : base (width, height) { Gravity = gravity; }
 			public LayoutParams (ViewGroup.LayoutParams source) : base (source) { }
 			public LayoutParams (Context c, IAttributeSet attrs) : base (c, attrs) { }
-			public GravityFlags Gravity { get; set; } = (GravityFlags) (-1);
 		}
 	}
 
@@ -50,13 +45,10 @@ namespace Android.Widget
 				Orientation = Orientation.Vertical;
 		}
 		public LinearLayout (Context context, IAttributeSet attrs, int defStyleAttr) : this (context, attrs) { }
-		protected LinearLayout (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public virtual Orientation Orientation { get; set; }
 		public GravityFlags Gravity { get; private set; } = GravityFlags.Start | GravityFlags.Top;
 		public virtual void SetGravity (GravityFlags gravity) => Gravity = gravity;
-		public virtual void SetVerticalGravity (GravityFlags verticalGravity) =>
-			Gravity = (Gravity & ~GravityFlags.FillVertical) | (verticalGravity & GravityFlags.FillVertical);
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b) { }
 
@@ -72,7 +64,6 @@ namespace Android.Widget
 		public new class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams (int width, int height) : base (width, height) { }
-			public LayoutParams (int width, int height, float weight) : base (width, height) { Weight = weight; }
 			public LayoutParams (ViewGroup.LayoutParams p) : base (p)
 			{
 				if (p is LayoutParams lp) {
@@ -117,11 +108,8 @@ namespace Android.Widget
 
 		public RelativeLayout (Context context) : base (context) { }
 		public RelativeLayout (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		public RelativeLayout (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { }
-		protected RelativeLayout (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public GravityFlags Gravity { get; private set; } = GravityFlags.Start | GravityFlags.Top;
-		public virtual void SetGravity (GravityFlags gravity) => Gravity = gravity;
 		public virtual void SetVerticalGravity (GravityFlags verticalGravity) =>
 			Gravity = (Gravity & ~GravityFlags.FillVertical) | (verticalGravity & GravityFlags.FillVertical);
 
@@ -142,7 +130,6 @@ namespace Android.Widget
 				if (source is LayoutParams lp)
 					Array.Copy (lp.rules, rules, rules.Length);
 			}
-			public LayoutParams (MarginLayoutParams source) : this ((ViewGroup.LayoutParams) source) { }
 			public LayoutParams (Context c, IAttributeSet attrs) : base (c, attrs)
 			{
 				if (attrs == null)
@@ -164,7 +151,6 @@ namespace Android.Widget
 
 			public void AddRule (LayoutRules verb) => rules[(int) verb] = True;
 			public void AddRule (LayoutRules verb, int subject) => rules[(int) verb] = subject;
-			public int[] GetRules () => (int[]) rules.Clone ();
 		}
 	}
 
@@ -173,7 +159,6 @@ namespace Android.Widget
 		public ScrollView (Context context) : base (context) { }
 		public ScrollView (Context context, IAttributeSet attrs) : base (context, attrs) { }
 		public ScrollView (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { }
-		protected ScrollView (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public override void AddView (View child, int index, ViewGroup.LayoutParams @params)
 		{
@@ -187,7 +172,6 @@ namespace Android.Widget
 	public class TwoLineListItem : RelativeLayout
 	{
 		public TwoLineListItem (Context context) : base (context) { }
-		public TwoLineListItem (Context context, IAttributeSet attrs) : base (context, attrs) { }
 	}
 }
 
@@ -197,7 +181,6 @@ namespace Android.Widget
 	{
 		public AbsoluteLayout (Context context) : base (context) { }
 		public AbsoluteLayout (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		protected AbsoluteLayout (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b) { }
 	}

@@ -1,6 +1,5 @@
 // Stand-in for Android's RemoteViews: the description of a home-screen widget's views (the layout, the
 // texts set on its views and the intents their clicks send), which the widget manager keeps.
-using System;
 using System.Collections.Generic;
 using Android.App;
 

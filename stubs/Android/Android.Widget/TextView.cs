@@ -64,8 +64,6 @@ namespace Android.Widget
 		public void SetText (string value, BufferType type) => Text = value;
 		public void Append (string value) => Text = text + value;
 
-		public int Length () => text.Length;
-
 		void SetTextAndNotify (string value)
 		{
 			foreach (var f in filters) {
@@ -84,8 +82,6 @@ namespace Android.Widget
 		public enum BufferType
 		{
 			Normal = 0,
-			Spannable = 1,
-			Editable = 2,
 		}
 
 		public virtual string Hint { get; set; }
@@ -98,7 +94,6 @@ namespace Android.Widget
 		public int Lines { get; private set; }
 		public virtual void SetLines (int lines) { Lines = lines; MaxLines = lines; }
 		public virtual void SetSingleLine (bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
-		public void SetSingleLine () => SetSingleLine (true);
 
 		readonly List<IInputFilter> filters = new List<IInputFilter> ();
 		public void SetFilters (IInputFilter[] newFilters)
@@ -131,7 +126,6 @@ namespace Android.Widget
 		}
 
 		public virtual GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
-		public void SetGravity (GravityFlags gravity) => Gravity = gravity;
 
 		/// <summary>The id of the view this text labels (for accessibility).</summary>
 		public int LabelFor { get; set; }
@@ -180,13 +174,7 @@ namespace Android.Widget
 			public EditableText (TextView view) { this.view = view; }
 			public override string ToString () => view.text;
 			public int Length () => view.text.Length;
-			public char CharAt (int index) => view.text[index];
 			public Java.Lang.ICharSequence SubSequenceFormatted (int start, int end) => new Java.Lang.String (view.text.Substring (start, end - start));
-			public IEditable Replace (int st, int en, string text) { view.Text = view.text.Substring (0, st) + text + view.text.Substring (en); return this; }
-			public IEditable Insert (int where, string text) => Replace (where, where, text);
-			public IEditable Delete (int st, int en) => Replace (st, en, "");
-			public IEditable Append (string text) => Replace (view.text.Length, view.text.Length, text);
-			public void Clear () => view.Text = "";
 			public IEnumerator<char> GetEnumerator () => view.text.GetEnumerator ();
 			System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator () => GetEnumerator ();
 		}
@@ -197,8 +185,6 @@ namespace Android.Widget
 		// As on Android, a text field comes with the theme's field background (its underline).
 		public EditText (Context context) : base (context) { Focusable = true; FocusableInTouchMode = true; Background = new Android.Graphics.Drawables.GradientDrawable (); }
 		public EditText (Context context, IAttributeSet attrs) : base (context, attrs) { Focusable = true; FocusableInTouchMode = true; Background = new Android.Graphics.Drawables.GradientDrawable (); }
-		public EditText (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { Focusable = true; FocusableInTouchMode = true; Background = new Android.Graphics.Drawables.GradientDrawable (); }
-		protected EditText (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public int SelectionStart { get; private set; }
 		public int SelectionEnd { get; private set; }
@@ -218,8 +204,6 @@ namespace Android.Widget
 	{
 		public Button (Context context) : base (context) { Clickable = true; Focusable = true; }
 		public Button (Context context, IAttributeSet attrs) : base (context, attrs) { Clickable = true; Focusable = true; }
-		public Button (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { Clickable = true; Focusable = true; }
-		protected Button (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 	}
 
 	public abstract class CompoundButton : Button
@@ -233,7 +217,6 @@ namespace Android.Widget
 		{
 			isChecked = attrs?.GetAttributeValue (LayoutInflater.AndroidNamespace, "checked") == "true";
 		}
-		protected CompoundButton (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public interface IOnCheckedChangeListener : IJavaObject
 		{
@@ -298,7 +281,6 @@ namespace Android.Widget
 	{
 		public CheckBox (Context context) : base (context) { }
 		public CheckBox (Context context, IAttributeSet attrs) : base (context, attrs) { }
-		protected CheckBox (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 	}
 
 	public class Switch : CompoundButton
@@ -309,7 +291,6 @@ namespace Android.Widget
 			TextOn = LayoutInflater.ResolveText (context, attrs?.GetAttributeValue (LayoutInflater.AndroidNamespace, "textOn")) ?? TextOn;
 			TextOff = LayoutInflater.ResolveText (context, attrs?.GetAttributeValue (LayoutInflater.AndroidNamespace, "textOff")) ?? TextOff;
 		}
-		protected Switch (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public string TextOn { get; set; } = "ON";
 		public string TextOff { get; set; } = "OFF";
@@ -322,12 +303,8 @@ namespace Android.Widget
 		{
 			Indeterminate = attrs?.GetAttributeValue (LayoutInflater.AndroidNamespace, "indeterminate") != "false";
 		}
-		public ProgressBar (Context context, IAttributeSet attrs, int defStyleAttr) : this (context, attrs) { }
-		protected ProgressBar (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public virtual bool Indeterminate { get; set; }
-		public virtual int Max { get; set; } = 100;
-		public virtual int Progress { get; set; }
 		public Drawable IndeterminateDrawable { get; set; } = new ColorDrawable ();
 	}
 }

@@ -1,8 +1,6 @@
 // Stand-in for Android's Toast: a short message. Show hands its text to the runtime, which keeps the
 // toasts shown since the device last looked.
-using System;
 using Android.Content;
-using Android.Views;
 
 namespace Android.Widget
 {
@@ -23,11 +21,7 @@ namespace Android.Widget
 		public static Toast MakeText (Context context, string text, ToastLength duration) =>
 			new Toast (context) { Text = text, Duration = duration };
 
-		public void SetText (string s) => Text = s;
-
 		/// <summary>Shows the toast: its text goes to the runtime's toasts, which the device shows.</summary>
 		public virtual void Show () => Android.App.ActivityThread.ShowToast (Text);
-
-		public virtual void Cancel () { }
 	}
 }

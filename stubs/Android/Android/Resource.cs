@@ -1,7 +1,6 @@
 // Stand-in for Mono.Android's Android.Resource (the framework's resource ids the app and the stand-in
 // name: android:id/content, android:id/home, the simple list item layouts...) and Android.Manifest
 // (the permission names).
-using System;
 
 namespace Android
 {
@@ -48,7 +47,6 @@ namespace Android
 			public const string ReadPhoneState = "android.permission.READ_PHONE_STATE";
 			public const string ReadSms = "android.permission.READ_SMS";
 			public const string ReceiveSms = "android.permission.RECEIVE_SMS";
-			public const string Vibrate = "android.permission.VIBRATE";
 		}
 	}
 }

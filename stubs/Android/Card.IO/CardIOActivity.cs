@@ -1,7 +1,6 @@
 // Stands in for card.io's card scanner (io.card.payment: CardIOActivity, CreditCard, CardType).
 // There is no camera scan: the scanner screen answers "cancelled" unless a test sets
 // CardIOActivity.ScanAnswer to a card; then it returns that card as its scan result.
-using System;
 using System.Linq;
 using Android.App;
 using Android.Content;
@@ -10,7 +9,6 @@ using Android.Runtime;
 
 namespace Card.IO
 {
-	[Register ("io/card/payment/CardType", DoNotGenerateAcw = true)]
 	public sealed class CardType : Java.Lang.Object
 	{
 		CardType (string name) { this.name = name; }
@@ -52,7 +50,6 @@ namespace Card.IO
 		public override string ToString () => name;
 	}
 
-	[Register ("io/card/payment/CreditCard", DoNotGenerateAcw = true)]
 	public class CreditCard : Java.Lang.Object, IParcelable
 	{
 		public CreditCard (string number, int month, int year, string code, string postalCode)
@@ -72,7 +69,6 @@ namespace Card.IO
 		public CardType CardType => CardType.FromCardNumber (CardNumber);
 	}
 
-	[Register ("io/card/payment/CardIOActivity", DoNotGenerateAcw = true)]
 	public class CardIOActivity : Activity
 	{
 		public const string ExtraScanResult = "io.card.payment.scanResult";
@@ -81,7 +77,6 @@ namespace Card.IO
 		public static CreditCard ScanAnswer { get; set; }
 
 		public CardIOActivity () { }
-		protected CardIOActivity (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		protected override void OnCreate (Bundle savedInstanceState)
 		{

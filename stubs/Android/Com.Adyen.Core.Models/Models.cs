@@ -1,18 +1,15 @@
 // Stands in for the Adyen Android checkout SDK's models (com.adyen.core.models:
 // PaymentSetupRequest, Payment, PaymentRequestResult).
-using System;
 using Android.Runtime;
 
 namespace Com.Adyen.Core.Models
 {
 	/// <summary>What the shopper asked to pay, as the card entry screen hands it to the app.</summary>
-	[Register ("com/adyen/core/models/PaymentSetupRequest", DoNotGenerateAcw = true)]
 	public class PaymentSetupRequest : Java.Lang.Object
 	{
 		internal PaymentSetupRequest () { }
 	}
 
-	[Register ("com/adyen/core/models/Payment", DoNotGenerateAcw = true)]
 	public class Payment : Java.Lang.Object
 	{
 		internal Payment (string payload) { Payload = payload; }
@@ -21,7 +18,6 @@ namespace Com.Adyen.Core.Models
 		public string Payload { get; }
 	}
 
-	[Register ("com/adyen/core/models/PaymentRequestResult", DoNotGenerateAcw = true)]
 	public class PaymentRequestResult : Java.Lang.Object
 	{
 		internal PaymentRequestResult (Payment payment, Java.Lang.Throwable error)

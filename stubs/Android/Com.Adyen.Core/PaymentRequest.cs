@@ -14,7 +14,6 @@ using Com.Adyen.Core.Models;
 
 namespace Com.Adyen.Core
 {
-	[Register ("com/adyen/core/PaymentRequest", DoNotGenerateAcw = true)]
 	public class PaymentRequest : Java.Lang.Object
 	{
 		/// <summary>The payload of a processed payment; null (the default) means the shopper cancels.</summary>

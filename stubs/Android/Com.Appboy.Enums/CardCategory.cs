@@ -4,7 +4,6 @@ using Android.Runtime;
 
 namespace Com.Appboy.Enums
 {
-	[Register ("com/appboy/enums/CardCategory", DoNotGenerateAcw = true)]
 	public sealed class CardCategory : Java.Lang.Object
 	{
 		CardCategory (string name) { Name = name; }

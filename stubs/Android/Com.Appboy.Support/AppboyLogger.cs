@@ -3,7 +3,6 @@ using Android.Runtime;
 
 namespace Com.Appboy.Support
 {
-	[Register ("com/appboy/support/AppboyLogger", DoNotGenerateAcw = true)]
 	public class AppboyLogger : Java.Lang.Object
 	{
 		/// <summary>The lowest Android log priority the SDK logs (android.util.Log levels).</summary>

@@ -1,7 +1,6 @@
 // Stands in for the Appboy SDK's news feed fragment (com.appboy.ui.AppboyFeedFragment). There is
 // no Appboy server, so the feed has no cards: the fragment shows the SDK's empty-feed text and
 // keeps the category it was set to.
-using System;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -10,11 +9,9 @@ using Com.Appboy.Enums;
 
 namespace Com.Appboy.UI
 {
-	[Register ("com/appboy/ui/AppboyFeedFragment", DoNotGenerateAcw = true)]
 	public class AppboyFeedFragment : Android.Support.V4.App.Fragment
 	{
 		public AppboyFeedFragment () { }
-		protected AppboyFeedFragment (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		/// <summary>The category of cards the feed shows (null: all).</summary>
 		public CardCategory Category { get; private set; }

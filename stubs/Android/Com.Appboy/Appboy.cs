@@ -1,20 +1,16 @@
 // Stands in for the Appboy (Braze) Android SDK's entry points (com.appboy: Appboy and
 // IAppboyEndpointProvider). There is no Appboy server: the SDK accepts sessions, the current
 // user and the push token, and keeps them, but nothing is sent.
-using System;
 using Android.App;
 using Android.Content;
 using Android.Runtime;
 
 namespace Com.Appboy
 {
-	[Register ("com/appboy/IAppboyEndpointProvider", DoNotGenerateAcw = true)]
 	public interface IAppboyEndpointProvider : IJavaObject
 	{
-		Android.Net.Uri GetApiEndpoint (Android.Net.Uri appboyEndpoint);
 	}
 
-	[Register ("com/appboy/Appboy", DoNotGenerateAcw = true)]
 	public class Appboy : Java.Lang.Object
 	{
 		static readonly object gate = new object ();

@@ -3,23 +3,16 @@
 // kept, but no attribution data ever arrives. The device's AppsFlyer id is made when first asked
 // for, in the SDK's "<install time>-<random>" form.
 using System;
-using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Runtime;
 
 namespace Com.Appsflyer
 {
-	[Register ("com/appsflyer/AppsFlyerConversionListener", DoNotGenerateAcw = true)]
 	public interface IAppsFlyerConversionListener : IJavaObject
 	{
-		void OnInstallConversionDataLoaded (IDictionary<string, string> conversionData);
-		void OnInstallConversionFailure (string errorMessage);
-		void OnAppOpenAttribution (IDictionary<string, string> attributionData);
-		void OnAttributionFailure (string errorMessage);
 	}
 
-	[Register ("com/appsflyer/AppsFlyerLib", DoNotGenerateAcw = true)]
 	public class AppsFlyerLib : Java.Lang.Object
 	{
 		static readonly AppsFlyerLib instance = new AppsFlyerLib ();

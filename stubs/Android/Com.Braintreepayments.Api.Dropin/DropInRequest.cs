@@ -12,7 +12,6 @@ using Com.Braintreepayments.Api.Models;
 
 namespace Com.Braintreepayments.Api.Dropin
 {
-	[Register ("com/braintreepayments/api/dropin/DropInRequest", DoNotGenerateAcw = true)]
 	public class DropInRequest : Java.Lang.Object
 	{
 		/// <summary>The nonce of the card the user pays with; null (the default) means the user cancels.</summary>
@@ -68,7 +67,6 @@ namespace Com.Braintreepayments.Api.Dropin
 		}
 	}
 
-	[Register ("com/braintreepayments/api/dropin/DropInResult", DoNotGenerateAcw = true)]
 	public class DropInResult : Java.Lang.Object, IParcelable
 	{
 		public const string ExtraDropInResult = "com.braintreepayments.api.dropin.EXTRA_DROP_IN_RESULT";

@@ -6,7 +6,6 @@ using Android.Runtime;
 
 namespace Com.Braintreepayments.Api.Models
 {
-	[Register ("com/braintreepayments/api/models/PaymentMethodNonce", DoNotGenerateAcw = true)]
 	public class PaymentMethodNonce : Java.Lang.Object, IParcelable
 	{
 		internal PaymentMethodNonce (string nonce)

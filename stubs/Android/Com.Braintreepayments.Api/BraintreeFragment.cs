@@ -3,7 +3,6 @@
 // completed (see Android.Gms.Wallet.WalletClass.PayAnswer) is tokenized into a nonce, which is
 // given to the activity's PaymentMethodNonceCreatedListener on the UI thread. The nonce is
 // NonceAnswer when a test sets it, else Braintree's sandbox test nonce for that wallet.
-using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Gms.Wallet;
@@ -14,7 +13,6 @@ using Com.Braintreepayments.Api.Models;
 
 namespace Com.Braintreepayments.Api
 {
-	[Register ("com/braintreepayments/api/BraintreeFragment", DoNotGenerateAcw = true)]
 	public class BraintreeFragment : Android.Support.V4.App.Fragment
 	{
 		/// <summary>The nonce tokenization gives; null (the default) gives the sandbox test nonce.</summary>
@@ -42,7 +40,6 @@ namespace Com.Braintreepayments.Api
 		}
 	}
 
-	[Register ("com/braintreepayments/api/AndroidPay", DoNotGenerateAcw = true)]
 	public class AndroidPay : Java.Lang.Object
 	{
 		/// <summary>Gives the listener Braintree's gateway tokenization parameters and the card networks Braintree accepts.</summary>
@@ -70,7 +67,6 @@ namespace Com.Braintreepayments.Api
 		}
 	}
 
-	[Register ("com/braintreepayments/api/GooglePayment", DoNotGenerateAcw = true)]
 	public class GooglePayment : Java.Lang.Object
 	{
 		public static void Tokenize (BraintreeFragment fragment, PaymentData paymentData)

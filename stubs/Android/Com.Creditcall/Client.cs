@@ -11,7 +11,6 @@ using Android.Runtime;
 
 namespace Com.Creditcall
 {
-	[Register ("com/creditcall/RequestType", DoNotGenerateAcw = true)]
 	public sealed class RequestType : Java.Lang.Object
 	{
 		readonly string name;
@@ -24,7 +23,6 @@ namespace Com.Creditcall
 		public override string ToString () => name;
 	}
 
-	[Register ("com/creditcall/ResultCode", DoNotGenerateAcw = true)]
 	public sealed class ResultCode : Java.Lang.Object
 	{
 		readonly string name;
@@ -36,7 +34,6 @@ namespace Com.Creditcall
 		public override string ToString () => name;
 	}
 
-	[Register ("com/creditcall/ExtendedProperty", DoNotGenerateAcw = true)]
 	public class ExtendedProperty : Java.Lang.Object
 	{
 		public ExtendedProperty (string name, string value)
@@ -51,7 +48,6 @@ namespace Com.Creditcall
 		public override string ToString () => Name + "=" + Value;
 	}
 
-	[Register ("com/creditcall/Request", DoNotGenerateAcw = true)]
 	public class Request : Java.Lang.Object
 	{
 		public string SoftwareName { get; set; }
@@ -83,7 +79,6 @@ namespace Com.Creditcall
 		}
 	}
 
-	[Register ("com/creditcall/Response", DoNotGenerateAcw = true)]
 	public class Response : Java.Lang.Object
 	{
 		internal Response () { }
@@ -113,25 +108,19 @@ namespace Com.Creditcall
 		}
 	}
 
-	[Register ("com/creditcall/CardEaseXMLCommunicationException", DoNotGenerateAcw = true)]
 	public class CardEaseXMLCommunicationException : Java.Lang.Exception
 	{
-		public CardEaseXMLCommunicationException (string message) : base (message) { }
 	}
 
-	[Register ("com/creditcall/CardEaseXMLRequestException", DoNotGenerateAcw = true)]
 	public class CardEaseXMLRequestException : Java.Lang.Exception
 	{
 		public CardEaseXMLRequestException (string message) : base (message) { }
 	}
 
-	[Register ("com/creditcall/CardEaseXMLResponseException", DoNotGenerateAcw = true)]
 	public class CardEaseXMLResponseException : Java.Lang.Exception
 	{
-		public CardEaseXMLResponseException (string message) : base (message) { }
 	}
 
-	[Register ("com/creditcall/Client", DoNotGenerateAcw = true)]
 	public class Client : Java.Lang.Object
 	{
 		/// <summary>How the gateway answers; Declined (nothing paid) unless a test sets it.</summary>

@@ -1,6 +1,5 @@
 // Stands in for CommonMark.NET's converter (CommonMark.CommonMarkConverter): Markdown to HTML by
 // the CommonMark specification, done here by Markdig's CommonMark pipeline.
-using System.IO;
 
 namespace CommonMark
 {

@@ -12,7 +12,6 @@ using Firebase.Messaging;
 
 namespace Firebase.Iid
 {
-	[Register ("com/google/firebase/iid/FirebaseInstanceId", DoNotGenerateAcw = true)]
 	public sealed class FirebaseInstanceId : Java.Lang.Object
 	{
 		static readonly FirebaseInstanceId instance = new FirebaseInstanceId ();
@@ -65,13 +64,11 @@ namespace Firebase.Iid
 		}
 	}
 
-	[Register ("com/google/firebase/iid/FirebaseInstanceIdService", DoNotGenerateAcw = true)]
 	public class FirebaseInstanceIdService : Service
 	{
 		internal const string ActionInstanceIdEvent = "com.google.firebase.INSTANCE_ID_EVENT";
 
 		public FirebaseInstanceIdService () { }
-		protected FirebaseInstanceIdService (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public virtual void OnTokenRefresh () { }
 

@@ -17,7 +17,6 @@ using Android.Runtime;
 
 namespace Firebase.Messaging
 {
-	[Register ("com/google/firebase/messaging/RemoteMessage", DoNotGenerateAcw = true)]
 	public sealed class RemoteMessage : Java.Lang.Object
 	{
 		readonly Notification notification;
@@ -36,7 +35,6 @@ namespace Firebase.Messaging
 		/// <summary>The notification part, or null for a data-only message.</summary>
 		public Notification GetNotification () => notification;
 
-		[Register ("com/google/firebase/messaging/RemoteMessage$Notification", DoNotGenerateAcw = true)]
 		public sealed class Notification : Java.Lang.Object
 		{
 			internal Notification (string title, string body)
@@ -50,7 +48,6 @@ namespace Firebase.Messaging
 		}
 	}
 
-	[Register ("com/google/firebase/messaging/FirebaseMessagingService", DoNotGenerateAcw = true)]
 	public class FirebaseMessagingService : Service
 	{
 		internal const string ActionMessagingEvent = "com.google.firebase.MESSAGING_EVENT";
@@ -58,7 +55,6 @@ namespace Firebase.Messaging
 		static readonly ConcurrentDictionary<string, RemoteMessage> inbox = new ConcurrentDictionary<string, RemoteMessage> ();
 
 		public FirebaseMessagingService () { }
-		protected FirebaseMessagingService (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public virtual void OnMessageReceived (RemoteMessage message) { }
 

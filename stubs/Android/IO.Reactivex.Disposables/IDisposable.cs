@@ -3,19 +3,11 @@
 // Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.disposables.Disposable: dispose() and isDisposed(). Its Dispose hides System.IDisposable's,
 // as in the binding, so on a peer that implements both, one public Dispose serves both.
-using System;
 using Android.Runtime;
 
 namespace IO.Reactivex.Disposables
 {
-	[Register ("io/reactivex/disposables/Disposable", DoNotGenerateAcw=true)]
 	public partial interface IDisposable : IJavaObject
 	{
-		bool IsDisposed {
-			[Register ("isDisposed", "()Z", "")] get;
-		}
-
-		[Register ("dispose", "()V", "")]
-		new void Dispose ();
 	}
 }

@@ -2,12 +2,10 @@
 // interface only carries the binding's shape (the JNI names of the Java interface and its methods); no
 // Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.functions.BiFunction: 001 only passes functions on to Java constructors.
-using System;
 using Android.Runtime;
 
 namespace IO.Reactivex.Functions
 {
-	[Register ("io/reactivex/functions/BiFunction", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T1", "T2", "R"})]
 	public partial interface IBiFunction : IJavaObject
 	{

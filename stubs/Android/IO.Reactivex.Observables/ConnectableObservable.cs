@@ -8,7 +8,6 @@ using Android.Runtime;
 
 namespace IO.Reactivex.Observables
 {
-	[Register ("io/reactivex/observables/ConnectableObservable", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public abstract partial class ConnectableObservable : global::IO.Reactivex.Observable
 	{
@@ -30,7 +29,6 @@ namespace IO.Reactivex.Observables
 		{
 		}
 
-		[Register ("connect", "(Lio/reactivex/functions/Consumer;)V", "")]
 		public abstract void Connect (global::IO.Reactivex.Functions.IConsumer p0);
 	}
 }

@@ -8,7 +8,6 @@ using Android.Runtime;
 
 namespace IO.Reactivex.Observables
 {
-	[Register ("io/reactivex/observables/GroupedObservable", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"K", "T"})]
 	public abstract partial class GroupedObservable : global::IO.Reactivex.Observable
 	{

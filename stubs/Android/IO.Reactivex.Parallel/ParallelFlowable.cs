@@ -8,7 +8,6 @@ using Android.Runtime;
 
 namespace IO.Reactivex.Parallel
 {
-	[Register ("io/reactivex/parallel/ParallelFlowable", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public abstract partial class ParallelFlowable : global::Java.Lang.Object
 	{
@@ -30,10 +29,8 @@ namespace IO.Reactivex.Parallel
 		{
 		}
 
-		[Register ("parallelism", "()I", "")]
 		public abstract int Parallelism ();
 
-		[Register ("subscribe", "([Lorg/reactivestreams/Subscriber;)V", "")]
 		public abstract void Subscribe (global::Org.Reactivestreams.ISubscriber[] p0);
 	}
 }

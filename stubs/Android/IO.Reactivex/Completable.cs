@@ -8,7 +8,6 @@ using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/Completable", DoNotGenerateAcw=true)]
 	public abstract partial class Completable : global::Java.Lang.Object, global::IO.Reactivex.ICompletableSource
 	{
 		internal static IntPtr java_class_handle;
@@ -29,7 +28,6 @@ namespace IO.Reactivex
 		}
 
 		// Public, because every override in 001 is public.
-		[Register ("subscribeActual", "(Lio/reactivex/CompletableObserver;)V", "")]
 		public abstract void SubscribeActual (global::IO.Reactivex.ICompletableObserver p0);
 	}
 }

@@ -8,7 +8,6 @@ using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/Flowable", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public abstract partial class Flowable : global::Java.Lang.Object, global::Org.Reactivestreams.IPublisher
 	{
@@ -30,7 +29,6 @@ namespace IO.Reactivex
 		}
 
 		// Public, because every operator in 001 overrides it as public.
-		[Register ("subscribeActual", "(Lorg/reactivestreams/Subscriber;)V", "")]
 		public abstract void SubscribeActual (global::Org.Reactivestreams.ISubscriber p0);
 	}
 }

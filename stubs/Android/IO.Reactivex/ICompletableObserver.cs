@@ -2,21 +2,11 @@
 // interface only carries the binding's shape (the JNI names of the Java interface and its methods); no
 // Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.CompletableObserver: the consumer of a Completable.
-using System;
 using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/CompletableObserver", DoNotGenerateAcw=true)]
 	public partial interface ICompletableObserver : IJavaObject
 	{
-		[Register ("onComplete", "()V", "")]
-		void OnComplete ();
-
-		[Register ("onError", "(Ljava/lang/Throwable;)V", "")]
-		void OnError (global::Java.Lang.Throwable p0);
-
-		[Register ("onSubscribe", "(Lio/reactivex/disposables/Disposable;)V", "")]
-		void OnSubscribe (global::IO.Reactivex.Disposables.IDisposable p0);
 	}
 }

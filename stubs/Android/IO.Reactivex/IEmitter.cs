@@ -2,22 +2,12 @@
 // interface only carries the binding's shape (the JNI names of the Java interface and its methods); no
 // Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.Emitter: what a generator (FlowableGenerate) pushes its values into.
-using System;
 using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/Emitter", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public partial interface IEmitter : IJavaObject
 	{
-		[Register ("onComplete", "()V", "")]
-		void OnComplete ();
-
-		[Register ("onError", "(Ljava/lang/Throwable;)V", "")]
-		void OnError (global::Java.Lang.Throwable p0);
-
-		[Register ("onNext", "(Ljava/lang/Object;)V", "")]
-		void OnNext (global::Java.Lang.Object p0);
 	}
 }

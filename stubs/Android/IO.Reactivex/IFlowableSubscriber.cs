@@ -2,12 +2,10 @@
 // interface only carries the binding's shape (the JNI names of the Java interface and its methods); no
 // Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.FlowableSubscriber: the Reactive Streams subscriber that RxJava's Flowable operators use.
-using System;
 using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/FlowableSubscriber", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public partial interface IFlowableSubscriber : global::Org.Reactivestreams.ISubscriber
 	{

@@ -2,25 +2,12 @@
 // interface only carries the binding's shape (the JNI names of the Java interface and its methods); no
 // Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.Observer: the consumer of an Observable.
-using System;
 using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/Observer", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public partial interface IObserver : IJavaObject
 	{
-		[Register ("onComplete", "()V", "")]
-		void OnComplete ();
-
-		[Register ("onError", "(Ljava/lang/Throwable;)V", "")]
-		void OnError (global::Java.Lang.Throwable p0);
-
-		[Register ("onNext", "(Ljava/lang/Object;)V", "")]
-		void OnNext (global::Java.Lang.Object p0);
-
-		[Register ("onSubscribe", "(Lio/reactivex/disposables/Disposable;)V", "")]
-		void OnSubscribe (global::IO.Reactivex.Disposables.IDisposable p0);
 	}
 }

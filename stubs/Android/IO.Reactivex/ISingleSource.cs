@@ -2,12 +2,10 @@
 // interface only carries the binding's shape (the JNI names of the Java interface and its methods); no
 // Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.SingleSource: 001 only passes sources on to Java constructors.
-using System;
 using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/SingleSource", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public partial interface ISingleSource : IJavaObject
 	{

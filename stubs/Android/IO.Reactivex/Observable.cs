@@ -8,7 +8,6 @@ using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/Observable", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public abstract partial class Observable : global::Java.Lang.Object, global::IO.Reactivex.IObservableSource
 	{
@@ -30,7 +29,6 @@ namespace IO.Reactivex
 		}
 
 		// Public, because every override in 001 is public.
-		[Register ("subscribeActual", "(Lio/reactivex/Observer;)V", "")]
 		public abstract void SubscribeActual (global::IO.Reactivex.IObserver p0);
 	}
 }

@@ -8,7 +8,6 @@ using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/Scheduler", DoNotGenerateAcw=true)]
 	public abstract partial class Scheduler : global::Java.Lang.Object
 	{
 		internal static IntPtr java_class_handle;
@@ -22,10 +21,6 @@ namespace IO.Reactivex
 
 		protected override global::System.Type ThresholdType {
 			get { return typeof (Scheduler); }
-		}
-
-		protected Scheduler (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
-		{
 		}
 	}
 }

@@ -8,7 +8,6 @@ using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[Register ("io/reactivex/Single", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public abstract partial class Single : global::Java.Lang.Object, global::IO.Reactivex.ISingleSource
 	{
@@ -30,7 +29,6 @@ namespace IO.Reactivex
 		}
 
 		// Protected, unlike the other families: SingleTakeUntil overrides it as protected.
-		[Register ("subscribeActual", "(Lio/reactivex/SingleObserver;)V", "")]
 		protected abstract void SubscribeActual (global::IO.Reactivex.ISingleObserver p0);
 	}
 }

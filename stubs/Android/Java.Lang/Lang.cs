@@ -26,29 +26,23 @@ namespace Java.Lang
 		};
 	}
 
-	[Register ("java/lang/CharSequence", DoNotGenerateAcw = true)]
 	public interface ICharSequence : IJavaObject, IEnumerable<char>
 	{
-		char CharAt (int index);
 		int Length ();
 		ICharSequence SubSequenceFormatted (int start, int end);
 		string ToString ();
 	}
 
-	[Register ("java/lang/Runnable", DoNotGenerateAcw = true)]
 	public interface IRunnable : IJavaObject
 	{
 		void Run ();
 	}
 
-	[Register ("java/lang/String", DoNotGenerateAcw = true)]
 	public sealed class String : Object, ICharSequence
 	{
 		readonly string value;
 
 		public String (string value) : base ((object) (value ?? "")) { this.value = value ?? ""; }
-
-		public char CharAt (int index) => value[index];
 		public int Length () => value.Length;
 		public ICharSequence SubSequenceFormatted (int start, int end) => new String (value.Substring (start, end - start));
 		public override string ToString () => value;
@@ -56,51 +50,42 @@ namespace Java.Lang
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator () => value.GetEnumerator ();
 	}
 
-	[Register ("java/lang/Number", DoNotGenerateAcw = true)]
 	public abstract class Number : Object
 	{
 		protected Number (object value) : base (value) { }
 	}
 
-	[Register ("java/lang/Integer", DoNotGenerateAcw = true)]
 	public sealed class Integer : Number
 	{
 		public Integer (int value) : base (value) { }
 	}
 
-	[Register ("java/lang/Long", DoNotGenerateAcw = true)]
 	public sealed class Long : Number
 	{
 		public Long (long value) : base (value) { }
 	}
 
-	[Register ("java/lang/Double", DoNotGenerateAcw = true)]
 	public sealed class Double : Number
 	{
 		public Double (double value) : base (value) { }
 	}
 
-	[Register ("java/lang/Float", DoNotGenerateAcw = true)]
 	public sealed class Float : Number
 	{
 		public Float (float value) : base (value) { }
 	}
 
-	[Register ("java/lang/Boolean", DoNotGenerateAcw = true)]
 	public sealed class Boolean : Object
 	{
 		public Boolean (bool value) : base (value) { }
 	}
 
-	[Register ("java/lang/Class", DoNotGenerateAcw = true)]
 	public sealed class Class : Object
 	{
 		readonly Type type;
 		Class (Type type) { this.type = type; }
 
 		public static Class FromType (Type type) => new Class (type ?? throw new NullPointerException ("type"));
-
-		public string Name => type.FullName;
 
 		/// <summary>The public field of the class with this name (Java names, e.g. SERIAL, match the .NET member case-insensitively, underscores aside).</summary>
 		public Java.Lang.Reflect.Field GetField (string name)
@@ -116,7 +101,6 @@ namespace Java.Lang
 		public override string ToString () => (type.IsInterface ? "interface " : "class ") + type.FullName;
 	}
 
-	[Register ("java/lang/System", DoNotGenerateAcw = true)]
 	public static class JavaSystem
 	{
 		public static long CurrentTimeMillis () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds ();
@@ -124,26 +108,20 @@ namespace Java.Lang
 
 	public class Error : Throwable
 	{
-		public Error () { }
-		public Error (string message) : base (message) { }
 	}
 
 	public class OutOfMemoryError : Error
 	{
-		public OutOfMemoryError () { }
-		public OutOfMemoryError (string message) : base (message) { }
 	}
 
 	public class RuntimeException : Exception
 	{
 		public RuntimeException () { }
 		public RuntimeException (string message) : base (message) { }
-		public RuntimeException (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer) { }
 	}
 
 	public class IllegalArgumentException : RuntimeException
 	{
-		public IllegalArgumentException () { }
 		public IllegalArgumentException (string message) : base (message) { }
 	}
 
@@ -161,7 +139,6 @@ namespace Java.Lang
 
 	public class SecurityException : RuntimeException
 	{
-		public SecurityException () { }
 		public SecurityException (string message) : base (message) { }
 	}
 
@@ -173,13 +150,11 @@ namespace Java.Lang
 
 	public class ClassCastException : RuntimeException
 	{
-		public ClassCastException () { }
 		public ClassCastException (string message) : base (message) { }
 	}
 
 	public class IndexOutOfBoundsException : RuntimeException
 	{
-		public IndexOutOfBoundsException () { }
 		public IndexOutOfBoundsException (string message) : base (message) { }
 	}
 
@@ -191,7 +166,6 @@ namespace Java.Lang
 
 namespace Java.Lang.Reflect
 {
-	[Register ("java/lang/reflect/Field", DoNotGenerateAcw = true)]
 	public sealed class Field : Java.Lang.Object
 	{
 		readonly System.Reflection.MemberInfo member;

@@ -6,7 +6,6 @@ using Android.Runtime;
 
 namespace Java.Lang
 {
-	[Register ("java/lang/Object", DoNotGenerateAcw = true)]
 	public class Object : IJavaObject, IDisposable
 	{
 		IntPtr handle;
@@ -43,38 +42,24 @@ namespace Java.Lang
 		public static implicit operator Object (int value) => new Integer (value);
 		public static implicit operator Object (long value) => new Long (value);
 		public static implicit operator Object (double value) => new Double (value);
-		public static explicit operator string (Object value) => value?.ToString ();
 		public static explicit operator bool (Object value) => Convert.ToBoolean (value.boxed);
-		public static explicit operator int (Object value) => Convert.ToInt32 (value.boxed);
-		public static explicit operator long (Object value) => Convert.ToInt64 (value.boxed);
-		public static explicit operator double (Object value) => Convert.ToDouble (value.boxed);
 	}
 
-	[Register ("java/lang/Throwable", DoNotGenerateAcw = true)]
 	public class Throwable : System.Exception, IJavaObject
 	{
 		public Throwable () { }
 		public Throwable (string message) : base (message) { }
-		public Throwable (string message, System.Exception inner) : base (message, inner) { }
-		public Throwable (IntPtr handle, JniHandleOwnership transfer) { }
 
 		public IntPtr Handle => IntPtr.Zero;
-		protected virtual IntPtr ThresholdClass => IntPtr.Zero;
-		protected virtual Type ThresholdType => GetType ();
 		public void Dispose () { }
-
-		public static Throwable FromException (System.Exception e) => e as Throwable ?? new Throwable (e.Message, e);
 	}
 
-	[Register ("java/lang/Exception", DoNotGenerateAcw = true)]
 	public class Exception : Throwable
 	{
 		public Exception () { }
 		public Exception (string message) : base (message) { }
-		public Exception (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer) { }
 	}
 
-	[Register ("java/lang/Iterable", DoNotGenerateAcw = true)]
 	public interface IIterable : IJavaObject { }
 }
 

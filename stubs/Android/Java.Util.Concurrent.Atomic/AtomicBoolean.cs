@@ -7,7 +7,6 @@ using Android.Runtime;
 
 namespace Java.Util.Concurrent.Atomic
 {
-	[Register ("java/util/concurrent/atomic/AtomicBoolean", DoNotGenerateAcw=true)]
 	public partial class AtomicBoolean : global::Java.Lang.Object
 	{
 		internal static IntPtr java_class_handle;

@@ -1,6 +1,5 @@
 // Stand-in for java.util.concurrent.atomic.AtomicInteger as the app uses it: a counter that threads
 // update atomically (the app numbers its notifications with it).
-using System;
 using System.Threading;
 
 namespace Java.Util.Concurrent.Atomic

@@ -7,7 +7,6 @@ using Android.Runtime;
 
 namespace Java.Util.Concurrent.Atomic
 {
-	[Register ("java/util/concurrent/atomic/AtomicReference", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"V"})]
 	public partial class AtomicReference : global::Java.Lang.Object
 	{

@@ -6,7 +6,6 @@ using Android.Runtime;
 
 namespace Java.Util.Concurrent
 {
-	[Register ("java/util/concurrent/TimeUnit", DoNotGenerateAcw=true)]
 	public sealed partial class TimeUnit : global::Java.Lang.Object
 	{
 		internal static IntPtr java_class_handle;
@@ -20,10 +19,6 @@ namespace Java.Util.Concurrent
 
 		protected override global::System.Type ThresholdType {
 			get { return typeof (TimeUnit); }
-		}
-
-		internal TimeUnit (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
-		{
 		}
 	}
 }

@@ -7,7 +7,6 @@ using Android.Runtime;
 
 namespace Java.Util
 {
-	[Register ("java/util/ArrayDeque", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"E"})]
 	public partial class ArrayDeque : global::Java.Lang.Object
 	{

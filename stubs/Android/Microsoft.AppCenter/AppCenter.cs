@@ -3,7 +3,6 @@
 // nothing is sent.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Microsoft.AppCenter
 {
@@ -14,11 +13,6 @@ namespace Microsoft.AppCenter
 
 		/// <summary>True once Start has run with an app secret.</summary>
 		public static bool Configured { get; private set; }
-
-		/// <summary>The services started so far.</summary>
-		public static IReadOnlyList<Type> StartedServices {
-			get { lock (gate) return started.ToArray (); }
-		}
 
 		public static void Start (string appSecret, params Type[] services)
 		{

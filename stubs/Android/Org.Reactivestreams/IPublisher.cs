@@ -2,12 +2,10 @@
 // There is no Java VM with RxJava here, so this interface only carries the binding's shape (the JNI names
 // of the Java interface and its methods); no Java object ever implements it and nothing calls back.
 // org.reactivestreams.Publisher: 001 only passes publishers on to Java constructors.
-using System;
 using Android.Runtime;
 
 namespace Org.Reactivestreams
 {
-	[Register ("org/reactivestreams/Publisher", DoNotGenerateAcw=true)]
 	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public partial interface IPublisher : IJavaObject
 	{

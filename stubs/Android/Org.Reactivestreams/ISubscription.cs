@@ -2,18 +2,11 @@
 // There is no Java VM with RxJava here, so this interface only carries the binding's shape (the JNI names
 // of the Java interface and its methods); no Java object ever implements it and nothing calls back.
 // org.reactivestreams.Subscription: request and cancel.
-using System;
 using Android.Runtime;
 
 namespace Org.Reactivestreams
 {
-	[Register ("org/reactivestreams/Subscription", DoNotGenerateAcw=true)]
 	public partial interface ISubscription : IJavaObject
 	{
-		[Register ("cancel", "()V", "")]
-		void Cancel ();
-
-		[Register ("request", "(J)V", "")]
-		void Request (long p0);
 	}
 }

@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
@@ -46,11 +45,6 @@ namespace ZXing.Mobile
 				if (value != null)
 					active?.Look ();
 			}
-		}
-
-		/// <summary>The scanner whose scan is running, or null.</summary>
-		public static MobileBarcodeScanner Scanning {
-			get { lock (gate) return scanning; }
 		}
 
 		public static void Initialize (Application app) => appContext = app;
@@ -162,7 +156,6 @@ namespace ZXing.Mobile
 		MobileBarcodeScanner scanner;
 
 		public ZxingActivity () { }
-		public ZxingActivity (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		protected override void OnCreate (Bundle savedInstanceState)
 		{
