@@ -1,9 +1,12 @@
-// Stand-in for the parts of the Android platform (Mono.Android) that the app imports with `using` but
-// takes no type from: each namespace is declared here, empty but for a marker, so the imports resolve.
+// Stand-in for the parts of the Android platform (Mono.Android) and of the vendor SDKs that the app
+// imports with `using` but takes no type from: each namespace is declared here, empty but for a marker,
+// so the imports resolve.
 namespace Android.Accounts { internal static class Namespace { } }
 namespace Android.Animation { internal static class Namespace { } }
 namespace Android.App.Job { internal static class Namespace { } }
 namespace Android.Bluetooth.LE { internal static class Namespace { } }
+namespace Android.Com.Braintreepayments.Api { internal static class Namespace { } }
+namespace Android.Gms.Identity.Intents { internal static class Namespace { } }
 namespace Android.Graphics.Drawables.Shapes { internal static class Namespace { } }
 namespace Android.Graphics.Fonts { internal static class Namespace { } }
 namespace Android.Graphics.Pdf { internal static class Namespace { } }
@@ -13,9 +16,27 @@ namespace Android.InputMethodServices { internal static class Namespace { } }
 namespace Android.Service.Autofill { internal static class Namespace { } }
 namespace Android.Support.V4.Hardware.Display { internal static class Namespace { } }
 namespace Android.Telephony { internal static class Namespace { } }
+namespace AndroidHUD { internal static class Namespace { } }
+namespace ChipDNA { internal static class Namespace { } }
+namespace ChipDNADirect { internal static class Namespace { } }
+namespace Com.Adyen.Core.Exceptions { internal static class Namespace { } }
+namespace Com.Adyen.Core.Models.Paymentdata { internal static class Namespace { } }
+namespace Com.Adyen.Core.Services { internal static class Namespace { } }
+namespace Com.Apptentive.Android.Sdk { internal static class Namespace { } }
+namespace Com.Braintreepayments.Api.Exceptions { internal static class Namespace { } }
+namespace Com.Braintreepayments.Cardform.View { internal static class Namespace { } }
+namespace Com.Google.Android.Gms.Common { internal static class Namespace { } }
+namespace Com.Naxam.Pdflibrary.Activity { internal static class Namespace { } }
+namespace CommonMark.Syntax { internal static class Namespace { } }
 namespace Java.Net { internal static class Namespace { } }
 namespace Java.Text { internal static class Namespace { } }
 namespace Java.Util.Zip { internal static class Namespace { } }
+namespace Kbc.Dev.Sdk { internal static class Namespace { } }
+namespace Naxam.BraintreeDropIn.Droid { internal static class Namespace { } }
+namespace Naxam.Controls.ChipDNA { internal static class Namespace { } }
+namespace Naxam.Controls.ChipDNA.Base { internal static class Namespace { } }
+namespace Naxam.Controls.ChipDNA.Models { internal static class Namespace { } }
 namespace Org.Apache.Http.Util { internal static class Namespace { } }
 namespace Org.Json { internal static class Namespace { } }
 namespace Org.W3c.Dom { internal static class Namespace { } }
+namespace Plugin.FilePicker { internal static class Namespace { } }

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
@@ -24,7 +23,6 @@ namespace Android.App
 
 	public class Activity : ContextThemeWrapper
 	{
-
 		public Activity () { }
 
 		// ---- runtime state (ActivityThread sets and reads these) ----
@@ -60,7 +58,6 @@ namespace Android.App
 
 		/// <summary>The root of the activity's views: the FrameLayout android:id/content that SetContentView fills.</summary>
 		public FrameLayout ContentFrame => content ??= new FrameLayout (this) { Id = Android.Resource.Id.Content };
-
 
 		public virtual void SetContentView (int layoutResID)
 		{
@@ -101,7 +98,6 @@ namespace Android.App
 		{
 			State = ActivityState.Created;
 			OnCreate (state);
-			FrameworkFragments.DispatchActivityCreated ();
 		}
 		internal void PerformStart ()
 		{
@@ -197,7 +193,7 @@ namespace Android.App
 
 		public virtual bool OnCreateOptionsMenu (IMenu menu) => true;
 		public virtual bool OnPrepareOptionsMenu (IMenu menu) => true;
-		public virtual bool OnOptionsItemSelected (IMenuItem item) => FrameworkFragments.DispatchOptionsItemSelected (item);
+		public virtual bool OnOptionsItemSelected (IMenuItem item) => false;
 		public virtual bool OnMenuItemSelected (int featureId, IMenuItem item) => OnOptionsItemSelected (item);
 
 		public virtual void InvalidateOptionsMenu ()

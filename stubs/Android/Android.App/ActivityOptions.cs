@@ -21,7 +21,6 @@ namespace Android.App
 			return o;
 		}
 
-
 		public Bundle ToBundle () => new Bundle (bundle);
 	}
 }

@@ -128,7 +128,6 @@ namespace Android.App
 					external.Clear ();
 				}
 				services.Clear ();
-				receivers.Clear ();
 				Killed?.Invoke ();
 			}
 			if (UI.IsCurrentThread)
@@ -144,11 +143,9 @@ namespace Android.App
 
 		sealed class ManifestInfo
 		{
-			public string Package, VersionName, Label, ApplicationName;
+			public string Package, Label;
 			public int VersionCode;
-			public List<string> Permissions = new List<string> ();
 			public List<Component> Components = new List<Component> ();
-			public Dictionary<string, string> MetaData = new Dictionary<string, string> ();
 		}
 
 		sealed class Component
@@ -170,16 +167,10 @@ namespace Android.App
 					XNamespace a = "http://schemas.android.com/apk/res/android";
 					var root = XElement.Load (path);
 					m.Package = (string) root.Attribute ("package");
-					m.VersionName = (string) root.Attribute (a + "versionName");
 					int.TryParse ((string) root.Attribute (a + "versionCode"), out m.VersionCode);
-					foreach (var p in root.Elements ("uses-permission"))
-						m.Permissions.Add ((string) p.Attribute (a + "name"));
 					var application = root.Element ("application");
 					if (application != null) {
 						m.Label = (string) application.Attribute (a + "label");
-						m.ApplicationName = (string) application.Attribute (a + "name");
-						foreach (var md in application.Elements ("meta-data"))
-							m.MetaData[(string) md.Attribute (a + "name") ?? ""] = (string) md.Attribute (a + "value");
 						foreach (var e in application.Elements ()) {
 							string kind = e.Name.LocalName;
 							if (kind != "activity" && kind != "service" && kind != "receiver" && kind != "provider" && kind != "activity-alias")
@@ -195,30 +186,6 @@ namespace Android.App
 									f.Elements ("category").Select (x => (string) x.Attribute (a + "name")).ToList ()));
 							m.Components.Add (c);
 						}
-					}
-				}
-				// Components the app declares with attributes and the manifest doesn't list.
-				if (AppAssembly != null) {
-					foreach (var t in SafeTypes (AppAssembly)) {
-						if (t.IsAbstract || m.Components.Any (c => c.Type == t || ComponentMatches (c.Name, t)))
-							continue;
-						string kind = typeof (Activity).IsAssignableFrom (t) && t.GetCustomAttribute<ActivityAttribute> () != null ? "activity"
-							: typeof (Service).IsAssignableFrom (t) && t.GetCustomAttribute<ServiceAttribute> () != null ? "service"
-							: typeof (BroadcastReceiver).IsAssignableFrom (t) && t.GetCustomAttribute<BroadcastReceiverAttribute> () != null ? "receiver"
-							: typeof (ContentProvider).IsAssignableFrom (t) && t.GetCustomAttribute<ContentProviderAttribute> () != null ? "provider"
-							: null;
-						if (kind == null)
-							continue;
-						var c = new Component { Kind = kind, Name = t.FullName, Type = t };
-						c.Label = t.GetCustomAttribute<ActivityAttribute> ()?.Label;
-						var cp = t.GetCustomAttribute<ContentProviderAttribute> ();
-						if (cp != null)
-							c.Authorities = string.Join (";", cp.Authorities ?? new string[0]);
-						foreach (var f in t.GetCustomAttributes<IntentFilterAttribute> ())
-							c.Filters.Add (((f.Actions ?? new string[0]).ToList (), (f.Categories ?? new string[0]).ToList ()));
-						if (t.GetCustomAttribute<ActivityAttribute> ()?.MainLauncher == true)
-							c.Filters.Add ((new List<string> { Intent.ActionMain }, new List<string> { Intent.CategoryLauncher }));
-						m.Components.Add (c);
 					}
 				}
 				return manifest = m;
@@ -241,10 +208,6 @@ namespace Android.App
 			if (name.StartsWith ("."))
 				name = (manifest?.Package ?? "") + name;
 			if (string.Equals (name, t.FullName, StringComparison.OrdinalIgnoreCase))
-				return true;
-			var attrName = t.GetCustomAttribute<ActivityAttribute> ()?.Name ?? t.GetCustomAttribute<ServiceAttribute> ()?.Name
-				?? t.GetCustomAttribute<BroadcastReceiverAttribute> ()?.Name ?? t.GetCustomAttribute<ContentProviderAttribute> ()?.Name;
-			if (attrName != null && string.Equals (attrName, name, StringComparison.OrdinalIgnoreCase))
 				return true;
 			int dot = name.LastIndexOf ('.');
 			return string.Equals (dot < 0 ? name : name.Substring (dot + 1), t.Name, StringComparison.Ordinal);
@@ -297,14 +260,10 @@ namespace Android.App
 			return label;
 		}
 
-		internal static string VersionName => Manifest.VersionName ?? AppAssembly?.GetName ().Version?.ToString (3) ?? "1.0";
 		internal static int VersionCode => Manifest.VersionCode != 0 ? Manifest.VersionCode : 1;
 		internal static string ApplicationLabel => Manifest.Label != null && Manifest.Label.StartsWith ("@string/")
 			? Content.Res.Resources.App.GetString (ResourceId ("string", Manifest.Label.Substring (8)))
-			: Manifest.Label ?? AppAssembly?.GetCustomAttribute<ApplicationAttribute> ()?.Label
-				?? SafeTypes (AppAssembly ?? typeof (ActivityThread).Assembly).Select (t => t.GetCustomAttribute<ApplicationAttribute> ()?.Label).FirstOrDefault (l => l != null);
-		internal static IReadOnlyDictionary<string, string> MetaData => Manifest.MetaData;
-		internal static IEnumerable<string> ManifestPermissions => Manifest.Permissions;
+			: Manifest.Label;
 
 		static Type Resolve (Intent intent, string kind, Type baseType)
 		{
@@ -314,7 +273,7 @@ namespace Android.App
 				var c = Manifest.Components.FirstOrDefault (x => x.Kind == kind && x.Name != null && ComponentMatches (x.Name, FindType (intent.Component.ClassName, baseType) ?? typeof (void)));
 				return c != null ? TypeOf (c, baseType) : FindType (intent.Component.ClassName, baseType);
 			}
-			if (intent.Action == null || (intent.Package != null && intent.Package != PackageName))
+			if (intent.Action == null)
 				return null;
 			foreach (var c in Manifest.Components.Where (x => x.Kind == kind))
 				foreach (var (actions, categories) in c.Filters)
@@ -751,8 +710,7 @@ namespace Android.App
 			Android.Manifest.Permission.AccessCoarseLocation, Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.Camera,
 			Android.Manifest.Permission.ReadContacts, Android.Manifest.Permission.WriteContacts, Android.Manifest.Permission.ReadExternalStorage,
 			Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.ReadPhoneState, Android.Manifest.Permission.ReadSms,
-			Android.Manifest.Permission.ReceiveSms, "android.permission.RECORD_AUDIO", "android.permission.CALL_PHONE", "android.permission.SEND_SMS",
-			"android.permission.GET_ACCOUNTS", "android.permission.READ_CALENDAR", "android.permission.WRITE_CALENDAR", "android.permission.BODY_SENSORS",
+			Android.Manifest.Permission.ReceiveSms,
 		};
 
 		/// <summary>How the user answers a runtime permission request (true = Allow). Allows unless the device sets otherwise.</summary>
@@ -938,7 +896,6 @@ namespace Android.App
 			public int LastStartId;
 			public IBinder Binder;
 			public bool BinderRequested;
-			public Intent BindIntent;
 			public readonly List<(Context owner, IServiceConnection conn)> Connections = new List<(Context, IServiceConnection)> ();
 		}
 
@@ -1022,7 +979,6 @@ namespace Android.App
 				}
 				if (!rec.BinderRequested) {
 					rec.BinderRequested = true;
-					rec.BindIntent = copy;
 					rec.Binder = rec.Service.OnBind (copy);
 				}
 				rec.Connections.Add ((from, conn));
@@ -1034,15 +990,11 @@ namespace Android.App
 
 		// ------------------------------------------------------------------ broadcasts
 
-		static readonly List<(Context context, BroadcastReceiver receiver, IntentFilter filter)> receivers = new List<(Context, BroadcastReceiver, IntentFilter)> ();
-		static readonly List<Intent> sent = new List<Intent> ();
-
-		/// <summary>Delivers a broadcast (from the app, the system or the device) to the receivers it reaches.</summary>
+		/// <summary>Delivers a broadcast (from the app, the system or the device) to the receivers it reaches:
+		/// the one it names, or those of the manifest whose filter takes its action.</summary>
 		public static void SendBroadcast (Context from, Intent intent)
 		{
 			var copy = new Intent (intent);
-			lock (gate)
-				sent.Add (copy);
 			Post (() => {
 				if (ProcessKilled)
 					return;
@@ -1052,11 +1004,6 @@ namespace Android.App
 					((BroadcastReceiver) Create (type)).OnReceive (ctx, copy);
 					return;
 				}
-				List<(Context context, BroadcastReceiver receiver, IntentFilter filter)> matching;
-				lock (gate)
-					matching = receivers.Where (r => r.filter == null || r.filter.Matches (copy)).ToList ();
-				foreach (var (context, receiver, _) in matching)
-					receiver.OnReceive (context ?? ctx, copy);
 				if (copy.Action != null)
 					foreach (var c in Manifest.Components.Where (x => x.Kind == "receiver" && x.Filters.Any (f => f.actions.Contains (copy.Action)))) {
 						var t = TypeOf (c, typeof (BroadcastReceiver));
@@ -1083,5 +1030,4 @@ namespace Android.App
 			}
 		}
 	}
-
 }

@@ -15,8 +15,6 @@ namespace Android.App
 			FeatureWifi, FeatureTouchscreen,
 		};
 
-		static readonly long installed = Java.Lang.JavaSystem.CurrentTimeMillis ();
-
 		// The other apps on the device: uid -> package, and whether the app's maker signed it with the app's key.
 		static readonly Dictionary<int, (string package, bool appsKey)> others = new Dictionary<int, (string, bool)> ();
 
@@ -51,41 +49,18 @@ namespace Android.App
 		public override ApplicationInfo GetApplicationInfo (string packageName, PackageInfoFlags flags)
 		{
 			Require (packageName);
-			var meta = new Bundle ();
-			foreach (var kv in ActivityThread.MetaData)
-				meta.PutString (kv.Key, kv.Value);
 			return new ApplicationInfo {
 				PackageName = packageName,
-				Name = Application.Current?.GetType ().FullName,
-				ClassName = Application.Current?.GetType ().FullName,
-				DataDir = ActivityThread.DataDirectory,
-				SourceDir = System.IO.Path.Combine (ActivityThread.AppDirectory, "base.apk"),
-				Uid = Process.MyUid (),
-				TargetSdkVersion = (int) Build.VERSION.SdkInt,
 				NonLocalizedLabelFormatted = ActivityThread.ApplicationLabel == null ? null : new Java.Lang.String (ActivityThread.ApplicationLabel),
-				MetaData = (flags & PackageInfoFlags.MetaData) != 0 ? meta : null,
-				Flags = ApplicationInfoFlags.Installed | ApplicationInfoFlags.HasCode | ApplicationInfoFlags.AllowBackup,
 			};
 		}
 
 		public override PackageInfo GetPackageInfo (string packageName, PackageInfoFlags flags)
 		{
-			if (IsOther (packageName, out bool appsKey))
-				return new PackageInfo {
-					PackageName = packageName,
-					Signatures = new List<Signature> { new Signature (System.Text.Encoding.UTF8.GetBytes (appsKey ? ActivityThread.PackageName : packageName)) },
-				};
+			if (IsOther (packageName, out _))
+				return new PackageInfo ();
 			Require (packageName);
-			return new PackageInfo {
-				PackageName = packageName,
-				VersionName = ActivityThread.VersionName,
-				VersionCode = ActivityThread.VersionCode,
-				FirstInstallTime = installed,
-				LastUpdateTime = installed,
-				ApplicationInfo = GetApplicationInfo (packageName, flags),
-				RequestedPermissions = ActivityThread.ManifestPermissions.ToList (),
-				Signatures = new List<Signature> { new Signature (System.Text.Encoding.UTF8.GetBytes (packageName)) },
-			};
+			return new PackageInfo { VersionCode = ActivityThread.VersionCode };
 		}
 
 		public override string GetNameForUid (int uid)
@@ -135,10 +110,10 @@ namespace Android.App
 			var list = new List<ResolveInfo> ();
 			var type = intent.ComponentType ?? (intent.Component != null ? ActivityThread.FindType (intent.Component.ClassName, typeof (Activity)) : null);
 			if (type != null)
-				list.Add (new ResolveInfo { ActivityInfo = new ActivityInfo { Name = type.FullName, PackageName = ActivityThread.PackageName }, IsDefault = true });
+				list.Add (new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = ActivityThread.PackageName } });
 			else if (intent.Action != null)
 				// Another app of the device handles the request (the device answers it).
-				list.Add (new ResolveInfo { ActivityInfo = new ActivityInfo { Name = intent.Action, PackageName = "android" }, IsDefault = true });
+				list.Add (new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = "android" } });
 			return list;
 		}
 

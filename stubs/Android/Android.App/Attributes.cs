@@ -11,7 +11,6 @@ namespace Android.App
 		public ConfigChanges ConfigurationChanges { get; set; }
 		public string Label { get; set; }
 		public bool MainLauncher { get; set; }
-		public string Name { get; set; }
 		public bool NoHistory { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
 		public string Theme { get; set; }
@@ -27,7 +26,6 @@ namespace Android.App
 	[AttributeUsage (AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
 	public sealed class ServiceAttribute : Attribute
 	{
-		public string Name { get; set; }
 	}
 
 	[AttributeUsage (AttributeTargets.Class, AllowMultiple = true, Inherited = false)]

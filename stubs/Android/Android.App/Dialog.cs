@@ -330,15 +330,12 @@ namespace Android.App
 
 	public class ProgressDialog : AlertDialog
 	{
-
 		ProgressBar bar;
 
 		public ProgressDialog (Context context) : base (context) { }
 
 		public bool Indeterminate { get; set; } = true;
-		public ProgressDialogStyle Style { get; private set; }
-
-		public void SetProgressStyle (ProgressDialogStyle style) => Style = style;
+		public void SetProgressStyle (ProgressDialogStyle style) { }
 
 		protected override void OnCreate (Bundle savedInstanceState)
 		{

@@ -17,7 +17,6 @@ namespace Android.App
 		internal const int Initializing = 0, Created = 1, ActivityCreated = 2, Started = 3, Resumed = 4;
 		internal int state = Initializing;
 		internal FragmentManager manager;
-		internal bool removed;
 
 		public Fragment () { }
 
@@ -26,7 +25,6 @@ namespace Android.App
 		public int Id { get; internal set; }
 		public string Tag { get; internal set; }
 		public bool RetainInstance { get; set; }
-		public bool HasOptionsMenu { get; private set; }
 
 		public virtual void OnAttach (Context context) { }
 		public virtual void OnAttach (Activity activity) { }
@@ -42,7 +40,6 @@ namespace Android.App
 		public virtual void OnDestroy () { }
 		public virtual void OnDetach () { }
 		public virtual void OnCreateContextMenu (IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
-		public virtual bool OnOptionsItemSelected (IMenuItem item) => false;
 
 		public override string ToString () => GetType ().Name + "{" + (Tag ?? Id.ToString ("x")) + "}";
 	}
@@ -52,7 +49,6 @@ namespace Android.App
 		readonly Activity host;
 		readonly List<Fragment> added = new List<Fragment> ();
 		readonly List<FragmentTransaction> pending = new List<FragmentTransaction> ();
-		readonly Stack<(string name, List<(char op, Fragment f, int container, string tag)> ops)> backStack = new Stack<(string, List<(char, Fragment, int, string)>)> ();
 
 		internal FragmentManager (Activity host) { this.host = host; }
 
@@ -84,21 +80,11 @@ namespace Android.App
 			}
 		}
 
-		internal void Run (FragmentTransaction t)
+		// A transaction only adds fragments (the app does nothing else with framework fragments).
+		void Run (FragmentTransaction t)
 		{
-			foreach (var (op, f, container, tag) in t.Ops) {
-				switch (op) {
-				case 'a': AddFragment (f, container, tag); break;
-				case 'r':
-					foreach (var old in added.Where (x => x.Id == container && container != 0).ToList ())
-						RemoveFragment (old);
-					AddFragment (f, container, tag);
-					break;
-				case 'd': RemoveFragment (f); break;
-				}
-			}
-			if (t.BackStackName != null || t.AddToBack)
-				backStack.Push ((t.BackStackName, t.Ops.ToList ()));
+			foreach (var (f, container, tag) in t.Adds)
+				AddFragment (f, container, tag);
 		}
 
 		void AddFragment (Fragment f, int container, string tag)
@@ -106,7 +92,6 @@ namespace Android.App
 			if (added.Contains (f))
 				return;
 			f.manager = this;
-			f.removed = false;
 			f.Id = container;
 			if (tag != null)
 				f.Tag = tag;
@@ -150,7 +135,6 @@ namespace Android.App
 		{
 			if (!added.Remove (f))
 				return;
-			f.removed = true;
 			if (f.state >= Fragment.Resumed) { f.OnPause (); f.state = Fragment.Started; }
 			if (f.state >= Fragment.Started) { f.OnStop (); f.state = Fragment.ActivityCreated; }
 			if (f.state >= Fragment.ActivityCreated) {
@@ -166,7 +150,6 @@ namespace Android.App
 			f.manager = null;
 		}
 
-		internal void DispatchActivityCreated () { }
 		internal void DispatchStart () { foreach (var f in added.ToList ()) MoveToHostState (f); }
 		internal void DispatchResume () { foreach (var f in added.ToList ()) MoveToHostState (f); }
 
@@ -191,22 +174,18 @@ namespace Android.App
 			foreach (var f in added.ToList ())
 				RemoveFragment (f);
 		}
-
-		internal bool DispatchOptionsItemSelected (IMenuItem item) => added.ToList ().Any (f => f.HasOptionsMenu && f.OnOptionsItemSelected (item));
 	}
 
 	public class FragmentTransaction : Java.Lang.Object
 	{
 		readonly FragmentManager manager;
-		internal readonly List<(char op, Fragment f, int container, string tag)> Ops = new List<(char, Fragment, int, string)> ();
-		internal string BackStackName;
-		internal bool AddToBack;
+		internal readonly List<(Fragment f, int container, string tag)> Adds = new List<(Fragment, int, string)> ();
 		bool committed;
 
 		internal FragmentTransaction (FragmentManager manager) { this.manager = manager; }
 
 		public FragmentTransaction Add (int containerViewId, Fragment fragment) => Add (containerViewId, fragment, null);
-		public FragmentTransaction Add (int containerViewId, Fragment fragment, string tag) { Ops.Add (('a', fragment, containerViewId, tag)); return this; }
+		public FragmentTransaction Add (int containerViewId, Fragment fragment, string tag) { Adds.Add ((fragment, containerViewId, tag)); return this; }
 		public FragmentTransaction Add (Fragment fragment, string tag) => Add (0, fragment, tag);
 
 		public int Commit ()

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.App
 {
@@ -43,47 +42,23 @@ namespace Android.App
 
 	public class Notification : Java.Lang.Object, IParcelable
 	{
-		public Notification () { When = Java.Lang.JavaSystem.CurrentTimeMillis (); }
-
 		public string ContentTitle { get; set; }
 		public string ContentText { get; set; }
-		/// <summary>The expanded text (big text / inbox lines), when the notification has a style.</summary>
-		public string BigText { get; set; }
-		public string TickerText { get; set; }
-		public string ChannelId { get; set; }
-		public string Category { get; set; }
-		public int Icon { get; set; }
-		public long When { get; set; }
-		public NotificationDefaults Defaults { get; set; }
 		public NotificationFlags Flags { get; set; }
-		public int Priority { get; set; }
-		public NotificationVisibility Visibility { get; set; }
-		public Android.Net.Uri Sound { get; set; }
+		public NotificationDefaults Defaults { get; set; }
 		public PendingIntent ContentIntent { get; set; }
-		public Bundle Extras { get; set; } = new Bundle ();
-		public IList<(int icon, string title, PendingIntent intent)> Actions { get; } = new List<(int, string, PendingIntent)> ();
 
 		public override string ToString () => "Notification(" + ContentTitle + ": " + ContentText + ")";
 	}
 
+	// Channels only group notifications on a phone: nothing here reads them.
 	public class NotificationChannel : Java.Lang.Object, IParcelable
 	{
-		public NotificationChannel (string id, string name, NotificationImportance importance)
-		{
-			Id = id;
-			Name = name;
-			Importance = importance;
-		}
-
-		public string Id { get; }
-		public string Name { get; set; }
-		public NotificationImportance Importance { get; set; }
+		public NotificationChannel (string id, string name, NotificationImportance importance) { }
 	}
 
 	public class NotificationManager : Java.Lang.Object
 	{
-		static readonly Dictionary<string, NotificationChannel> channels = new Dictionary<string, NotificationChannel> ();
-
 		internal NotificationManager () { }
 
 		internal static void Post (string tag, int id, Notification notification) => ActivityThread.PostNotification (id, notification);
@@ -96,11 +71,7 @@ namespace Android.App
 		}
 		public void Cancel (int id) => ActivityThread.CancelNotification (id);
 
-		public void CreateNotificationChannel (NotificationChannel channel)
-		{
-			lock (channels)
-				channels[channel.Id] = channel;
-		}
+		public void CreateNotificationChannel (NotificationChannel channel) { }
 	}
 
 	[Flags]
@@ -214,9 +185,6 @@ namespace Android.App
 		public sealed class Alarm
 		{
 			internal Timer Timer;
-			public AlarmType Type { get; internal set; }
-			public long TriggerAtMillis { get; internal set; }
-			public long IntervalMillis { get; internal set; }
 			public PendingIntent Operation { get; internal set; }
 			/// <summary>When it goes off, as a wall-clock time (UTC).</summary>
 			public DateTimeOffset Due { get; internal set; }
@@ -244,19 +212,14 @@ namespace Android.App
 			return DateTimeOffset.UtcNow.AddMilliseconds (triggerAtMillis - SystemClock.ElapsedRealtime ());
 		}
 
-		void Schedule (AlarmType type, long triggerAtMillis, long interval, PendingIntent operation)
+		public void Set (AlarmType type, long triggerAtMillis, PendingIntent operation)
 		{
 			if (operation == null)
 				throw new Java.Lang.NullPointerException ("operation");
 			Cancel (operation);
-			var alarm = new Alarm { Type = type, TriggerAtMillis = triggerAtMillis, IntervalMillis = interval, Operation = operation, Due = DueOf (type, triggerAtMillis) };
+			var alarm = new Alarm { Operation = operation, Due = DueOf (type, triggerAtMillis) };
 			lock (alarms)
 				alarms.Add (alarm);
-			Arm (alarm);
-		}
-
-		static void Arm (Alarm alarm)
-		{
 			long delay = Math.Max (0, (long) (alarm.Due - DateTimeOffset.UtcNow).TotalMilliseconds);
 			alarm.Timer = new Timer (_ => GoOff (alarm), null, Math.Min (delay, uint.MaxValue - 1L), Timeout.Infinite);
 		}
@@ -264,22 +227,15 @@ namespace Android.App
 		static void GoOff (Alarm alarm)
 		{
 			lock (alarms) {
-				if (!alarms.Contains (alarm))
+				if (!alarms.Remove (alarm))
 					return;
 				alarm.Timer?.Dispose ();
-				if (alarm.IntervalMillis > 0) {
-					alarm.Due = DateTimeOffset.UtcNow.AddMilliseconds (alarm.IntervalMillis);
-					Arm (alarm);
-				} else
-					alarms.Remove (alarm);
 			}
 			try {
 				alarm.Operation.Send ();
 			} catch (PendingIntent.CanceledException) {
 			}
 		}
-
-		public void Set (AlarmType type, long triggerAtMillis, PendingIntent operation) => Schedule (type, triggerAtMillis, 0, operation);
 
 		public void Cancel (PendingIntent operation)
 		{
@@ -298,32 +254,20 @@ namespace Android.App
 		internal ActivityManager () { }
 	}
 
+	// Nothing on the device downloads for the app: a request only gets its id.
 	public class DownloadManager : Java.Lang.Object
 	{
-		readonly List<Request> requests = new List<Request> ();
+		long lastId;
 
 		internal DownloadManager () { }
 
-		public long Enqueue (Request request)
-		{
-			lock (requests) {
-				requests.Add (request);
-				return requests.Count;
-			}
-		}
+		public long Enqueue (Request request) => Interlocked.Increment (ref lastId);
 
 		public class Request : Java.Lang.Object
 		{
-			public Request (Android.Net.Uri uri) { Uri = uri; }
-			public Android.Net.Uri Uri { get; }
-			public Android.Net.Uri Destination { get; private set; }
-			public DownloadVisibility NotificationVisibility { get; private set; }
-			public Request SetDestinationInExternalPublicDir (string dirType, string subPath)
-			{
-				Destination = Android.Net.Uri.FromFile (new Java.IO.File (Android.OS.Environment.GetExternalStoragePublicDirectory (dirType), subPath));
-				return this;
-			}
-			public Request SetNotificationVisibility (DownloadVisibility visibility) { NotificationVisibility = visibility; return this; }
+			public Request (Android.Net.Uri uri) { }
+			public Request SetDestinationInExternalPublicDir (string dirType, string subPath) => this;
+			public Request SetNotificationVisibility (DownloadVisibility visibility) => this;
 			public Request AllowScanningByMediaScanner () => this;
 		}
 	}

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Threading;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.App
 {
@@ -36,7 +35,6 @@ namespace Android.App
 
 		public void StopSelf () => ActivityThread.StopSelf (this, -1);
 		public void StopSelf (int startId) => ActivityThread.StopSelf (this, startId);
-
 	}
 
 	public abstract class IntentService : Service

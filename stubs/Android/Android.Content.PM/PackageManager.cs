@@ -3,7 +3,6 @@
 // manager says about it comes from the app's AndroidManifest.xml.
 using System;
 using System.Collections.Generic;
-using Android.OS;
 
 namespace Android.Content.PM
 {
@@ -36,14 +35,6 @@ namespace Android.Content.PM
 		Activities = 1,
 		MetaData = 128,
 		MatchDefaultOnly = 65536,
-	}
-
-	[Flags]
-	public enum ApplicationInfoFlags
-	{
-		HasCode = 4,
-		AllowBackup = 32768,
-		Installed = 8388608,
 	}
 
 	public abstract class PackageManager : Java.Lang.Object
@@ -79,20 +70,12 @@ namespace Android.Content.PM
 
 	public class PackageItemInfo : Java.Lang.Object
 	{
-		public string Name { get; set; }
 		public string PackageName { get; set; }
 		public Java.Lang.ICharSequence NonLocalizedLabelFormatted { get; set; }
-		public Bundle MetaData { get; set; }
 	}
 
 	public class ApplicationInfo : PackageItemInfo
 	{
-		public string ClassName { get; set; }
-		public string DataDir { get; set; }
-		public string SourceDir { get; set; }
-		public ApplicationInfoFlags Flags { get; set; }
-		public int Uid { get; set; }
-		public int TargetSdkVersion { get; set; }
 	}
 
 	public class ComponentInfo : PackageItemInfo
@@ -106,25 +89,11 @@ namespace Android.Content.PM
 	public class ResolveInfo : Java.Lang.Object
 	{
 		public ActivityInfo ActivityInfo { get; set; }
-		public bool IsDefault { get; set; }
-	}
-
-	public class Signature : Java.Lang.Object
-	{
-		readonly byte[] bytes;
-		public Signature (byte[] signature) { bytes = signature; }
 	}
 
 	public class PackageInfo : Java.Lang.Object
 	{
-		public string PackageName { get; set; }
-		public string VersionName { get; set; }
 		public int VersionCode { get; set; }
-		public long FirstInstallTime { get; set; }
-		public long LastUpdateTime { get; set; }
-		public ApplicationInfo ApplicationInfo { get; set; }
-		public IList<string> RequestedPermissions { get; set; }
-		public IList<Signature> Signatures { get; set; }
 	}
 }
 

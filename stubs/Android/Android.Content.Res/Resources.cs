@@ -21,8 +21,7 @@ namespace Android.Content.Res
 
 		sealed class Value
 		{
-			public string Type, Text;
-			public List<string> Items;
+			public string Text;
 			public string Parent;
 			public Dictionary<string, string> StyleItems;
 		}
@@ -49,13 +48,8 @@ namespace Android.Content.Res
 				if (values != null)
 					return values;
 				var map = new Dictionary<(string, string), Value> ();
-				var dirs = Directory.Exists (ResourcesDirectory)
-					? Directory.GetDirectories (ResourcesDirectory, "values*").Where (d => {
-						var n = global::System.IO.Path.GetFileName (d);
-						return n == "values" || Regex.IsMatch (n, @"^values-v\d+$");
-					}).OrderBy (d => d.Length).ToList ()
-					: new List<string> ();
-				foreach (var dir in dirs)
+				string dir = Path.Combine (ResourcesDirectory, "values");
+				if (Directory.Exists (dir))
 					foreach (var file in Directory.GetFiles (dir, "*.xml")) {
 						XElement root;
 						try {
@@ -70,23 +64,14 @@ namespace Android.Content.Res
 							string kind = e.Name.LocalName;
 							if (kind == "item")
 								kind = (string) e.Attribute ("type") ?? "item";
-							var v = new Value { Type = kind, Text = InnerText (e) };
-							switch (kind) {
-							case "string-array":
-							case "integer-array":
-							case "array":
-								v.Items = e.Elements ("item").Select (InnerText).ToList ();
-								kind = "array";
-								break;
-							case "style":
+							var v = new Value { Text = InnerText (e) };
+							if (kind == "style") {
 								v.Parent = (string) e.Attribute ("parent");
 								if (v.Parent == null && name.Contains ('.'))
 									v.Parent = name.Substring (0, name.LastIndexOf ('.'));
 								v.StyleItems = e.Elements ("item").Where (i => i.Attribute ("name") != null)
 									.GroupBy (i => (string) i.Attribute ("name")).ToDictionary (g => g.Key, g => g.Last ().Value.Trim ());
 								name = name.Replace ('.', '_');
-								break;
-							case "dimen": kind = "dimen"; break;
 							}
 							map[(kind, name)] = v;
 						}
@@ -118,21 +103,14 @@ namespace Android.Content.Res
 			return n;
 		}
 
-		Value Lookup (int id, params string[] types)
+		Value Lookup (int id)
 		{
 			var (type, name) = Name (id);
-			return Lookup (type, name, id) ?? throw new NotFoundException ("Resource ID #0x" + id.ToString ("x") + " (" + type + "/" + name + ")");
+			return Lookup (type, name) ?? throw new NotFoundException ("Resource ID #0x" + id.ToString ("x") + " (" + type + "/" + name + ")");
 		}
 
-		Value Lookup (string type, string name, int id = 0)
-		{
-			if (Values.TryGetValue ((type, name), out var v))
-				return v;
-			if (type == "color" || type == "dimen" || type == "string") {
-				// values may put a color/dimension in an <item type=...>: already keyed by type.
-			}
-			return null;
-		}
+		// An <item type="..."> of the values files is keyed by its type.
+		Value Lookup (string type, string name) => Values.TryGetValue ((type, name), out var v) ? v : null;
 
 		/// <summary>Follows @type/name references to the final text.</summary>
 		string Resolve (string text, int depth = 0)
@@ -212,7 +190,6 @@ namespace Android.Content.Res
 			var v = Lookup (id);
 			return ParseColor (Resolve (v.Text));
 		}
-
 
 		public float GetDimension (int id) => DimensionValue (Resolve (Lookup (id).Text));
 		public int GetDimensionPixelSize (int id)
@@ -324,27 +301,14 @@ namespace Android.Content.Res
 						items[kv.Key] = kv.Value;
 			}
 
-			/// <summary>Looks the attribute up in the theme; fills outValue with the resource it names or its text.</summary>
+			/// <summary>Looks the attribute up in the theme; outValue gets the resource it names (0 for a plain value).</summary>
 			public bool ResolveAttribute (int resid, TypedValue outValue, bool resolveRefs)
 			{
 				var (type, name) = ActivityThread.ResourceName (resid);
 				if (name == null || !items.TryGetValue (name, out var text))
 					return false;
 				var m = Regex.Match (text, @"^@(?:\+)?(android:)?([a-z]+)/(.+)$");
-				if (m.Success) {
-					int id = ActivityThread.ResourceId (m.Groups[2].Value, m.Groups[1].Value + m.Groups[3].Value.Replace ('.', '_'));
-					outValue.ResourceId = id;
-					outValue.String = text;
-					if (m.Groups[2].Value == "color" && id != 0)
-						try { outValue.Data = resources.ColorValue (id); } catch (NotFoundException) { }
-					return true;
-				}
-				outValue.ResourceId = 0;
-				outValue.String = text;
-				if (text.StartsWith ("#"))
-					try { outValue.Data = ParseColor (text); } catch (NotFoundException) { }
-				else if (int.TryParse (text, out int iv))
-					outValue.Data = iv;
+				outValue.ResourceId = m.Success ? ActivityThread.ResourceId (m.Groups[2].Value, m.Groups[1].Value + m.Groups[3].Value.Replace ('.', '_')) : 0;
 				return true;
 			}
 		}

@@ -10,12 +10,10 @@ namespace Android.Content
 		public ContentProviderAttribute (string[] authorities) { Authorities = authorities; }
 		public string[] Authorities { get; }
 		public bool Exported { get; set; }
-		public string Name { get; set; }
 	}
 
 	[AttributeUsage (AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
 	public sealed class BroadcastReceiverAttribute : Attribute
 	{
-		public string Name { get; set; }
 	}
 }

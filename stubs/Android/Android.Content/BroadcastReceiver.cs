@@ -1,8 +1,6 @@
-// Stand-in for Android's BroadcastReceiver, IntentFilter, IServiceConnection and the dialog callback
+// Stand-in for Android's BroadcastReceiver, IServiceConnection and the dialog callback
 // interfaces of Android.Content (IDialogInterface...).
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using Android.OS;
 using Android.Runtime;
 
@@ -13,25 +11,6 @@ namespace Android.Content
 		protected BroadcastReceiver () { }
 
 		public abstract void OnReceive (Context context, Intent intent);
-	}
-
-	public class IntentFilter : Java.Lang.Object
-	{
-		readonly List<string> actions = new List<string> ();
-		readonly List<string> categories = new List<string> ();
-		readonly List<string> schemes = new List<string> ();
-
-		/// <summary>True when the intent's action is one of the filter's, its categories are all in the filter and its scheme (if the filter names schemes) is one of them.</summary>
-		public bool Matches (Intent intent)
-		{
-			if (intent?.Action == null || !actions.Contains (intent.Action))
-				return false;
-			if (intent.Categories != null && intent.Categories.Any (c => !categories.Contains (c)))
-				return false;
-			if (schemes.Count > 0 && (intent.Data == null || !schemes.Contains (intent.Data.Scheme)))
-				return false;
-			return true;
-		}
 	}
 
 	public interface IServiceConnection : IJavaObject
@@ -51,11 +30,6 @@ namespace Android.Content
 	public interface IDialogInterfaceOnDismissListener : IJavaObject
 	{
 		void OnDismiss (IDialogInterface dialog);
-	}
-
-	public interface IDialogInterfaceOnShowListener : IJavaObject
-	{
-		void OnShow (IDialogInterface dialog);
 	}
 
 	public static class DialogInterface

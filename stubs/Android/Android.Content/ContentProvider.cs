@@ -74,7 +74,6 @@ namespace Android.Content
 			var provider = Provider (uri) ?? throw new Java.IO.FileNotFoundException ("No content provider: " + uri);
 			return provider.OpenInputStream (uri);
 		}
-
 	}
 
 	public sealed class ContentValues : Java.Lang.Object, IParcelable

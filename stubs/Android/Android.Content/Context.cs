@@ -92,7 +92,6 @@ namespace Android.Content
 
 		public virtual Permission CheckSelfPermission (string permission) => ActivityThread.CheckPermission (permission);
 		public virtual void GrantUriPermission (string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags) { }
-
 	}
 
 	public class ContextWrapper : Context

@@ -60,7 +60,6 @@ namespace Android.Content
 		public string Type { get; set; }
 		public ActivityFlags Flags { get; set; }
 		public ComponentName Component { get; set; }
-		public string Package { get; set; }
 		public ICollection<string> Categories => categories.Count == 0 ? null : categories.ToList ();
 		public Bundle Extras => extras == null ? null : new Bundle (extras);
 
@@ -128,7 +127,7 @@ namespace Android.Content
 		{
 			if (other == null)
 				return false;
-			return Action == other.Action && Equals (Data, other.Data) && Type == other.Type && Package == other.Package
+			return Action == other.Action && Equals (Data, other.Data) && Type == other.Type
 				&& Equals (Component, other.Component) && categories.OrderBy (c => c).SequenceEqual (other.categories.OrderBy (c => c));
 		}
 

@@ -269,7 +269,6 @@ namespace Android.Database.Sqlite
 			}
 		}
 
-
 		public void SetTransactionSuccessful ()
 		{
 			if (transactionDepth == 0)
@@ -324,7 +323,6 @@ namespace Android.Database.Sqlite
 			this.name = name;
 			this.version = version;
 		}
-
 
 		public abstract void OnCreate (SQLiteDatabase db);
 		public abstract void OnUpgrade (SQLiteDatabase db, int oldVersion, int newVersion);

@@ -2,7 +2,6 @@
 // AdvertisingIdClient and its Info). The device has no advertising profile, so the id is the
 // all-zero id that Android gives when ad personalisation is off.
 using Android.Content;
-using Android.Runtime;
 
 namespace Android.Gms.Ads.Identifier
 {

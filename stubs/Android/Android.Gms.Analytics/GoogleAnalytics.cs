@@ -1,8 +1,7 @@
 // Stands in for Google Analytics for Android (com.google.android.gms.analytics: GoogleAnalytics
-// and Tracker). Nothing is sent anywhere: a tracker keeps the hits it was given in Hits.
+// and Tracker). Nothing is sent anywhere: a tracker accepts its hits and drops them.
 using System.Collections.Generic;
 using Android.Content;
-using Android.Runtime;
 
 namespace Android.Gms.Analytics
 {
@@ -24,22 +23,9 @@ namespace Android.Gms.Analytics
 
 	public class Tracker : Java.Lang.Object
 	{
-		readonly List<IDictionary<string, string>> hits = new List<IDictionary<string, string>> ();
+		internal Tracker (string trackingId) { }
 
-		internal Tracker (string trackingId) { TrackingId = trackingId; }
-
-		public string TrackingId { get; }
-		public string ScreenName { get; private set; }
-
-		public void SetScreenName (string screenName) => ScreenName = screenName;
-
-		public void Send (IDictionary<string, string> hit)
-		{
-			var copy = new Dictionary<string, string> (hit ?? new Dictionary<string, string> ());
-			if (ScreenName != null)
-				copy["&cd"] = ScreenName;
-			lock (hits)
-				hits.Add (copy);
-		}
+		public void SetScreenName (string screenName) { }
+		public void Send (IDictionary<string, string> hit) { }
 	}
 }

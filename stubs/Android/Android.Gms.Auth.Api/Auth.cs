@@ -3,7 +3,6 @@
 // cancels) unless a test sets SignInEmailAnswer; then it signs that account in, with
 // ServerAuthCodeAnswer as the server auth code.
 using Android.Gms.Auth.Api.SignIn;
-using Android.Runtime;
 
 namespace Android.Gms.Auth.Api
 {

@@ -29,7 +29,6 @@ namespace Android.Gms.Common.Apis
 
 		public interface IOnConnectionFailedListener : IJavaObject
 		{
-			void OnConnectionFailed (ConnectionResult result);
 		}
 
 		protected GoogleApiClient () { }
@@ -45,7 +44,6 @@ namespace Android.Gms.Common.Apis
 			readonly Context context;
 			readonly Dictionary<Api, Api.IApiOptionsHasOptions> apis = new Dictionary<Api, Api.IApiOptionsHasOptions> ();
 			readonly List<IConnectionCallbacks> callbacks = new List<IConnectionCallbacks> ();
-			readonly List<IOnConnectionFailedListener> failedListeners = new List<IOnConnectionFailedListener> ();
 			bool autoManage;
 
 			public Builder (Context context)
@@ -72,23 +70,19 @@ namespace Android.Gms.Common.Apis
 				return this;
 			}
 
-			public Builder AddOnConnectionFailedListener (IOnConnectionFailedListener listener)
-			{
-				if (listener != null)
-					failedListeners.Add (listener);
-				return this;
-			}
+			// Connecting never fails here, so the failure listeners are not kept.
+			public Builder AddOnConnectionFailedListener (IOnConnectionFailedListener listener) => this;
 
 			/// <summary>The client connects by itself (as Play Services does when the activity starts).</summary>
 			public Builder EnableAutoManage (Android.Support.V4.App.FragmentActivity fragmentActivity, IOnConnectionFailedListener unresolvedConnectionFailedListener)
 			{
 				autoManage = true;
-				return AddOnConnectionFailedListener (unresolvedConnectionFailedListener);
+				return this;
 			}
 
 			public GoogleApiClient Build ()
 			{
-				var client = new Client (context, new Dictionary<Api, Api.IApiOptionsHasOptions> (apis), callbacks.ToArray (), failedListeners.ToArray ());
+				var client = new Client (context, new Dictionary<Api, Api.IApiOptionsHasOptions> (apis), callbacks.ToArray ());
 				if (autoManage)
 					client.Connect ();
 				return client;
@@ -100,15 +94,13 @@ namespace Android.Gms.Common.Apis
 			readonly Context context;
 			readonly Dictionary<Api, Api.IApiOptionsHasOptions> apis;
 			readonly IConnectionCallbacks[] callbacks;
-			readonly IOnConnectionFailedListener[] failedListeners;
 			volatile bool connected, connecting;
 
-			public Client (Context context, Dictionary<Api, Api.IApiOptionsHasOptions> apis, IConnectionCallbacks[] callbacks, IOnConnectionFailedListener[] failedListeners)
+			public Client (Context context, Dictionary<Api, Api.IApiOptionsHasOptions> apis, IConnectionCallbacks[] callbacks)
 			{
 				this.context = context;
 				this.apis = apis;
 				this.callbacks = callbacks;
-				this.failedListeners = failedListeners;
 			}
 
 			public override bool IsConnected => connected;
@@ -124,13 +116,7 @@ namespace Android.Gms.Common.Apis
 					if (!connecting)
 						return;
 					connecting = false;
-					int availability = GooglePlayServicesUtil.Availability;
-					if (availability != ConnectionResult.Success) {
-						var failure = new ConnectionResult (availability, GooglePlayServicesUtil.GetErrorString (availability));
-						foreach (var l in failedListeners)
-							l.OnConnectionFailed (failure);
-						return;
-					}
+					// Play Services are always there: connecting succeeds.
 					connected = true;
 					foreach (var c in callbacks)
 						c.OnConnected (null);

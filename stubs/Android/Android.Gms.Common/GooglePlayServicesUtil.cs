@@ -1,9 +1,8 @@
 // Stands in for Google Play Services' availability check (com.google.android.gms.common:
 // GooglePlayServicesUtil and ConnectionResult). The stand-in services are always present, so the
-// check answers Success unless a test sets Availability to another ConnectionResult code.
+// check answers Success.
 using Android.App;
 using Android.Content;
-using Android.Runtime;
 
 namespace Android.Gms.Common
 {
@@ -14,11 +13,6 @@ namespace Android.Gms.Common
 		public const int ServiceVersionUpdateRequired = 2;
 		public const int ServiceDisabled = 3;
 		public const int ServiceInvalid = 9;
-		public ConnectionResult (int errorCode, string errorMessage)
-		{
-			ErrorCode = errorCode;
-			ErrorMessage = errorMessage;
-		}
 
 		public int ErrorCode { get; }
 		public string ErrorMessage { get; }
@@ -28,10 +22,7 @@ namespace Android.Gms.Common
 
 	public sealed class GooglePlayServicesUtil : Java.Lang.Object
 	{
-		/// <summary>What IsGooglePlayServicesAvailable answers (a ConnectionResult code); Success by default.</summary>
-		public static int Availability { get; set; } = ConnectionResult.Success;
-
-		public static int IsGooglePlayServicesAvailable (Context context) => Availability;
+		public static int IsGooglePlayServicesAvailable (Context context) => ConnectionResult.Success;
 
 		public static bool IsUserRecoverableError (int errorCode) =>
 			errorCode == ConnectionResult.ServiceMissing || errorCode == ConnectionResult.ServiceVersionUpdateRequired

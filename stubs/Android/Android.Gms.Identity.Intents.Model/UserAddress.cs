@@ -1,7 +1,6 @@
 // Stands in for Google Play Services' postal address of a wallet user
 // (com.google.android.gms.identity.intents.model.UserAddress): the billing address that a paid
 // Google Pay sheet returns in the card info.
-using Android.Runtime;
 
 namespace Android.Gms.Identity.Intents.Model
 {

@@ -3,8 +3,7 @@
 // the device gives the fixes through LocationServices.SetLocation(latitude, longitude). Each fix
 // goes to the fused-location listeners, becomes the last known location, and is checked against
 // the geofences the app added, which then fire their enter/exit transitions through the app's
-// PendingIntent. LocationServices.TriggerGeofence(requestId, transition) fires a transition
-// directly.
+// PendingIntent.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,30 +18,14 @@ namespace Android.Gms.Location
 	using ILocationListener = Android.Locations.ILocationListener;
 	using Location = Android.Locations.Location;
 
+	// Every fix the device gives reaches every listener, so how often and how exactly is not kept.
 	public sealed class LocationRequest : Java.Lang.Object
 	{
 		public const int PriorityBalancedPowerAccuracy = 102;
 
-		long interval = 3600000, fastestInterval = 600000;
-		int priority = PriorityBalancedPowerAccuracy;
-
-		public LocationRequest SetInterval (long millis)
-		{
-			interval = millis;
-			return this;
-		}
-
-		public LocationRequest SetFastestInterval (long millis)
-		{
-			fastestInterval = millis;
-			return this;
-		}
-
-		public LocationRequest SetPriority (int priority)
-		{
-			this.priority = priority;
-			return this;
-		}
+		public LocationRequest SetInterval (long millis) => this;
+		public LocationRequest SetFastestInterval (long millis) => this;
+		public LocationRequest SetPriority (int priority) => this;
 	}
 
 	public interface IFusedLocationProviderApi : IJavaObject
@@ -228,11 +211,6 @@ namespace Android.Gms.Location
 						var w = new Watched { Geofence = g, Intent = pendingIntent, InitialTrigger = geofencingRequest.InitialTrigger };
 						geofences.Add (w);
 						added.Add (w);
-					}
-					if (geofences.Count > 100) {
-						foreach (var w in added)
-							geofences.Remove (w);
-						return PendingResult.Done (new Statuses (GeofenceStatusCodes.GeofenceTooManyGeofences, "GEOFENCE_TOO_MANY_GEOFENCES"));
 					}
 					now = last;
 				}

@@ -2,7 +2,6 @@
 // LatLng, LatLngBounds and its Builder, CameraPosition and its Builder, VisibleRegion).
 using System;
 using System.Globalization;
-using Android.Runtime;
 
 namespace Android.Gms.Maps.Model
 {

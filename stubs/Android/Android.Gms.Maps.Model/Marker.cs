@@ -1,35 +1,15 @@
 // Stands in for the Google Maps Android API's map objects (com.google.android.gms.maps.model:
 // Marker and MarkerOptions, Polyline and PolylineOptions, Circle and CircleOptions,
-// BitmapDescriptor and BitmapDescriptorFactory). Each object keeps what the app sets, so the
-// device can list the map's markers and lines; nothing is drawn.
-using System.Collections.Generic;
-using System.Globalization;
+// BitmapDescriptor and BitmapDescriptorFactory). Markers keep what the app sets, so the device can
+// list and tap them; nothing is drawn.
 using Android.Graphics;
-using Android.Runtime;
 
 namespace Android.Gms.Maps.Model
 {
-	/// <summary>An icon for a marker: a default pin of some hue, a drawable resource or a bitmap.</summary>
+	/// <summary>An icon for a marker (nothing is drawn, so it keeps nothing).</summary>
 	public sealed class BitmapDescriptor : Java.Lang.Object
 	{
-		internal BitmapDescriptor (float? hue, int resourceId, Bitmap bitmap)
-		{
-			Hue = hue;
-			ResourceId = resourceId;
-			Bitmap = bitmap;
-		}
-
-		/// <summary>The hue of a default pin, or null for an icon made from a resource or bitmap.</summary>
-		public float? Hue { get; }
-		/// <summary>The drawable resource of an icon made by FromResource, else 0.</summary>
-		public int ResourceId { get; }
-		/// <summary>The bitmap of an icon made by FromBitmap, else null.</summary>
-		public Bitmap Bitmap { get; }
-
-		public override string ToString () =>
-			Hue != null ? "defaultMarker(" + Hue.Value.ToString (CultureInfo.InvariantCulture) + ")"
-			: ResourceId != 0 ? "resource(0x" + ResourceId.ToString ("x") + ")"
-			: "bitmap";
+		internal BitmapDescriptor () { }
 	}
 
 	public sealed class BitmapDescriptorFactory : Java.Lang.Object
@@ -40,25 +20,18 @@ namespace Android.Gms.Maps.Model
 		{
 			if (hue < 0 || hue >= 360)
 				throw new Java.Lang.Exception ("Hue must be in [0, 360): " + hue);
-			return new BitmapDescriptor (hue, 0, null);
+			return new BitmapDescriptor ();
 		}
 
-		public static BitmapDescriptor FromResource (int resourceId) => new BitmapDescriptor (null, resourceId, null);
+		public static BitmapDescriptor FromResource (int resourceId) => new BitmapDescriptor ();
 
-		public static BitmapDescriptor FromBitmap (Bitmap image)
-		{
-			if (image == null)
-				throw new Java.Lang.Exception ("image must not be null");
-			return new BitmapDescriptor (null, 0, image);
-		}
+		public static BitmapDescriptor FromBitmap (Bitmap image) => new BitmapDescriptor ();
 	}
 
 	public sealed class MarkerOptions : Java.Lang.Object
 	{
 		internal LatLng position;
 		internal string title, snippet;
-		internal BitmapDescriptor icon;
-		internal float anchorU = 0.5f, anchorV = 1f;
 		internal bool visible = true;
 
 		public MarkerOptions SetPosition (LatLng latlng)
@@ -79,11 +52,7 @@ namespace Android.Gms.Maps.Model
 			return this;
 		}
 
-		public MarkerOptions SetIcon (BitmapDescriptor icon)
-		{
-			this.icon = icon;
-			return this;
-		}
+		public MarkerOptions SetIcon (BitmapDescriptor icon) => this;
 
 		/// <summary>The same as SetIcon (the name another version of the binding gives it).</summary>
 		public MarkerOptions InvokeIcon (BitmapDescriptor icon) => SetIcon (icon);
@@ -93,7 +62,6 @@ namespace Android.Gms.Maps.Model
 			this.visible = visible;
 			return this;
 		}
-
 	}
 
 	public sealed class Marker : Java.Lang.Object
@@ -108,9 +76,6 @@ namespace Android.Gms.Maps.Model
 			position = options.position ?? throw new Java.Lang.Exception ("Position is required in MarkerOptions.");
 			Title = options.title;
 			Snippet = options.snippet;
-			Icon = options.icon;
-			AnchorU = options.anchorU;
-			AnchorV = options.anchorV;
 			Visible = options.visible;
 		}
 
@@ -124,21 +89,12 @@ namespace Android.Gms.Maps.Model
 			set => position = value ?? throw new Java.Lang.Exception ("latlng cannot be null");
 		}
 
-		/// <summary>The icon last given (null means the default pin).</summary>
-		public BitmapDescriptor Icon { get; private set; }
-		public float AnchorU { get; private set; }
-		public float AnchorV { get; private set; }
 		public bool IsInfoWindowShown { get; private set; }
 		/// <summary>False once Remove() or the map's Clear() took the marker off the map.</summary>
 		public bool IsOnMap { get; private set; } = true;
 
-		public void SetIcon (BitmapDescriptor icon) => Icon = icon;
-
-		public void SetAnchor (float anchorU, float anchorV)
-		{
-			AnchorU = anchorU;
-			AnchorV = anchorV;
-		}
+		public void SetIcon (BitmapDescriptor icon) { }
+		public void SetAnchor (float anchorU, float anchorV) { }
 
 		public void ShowInfoWindow ()
 		{
@@ -172,74 +128,23 @@ namespace Android.Gms.Maps.Model
 		public override string ToString () => Id + " \"" + Title + "\" " + Position;
 	}
 
+	// Lines and circles are only drawn: nothing reads them back.
 	public sealed class PolylineOptions : Java.Lang.Object
 	{
-		internal readonly List<LatLng> points = new List<LatLng> ();
-		internal int color = unchecked ((int) 0xff000000);
-		internal float width = 10f;
-		internal bool visible = true;
-
-		public PolylineOptions Add (LatLng point)
-		{
-			points.Add (point);
-			return this;
-		}
-
-		public PolylineOptions InvokeColor (int color)
-		{
-			this.color = color;
-			return this;
-		}
-
-		public PolylineOptions InvokeWidth (float width)
-		{
-			this.width = width;
-			return this;
-		}
-
-		public PolylineOptions Visible (bool visible)
-		{
-			this.visible = visible;
-			return this;
-		}
+		public PolylineOptions Add (LatLng point) => this;
+		public PolylineOptions InvokeColor (int color) => this;
+		public PolylineOptions InvokeWidth (float width) => this;
+		public PolylineOptions Visible (bool visible) => this;
 	}
 
 	public sealed class Polyline : Java.Lang.Object
 	{
-		readonly GoogleMap map;
-
-		internal Polyline (GoogleMap map, string id, PolylineOptions options)
-		{
-			this.map = map;
-			Id = id;
-			Points = new List<LatLng> (options.points);
-			Color = options.color;
-			Width = options.width;
-			Visible = options.visible;
-		}
-
-		public string Id { get; }
-		public IList<LatLng> Points { get; set; }
-		public int Color { get; set; }
-		public float Width { get; set; }
-		public bool Visible { get; set; }
+		internal Polyline () { }
 	}
 
 	public sealed class CircleOptions : Java.Lang.Object
 	{
-		public LatLng Center { get; private set; }
-		public double Radius { get; private set; }
-
-		public CircleOptions InvokeCenter (LatLng center)
-		{
-			Center = center;
-			return this;
-		}
-
-		public CircleOptions InvokeRadius (double radius)
-		{
-			Radius = radius;
-			return this;
-		}
+		public CircleOptions InvokeCenter (LatLng center) => this;
+		public CircleOptions InvokeRadius (double radius) => this;
 	}
 }

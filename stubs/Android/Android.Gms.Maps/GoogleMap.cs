@@ -1,7 +1,7 @@
 // Stands in for the Google Maps Android API's map (com.google.android.gms.maps: GoogleMap,
 // UiSettings, Projection, CameraUpdate and CameraUpdateFactory, OnMapReadyCallback). Nothing is
-// drawn: the map keeps its camera, markers, lines and listeners. The device reads Markers,
-// Polylines and CameraPosition, and plays the user's taps with ClickMarker, ClickInfoWindow and
+// drawn: the map keeps its camera, markers and listeners. The device reads Markers and
+// CameraPosition, and plays the user's taps with ClickMarker, ClickInfoWindow and
 // ClickMap, which raise the same events a touch on a real map raises. The screen projection is
 // Web Mercator over the map view's size (1080 x 1920 pixels while the view has no size).
 using System;
@@ -58,8 +58,7 @@ namespace Android.Gms.Maps
 		const float MinZoom = 2f, MaxZoom = 21f;
 
 		readonly List<Marker> markers = new List<Marker> ();
-		readonly List<Polyline> polylines = new List<Polyline> ();
-		int nextMarker, nextPolyline;
+		int nextMarker;
 		CameraPosition camera = new CameraPosition (new LatLng (0, 0), MinZoom);
 
 		internal GoogleMap (MapView view)
@@ -94,19 +93,13 @@ namespace Android.Gms.Maps
 			return marker;
 		}
 
-		public Polyline AddPolyline (PolylineOptions options)
-		{
-			var line = new Polyline (this, "pl" + nextPolyline++, options);
-			polylines.Add (line);
-			return line;
-		}
+		public Polyline AddPolyline (PolylineOptions options) => new Polyline ();
 
 		public void Clear ()
 		{
 			foreach (var m in markers)
 				m.Cleared ();
 			markers.Clear ();
-			polylines.Clear ();
 		}
 
 		public void MoveCamera (CameraUpdate update) => SetCamera (update.Apply (camera, Width, Height));

@@ -4,7 +4,6 @@
 // hands the map to its callback on the UI thread, as the SDK does once the map is ready.
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 

@@ -5,7 +5,6 @@
 // request it was initialised with, whose answer (cancelled unless WalletClass.PayAnswer is set)
 // reaches the host activity's OnActivityResult with the masked-wallet request code.
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
@@ -34,7 +33,6 @@ namespace Android.Gms.Wallet.Fragment
 	public sealed class WalletFragmentStyle : Java.Lang.Object
 	{
 		internal int buyButtonText;
-		internal int buyButtonAppearance, buyButtonWidth = Dimension.MatchParent;
 
 		public WalletFragmentStyle SetBuyButtonText (int buyButtonText)
 		{
@@ -42,22 +40,12 @@ namespace Android.Gms.Wallet.Fragment
 			return this;
 		}
 
-		public WalletFragmentStyle SetBuyButtonAppearance (int buyButtonAppearance)
-		{
-			this.buyButtonAppearance = buyButtonAppearance;
-			return this;
-		}
-
-		public WalletFragmentStyle SetBuyButtonWidth (int width)
-		{
-			buyButtonWidth = width;
-			return this;
-		}
+		public WalletFragmentStyle SetBuyButtonAppearance (int buyButtonAppearance) => this;
+		public WalletFragmentStyle SetBuyButtonWidth (int width) => this;
 	}
 
 	public sealed class WalletFragmentOptions : Java.Lang.Object
 	{
-		internal int environment = WalletConstants.EnvironmentProduction, theme, mode = WalletFragmentMode.BuyButton;
 		internal WalletFragmentStyle style = new WalletFragmentStyle ();
 
 		WalletFragmentOptions () { }
@@ -69,10 +57,10 @@ namespace Android.Gms.Wallet.Fragment
 			readonly WalletFragmentOptions r;
 			internal Builder (WalletFragmentOptions r) { this.r = r; }
 
-			public Builder SetEnvironment (int environment) { r.environment = environment; return this; }
+			public Builder SetEnvironment (int environment) => this;
 			public Builder SetFragmentStyle (WalletFragmentStyle style) { r.style = style; return this; }
-			public Builder SetTheme (int theme) { r.theme = theme; return this; }
-			public Builder SetMode (int mode) { r.mode = mode; return this; }
+			public Builder SetTheme (int theme) => this;
+			public Builder SetMode (int mode) => this;
 			public WalletFragmentOptions Build () => r;
 		}
 	}

@@ -2,8 +2,8 @@
 // C# binding names WalletClass, with its Payments API and WalletOptions; PaymentsClient;
 // AutoResolveHelper; WalletConstants). No payment is made: the readiness check answers "not
 // ready" and every payment sheet answers "cancelled", unless a test sets ReadyToPayAnswer or
-// PayAnswer first. When PayAnswer is true the sheet returns the wallet objects with
-// PaymentTokenAnswer as the payment token.
+// PayAnswer first. When PayAnswer is true the sheet returns the wallet objects with a test
+// payment token.
 using System;
 using Android.App;
 using Android.Content;
@@ -55,10 +55,10 @@ namespace Android.Gms.Wallet
 		public static bool PayAnswer { get; set; }
 
 		/// <summary>The payment method token a paid sheet returns.</summary>
-		public static string PaymentTokenAnswer { get; set; } = "test-payment-token";
+		internal const string PaymentToken = "test-payment-token";
 
 		/// <summary>The card holder's name on the billing address a paid Google Pay sheet returns.</summary>
-		public static string PayerNameAnswer { get; set; } = "Test Payer";
+		internal const string PayerName = "Test Payer";
 
 		public static readonly Api API = new Api ("Wallet.API");
 
@@ -66,35 +66,16 @@ namespace Android.Gms.Wallet
 
 		public static PaymentsClient GetPaymentsClient (Activity activity, WalletOptions options) => new PaymentsClient (activity, options);
 
+		// No payment is made in any environment, so the options keep nothing.
 		public sealed class WalletOptions : Java.Lang.Object, Api.IApiOptionsHasOptions
 		{
-			WalletOptions (int environment, int theme)
-			{
-				Environment = environment;
-				Theme = theme;
-			}
-
-			public int Environment { get; }
-			public int Theme { get; }
+			WalletOptions () { }
 
 			public sealed class Builder : Java.Lang.Object
 			{
-				int environment = WalletConstants.EnvironmentProduction;
-				int theme;
-
-				public Builder SetEnvironment (int environment)
-				{
-					this.environment = environment;
-					return this;
-				}
-
-				public Builder SetTheme (int theme)
-				{
-					this.theme = theme;
-					return this;
-				}
-
-				public WalletOptions Build () => new WalletOptions (environment, theme);
+				public Builder SetEnvironment (int environment) => this;
+				public Builder SetTheme (int theme) => this;
+				public WalletOptions Build () => new WalletOptions ();
 			}
 		}
 
@@ -105,7 +86,7 @@ namespace Android.Gms.Wallet
 
 		internal static (Result, Intent) Cancelled () => (Result.Canceled, null);
 
-		internal static PaymentMethodToken NewToken () => new PaymentMethodToken (WalletConstants.PaymentMethodTokenizationTypePaymentGateway, PaymentTokenAnswer);
+		internal static PaymentMethodToken NewToken () => new PaymentMethodToken (WalletConstants.PaymentMethodTokenizationTypePaymentGateway, PaymentToken);
 
 		sealed class PaymentsApi : Java.Lang.Object, IPayments
 		{
@@ -160,14 +141,7 @@ namespace Android.Gms.Wallet
 
 	public sealed class PaymentsClient : Java.Lang.Object
 	{
-		internal PaymentsClient (Activity activity, WalletClass.WalletOptions options)
-		{
-			Activity = activity;
-			Options = options;
-		}
-
-		internal Activity Activity { get; }
-		internal WalletClass.WalletOptions Options { get; }
+		internal PaymentsClient (Activity activity, WalletClass.WalletOptions options) { }
 
 		public Android.Gms.Tasks.Task IsReadyToPay (IsReadyToPayRequest request) =>
 			Android.Gms.Tasks.Task.FromResult (WalletClass.ReadyToPayAnswer);

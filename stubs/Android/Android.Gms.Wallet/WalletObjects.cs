@@ -5,11 +5,9 @@
 // PaymentData, CardInfo). No request is read back, so the builders keep nothing; results are made
 // by the stand-in payment sheets (see WalletClass).
 using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using Android.Gms.Identity.Intents.Model;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Gms.Wallet
 {
@@ -126,6 +124,7 @@ namespace Android.Gms.Wallet
 
 		internal string GoogleTransactionId { get; private set; }
 		internal string MerchantTransactionId { get; private set; }
+
 		public static Builder NewBuilder () => new Builder (new FullWalletRequest ());
 
 		public sealed class Builder : Java.Lang.Object
@@ -249,7 +248,7 @@ namespace Android.Gms.Wallet
 		public static PaymentData GetFromIntent (Intent data) => data?.GetParcelableExtra (Extra) as PaymentData;
 
 		internal static PaymentData For (PaymentDataRequest request) =>
-			new PaymentData (new CardInfo (new UserAddress (WalletClass.PayerNameAnswer)), WalletClass.NewToken ());
+			new PaymentData (new CardInfo (new UserAddress (WalletClass.PayerName)), WalletClass.NewToken ());
 
 		internal static Intent ToIntent (PaymentData paymentData)
 		{

@@ -120,7 +120,6 @@ namespace Android.Graphics
 				Array.Copy (pixels, offset + row * stride, p, (y + row) * Width + x, width);
 		}
 
-
 		// ---- encoding ----
 
 		public bool Compress (CompressFormat format, int quality, Stream stream)

@@ -1,5 +1,5 @@
-// Image file formats for the Bitmap stand-in: PNG read and written in full, JPEG written as baseline
-// (4:4:4, standard tables) and read for its size only (its pixels are left blank).
+// Image file formats for the Bitmap stand-in: PNG written in full and read when 8-bit RGB or RGBA,
+// JPEG written as baseline (4:4:4, standard tables) and read for its size only (its pixels are left blank).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -46,7 +46,6 @@ namespace Android.Graphics
 			width = height = -1;
 			int end = off + len, p = off + 8;
 			int bitDepth = 0, colorType = 0, interlace = 0;
-			byte[] palette = null, trns = null;
 			var idat = new MemoryStream ();
 			while (p + 8 <= end) {
 				int chunkLen = BE32 (d, p);
@@ -54,8 +53,7 @@ namespace Android.Graphics
 				int data = p + 8;
 				if (chunkLen < 0 || data + chunkLen > end)
 					break;
-				switch (type) {
-				case "IHDR":
+				if (type == "IHDR") {
 					width = BE32 (d, data);
 					height = BE32 (d, data + 4);
 					bitDepth = d[data + 8];
@@ -63,34 +61,20 @@ namespace Android.Graphics
 					interlace = d[data + 12];
 					if (boundsOnly)
 						return null;
-					break;
-				case "PLTE":
-					palette = new byte[chunkLen];
-					Array.Copy (d, data, palette, 0, chunkLen);
-					break;
-				case "tRNS":
-					trns = new byte[chunkLen];
-					Array.Copy (d, data, trns, 0, chunkLen);
-					break;
-				case "IDAT":
+				} else if (type == "IDAT")
 					idat.Write (d, data, chunkLen);
-					break;
-				}
-				if (type == "IEND")
+				else if (type == "IEND")
 					break;
 				p = data + chunkLen + 4;
 			}
 			if (width <= 0 || height <= 0)
 				return null;
-			if (interlace != 0)
+			// Read are the PNGs this device meets: 8-bit RGB or RGBA, not interlaced (the server's pictures
+			// and those Compress writes). Any other gives a blank bitmap of its size.
+			int bpp = colorType == 2 ? 3 : colorType == 6 ? 4 : 0;
+			if (bitDepth != 8 || bpp == 0 || interlace != 0)
 				return new Bitmap (width, height, null);
-
-			int channels = colorType switch { 0 => 1, 2 => 3, 3 => 1, 4 => 2, 6 => 4, _ => 0 };
-			if (channels == 0)
-				return null;
-			int bitsPerPixel = channels * bitDepth;
-			int stride = (width * bitsPerPixel + 7) / 8;
-			int bpp = Math.Max (1, bitsPerPixel / 8);
+			int stride = width * bpp;
 			byte[] raw;
 			idat.Position = 0;
 			using (var z = new ZLibStream (idat, CompressionMode.Decompress)) {
@@ -116,8 +100,10 @@ namespace Android.Graphics
 						_ => cur[i],
 					};
 				}
-				for (int x = 0; x < width; x++)
-					pixels[y * width + x] = Pixel (cur, x, colorType, bitDepth, palette, trns);
+				for (int x = 0; x < width; x++) {
+					int o = x * bpp, a = bpp == 4 ? cur[o + 3] : 255;
+					pixels[y * width + x] = (a << 24) | (cur[o] << 16) | (cur[o + 1] << 8) | cur[o + 2];
+				}
 				(prev, cur) = (cur, prev);
 			}
 			return new Bitmap (width, height, pixels);
@@ -127,47 +113,6 @@ namespace Android.Graphics
 		{
 			int p = a + b - c, pa = Math.Abs (p - a), pb = Math.Abs (p - b), pc = Math.Abs (p - c);
 			return pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
-		}
-
-		static int Sample (byte[] row, int index, int bitDepth)
-		{
-			switch (bitDepth) {
-			case 8: return row[index];
-			case 16: return row[index * 2];
-			default:
-				int bit = index * bitDepth;
-				int v = (row[bit / 8] >> (8 - bitDepth - bit % 8)) & ((1 << bitDepth) - 1);
-				return v;
-			}
-		}
-
-		static int Pixel (byte[] row, int x, int colorType, int bitDepth, byte[] palette, byte[] trns)
-		{
-			int scale (int v) => bitDepth >= 8 ? v : v * 255 / ((1 << bitDepth) - 1);
-			int r, g, b, a = 255;
-			switch (colorType) {
-			case 0:
-				r = g = b = scale (Sample (row, x, bitDepth));
-				break;
-			case 2:
-				r = Sample (row, x * 3, bitDepth); g = Sample (row, x * 3 + 1, bitDepth); b = Sample (row, x * 3 + 2, bitDepth);
-				break;
-			case 3:
-				int i = Sample (row, x, bitDepth);
-				r = palette != null && i * 3 + 2 < palette.Length ? palette[i * 3] : 0;
-				g = palette != null && i * 3 + 2 < palette.Length ? palette[i * 3 + 1] : 0;
-				b = palette != null && i * 3 + 2 < palette.Length ? palette[i * 3 + 2] : 0;
-				if (trns != null && i < trns.Length)
-					a = trns[i];
-				break;
-			case 4:
-				r = g = b = Sample (row, x * 2, bitDepth); a = Sample (row, x * 2 + 1, bitDepth);
-				break;
-			default:
-				r = Sample (row, x * 4, bitDepth); g = Sample (row, x * 4 + 1, bitDepth); b = Sample (row, x * 4 + 2, bitDepth); a = Sample (row, x * 4 + 3, bitDepth);
-				break;
-			}
-			return (a << 24) | (r << 16) | (g << 8) | b;
 		}
 
 		public static byte[] Encode (Bitmap bitmap)

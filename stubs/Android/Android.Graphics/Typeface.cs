@@ -1,4 +1,4 @@
-// Stand-in for Android's Typeface: a font by name and style (nothing is rendered with it).
+// Stand-in for Android's Typeface: a font of the app's assets (nothing is rendered with it).
 using System;
 
 namespace Android.Graphics
@@ -12,11 +12,7 @@ namespace Android.Graphics
 
 	public class Typeface : Java.Lang.Object
 	{
-		Typeface (string family, TypefaceStyle style) { FamilyName = family; Style = style; }
-
-		/// <summary>The font's family name, or the asset file it came from.</summary>
-		public string FamilyName { get; }
-		public TypefaceStyle Style { get; }
+		Typeface () { }
 
 		/// <summary>A font from the app's assets; throws when the asset is missing, as Android does.</summary>
 		public static Typeface CreateFromAsset (Android.Content.Res.AssetManager mgr, string path)
@@ -26,7 +22,7 @@ namespace Android.Graphics
 			} catch (System.Exception) {
 				throw new Java.Lang.RuntimeException ("Font asset not found " + path);
 			}
-			return new Typeface (path, TypefaceStyle.Normal);
+			return new Typeface ();
 		}
 	}
 }

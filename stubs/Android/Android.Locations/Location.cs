@@ -41,9 +41,7 @@ namespace Android.Locations
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 		public double Altitude { get; set; }
-		float accuracy;
-		public float Accuracy { get => accuracy; set { accuracy = value; HasAccuracy = true; } }
-		public bool HasAccuracy { get; private set; }
+		public float Accuracy { get; set; }
 		public float Speed { get; set; }
 		public float Bearing { get; set; }
 		public long Time { get; set; }

@@ -1,10 +1,8 @@
 // Stand-in for the parts of Android.Media the app uses: AudioManager (the ringer mode), MediaPlayer (plays
-// a raw resource: the device hears nothing but the player keeps its state and the sounds played are
-// recorded) and RingtoneManager's default sound URIs.
+// a raw resource: the device hears nothing but the player keeps its state) and RingtoneManager's
+// default sound URIs.
 using System;
-using System.Collections.Generic;
 using Android.Content;
-using Android.Runtime;
 
 namespace Android.Media
 {
@@ -17,19 +15,11 @@ namespace Android.Media
 	{
 		internal AudioManager () { }
 
-		/// <summary>The phone's ringer mode (the device may change it).</summary>
-		public static RingerMode DeviceRingerMode { get; set; } = RingerMode.Normal;
-
-		public RingerMode RingerMode {
-			get => DeviceRingerMode;
-			set => DeviceRingerMode = value;
-		}
+		public RingerMode RingerMode { get; set; } = RingerMode.Normal;
 	}
 
 	public class MediaPlayer : Java.Lang.Object
 	{
-		static readonly List<string> played = new List<string> ();
-
 		string source;
 
 		public MediaPlayer () { }
@@ -47,14 +37,11 @@ namespace Android.Media
 
 		public event EventHandler Completion;
 
-
 		public void Start ()
 		{
 			if (source == null)
 				throw new Java.Lang.IllegalStateException ();
 			IsPlaying = true;
-			lock (played)
-				played.Add (source);
 			if (!Looping)
 				Android.OS.Looper.MainLooper.Enqueue (() => {
 					if (!IsPlaying)

@@ -11,7 +11,6 @@ namespace Android.Net
 
 	public class ConnectivityManager : Java.Lang.Object
 	{
-
 		static readonly object gate = new object ();
 		static bool wifi = true, mobile = false;
 
@@ -36,20 +35,13 @@ namespace Android.Net
 				}
 			}
 		}
-
 	}
 
 	public class NetworkInfo : Java.Lang.Object
 	{
 		readonly bool connected;
 
-		internal NetworkInfo (ConnectivityType type, bool connected)
-		{
-			Type = type;
-			this.connected = connected;
-		}
-
-		public ConnectivityType Type { get; }
+		internal NetworkInfo (ConnectivityType type, bool connected) { this.connected = connected; }
 		public bool IsConnected => connected;
 		public bool IsConnectedOrConnecting => connected;
 		public State GetState () => connected ? State.Connected : State.Disconnected;

@@ -64,7 +64,6 @@ namespace Android.Net
 			(EncodedPath ?? "").Split ('/').Where (s => s.Length > 0).Select (Decode).ToList ();
 		public string LastPathSegment => PathSegments.LastOrDefault ();
 
-
 		public Builder BuildUpon ()
 		{
 			var b = new Builder ().Scheme (scheme);

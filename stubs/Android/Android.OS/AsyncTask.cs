@@ -10,13 +10,11 @@ namespace Android.OS
 	{
 		protected AsyncTask () { }
 
-		volatile bool cancelled;
 		AsyncTaskStatus status = AsyncTaskStatus.Pending;
 
 		protected virtual void OnPreExecute () { }
 		protected abstract Java.Lang.Object DoInBackground (params Java.Lang.Object[] @params);
 		protected virtual void OnPostExecute (Java.Lang.Object result) { }
-		protected virtual void OnCancelled () { }
 
 		public AsyncTask Execute (params Java.Lang.Object[] @params)
 		{
@@ -31,10 +29,7 @@ namespace Android.OS
 				} finally {
 					Looper.MainLooper.Enqueue (() => {
 						status = AsyncTaskStatus.Finished;
-						if (cancelled)
-							OnCancelled ();
-						else
-							OnPostExecute (result);
+						OnPostExecute (result);
 					}, 0);
 				}
 			});

@@ -22,6 +22,5 @@ namespace Android.OS
 
 		public static Java.IO.File GetExternalStoragePublicDirectory (string type)
 			=> new Java.IO.File (Path.Combine (Root, type ?? ""));
-
 	}
 }

@@ -13,29 +13,25 @@ namespace Android.Provider
 	{
 		public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
 
-		static readonly Dictionary<string, string> values = new Dictionary<string, string> ();
+		static readonly object gate = new object ();
+		static string androidId;
 
-		static string Get (string name)
+		// A 64-bit id made when the app's data is first laid down, as Android gives each app one.
+		static string AndroidId ()
 		{
-			lock (values) {
-				if (values.TryGetValue (name, out var v))
-					return v;
-				if (name == Secure.AndroidId) {
-					// A 64-bit id made when the app's data is first laid down, as Android gives each app one.
-					string file = Path.Combine (Android.App.ActivityThread.DataDirectory ?? Path.GetTempPath (), "android_id");
-					if (File.Exists (file))
-						v = File.ReadAllText (file).Trim ();
-					if (string.IsNullOrEmpty (v)) {
-						var bytes = new byte[8];
-						global::System.Security.Cryptography.RandomNumberGenerator.Fill (bytes);
-						v = string.Concat (bytes.Select (b => b.ToString ("x2")));
-						Directory.CreateDirectory (Path.GetDirectoryName (file));
-						File.WriteAllText (file, v);
-					}
-					values[name] = v;
-					return v;
+			lock (gate) {
+				if (androidId != null)
+					return androidId;
+				string file = Path.Combine (Android.App.ActivityThread.DataDirectory ?? Path.GetTempPath (), "android_id");
+				string v = File.Exists (file) ? File.ReadAllText (file).Trim () : null;
+				if (string.IsNullOrEmpty (v)) {
+					var bytes = new byte[8];
+					global::System.Security.Cryptography.RandomNumberGenerator.Fill (bytes);
+					v = string.Concat (bytes.Select (b => b.ToString ("x2")));
+					Directory.CreateDirectory (Path.GetDirectoryName (file));
+					File.WriteAllText (file, v);
 				}
-				return null;
+				return androidId = v;
 			}
 		}
 
@@ -44,22 +40,17 @@ namespace Android.Provider
 			public SettingNotFoundException (string msg) : base (msg) { }
 		}
 
-		static int GetInt (string name)
-		{
-			var v = Get (name) ?? throw new SettingNotFoundException (name);
-			return int.Parse (v);
-		}
-
 		public sealed class Secure : Java.Lang.Object
 		{
 			public const string AndroidId = "android_id";
-			public static string GetString (ContentResolver resolver, string name) => Get (name);
+			public static string GetString (ContentResolver resolver, string name) => name == AndroidId ? Settings.AndroidId () : null;
 		}
 
+		// The device is never in airplane mode; it has no other global setting.
 		public sealed class Global : Java.Lang.Object
 		{
 			public const string AirplaneModeOn = "airplane_mode_on";
-			public static int GetInt (ContentResolver cr, string name) => name == AirplaneModeOn && Get (name) == null ? 0 : Settings.GetInt (name);
+			public static int GetInt (ContentResolver cr, string name) => name == AirplaneModeOn ? 0 : throw new SettingNotFoundException (name);
 		}
 	}
 
@@ -134,7 +125,6 @@ namespace Android.Provider
 		public sealed class Contacts : Java.Lang.Object
 		{
 			public static Android.Net.Uri ContentUri => Android.Net.Uri.Parse ("content://" + Authority + "/contacts");
-
 
 			public static class InterfaceConsts
 			{

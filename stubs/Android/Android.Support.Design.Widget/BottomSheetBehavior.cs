@@ -3,7 +3,6 @@
 // hidden) and tells its callback when the state changes; a hidden sheet's view is gone.
 using System;
 using System.Runtime.CompilerServices;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.Design.Widget
@@ -63,7 +62,6 @@ namespace Android.Support.Design.Widget
 			}
 		}
 
-		[Obsolete ("deprecated")]
 		public void SetBottomSheetCallback (BottomSheetCallback callback) => this.callback = callback;
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for the Android Support Design library's CoordinatorLayout: a FrameLayout whose children's
 // layout parameters can carry a Behavior (such as a BottomSheetBehavior).
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;

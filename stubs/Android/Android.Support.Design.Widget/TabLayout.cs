@@ -37,8 +37,7 @@ namespace Android.Support.Design.Widget
 		}
 
 		public int TabGravity { get; set; } = GravityFill;
-		public int SelectedTabIndicatorColor { get; private set; }
-		public void SetSelectedTabIndicatorColor (int color) => SelectedTabIndicatorColor = color;
+		public void SetSelectedTabIndicatorColor (int color) { }
 
 		public int TabCount => tabs.Count;
 		public int SelectedTabPosition => selectedTab?.Position ?? -1;
@@ -61,7 +60,6 @@ namespace Android.Support.Design.Widget
 				tab.Select ();
 		}
 
-		[Obsolete ("deprecated")]
 		public void SetOnTabSelectedListener (IOnTabSelectedListener listener)
 		{
 			if (setListener != null)
@@ -76,7 +74,6 @@ namespace Android.Support.Design.Widget
 			if (listener != null && !listeners.Contains (listener))
 				listeners.Add (listener);
 		}
-
 
 		internal void SelectTab (Tab tab)
 		{
@@ -105,8 +102,7 @@ namespace Android.Support.Design.Widget
 			internal readonly TabLayout parent;
 			internal readonly LinearLayout view;
 			internal int position = -1;
-			TextView textView;
-			View customView;
+			readonly TextView textView;
 
 			internal Tab (TabLayout parent)
 			{
@@ -122,7 +118,6 @@ namespace Android.Support.Design.Widget
 			public Tab SetCustomView (View view)
 			{
 				this.view.RemoveAllViews ();
-				customView = view;
 				if (view != null) {
 					if (view.Parent is ViewGroup old)
 						old.RemoveView (view);

@@ -1,7 +1,6 @@
 // Stand-in for the Android Support library's ActivityCompat (v4): runtime permission requests go to
 // the activity (the runtime asks the user and answers OnRequestPermissionsResult on the UI thread).
 using Android.App;
-using Android.Runtime;
 
 namespace Android.Support.V4.App
 {

@@ -6,7 +6,6 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.App

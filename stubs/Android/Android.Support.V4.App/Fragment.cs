@@ -5,7 +5,6 @@ using System;
 using Android.Content;
 using Android.Content.Res;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.App
@@ -29,7 +28,6 @@ namespace Android.Support.V4.App
 		internal bool detached;
 		internal bool fromLayout;
 		internal bool inLayout;
-		internal int backStackNesting;
 		internal int fragmentId;
 		internal int containerId;
 		internal string tag;
@@ -37,10 +35,8 @@ namespace Android.Support.V4.App
 		internal FragmentActivity host;
 		internal Fragment parentFragment;
 		internal FragmentManager childFragmentManager;
-		internal ViewGroup container;
 		internal View view;
 		internal Bundle savedFragmentState;
-		internal bool menuVisible = true;
 		internal bool userVisibleHint = true;
 		Bundle arguments;
 
@@ -74,7 +70,7 @@ namespace Android.Support.V4.App
 		public FragmentManager ChildFragmentManager {
 			get {
 				if (childFragmentManager == null) {
-					childFragmentManager = new FragmentManagerImpl (this);
+					childFragmentManager = new FragmentManager (this);
 					// The new manager catches up with this fragment's state.
 					childFragmentManager.DispatchTo (state);
 				}
@@ -104,7 +100,7 @@ namespace Android.Support.V4.App
 			set => userVisibleHint = value;
 		}
 
-		public virtual void SetMenuVisibility (bool menuVisible) => this.menuVisible = menuVisible;
+		public virtual void SetMenuVisibility (bool menuVisible) { }
 
 		// The inflater handed to OnCreateView (a dialog fragment makes its dialog here first).
 		internal virtual LayoutInflater GetLayoutInflaterForView (Bundle savedInstanceState) =>
@@ -134,7 +130,6 @@ namespace Android.Support.V4.App
 				OnAttach ((Android.App.Activity) host);
 		}
 
-		[Obsolete ("deprecated")]
 		public virtual void OnAttach (Android.App.Activity activity) { }
 
 		public virtual void OnCreate (Bundle savedInstanceState) { }

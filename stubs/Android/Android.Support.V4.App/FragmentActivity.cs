@@ -7,13 +7,12 @@ using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Support.V4.App
 {
 	public class FragmentActivity : Android.App.Activity
 	{
-		FragmentManagerImpl fragments;
+		FragmentManager fragments;
 		bool fragmentsCreated;
 		bool resumePending;
 		bool resumed;
@@ -22,14 +21,12 @@ namespace Android.Support.V4.App
 
 		public FragmentActivity () { }
 
-		public FragmentManager SupportFragmentManager => fragments ??= new FragmentManagerImpl (this);
-
-		internal FragmentManagerImpl Fragments => (FragmentManagerImpl) SupportFragmentManager;
+		public FragmentManager SupportFragmentManager => fragments ??= new FragmentManager (this);
 
 		protected override void OnCreate (Bundle savedInstanceState)
 		{
 			base.OnCreate (savedInstanceState);
-			Fragments.DispatchTo (Fragment.Created);
+			SupportFragmentManager.DispatchTo (Fragment.Created);
 		}
 
 		protected override void OnStart ()
@@ -37,11 +34,11 @@ namespace Android.Support.V4.App
 			base.OnStart ();
 			if (!fragmentsCreated) {
 				fragmentsCreated = true;
-				Fragments.DispatchTo (Fragment.ActivityCreated);
+				SupportFragmentManager.DispatchTo (Fragment.ActivityCreated);
 			}
-			Fragments.NoteStateNotSaved ();
-			Fragments.ExecPendingActions ();
-			Fragments.DispatchTo (Fragment.Started);
+			SupportFragmentManager.NoteStateNotSaved ();
+			SupportFragmentManager.ExecPendingActions ();
+			SupportFragmentManager.DispatchTo (Fragment.Started);
 		}
 
 		protected override void OnResume ()
@@ -49,7 +46,7 @@ namespace Android.Support.V4.App
 			base.OnResume ();
 			resumed = true;
 			resumePending = true;
-			Fragments.ExecPendingActions ();
+			SupportFragmentManager.ExecPendingActions ();
 			// The fragments are resumed in OnPostResume, after the activity's own OnResume has run;
 			// the posted step covers a resume that is not followed by OnPostResume.
 			Looper.MainLooper.Enqueue (() => {
@@ -63,7 +60,7 @@ namespace Android.Support.V4.App
 			base.OnPostResume ();
 			if (resumePending)
 				ResumeFragments ();
-			Fragments.ExecPendingActions ();
+			SupportFragmentManager.ExecPendingActions ();
 		}
 
 		void ResumeFragments ()
@@ -75,7 +72,7 @@ namespace Android.Support.V4.App
 		/// <summary>Resumes the fragments; called after the activity has resumed.</summary>
 		protected virtual void OnResumeFragments ()
 		{
-			Fragments.DispatchTo (Fragment.Resumed);
+			SupportFragmentManager.DispatchTo (Fragment.Resumed);
 		}
 
 		protected override void OnPause ()
@@ -83,25 +80,25 @@ namespace Android.Support.V4.App
 			base.OnPause ();
 			resumed = false;
 			resumePending = false;
-			Fragments.DispatchTo (Fragment.Started);
+			SupportFragmentManager.DispatchTo (Fragment.Started);
 		}
 
 		protected override void OnStop ()
 		{
 			base.OnStop ();
-			Fragments.DispatchTo (Fragment.ActivityCreated);
+			SupportFragmentManager.DispatchTo (Fragment.ActivityCreated);
 		}
 
 		protected override void OnDestroy ()
 		{
 			base.OnDestroy ();
-			Fragments.DispatchTo (Fragment.Initializing);
+			SupportFragmentManager.DispatchTo (Fragment.Initializing);
 		}
 
 		protected override void OnSaveInstanceState (Bundle outState)
 		{
 			base.OnSaveInstanceState (outState);
-			Fragments.SaveFragmentStates (outState);
+			SupportFragmentManager.SaveFragmentStates (outState);
 		}
 
 		public override void OnBackPressed ()

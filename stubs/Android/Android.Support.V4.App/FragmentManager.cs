@@ -10,10 +10,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
@@ -21,7 +19,7 @@ namespace Android.Support.V4.App
 {
 	using View = Android.Views.View;
 
-	public abstract class FragmentManager : Java.Lang.Object
+	public class FragmentManager : Java.Lang.Object
 	{
 		// The host: the activity, and the parent fragment for a child manager.
 		readonly FragmentActivity hostActivity;
@@ -32,26 +30,20 @@ namespace Android.Support.V4.App
 		internal bool destroyed;
 		internal bool stateSaved;
 
-		// Fragments in the order they were added, and every fragment the manager knows
-		// (added ones, and removed ones kept by the back stack).
+		// Fragments in the order they were added, and every fragment the manager knows.
 		internal readonly List<Fragment> addedFragments = new List<Fragment> ();
 		internal readonly List<Fragment> activeFragments = new List<Fragment> ();
-		readonly List<BackStackRecord> pending = new List<BackStackRecord> ();
-		readonly List<BackStackRecord> backStack = new List<BackStackRecord> ();
+		readonly List<FragmentTransaction> pending = new List<FragmentTransaction> ();
 		bool executing;
 		bool execPosted;
 		int nextIndex;
-		int nextBackStackId;
 
-		internal FragmentManager (FragmentActivity activity, Fragment parent)
-		{
-			hostActivity = activity;
-			this.parent = parent;
-		}
+		internal FragmentManager (FragmentActivity activity) { hostActivity = activity; }
+		internal FragmentManager (Fragment parent) { this.parent = parent; }
 
 		internal bool IsStateSaved => stateSaved;
 
-		public FragmentTransaction BeginTransaction () => new BackStackRecord (this);
+		public FragmentTransaction BeginTransaction () => new FragmentTransaction (this);
 
 		// ---- finding fragments ----
 
@@ -105,14 +97,11 @@ namespace Android.Support.V4.App
 			return ran;
 		}
 
+		// Nothing goes on the back stack (no transaction is added to it), so there is nothing to pop.
 		public bool PopBackStackImmediate ()
 		{
-			bool popped = false;
-			RunOnUiThread (() => {
-				ExecPendingActions ();
-				popped = PopBackStackState ();
-			});
-			return popped;
+			RunOnUiThread (() => ExecPendingActions ());
+			return false;
 		}
 
 		static void RunOnUiThread (Action action)
@@ -123,7 +112,7 @@ namespace Android.Support.V4.App
 				Looper.MainLooper.Send (action);
 		}
 
-		internal void Enqueue (BackStackRecord record)
+		internal void Enqueue (FragmentTransaction record)
 		{
 			lock (pending) {
 				pending.Add (record);
@@ -134,7 +123,7 @@ namespace Android.Support.V4.App
 			Looper.MainLooper.Enqueue (() => ExecPendingActions (), 0);
 		}
 
-		internal void ExecuteNow (BackStackRecord record)
+		internal void ExecuteNow (FragmentTransaction record)
 		{
 			RunOnUiThread (() => {
 				ExecPendingActions ();
@@ -151,7 +140,7 @@ namespace Android.Support.V4.App
 			executing = true;
 			try {
 				while (true) {
-					BackStackRecord next;
+					FragmentTransaction next;
 					lock (pending) {
 						if (pending.Count == 0)
 							break;
@@ -175,31 +164,11 @@ namespace Android.Support.V4.App
 			return didSomething;
 		}
 
-		void Run (BackStackRecord record)
+		void Run (FragmentTransaction record)
 		{
-			if (destroyed)
-				return;
-			if (record.popOnly) {
-				PopBackStackState ();
-				return;
-			}
-			record.Execute ();
-			if (record.addToBackStack)
-				backStack.Add (record);
+			if (!destroyed)
+				record.Execute ();
 		}
-
-		/// <summary>Undoes the last transaction that went on the back stack.</summary>
-		bool PopBackStackState ()
-		{
-			if (backStack.Count == 0)
-				return false;
-			int last = backStack.Count - 1;
-			backStack[last].Reverse ();
-			backStack.RemoveAt (last);
-			return true;
-		}
-
-		internal int AllocBackStackId () => nextBackStackId++;
 
 		// ---- the operations of a transaction ----
 
@@ -221,16 +190,13 @@ namespace Android.Support.V4.App
 		{
 			if (f.fragmentManager != this)
 				return;
-			bool inactive = f.backStackNesting <= 0;
-			if (!f.detached || inactive) {
-				addedFragments.Remove (f);
-				f.added = false;
-				f.removing = true;
-				MoveToState (f, inactive ? Fragment.Initializing : Fragment.Created);
-				// A fragment removed before it was ever attached is simply forgotten.
-				if (inactive && f.state == Fragment.Initializing && f.fragmentManager == this)
-					MakeInactive (f);
-			}
+			addedFragments.Remove (f);
+			f.added = false;
+			f.removing = true;
+			MoveToState (f, Fragment.Initializing);
+			// A fragment removed before it was ever attached is simply forgotten.
+			if (f.state == Fragment.Initializing && f.fragmentManager == this)
+				MakeInactive (f);
 		}
 
 		internal void HideFragment (Fragment f)
@@ -366,14 +332,13 @@ namespace Android.Support.V4.App
 					f.PerformDestroyView ();
 					if (f.view != null && f.view.Parent is ViewGroup p)
 						p.RemoveView (f.view);
-					f.container = null;
 					f.view = null;
 					f.inLayout = false;
 					break;
 				case Fragment.Created:
 					f.PerformDestroy ();
 					f.PerformDetach ();
-					if (!f.added && f.backStackNesting <= 0 || destroyed || newState == Fragment.Initializing && curState == Fragment.Initializing)
+					if (!f.added || destroyed || newState == Fragment.Initializing && curState == Fragment.Initializing)
 						MakeInactive (f);
 					else {
 						f.host = null;
@@ -403,7 +368,6 @@ namespace Android.Support.V4.App
 
 		void CreateView (Fragment f, ViewGroup container)
 		{
-			f.container = container;
 			var inflater = f.GetLayoutInflaterForView (f.savedFragmentState);
 			creatingView.Push (f);
 			try {
@@ -494,7 +458,6 @@ namespace Android.Support.V4.App
 				f.view.Tag = tag;
 			if (f.view.Parent == null)
 				placeholder.AddView (f.view);
-			f.container = placeholder;
 		}
 
 		void MoveToStateAtLeastCreated (Fragment f)
@@ -506,93 +469,28 @@ namespace Android.Support.V4.App
 			CreateView (f, null);
 		}
 
-		internal static Type FragmentType (string name)
-		{
-			if (string.IsNullOrEmpty (name))
-				return null;
-			name = name.Replace ('$', '.');
-			var candidates = new List<string> { name };
-			string java = name;
-			if (java.StartsWith ("com.google.android.gms.", StringComparison.Ordinal))
-				java = "android.gms." + java.Substring ("com.google.android.gms.".Length);
-			candidates.Add (string.Join (".", java.Split ('.').Select (p => p.Length > 0 ? char.ToUpperInvariant (p[0]) + p.Substring (1) : p)));
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies ())
-				foreach (var c in candidates) {
-					var t = asm.GetType (c);
-					if (t != null && typeof (Fragment).IsAssignableFrom (t))
-						return t;
-				}
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies ()) {
-				Type[] types;
-				try {
-					types = asm.GetTypes ();
-				} catch (ReflectionTypeLoadException e) {
-					types = e.Types.Where (t => t != null).ToArray ();
-				}
-				foreach (var t in types)
-					if (t.FullName != null && typeof (Fragment).IsAssignableFrom (t)
-						&& string.Equals (t.FullName.Replace ('+', '.'), name, StringComparison.OrdinalIgnoreCase))
-						return t;
-			}
-			return null;
-		}
+		internal static Type FragmentType (string name) =>
+			string.IsNullOrEmpty (name) ? null : LayoutInflater.FindClass (name.Replace ('$', '.'), typeof (Fragment));
 	}
 
-	internal sealed class FragmentManagerImpl : FragmentManager
-	{
-		public FragmentManagerImpl (FragmentActivity activity) : base (activity, null) { }
-		public FragmentManagerImpl (Fragment parent) : base (null, parent) { }
-	}
-
-	public abstract class FragmentTransaction : Java.Lang.Object
+	/// <summary>A transaction: its operations, run in order when it is committed.</summary>
+	public sealed class FragmentTransaction : Java.Lang.Object
 	{
 		public const int TransitFragmentFade = 4099;
 
-		internal FragmentTransaction () { }
-
-		public abstract FragmentTransaction Add (Fragment fragment, string tag);
-		public abstract FragmentTransaction Add (int containerViewId, Fragment fragment);
-		public abstract FragmentTransaction Add (int containerViewId, Fragment fragment, string tag);
-		public abstract FragmentTransaction Replace (int containerViewId, Fragment fragment);
-		public abstract FragmentTransaction Replace (int containerViewId, Fragment fragment, string tag);
-		public abstract FragmentTransaction Remove (Fragment fragment);
-		public abstract FragmentTransaction Hide (Fragment fragment);
-		public abstract FragmentTransaction Show (Fragment fragment);
-		public abstract FragmentTransaction Detach (Fragment fragment);
-		public abstract FragmentTransaction Attach (Fragment fragment);
-		public abstract bool IsEmpty { get; }
-		public abstract FragmentTransaction SetCustomAnimations (int enter, int exit);
-		public abstract FragmentTransaction SetTransition (int transit);
-		public abstract FragmentTransaction DisallowAddToBackStack ();
-		public abstract int Commit ();
-		public abstract int CommitAllowingStateLoss ();
-		public abstract void CommitNow ();
-		public abstract void CommitNowAllowingStateLoss ();
-	}
-
-	/// <summary>A transaction: its operations, kept after it ran when it went on the back stack.</summary>
-	internal sealed class BackStackRecord : FragmentTransaction
-	{
 		enum Cmd { Add, Replace, Remove, Hide, Show, Detach, Attach }
 
 		sealed class Op
 		{
 			public Cmd cmd;
 			public Fragment fragment;
-			public List<Fragment> removed;
 		}
 
 		readonly FragmentManager manager;
 		readonly List<Op> ops = new List<Op> ();
-		internal bool addToBackStack;
-		bool allowAddToBackStack = true;
 		bool committed;
-		int id = -1;
-		internal int transition;
 
-		internal bool popOnly;
-
-		public BackStackRecord (FragmentManager manager) { this.manager = manager; }
+		internal FragmentTransaction (FragmentManager manager) { this.manager = manager; }
 
 		void AddOp (Cmd cmd, Fragment f) => ops.Add (new Op { cmd = cmd, fragment = f });
 
@@ -616,57 +514,48 @@ namespace Android.Support.V4.App
 			return this;
 		}
 
-		public override FragmentTransaction Add (Fragment fragment, string tag) => DoAdd (0, fragment, tag, Cmd.Add);
-		public override FragmentTransaction Add (int containerViewId, Fragment fragment) => DoAdd (containerViewId, fragment, null, Cmd.Add);
-		public override FragmentTransaction Add (int containerViewId, Fragment fragment, string tag) => DoAdd (containerViewId, fragment, tag, Cmd.Add);
+		public FragmentTransaction Add (Fragment fragment, string tag) => DoAdd (0, fragment, tag, Cmd.Add);
+		public FragmentTransaction Add (int containerViewId, Fragment fragment) => DoAdd (containerViewId, fragment, null, Cmd.Add);
+		public FragmentTransaction Add (int containerViewId, Fragment fragment, string tag) => DoAdd (containerViewId, fragment, tag, Cmd.Add);
 
-		public override FragmentTransaction Replace (int containerViewId, Fragment fragment) => Replace (containerViewId, fragment, null);
+		public FragmentTransaction Replace (int containerViewId, Fragment fragment) => Replace (containerViewId, fragment, null);
 
-		public override FragmentTransaction Replace (int containerViewId, Fragment fragment, string tag)
+		public FragmentTransaction Replace (int containerViewId, Fragment fragment, string tag)
 		{
 			if (containerViewId == 0)
 				throw new ArgumentException ("Must use non-zero containerViewId");
 			return DoAdd (containerViewId, fragment, tag, Cmd.Replace);
 		}
 
-		public override FragmentTransaction Remove (Fragment fragment) { AddOp (Cmd.Remove, fragment); return this; }
-		public override FragmentTransaction Hide (Fragment fragment) { AddOp (Cmd.Hide, fragment); return this; }
-		public override FragmentTransaction Show (Fragment fragment) { AddOp (Cmd.Show, fragment); return this; }
-		public override FragmentTransaction Detach (Fragment fragment) { AddOp (Cmd.Detach, fragment); return this; }
-		public override FragmentTransaction Attach (Fragment fragment) { AddOp (Cmd.Attach, fragment); return this; }
+		public FragmentTransaction Remove (Fragment fragment) { AddOp (Cmd.Remove, fragment); return this; }
+		public FragmentTransaction Hide (Fragment fragment) { AddOp (Cmd.Hide, fragment); return this; }
+		public FragmentTransaction Show (Fragment fragment) { AddOp (Cmd.Show, fragment); return this; }
+		public FragmentTransaction Detach (Fragment fragment) { AddOp (Cmd.Detach, fragment); return this; }
+		public FragmentTransaction Attach (Fragment fragment) { AddOp (Cmd.Attach, fragment); return this; }
 
-		public override bool IsEmpty => ops.Count == 0;
+		public bool IsEmpty => ops.Count == 0;
 
-		public override FragmentTransaction SetCustomAnimations (int enter, int exit) => this;
-		public override FragmentTransaction SetTransition (int transit) { transition = transit; return this; }
+		public FragmentTransaction SetCustomAnimations (int enter, int exit) => this;
+		public FragmentTransaction SetTransition (int transit) => this;
+		public FragmentTransaction DisallowAddToBackStack () => this;
 
-		public override FragmentTransaction DisallowAddToBackStack ()
-		{
-			if (addToBackStack)
-				throw new InvalidOperationException ("This transaction is already being added to the back stack");
-			allowAddToBackStack = false;
-			return this;
-		}
-
-		public override int Commit () => CommitInternal (false);
-		public override int CommitAllowingStateLoss () => CommitInternal (true);
+		public int Commit () => CommitInternal (false);
+		public int CommitAllowingStateLoss () => CommitInternal (true);
 
 		int CommitInternal (bool allowStateLoss)
 		{
 			MarkCommitted ();
-			id = addToBackStack ? manager.AllocBackStackId () : -1;
 			manager.Enqueue (this);
-			return id;
+			return -1;
 		}
 
-		public override void CommitNow ()
+		public void CommitNow ()
 		{
-			DisallowAddToBackStack ();
 			MarkCommitted ();
 			manager.ExecuteNow (this);
 		}
 
-		public override void CommitNowAllowingStateLoss () => CommitNow ();
+		public void CommitNowAllowingStateLoss () => CommitNow ();
 
 		void MarkCommitted ()
 		{
@@ -678,10 +567,6 @@ namespace Android.Support.V4.App
 		/// <summary>Runs the operations, each fragment then moved to the manager's state.</summary>
 		internal void Execute ()
 		{
-			if (addToBackStack)
-				foreach (var op in ops)
-					if (op.fragment != null)
-						op.fragment.backStackNesting++;
 			foreach (var op in ops) {
 				var f = op.fragment;
 				// An operation without a fragment changes nothing.
@@ -692,15 +577,9 @@ namespace Android.Support.V4.App
 					manager.AddFragment (f, true);
 					break;
 				case Cmd.Replace:
-					op.removed = new List<Fragment> ();
-					foreach (var old in manager.addedFragments.ToList ()) {
-						if (old == f || old.containerId != f.containerId)
-							continue;
-						op.removed.Add (old);
-						if (addToBackStack)
-							old.backStackNesting++;
-						manager.RemoveFragment (old);
-					}
+					foreach (var old in manager.addedFragments.ToList ())
+						if (old != f && old.containerId == f.containerId)
+							manager.RemoveFragment (old);
 					if (!manager.addedFragments.Contains (f))
 						manager.AddFragment (f, true);
 					break;
@@ -718,46 +597,6 @@ namespace Android.Support.V4.App
 					break;
 				case Cmd.Attach:
 					manager.AttachFragment (f);
-					break;
-				}
-			}
-		}
-
-		/// <summary>Undoes the operations, last first (popping the back stack).</summary>
-		internal void Reverse ()
-		{
-			for (int i = ops.Count - 1; i >= 0; i--) {
-				var op = ops[i];
-				var f = op.fragment;
-				if (f == null)
-					continue;
-				f.backStackNesting--;
-				switch (op.cmd) {
-				case Cmd.Add:
-					manager.RemoveFragment (f);
-					break;
-				case Cmd.Replace:
-					manager.RemoveFragment (f);
-					if (op.removed != null)
-						foreach (var old in op.removed) {
-							old.backStackNesting--;
-							manager.AddFragment (old, true);
-						}
-					break;
-				case Cmd.Remove:
-					manager.AddFragment (f, true);
-					break;
-				case Cmd.Hide:
-					manager.ShowFragment (f);
-					break;
-				case Cmd.Show:
-					manager.HideFragment (f);
-					break;
-				case Cmd.Detach:
-					manager.AttachFragment (f);
-					break;
-				case Cmd.Attach:
-					manager.DetachFragment (f);
 					break;
 				}
 			}

@@ -3,7 +3,6 @@
 // "android:switcher:<pager id>:<item id>"; pages that leave the pager's range are detached, pages
 // that come back are attached again.
 using System;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.App

@@ -3,7 +3,6 @@
 using System;
 using Android.Content;
 using Android.Content.PM;
-using Android.Runtime;
 
 namespace Android.Support.V4.Content
 {

@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using Android.Content;
 using Android.Database;
-using Android.Runtime;
 
 namespace Android.Support.V4.Content
 {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Android.Content;
 using Android.Database;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Support.V4.Content
 {

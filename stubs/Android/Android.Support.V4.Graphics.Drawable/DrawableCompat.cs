@@ -1,7 +1,6 @@
 // Stand-in for the Android Support library's DrawableCompat (v4): tinting a drawable (kept as its
 // colour filter).
 using Android.Graphics;
-using Android.Runtime;
 
 namespace Android.Support.V4.Graphics.Drawable
 {

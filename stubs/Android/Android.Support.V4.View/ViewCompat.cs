@@ -1,10 +1,7 @@
 // Stand-in for the Android Support library's view helpers (v4): ViewCompat, GravityCompat,
 // MenuItemCompat and MenuCompat. With nothing drawn, invalidation runs the view's ComputeScroll on
-// the UI thread (as the next animation frame would); a menu item keeps how it shows in the bar.
-using System;
-using System.Runtime.CompilerServices;
+// the UI thread (as the next animation frame would).
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.View
@@ -31,16 +28,12 @@ namespace Android.Support.V4.View
 	{
 		public const int ShowAsActionIfRoom = 1;
 
-		static readonly ConditionalWeakTable<IMenuItem, Box> showAsAction = new ConditionalWeakTable<IMenuItem, Box> ();
-
-		sealed class Box { public int value; }
-
-		public static void SetShowAsAction (IMenuItem item, int actionEnum) => showAsAction.GetOrCreateValue (item).value = actionEnum;
+		// Whether an item shows in the bar or the overflow is a matter of drawing: every item is in the menu.
+		public static void SetShowAsAction (IMenuItem item, int actionEnum) { }
 	}
 
 	public static class MenuCompat
 	{
-		[Obsolete ("deprecated")]
 		public static void SetShowAsAction (IMenuItem item, int actionEnum) => MenuItemCompat.SetShowAsAction (item, actionEnum);
 	}
 }

@@ -78,7 +78,6 @@ namespace Android.Support.V4.View
 				listeners.Add (listener);
 		}
 
-
 		// ---- the adapter and the pages ----
 
 		public PagerAdapter Adapter {

@@ -38,7 +38,6 @@ namespace Android.Support.V4.Widget
 			void OnDrawerSlide (View drawerView, float slideOffset);
 		}
 
-		[Obsolete ("deprecated")]
 		public void SetDrawerListener (IDrawerListener listener)
 		{
 			listeners.Clear ();
@@ -51,7 +50,6 @@ namespace Android.Support.V4.Widget
 			if (listener != null && !listeners.Contains (listener))
 				listeners.Add (listener);
 		}
-
 
 		// ---- drawers ----
 

@@ -39,7 +39,6 @@ namespace Android.Support.V4.Widget
 
 		public bool Refreshing { get; set; }
 
-
 		public override bool OnInterceptTouchEvent (MotionEvent ev)
 		{
 			if (!Enabled || Refreshing)

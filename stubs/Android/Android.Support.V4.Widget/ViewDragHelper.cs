@@ -2,7 +2,6 @@
 // touch events it is given (asking its Callback which child may be captured and where it may go), and
 // settles a child at a position. With nothing animated, settling moves the child there at once.
 using System;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.Widget
@@ -164,6 +163,5 @@ namespace Android.Support.V4.Widget
 				SetState (StateIdle);
 			return false;
 		}
-
 	}
 }

@@ -54,22 +54,9 @@ namespace Android.Support.V7.App
 		public virtual void SetDisplayShowTitleEnabled (bool showTitle) => SetDisplayOption (DisplayShowTitle, showTitle);
 		public virtual void SetDisplayHomeAsUpEnabled (bool showHomeAsUp) => SetDisplayOption (DisplayHomeAsUp, showHomeAsUp);
 
-		public bool HomeButtonEnabled { get; private set; }
-		public virtual void SetHomeButtonEnabled (bool enabled)
-		{
-			HomeButtonEnabled = enabled;
-			Refresh ();
-		}
-
-		public Drawable BackgroundDrawable { get; private set; }
-		public virtual void SetBackgroundDrawable (Drawable d)
-		{
-			BackgroundDrawable = d;
-			BarView?.SetBackground (d);
-		}
-
-		public Drawable Logo { get; private set; }
-		public virtual void SetLogo (Drawable logo) => Logo = logo;
+		public virtual void SetHomeButtonEnabled (bool enabled) { }
+		public virtual void SetBackgroundDrawable (Drawable d) => BarView?.SetBackground (d);
+		public virtual void SetLogo (Drawable logo) { }
 
 		/// <summary>The view that shows the bar (the Toolbar, or the window bar's view).</summary>
 		internal abstract View BarView { get; }
@@ -158,7 +145,6 @@ namespace Android.Support.V7.App
 		public abstract class Tab : Java.Lang.Object
 		{
 			public abstract int Position { get; }
-			public abstract string Text { get; }
 			public abstract Tab SetText (string text);
 			public abstract Tab SetTag (Java.Lang.Object obj);
 			public abstract Tab SetTabListener (ITabListener listener);
@@ -169,17 +155,15 @@ namespace Android.Support.V7.App
 		{
 			readonly ActionBar bar;
 			internal int position = -1;
-			string text;
-			Java.Lang.Object tag;
+			internal string text;
 			internal ITabListener Callback;
 
 			public TabImpl (ActionBar bar) { this.bar = bar; }
 
 			public override int Position => position;
-			public override string Text => text;
 
 			public override Tab SetText (string text) { this.text = text; Changed (); return this; }
-			public override Tab SetTag (Java.Lang.Object obj) { tag = obj; return this; }
+			public override Tab SetTag (Java.Lang.Object obj) => this;
 			public override Tab SetTabListener (ITabListener listener) { Callback = listener; return this; }
 			public override void Select () => bar.SelectTab (this);
 
@@ -200,7 +184,7 @@ namespace Android.Support.V7.App
 				return;
 			foreach (var t in tabs) {
 				var tab = (TabImpl) t;
-				var tabView = new TextView (activity) { Text = tab.Text ?? "" };
+				var tabView = new TextView (activity) { Text = tab.text ?? "" };
 				tabView.Clickable = true;
 				tabView.Selected = tab == selectedTab;
 				tabView.Click += (s, e) => tab.Select ();

@@ -3,7 +3,6 @@
 // drawer, and it hears the drawer's events (it is the DrawerLayout's listener).
 using System;
 using Android.App;
-using Android.Runtime;
 using Android.Support.V4.View;
 using Android.Support.V4.Widget;
 using Android.Views;

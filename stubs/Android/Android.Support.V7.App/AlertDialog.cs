@@ -2,14 +2,8 @@
 // builds the same view tree as the platform's: title and message TextViews, the custom view or the
 // items, and the buttons as Buttons whose click runs the app's handler (with this dialog as sender)
 // and dismisses the dialog. While it shows, it is in ActivityThread.Dialogs, where the device sees it.
-using System;
-using System.Collections.Generic;
 using Android.App;
 using Android.Content;
-using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 
 namespace Android.Support.V7.App
 {

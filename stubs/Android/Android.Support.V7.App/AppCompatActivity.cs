@@ -2,7 +2,6 @@
 // action bar. The action bar is either a Toolbar of the layout (SetSupportActionBar) or, when the app
 // asks for SupportActionBar without one, a bar of the window: a view put first in the activity's
 // content frame (title, up button, navigation tabs) so the device shows it.
-using Android.Runtime;
 using Android.Support.V4.App;
 using Android.Views;
 

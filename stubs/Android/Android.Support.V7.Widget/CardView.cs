@@ -1,6 +1,5 @@
 // Stand-in for the Android Support library's CardView (v7): a FrameLayout drawn as a card.
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Widget;
 

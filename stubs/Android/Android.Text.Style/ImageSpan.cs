@@ -10,8 +10,7 @@ namespace Android.Text.Style
 
 	public class ImageSpan : Java.Lang.Object
 	{
-		public ImageSpan (Drawable d, SpanAlign verticalAlignment) { Drawable = d; VerticalAlignment = verticalAlignment; }
-		public Drawable Drawable { get; }
-		public SpanAlign VerticalAlignment { get; }
+		// The text shows as its plain text, so the image is not kept.
+		public ImageSpan (Drawable d, SpanAlign verticalAlignment) { }
 	}
 }

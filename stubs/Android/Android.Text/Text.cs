@@ -104,7 +104,6 @@ namespace Android.Text
 	/// <summary>HTML turned into spanned text: the tags go, block ends and &lt;br&gt; become line breaks, entities are decoded.</summary>
 	public static class Html
 	{
-		[Obsolete ("deprecated")]
 		public static ISpanned FromHtml (string source)
 		{
 			string s = source ?? "";

@@ -54,9 +54,7 @@ namespace Android.Util
 	public class TypedValue : Java.Lang.Object
 	{
 		public TypedValue () { }
-		public int Data { get; set; }
 		public int ResourceId { get; set; }
-		public string String { get; set; }
 
 		public static float ApplyDimension (ComplexUnitType unit, float value, DisplayMetrics metrics)
 		{

@@ -1,5 +1,5 @@
 // Stand-in for Android's input-method types: the IME actions of a text field and the soft-keyboard
-// manager. The device has no on-screen keyboard; the manager remembers which view asked for it.
+// manager. The device has no on-screen keyboard: it types into the views itself.
 using System;
 
 namespace Android.Views.InputMethods
@@ -27,13 +27,6 @@ namespace Android.Views.InputMethods
 
 		InputMethodManager () { }
 
-		/// <summary>The view the soft keyboard is shown for, or null.</summary>
-		public View KeyboardView { get; private set; }
-
-		public bool ShowSoftInput (View view, ShowFlags flags)
-		{
-			KeyboardView = view;
-			return true;
-		}
+		public bool ShowSoftInput (View view, ShowFlags flags) => true;
 	}
 }

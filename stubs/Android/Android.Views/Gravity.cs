@@ -12,7 +12,6 @@ namespace Android.Views
 		CenterVertical = 16,
 		Center = 17,
 		Top = 48,
-		FillVertical = 112,
 		Start = 8388611,
 	}
 }

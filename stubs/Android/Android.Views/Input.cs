@@ -81,7 +81,6 @@ namespace Android.Views
 			bool OnSingleTapUp (MotionEvent e);
 		}
 
-		[Obsolete ("deprecated")]
 		public GestureDetector (IOnGestureListener listener) { this.listener = listener; }
 
 		/// <summary>Down -> OnDown; Move -> OnScroll; Up -> OnSingleTapUp when it did not move, else OnFling.</summary>

@@ -41,12 +41,6 @@ namespace Android.Views
 			var doc = new XmlDocument ();
 			doc.Load (reader);
 			var element = doc.DocumentElement;
-			if (element.LocalName == "merge") {
-				if (root == null || !attachToRoot)
-					throw new InflateException ("<merge /> can be used only with a valid ViewGroup root and attachToRoot=true");
-				InflateChildren (element, root);
-				return root;
-			}
 			var attrs = new XmlAttributeSet (element);
 			var view = CreateView (element, attrs);
 			if (view is ViewGroup group)
@@ -77,16 +71,6 @@ namespace Android.Views
 			foreach (XmlNode node in parentElement.ChildNodes) {
 				if (!(node is XmlElement element))
 					continue;
-				switch (element.LocalName) {
-				case "requestFocus":
-				case "tag":
-					continue;
-				case "include":
-					Include (element, parent);
-					continue;
-				case "merge":
-					throw new InflateException ("<merge /> must be the root element");
-				}
 				var attrs = new XmlAttributeSet (element);
 				var view = CreateView (element, attrs);
 				if (view is ViewGroup group)
@@ -96,35 +80,9 @@ namespace Android.Views
 			}
 		}
 
-		void Include (XmlElement element, ViewGroup parent)
-		{
-			string layout = element.GetAttribute ("layout");
-			int id = ResolveReference (layout);
-			if (id == 0)
-				throw new InflateException ("You must specify a valid layout reference. The layout ID " + layout + " is not valid.");
-			var includeAttrs = new XmlAttributeSet (element);
-			int countBefore = parent.ChildCount;
-			var view = Inflate (id, parent, false);
-			if (view == parent)
-				return; // a <merge> went straight into the parent
-			int overrideId = includeAttrs.GetAttributeResourceValue (AndroidNamespace, "id", -1);
-			if (overrideId != -1)
-				view.Id = overrideId;
-			switch (includeAttrs.GetAttributeValue (AndroidNamespace, "visibility")) {
-			case "visible": view.Visibility = ViewStates.Visible; break;
-			case "invisible": view.Visibility = ViewStates.Invisible; break;
-			case "gone": view.Visibility = ViewStates.Gone; break;
-			}
-			if (includeAttrs.GetAttributeValue (AndroidNamespace, "layout_width") != null && includeAttrs.GetAttributeValue (AndroidNamespace, "layout_height") != null)
-				view.LayoutParameters = parent.GenerateLayoutParams (includeAttrs);
-			parent.AddView (view);
-		}
-
 		View CreateView (XmlElement element, IAttributeSet attrs)
 		{
 			string name = element.LocalName;
-			if (name == "view")
-				name = element.GetAttribute ("class");
 			if (name == "fragment")
 				return CreateFragmentPlaceholder (element, attrs);
 			var type = ViewType (name);
@@ -177,47 +135,22 @@ namespace Android.Views
 					}
 					return null;
 				}
-				return FindType (n) ?? FindType (CSharpName (n)) ?? FindTypeIgnoringCase (n);
+				return FindClass (n, typeof (View));
 			});
 		}
 
-		// android.support.v7.widget.Toolbar -> Android.Support.V7.Widget.Toolbar;
-		// com.google.android.gms.maps.MapView -> Android.Gms.Maps.MapView (as Xamarin binds it).
-		static string CSharpName (string javaName)
+		/// <summary>The class a layout names: its C# full name, or its Java name (android.support.v7.widget.Toolbar
+		/// -> Android.Support.V7.Widget.Toolbar; com.google.android.gms.maps.X -> Android.Gms.Maps.X, as Xamarin binds them).</summary>
+		internal static Type FindClass (string name, Type baseType)
 		{
-			if (javaName.StartsWith ("com.google.android.gms.", StringComparison.Ordinal))
-				javaName = "android.gms." + javaName.Substring ("com.google.android.gms.".Length);
-			var parts = javaName.Split ('.');
-			for (int i = 0; i < parts.Length; i++)
-				if (parts[i].Length > 0)
-					parts[i] = char.ToUpperInvariant (parts[i][0]) + parts[i].Substring (1);
-			return string.Join (".", parts);
-		}
-
-		static Type FindType (string fullName)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies ()) {
-				var t = asm.GetType (fullName);
-				if (t != null && typeof (View).IsAssignableFrom (t))
-					return t;
-			}
-			return null;
-		}
-
-		// Xamarin writes a custom view's Java name as its namespace in lower case plus the class name.
-		static Type FindTypeIgnoringCase (string name)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies ()) {
-				Type[] types;
-				try {
-					types = asm.GetTypes ();
-				} catch (ReflectionTypeLoadException e) {
-					types = e.Types.Where (t => t != null).ToArray ();
-				}
-				foreach (var t in types)
-					if (t.FullName != null && string.Equals (t.FullName.Replace ('+', '.'), name, StringComparison.OrdinalIgnoreCase) && typeof (View).IsAssignableFrom (t))
+			string java = name.StartsWith ("com.google.android.gms.", StringComparison.Ordinal) ? "android.gms." + name.Substring ("com.google.android.gms.".Length) : name;
+			string csharp = string.Join (".", java.Split ('.').Select (p => p.Length > 0 ? char.ToUpperInvariant (p[0]) + p.Substring (1) : p));
+			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies ())
+				foreach (var candidate in new[] { name, csharp }) {
+					var t = asm.GetType (candidate);
+					if (t != null && baseType.IsAssignableFrom (t))
 						return t;
-			}
+				}
 			return null;
 		}
 
@@ -228,22 +161,10 @@ namespace Android.Views
 			var (type, name) = AppResources.ResourceName (resource);
 			if (type != "layout" || name == null)
 				throw AppResources.NotFound ("Resource ID #0x" + resource.ToString ("x") + " is not a layout");
-			string dir = Path.Combine (AppResources.AppDirectory, "Resources");
-			foreach (var folder in LayoutFolders (dir))
-				foreach (var ext in new[] { ".xml", ".axml" }) {
-					string path = Path.Combine (folder, name + ext);
-					if (File.Exists (path))
-						return path;
-				}
-			throw AppResources.NotFound ("Layout file for " + name + " not found under " + dir);
-		}
-
-		static IEnumerable<string> LayoutFolders (string dir)
-		{
-			yield return Path.Combine (dir, "layout");
-			if (Directory.Exists (dir))
-				foreach (var d in Directory.GetDirectories (dir, "layout-*").OrderByDescending (d => d, StringComparer.Ordinal))
-					yield return d;
+			string path = Path.Combine (AppResources.AppDirectory, "Resources", "layout", name + ".xml");
+			if (!File.Exists (path))
+				throw AppResources.NotFound ("Layout file " + path + " not found");
+			return path;
 		}
 
 		static Func<Context, View> BuiltInLayout (int resource)
@@ -369,7 +290,6 @@ namespace Android.Views
 				attributes.Add ((a.NamespaceURI ?? "", a.LocalName, a.Value));
 			}
 		}
-
 
 		// A null namespace matches an attribute of that name in any namespace (app attributes of custom views).
 		public string GetAttributeValue (string namespaceUri, string name)

@@ -48,13 +48,11 @@ namespace Android.Views
 	{
 		internal MenuItem (int groupId, int itemId, int order, string title)
 		{
-			GroupId = groupId;
 			ItemId = itemId;
 			Order = order;
 			Title = title;
 		}
 
-		public int GroupId { get; }
 		public int ItemId { get; }
 		public int Order { get; }
 		public string Title { get; set; }
@@ -78,14 +76,8 @@ namespace Android.Views
 
 		public Android.Graphics.Drawables.Drawable Icon => icon;
 
-		/// <summary>The view shown in the action bar in place of the item (e.g. a progress spinner), or null.</summary>
-		public View ActionView { get; private set; }
-
-		public IMenuItem SetActionView (View view)
-		{
-			ActionView = view;
-			return this;
-		}
+		// What the action bar would show in place of the item is a matter of drawing only.
+		public IMenuItem SetActionView (View view) => this;
 	}
 }
 

@@ -165,7 +165,6 @@ namespace Android.Views
 
 		internal virtual View FindViewTraversal (int id) => id == this.id ? this : null;
 
-
 		// ---- background and padding ----
 
 		public virtual Drawable Background {
@@ -175,7 +174,6 @@ namespace Android.Views
 
 		public virtual void SetBackgroundColor (Color color) => background = new ColorDrawable (color);
 		public virtual void SetBackgroundResource (int resid) => background = resid == 0 ? null : Drawable.FromResource (resid);
-		[Obsolete ("deprecated")]
 		public void SetBackgroundDrawable (Drawable d) => background = d;
 		public virtual void SetBackground (Drawable d) => background = d;
 
@@ -335,14 +333,7 @@ namespace Android.Views
 
 		// ---- animation ----
 
-		public Android.Views.Animations.Animation Animation { get; private set; }
-
-		public void StartAnimation (Android.Views.Animations.Animation animation)
-		{
-			Animation = animation;
-			animation?.Start (this);
-		}
-
+		public void StartAnimation (Android.Views.Animations.Animation animation) => animation?.Start (this);
 
 		// ---- listeners and events ----
 
@@ -350,7 +341,6 @@ namespace Android.Views
 		{
 			void OnClick (View v);
 		}
-
 
 		public interface IOnTouchListener : IJavaObject
 		{
@@ -366,8 +356,6 @@ namespace Android.Views
 		{
 			void OnFocusChange (View v, bool hasFocus);
 		}
-
-
 
 		public class KeyEventArgs : EventArgs
 		{
@@ -391,8 +379,6 @@ namespace Android.Views
 			public EventHandler Handler;
 			public void OnClick (View v) => Handler?.Invoke (v, EventArgs.Empty);
 		}
-
-
 
 		sealed class KeyImplementor : Java.Lang.Object, IOnKeyListener
 		{
@@ -424,7 +410,6 @@ namespace Android.Views
 			}
 		}
 
-
 		public event EventHandler<KeyEventArgs> KeyPress {
 			add {
 				if (!(keyListener is KeyImplementor impl))
@@ -449,7 +434,6 @@ namespace Android.Views
 			}
 		}
 
-
 		public virtual void SetOnTouchListener (IOnTouchListener l) => touchListener = l;
 
 		/// <summary>True when a click listener (or Click handler) is set.</summary>
@@ -464,7 +448,6 @@ namespace Android.Views
 			l.OnClick (this);
 			return true;
 		}
-
 
 		/// <summary>Hands a touch to the touch listener, then to OnTouchEvent.</summary>
 		public virtual bool DispatchTouchEvent (MotionEvent e)
@@ -506,7 +489,6 @@ namespace Android.Views
 				return PerformClick ();
 			return false;
 		}
-
 	}
 
 	public abstract class ViewGroup : View, IViewParent
@@ -574,7 +556,6 @@ namespace Android.Views
 				RemoveViewAt (children.Count - 1);
 		}
 
-
 		public void RemoveAllViewsInLayout () => RemoveAllViews ();
 
 		public virtual void OnViewAdded (View child) { }
@@ -592,7 +573,6 @@ namespace Android.Views
 			return null;
 		}
 
-
 		// ---- layout parameters ----
 
 		protected virtual LayoutParams GenerateDefaultLayoutParams () => new LayoutParams (LayoutParams.WrapContent, LayoutParams.WrapContent);
@@ -604,14 +584,9 @@ namespace Android.Views
 
 		public virtual bool OnInterceptTouchEvent (MotionEvent ev) => false;
 
-		public bool DisallowInterceptTouchEvent { get; private set; }
-
-		public virtual void RequestDisallowInterceptTouchEvent (bool disallowIntercept)
-		{
-			DisallowInterceptTouchEvent = disallowIntercept;
+		// No parent takes a gesture over from its child here, so the request only travels up.
+		public virtual void RequestDisallowInterceptTouchEvent (bool disallowIntercept) =>
 			(Parent as IViewParent)?.RequestDisallowInterceptTouchEvent (disallowIntercept);
-		}
-
 
 		public class LayoutParams : Java.Lang.Object
 		{

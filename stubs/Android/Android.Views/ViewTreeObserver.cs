@@ -41,7 +41,6 @@ namespace Android.Views
 				listeners.Remove (listener);
 		}
 
-		[Obsolete ("deprecated")]
 		public void RemoveGlobalOnLayoutListener (IOnGlobalLayoutListener listener) => RemoveOnGlobalLayoutListener (listener);
 
 		readonly Dictionary<EventHandler, GlobalLayoutImplementor> handlers = new Dictionary<EventHandler, GlobalLayoutImplementor> ();

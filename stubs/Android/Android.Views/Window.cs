@@ -1,5 +1,5 @@
 // Stand-in for Android's Window, WindowManager and Display: the one screen of the device.
-// An activity's or dialog's Window keeps its flags, features, layout and background.
+// An activity's or dialog's Window keeps its flags, features and layout attributes.
 using System;
 using Android.Content;
 using Android.Graphics.Drawables;
@@ -21,9 +21,7 @@ namespace Android.Views
 
 	public class Window : Java.Lang.Object
 	{
-		public Window (Context context) { Context = context; }
-
-		public Context Context { get; }
+		public Window (Context context) { }
 
 		public WindowManagerFlags Flags { get; private set; }
 
@@ -37,20 +35,13 @@ namespace Android.Views
 
 		public int Features { get; private set; }
 
-		public int LayoutWidth { get; private set; } = ViewGroup.LayoutParams.MatchParent;
-		public int LayoutHeight { get; private set; } = ViewGroup.LayoutParams.MatchParent;
-
-		public void SetLayout (int width, int height)
-		{
-			LayoutWidth = width;
-			LayoutHeight = height;
-		}
+		// The window's size and background are a matter of drawing only.
+		public void SetLayout (int width, int height) { }
 
 		/// <summary>The window's layout attributes (e.g. the screen brightness it asks for).</summary>
 		public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams ();
 
-		public Drawable BackgroundDrawable { get; private set; }
-		public void SetBackgroundDrawable (Drawable drawable) => BackgroundDrawable = drawable;
+		public void SetBackgroundDrawable (Drawable drawable) { }
 	}
 
 	public class WindowManagerLayoutParams : ViewGroup.LayoutParams

@@ -27,10 +27,9 @@ namespace Android.Webkit
 		/// <summary>The scripts run with LoadUrl("javascript:...") (none runs).</summary>
 		public IReadOnlyList<string> Scripts => scripts;
 
-		public WebChromeClient WebChromeClient { get; private set; }
-
 		public virtual void SetWebViewClient (WebViewClient client) => this.client = client;
-		public virtual void SetWebChromeClient (WebChromeClient client) => WebChromeClient = client;
+		// Nothing here calls a chrome client (no page runs scripts or asks for permissions).
+		public virtual void SetWebChromeClient (WebChromeClient client) { }
 
 		public virtual void LoadUrl (string url)
 		{
@@ -68,15 +67,13 @@ namespace Android.Webkit
 		internal WebSettings () { }
 		public bool JavaScriptEnabled { get; set; }
 		public bool JavaScriptCanOpenWindowsAutomatically { get; set; }
-		public bool GeolocationEnabled { get; private set; }
-		public void SetGeolocationEnabled (bool flag) => GeolocationEnabled = flag;
+		public void SetGeolocationEnabled (bool flag) { }
 	}
 
 	public class WebViewClient : Java.Lang.Object
 	{
 		public WebViewClient () { }
 
-		[Obsolete ("deprecated")]
 		public virtual bool ShouldOverrideUrlLoading (WebView view, string url) => false;
 		public virtual void OnPageFinished (WebView view, string url) { }
 	}

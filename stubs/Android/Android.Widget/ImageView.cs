@@ -1,5 +1,5 @@
 // Stand-in for Android's ImageView and ImageButton: they keep the image set on them (a bitmap, a
-// drawable or a resource), its scale type and colour filter.
+// drawable or a resource).
 using System;
 using Android.Content;
 using Android.Graphics;
@@ -39,18 +39,12 @@ namespace Android.Widget
 		public virtual void SetImageDrawable (Drawable drawable) => Drawable = drawable;
 		public virtual void SetImageResource (int resId) => Drawable = resId == 0 ? null : Drawable.FromResource (resId);
 
-		public ScaleType ImageScaleType { get; private set; } = ScaleType.FitCenter;
-		public void SetScaleType (ScaleType scaleType) => ImageScaleType = scaleType;
-
-		public int MaxWidth { get; private set; } = int.MaxValue;
-		public virtual void SetMaxWidth (int maxWidth) => MaxWidth = maxWidth;
-
-		public bool AdjustViewBounds { get; private set; }
-		public virtual void SetAdjustViewBounds (bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
-
-		public ColorFilter ColorFilter { get; private set; }
-		public void SetColorFilter (Color color) => ColorFilter = new PorterDuffColorFilter (color, PorterDuff.Mode.SrcAtop);
-		public void SetColorFilter (ColorFilter cf) => ColorFilter = cf;
+		// How the image is fitted and tinted is a matter of drawing only.
+		public void SetScaleType (ScaleType scaleType) { }
+		public virtual void SetMaxWidth (int maxWidth) { }
+		public virtual void SetAdjustViewBounds (bool adjustViewBounds) { }
+		public void SetColorFilter (Color color) { }
+		public void SetColorFilter (ColorFilter cf) { }
 	}
 
 	public class ImageButton : ImageView

@@ -1,7 +1,6 @@
 // Stand-in for Android's layout containers (LinearLayout, RelativeLayout, FrameLayout, ScrollView,
 // TwoLineListItem): they keep their children and the layout parameters set on them; nothing is
 // measured on a screen.
-using System;
 using Android.Content;
 using Android.Util;
 using Android.Views;
@@ -47,8 +46,7 @@ namespace Android.Widget
 		public LinearLayout (Context context, IAttributeSet attrs, int defStyleAttr) : this (context, attrs) { }
 
 		public virtual Orientation Orientation { get; set; }
-		public GravityFlags Gravity { get; private set; } = GravityFlags.Start | GravityFlags.Top;
-		public virtual void SetGravity (GravityFlags gravity) => Gravity = gravity;
+		public virtual void SetGravity (GravityFlags gravity) { }
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b) { }
 
@@ -86,13 +84,7 @@ namespace Android.Widget
 	{
 		LeftOf = 0,
 		RightOf = 1,
-		Above = 2,
 		Below = 3,
-		AlignBaseline = 4,
-		AlignLeft = 5,
-		AlignTop = 6,
-		AlignRight = 7,
-		AlignBottom = 8,
 		AlignParentLeft = 9,
 		AlignParentTop = 10,
 		AlignParentRight = 11,
@@ -104,14 +96,10 @@ namespace Android.Widget
 
 	public class RelativeLayout : ViewGroup
 	{
-		public const int True = -1;
-
 		public RelativeLayout (Context context) : base (context) { }
 		public RelativeLayout (Context context, IAttributeSet attrs) : base (context, attrs) { }
 
-		public GravityFlags Gravity { get; private set; } = GravityFlags.Start | GravityFlags.Top;
-		public virtual void SetVerticalGravity (GravityFlags verticalGravity) =>
-			Gravity = (Gravity & ~GravityFlags.FillVertical) | (verticalGravity & GravityFlags.FillVertical);
+		public virtual void SetVerticalGravity (GravityFlags verticalGravity) { }
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b) { }
 
@@ -120,37 +108,15 @@ namespace Android.Widget
 		protected override ViewGroup.LayoutParams GenerateLayoutParams (ViewGroup.LayoutParams p) => new LayoutParams (p);
 		protected override bool CheckLayoutParams (ViewGroup.LayoutParams p) => p is LayoutParams;
 
+		// Nothing is placed on a screen, so the rules that place a child are not kept.
 		public new class LayoutParams : MarginLayoutParams
 		{
-			readonly int[] rules = new int[16];
-
 			public LayoutParams (int width, int height) : base (width, height) { }
-			public LayoutParams (ViewGroup.LayoutParams source) : base (source)
-			{
-				if (source is LayoutParams lp)
-					Array.Copy (lp.rules, rules, rules.Length);
-			}
-			public LayoutParams (Context c, IAttributeSet attrs) : base (c, attrs)
-			{
-				if (attrs == null)
-					return;
-				foreach (LayoutRules rule in Enum.GetValues (typeof (LayoutRules))) {
-					string name = "layout_" + RuleAttribute (rule);
-					string value = attrs.GetAttributeValue (LayoutInflater.AndroidNamespace, name);
-					if (value == null)
-						continue;
-					rules[(int) rule] = value == "true" ? True : value == "false" ? 0 : attrs.GetAttributeResourceValue (LayoutInflater.AndroidNamespace, name, 0);
-				}
-			}
+			public LayoutParams (ViewGroup.LayoutParams source) : base (source) { }
+			public LayoutParams (Context c, IAttributeSet attrs) : base (c, attrs) { }
 
-			static string RuleAttribute (LayoutRules rule) => rule switch {
-				LayoutRules.LeftOf => "toLeftOf",
-				LayoutRules.RightOf => "toRightOf",
-				_ => char.ToLowerInvariant (rule.ToString ()[0]) + rule.ToString ().Substring (1),
-			};
-
-			public void AddRule (LayoutRules verb) => rules[(int) verb] = True;
-			public void AddRule (LayoutRules verb, int subject) => rules[(int) verb] = subject;
+			public void AddRule (LayoutRules verb) { }
+			public void AddRule (LayoutRules verb, int subject) { }
 		}
 	}
 

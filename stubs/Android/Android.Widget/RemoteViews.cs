@@ -1,5 +1,5 @@
-// Stand-in for Android's RemoteViews: the description of a home-screen widget's views (the layout, the
-// texts set on its views and the intents their clicks send), which the widget manager keeps.
+// Stand-in for Android's RemoteViews: the description of a home-screen widget's views (the texts set
+// on its views and the intents their clicks send), which the widget manager keeps.
 using System.Collections.Generic;
 using Android.App;
 
@@ -10,14 +10,7 @@ namespace Android.Widget
 		readonly Dictionary<int, string> texts = new Dictionary<int, string> ();
 		readonly Dictionary<int, PendingIntent> clicks = new Dictionary<int, PendingIntent> ();
 
-		public RemoteViews (string packageName, int layoutId)
-		{
-			Package = packageName;
-			LayoutId = layoutId;
-		}
-
-		public string Package { get; }
-		public int LayoutId { get; }
+		public RemoteViews (string packageName, int layoutId) { }
 
 		/// <summary>The texts set on the widget's views, by view id.</summary>
 		public IReadOnlyDictionary<int, string> Texts => texts;

@@ -1,6 +1,6 @@
 // Stand-in for Android's text widgets: TextView, EditText, Button, the compound buttons (CheckBox,
-// Switch, ToggleButton) and ProgressBar. A text view keeps its text, hint, error, colours, size,
-// typeface, gravity and input settings. Setting Text (the device types by setting it) raises
+// Switch, ToggleButton) and ProgressBar. A text view keeps its text, hint, error, size, gravity and
+// input settings. Setting Text (the device types by setting it) raises
 // BeforeTextChanged / TextChanged / AfterTextChanged and calls the text watchers, as typing does;
 // setting Checked raises CheckedChange; clicking a compound button toggles it first.
 using System;
@@ -39,10 +39,6 @@ namespace Android.Widget
 				Hint = LayoutInflater.ResolveText (Context, v);
 			if ((v = attrs.GetAttributeValue (ns, "textSize")) != null)
 				TextSize = LayoutInflater.ParseDimension (v);
-			if ((v = attrs.GetAttributeValue (ns, "textColor")) != null && v.StartsWith ("#", StringComparison.Ordinal))
-				try { TextColor = Color.ParseColor (v); } catch (ArgumentException) { }
-			if ((v = attrs.GetAttributeValue (ns, "singleLine")) == "true")
-				MaxLines = 1;
 			if ((v = attrs.GetAttributeValue (ns, "password")) == "true")
 				TransformationMethod = PasswordTransformationMethod.Instance;
 		}
@@ -90,10 +86,9 @@ namespace Android.Widget
 		/// <summary>The text is drawn with this transformation (a password field hides it).</summary>
 		public ITransformationMethod TransformationMethod { get; set; }
 
-		public int MaxLines { get; private set; } = int.MaxValue;
-		public int Lines { get; private set; }
-		public virtual void SetLines (int lines) { Lines = lines; MaxLines = lines; }
-		public virtual void SetSingleLine (bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
+		// How the text is laid out and drawn (lines, colours, typeface, cursor) is not kept: nothing is drawn.
+		public virtual void SetLines (int lines) { }
+		public virtual void SetSingleLine (bool singleLine) { }
 
 		readonly List<IInputFilter> filters = new List<IInputFilter> ();
 		public void SetFilters (IInputFilter[] newFilters)
@@ -108,31 +103,21 @@ namespace Android.Widget
 
 		// ---- look ----
 
-		public Color TextColor { get; private set; } = Color.Black;
-		public Color HintTextColor { get; private set; } = Color.Gray;
-		public virtual void SetTextColor (Color color) => TextColor = color;
-		public void SetHintTextColor (Color color) => HintTextColor = color;
+		public virtual void SetTextColor (Color color) { }
+		public void SetHintTextColor (Color color) { }
 
 		/// <summary>The text size in pixels.</summary>
 		public virtual float TextSize { get; set; } = 14 * 3;
 		public virtual void SetTextSize (ComplexUnitType unit, float size) => TextSize = TypedValue.ApplyDimension (unit, size, DisplayMetrics.Screen);
 
-		public Typeface Typeface { get; set; }
-		public TypefaceStyle TypefaceStyle { get; private set; }
-		public virtual void SetTypeface (Typeface tf, TypefaceStyle style)
-		{
-			Typeface = tf;
-			TypefaceStyle = style;
-		}
+		public virtual void SetTypeface (Typeface tf, TypefaceStyle style) { }
 
 		public virtual GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
 
 		/// <summary>The id of the view this text labels (for accessibility).</summary>
 		public int LabelFor { get; set; }
 
-		public bool CursorVisible { get; private set; } = true;
-		public void SetCursorVisible (bool visible) => CursorVisible = visible;
-
+		public void SetCursorVisible (bool visible) { }
 
 		// ---- text change events and watchers ----
 
@@ -263,7 +248,6 @@ namespace Android.Widget
 			return true;
 		}
 
-
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange {
 			add {
 				if (!(checkedChangeListener is CheckedChangeImplementor impl))
@@ -299,12 +283,7 @@ namespace Android.Widget
 	public class ProgressBar : View
 	{
 		public ProgressBar (Context context) : base (context) { }
-		public ProgressBar (Context context, IAttributeSet attrs) : base (context, attrs)
-		{
-			Indeterminate = attrs?.GetAttributeValue (LayoutInflater.AndroidNamespace, "indeterminate") != "false";
-		}
-
-		public virtual bool Indeterminate { get; set; }
+		public ProgressBar (Context context, IAttributeSet attrs) : base (context, attrs) { }
 		public Drawable IndeterminateDrawable { get; set; } = new ColorDrawable ();
 	}
 }

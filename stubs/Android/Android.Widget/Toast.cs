@@ -12,14 +12,12 @@ namespace Android.Widget
 
 	public class Toast : Java.Lang.Object
 	{
-		public Toast (Context context) { Context = context; }
+		public Toast (Context context) { }
 
-		public Context Context { get; }
 		public string Text { get; private set; }
-		public ToastLength Duration { get; set; }
 
 		public static Toast MakeText (Context context, string text, ToastLength duration) =>
-			new Toast (context) { Text = text, Duration = duration };
+			new Toast (context) { Text = text };
 
 		/// <summary>Shows the toast: its text goes to the runtime's toasts, which the device shows.</summary>
 		public virtual void Show () => Android.App.ActivityThread.ShowToast (Text);

@@ -5,7 +5,6 @@ using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 
 namespace Card.IO
 {

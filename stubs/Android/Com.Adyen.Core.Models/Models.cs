@@ -1,6 +1,5 @@
 // Stands in for the Adyen Android checkout SDK's models (com.adyen.core.models:
 // PaymentSetupRequest, Payment, PaymentRequestResult).
-using Android.Runtime;
 
 namespace Com.Adyen.Core.Models
 {

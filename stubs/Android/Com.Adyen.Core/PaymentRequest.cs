@@ -6,7 +6,6 @@ using System;
 using System.Text;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Com.Adyen.Core.Interfaces;

@@ -1,6 +1,5 @@
 // Stands in for the Appboy SDK's news feed card categories (com.appboy.enums.CardCategory, a Java
 // enum: one instance per category).
-using Android.Runtime;
 
 namespace Com.Appboy.Enums
 {

@@ -1,5 +1,4 @@
 // Stands in for the Appboy SDK's logger (com.appboy.support.AppboyLogger): its log level.
-using Android.Runtime;
 
 namespace Com.Appboy.Support
 {

@@ -1,8 +1,7 @@
 // Stands in for the Appboy SDK's news feed fragment (com.appboy.ui.AppboyFeedFragment). There is
-// no Appboy server, so the feed has no cards: the fragment shows the SDK's empty-feed text and
-// keeps the category it was set to.
+// no Appboy server, so the feed has no cards: whatever category it is set to, the fragment shows
+// the SDK's empty-feed text.
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Com.Appboy.Enums;
@@ -13,10 +12,7 @@ namespace Com.Appboy.UI
 	{
 		public AppboyFeedFragment () { }
 
-		/// <summary>The category of cards the feed shows (null: all).</summary>
-		public CardCategory Category { get; private set; }
-
-		public void SetCategory (CardCategory category) => Category = category;
+		public void SetCategory (CardCategory category) { }
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{

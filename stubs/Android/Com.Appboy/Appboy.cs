@@ -1,6 +1,6 @@
 // Stands in for the Appboy (Braze) Android SDK's entry points (com.appboy: Appboy and
-// IAppboyEndpointProvider). There is no Appboy server: the SDK accepts sessions, the current
-// user and the push token, and keeps them, but nothing is sent.
+// IAppboyEndpointProvider). There is no Appboy server: the SDK keeps which activity's session is
+// open and accepts the current user and the push token, but nothing is sent.
 using Android.App;
 using Android.Content;
 using Android.Runtime;
@@ -24,15 +24,10 @@ namespace Com.Appboy
 				return instance ??= new Appboy ();
 		}
 
-		/// <summary>The provider the SDK asks for its API host.</summary>
-		public static IAppboyEndpointProvider EndpointProvider { get; private set; }
-
-		public static void SetAppboyEndpointProvider (IAppboyEndpointProvider endpointProvider) => EndpointProvider = endpointProvider;
+		public static void SetAppboyEndpointProvider (IAppboyEndpointProvider endpointProvider) { }
 
 		/// <summary>The activity whose session is open, or null.</summary>
 		public Activity SessionActivity { get; private set; }
-		public string CurrentUserId { get; private set; }
-		public string PushToken { get; private set; }
 
 		public bool OpenSession (Activity activity)
 		{
@@ -49,8 +44,8 @@ namespace Com.Appboy
 			return true;
 		}
 
-		public void ChangeUser (string userId) => CurrentUserId = userId;
+		public void ChangeUser (string userId) { }
 
-		public void RegisterAppboyPushMessages (string registrationId) => PushToken = registrationId;
+		public void RegisterAppboyPushMessages (string registrationId) { }
 	}
 }

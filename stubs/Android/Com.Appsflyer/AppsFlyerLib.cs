@@ -1,6 +1,6 @@
 // Stands in for the AppsFlyer Android SDK (com.appsflyer: AppsFlyerLib and
-// AppsFlyerConversionListener). There is no AppsFlyer server: tracking starts and the listener is
-// kept, but no attribution data ever arrives. The device's AppsFlyer id is made when first asked
+// AppsFlyerConversionListener). There is no AppsFlyer server: tracking and the listener are
+// accepted, but no attribution data ever arrives. The device's AppsFlyer id is made when first asked
 // for, in the SDK's "<install time>-<random>" form.
 using System;
 using Android.App;
@@ -23,13 +23,9 @@ namespace Com.Appsflyer
 
 		public static AppsFlyerLib Instance => instance;
 
-		/// <summary>The dev key tracking was started with, or null.</summary>
-		public string DevKey { get; private set; }
-		public IAppsFlyerConversionListener ConversionListener { get; private set; }
+		public void StartTracking (Application application, string devKey) { }
 
-		public void StartTracking (Application application, string devKey) => DevKey = devKey;
-
-		public void RegisterConversionListener (Context context, IAppsFlyerConversionListener listener) => ConversionListener = listener;
+		public void RegisterConversionListener (Context context, IAppsFlyerConversionListener listener) { }
 
 		public string GetAppsFlyerUID (Context context)
 		{

@@ -7,7 +7,6 @@ using Android.App;
 using Android.Content;
 using Android.Gms.Common;
 using Android.OS;
-using Android.Runtime;
 using Com.Braintreepayments.Api.Models;
 
 namespace Com.Braintreepayments.Api.Dropin
@@ -17,20 +16,11 @@ namespace Com.Braintreepayments.Api.Dropin
 		/// <summary>The nonce of the card the user pays with; null (the default) means the user cancels.</summary>
 		public static string NonceAnswer { get; set; }
 
-		string clientToken, amount;
-		bool androidPayEnabled = true, collectDeviceData, threeDSecure;
+		bool collectDeviceData;
 
-		public DropInRequest ClientToken (string clientToken)
-		{
-			this.clientToken = clientToken;
-			return this;
-		}
-
-		public DropInRequest DisableAndroidPay ()
-		{
-			androidPayEnabled = false;
-			return this;
-		}
+		// The drop-in only answers; what it would show is not kept.
+		public DropInRequest ClientToken (string clientToken) => this;
+		public DropInRequest DisableAndroidPay () => this;
 
 		public DropInRequest CollectDeviceData (bool collectDeviceData)
 		{
@@ -38,17 +28,8 @@ namespace Com.Braintreepayments.Api.Dropin
 			return this;
 		}
 
-		public DropInRequest Amount (string amount)
-		{
-			this.amount = amount;
-			return this;
-		}
-
-		public DropInRequest RequestThreeDSecureVerification (bool requestThreeDSecure)
-		{
-			threeDSecure = requestThreeDSecure;
-			return this;
-		}
+		public DropInRequest Amount (string amount) => this;
+		public DropInRequest RequestThreeDSecureVerification (bool requestThreeDSecure) => this;
 
 		/// <summary>The Intent that opens the drop-in; start it for a result.</summary>
 		public Intent GetIntent (Context context)

@@ -2,7 +2,6 @@
 // (com.braintreepayments.api.models.PaymentMethodNonce): the one-time reference to a payment
 // method that the app passes on to its server.
 using Android.OS;
-using Android.Runtime;
 
 namespace Com.Braintreepayments.Api.Models
 {

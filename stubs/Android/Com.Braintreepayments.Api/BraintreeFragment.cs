@@ -1,13 +1,12 @@
 // Stands in for the Braintree Android SDK's client (com.braintreepayments.api: BraintreeFragment,
 // AndroidPay, GooglePayment). There is no Braintree gateway: a wallet payment that the user
 // completed (see Android.Gms.Wallet.WalletClass.PayAnswer) is tokenized into a nonce, which is
-// given to the activity's PaymentMethodNonceCreatedListener on the UI thread. The nonce is
-// NonceAnswer when a test sets it, else Braintree's sandbox test nonce for that wallet.
+// given to the activity's PaymentMethodNonceCreatedListener on the UI thread: Braintree's sandbox
+// test nonce for that wallet.
 using System.Collections.Generic;
 using Android.App;
 using Android.Gms.Wallet;
 using Android.OS;
-using Android.Runtime;
 using Com.Braintreepayments.Api.Interfaces;
 using Com.Braintreepayments.Api.Models;
 
@@ -15,9 +14,6 @@ namespace Com.Braintreepayments.Api
 {
 	public class BraintreeFragment : Android.Support.V4.App.Fragment
 	{
-		/// <summary>The nonce tokenization gives; null (the default) gives the sandbox test nonce.</summary>
-		public static string NonceAnswer { get; set; }
-
 		public BraintreeFragment () { }
 
 		internal Activity Host { get; private set; }
@@ -34,7 +30,7 @@ namespace Com.Braintreepayments.Api
 
 		internal void PostNonce (string defaultNonce)
 		{
-			var nonce = new PaymentMethodNonce (NonceAnswer ?? defaultNonce);
+			var nonce = new PaymentMethodNonce (defaultNonce);
 			if (Host is IPaymentMethodNonceCreatedListener listener)
 				Looper.MainLooper.Enqueue (() => listener.OnPaymentMethodNonceCreated (nonce), 0);
 		}

@@ -2,12 +2,11 @@
 // RequestType, ResultCode, ExtendedProperty and the CardEaseXML exceptions). There is no CardEase
 // gateway: every request is declined (nothing is paid) unless a test sets
 // Client.ResultCodeAnswer to ResultCode.Approved; an approved request gets a card reference and
-// card hash, and a query for the Android Pay public key gets Client.PublicKeyAnswer.
+// card hash, and a query for the Android Pay public key gets a test key.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Android.Runtime;
 
 namespace Com.Creditcall
 {
@@ -127,7 +126,7 @@ namespace Com.Creditcall
 		public static ResultCode ResultCodeAnswer { get; set; } = ResultCode.Declined;
 
 		/// <summary>The Android Pay public key an approved "androidpay-public-key" query returns.</summary>
-		public static string PublicKeyAnswer { get; set; } = "test-androidpay-public-key";
+		const string PublicKey = "test-androidpay-public-key";
 
 		readonly List<(string url, int timeout)> servers = new List<(string, int)> ();
 
@@ -158,7 +157,7 @@ namespace Com.Creditcall
 			if (ResultCodeAnswer == ResultCode.Approved) {
 				response.CardEaseReference = request.CardEaseReference ?? Guid.NewGuid ().ToString ().ToUpperInvariant ();
 				if (request.RequestType == RequestType.Query && request.SubType == "androidpay-public-key") {
-					response.ExtendedProperties.Add (new ExtendedProperty ("androidpay-publickey", PublicKeyAnswer));
+					response.ExtendedProperties.Add (new ExtendedProperty ("androidpay-publickey", PublicKey));
 				} else {
 					response.CardReference = Guid.NewGuid ().ToString ().ToUpperInvariant ();
 					response.CardHash = Convert.ToBase64String (Guid.NewGuid ().ToByteArray ());

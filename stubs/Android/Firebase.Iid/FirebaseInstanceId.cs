@@ -7,8 +7,6 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
-using Firebase.Messaging;
 
 namespace Firebase.Iid
 {
@@ -51,16 +49,12 @@ namespace Firebase.Iid
 		}
 
 		/// <summary>The device's entry point for a token rotation (see the file's comment). Returns
-		/// false when the app has no FirebaseInstanceIdService.</summary>
+		/// false when the app's manifest has no service for the INSTANCE_ID_EVENT action.</summary>
 		public static bool RefreshToken ()
 		{
 			lock (instance.gate)
 				instance.token = null;
-			var type = FirebaseMessagingService.AppServiceType (typeof (FirebaseInstanceIdService));
-			if (type == null)
-				return false;
-			FirebaseMessagingService.Start (type, FirebaseInstanceIdService.ActionInstanceIdEvent, intent => { });
-			return true;
+			return Application.Context.StartService (new Intent (FirebaseInstanceIdService.ActionInstanceIdEvent)) != null;
 		}
 	}
 

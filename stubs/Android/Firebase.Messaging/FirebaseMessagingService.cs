@@ -1,19 +1,16 @@
 // Stands in for Firebase Cloud Messaging on the device (com.google.firebase.messaging:
 // FirebaseMessagingService and RemoteMessage). There is no FCM connection: the device gives a
 // push message with FirebaseMessagingService.Deliver(data, title, body). It is handed to the
-// app's FirebaseMessagingService subclass, which is started as a service through the runtime
-// (Context.StartService, as the MESSAGING_EVENT intent would start it), and whose
-// OnMessageReceived then runs on a background thread, as FCM runs it.
+// app's FirebaseMessagingService subclass, which the MESSAGING_EVENT intent starts as the service
+// the manifest names for it, and whose OnMessageReceived then runs on a background thread, as FCM
+// runs it.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 
 namespace Firebase.Messaging
 {
@@ -80,53 +77,18 @@ namespace Firebase.Messaging
 
 		/// <summary>The device's entry point for a push message: data is the message's data
 		/// payload; title and body, when given, make the notification part. Returns false when the
-		/// app has no FirebaseMessagingService.</summary>
+		/// app's manifest has no service for the MESSAGING_EVENT action.</summary>
 		public static bool Deliver (IDictionary<string, string> data, string title = null, string body = null)
 		{
-			var type = AppServiceType (typeof (FirebaseMessagingService));
-			if (type == null)
-				return false;
 			var notification = title != null || body != null ? new RemoteMessage.Notification (title, body) : null;
 			var message = new RemoteMessage (data, notification);
 			inbox[message.MessageId] = message;
-			Start (type, ActionMessagingEvent, intent => intent.PutExtra (ExtraMessage, message.MessageId));
-			return true;
-		}
-
-		/// <summary>The app's non-abstract subclass of <paramref name="baseType"/>, or null.</summary>
-		internal static Type AppServiceType (Type baseType)
-		{
-			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies ()) {
-				if (assembly == typeof (FirebaseMessagingService).Assembly || assembly.IsDynamic)
-					continue;
-				Type[] types;
-				try {
-					types = assembly.GetTypes ();
-				} catch (ReflectionTypeLoadException e) {
-					types = e.Types.Where (t => t != null).ToArray ();
-				}
-				var found = types.FirstOrDefault (t => !t.IsAbstract && baseType.IsAssignableFrom (t) && t != baseType);
-				if (found != null)
-					return found;
-			}
-			return null;
-		}
-
-		/// <summary>Starts the service through the runtime when the app runs; otherwise makes it
-		/// directly and runs OnCreate and OnStartCommand.</summary>
-		internal static void Start (Type serviceType, string action, Action<Intent> fill)
-		{
-			var context = Application.Context;
-			Intent intent = context != null ? new Intent (context, serviceType) : new Intent ();
-			intent.SetAction (action);
-			fill (intent);
-			if (context != null) {
-				context.StartService (intent);
-				return;
-			}
-			var service = (Service) Activator.CreateInstance (serviceType);
-			service.OnCreate ();
-			service.OnStartCommand (intent, 0, 1);
+			var intent = new Intent (ActionMessagingEvent);
+			intent.PutExtra (ExtraMessage, message.MessageId);
+			if (Application.Context.StartService (intent) != null)
+				return true;
+			inbox.TryRemove (message.MessageId, out _);
+			return false;
 		}
 	}
 }

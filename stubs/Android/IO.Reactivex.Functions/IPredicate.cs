@@ -1,12 +1,10 @@
 // Stand-in for the public RxJava 2 binding (io.reactivex). There is no Java VM with RxJava here, so this
-// interface only carries the binding's shape (the JNI names of the Java interface and its methods); no
-// Java object ever implements it and nothing calls back into managed code.
+// interface only carries the binding's shape; no Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.functions.Predicate: 001 only passes predicates on to Java constructors.
 using Android.Runtime;
 
 namespace IO.Reactivex.Functions
 {
-	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public partial interface IPredicate : IJavaObject
 	{
 	}

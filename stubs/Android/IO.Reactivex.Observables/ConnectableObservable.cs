@@ -1,5 +1,5 @@
 // Stand-in for the public RxJava 2 binding (io.reactivex). There is no Java VM with RxJava here, so this peer
-// only carries the binding's shape: the JNI names, the (IntPtr, JniHandleOwnership) constructor subclasses
+// only carries the binding's shape: the (IntPtr, JniHandleOwnership) constructor subclasses
 // chain to and the abstract methods 001 overrides. Nothing calls back from Java, so the binding's
 // n_*/Get*Handler callback plumbing is left out.
 // io.reactivex.observables.ConnectableObservable, the base of 001's ConnectableObservableInvoker.
@@ -8,21 +8,12 @@ using Android.Runtime;
 
 namespace IO.Reactivex.Observables
 {
-	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public abstract partial class ConnectableObservable : global::IO.Reactivex.Observable
 	{
 		internal static new IntPtr java_class_handle;
 		// Protected internal: the invoker that reads it lives in the binding library (001), not here.
 		protected internal static new IntPtr class_ref {
 			get { return JNIEnv.FindClass ("io/reactivex/observables/ConnectableObservable", ref java_class_handle); }
-		}
-
-		protected override IntPtr ThresholdClass {
-			get { return class_ref; }
-		}
-
-		protected override global::System.Type ThresholdType {
-			get { return typeof (ConnectableObservable); }
 		}
 
 		protected ConnectableObservable (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)

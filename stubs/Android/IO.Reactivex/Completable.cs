@@ -1,5 +1,5 @@
 // Stand-in for the public RxJava 2 binding (io.reactivex). There is no Java VM with RxJava here, so this peer
-// only carries the binding's shape: the JNI names, the (IntPtr, JniHandleOwnership) constructor subclasses
+// only carries the binding's shape: the (IntPtr, JniHandleOwnership) constructor subclasses
 // chain to and the abstract methods 001 overrides. Nothing calls back from Java, so the binding's
 // n_*/Get*Handler callback plumbing is left out.
 // io.reactivex.Completable: the base of the Completable operators (CompletableLift, CompletableMerge*, CompletableNever).
@@ -10,19 +10,6 @@ namespace IO.Reactivex
 {
 	public abstract partial class Completable : global::Java.Lang.Object, global::IO.Reactivex.ICompletableSource
 	{
-		internal static IntPtr java_class_handle;
-		internal static IntPtr class_ref {
-			get { return JNIEnv.FindClass ("io/reactivex/Completable", ref java_class_handle); }
-		}
-
-		protected override IntPtr ThresholdClass {
-			get { return class_ref; }
-		}
-
-		protected override global::System.Type ThresholdType {
-			get { return typeof (Completable); }
-		}
-
 		protected Completable (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 		{
 		}

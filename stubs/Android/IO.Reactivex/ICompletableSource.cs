@@ -1,6 +1,5 @@
 // Stand-in for the public RxJava 2 binding (io.reactivex). There is no Java VM with RxJava here, so this
-// interface only carries the binding's shape (the JNI names of the Java interface and its methods); no
-// Java object ever implements it and nothing calls back into managed code.
+// interface only carries the binding's shape; no Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.CompletableSource: 001 only passes sources on to Java constructors.
 using Android.Runtime;
 

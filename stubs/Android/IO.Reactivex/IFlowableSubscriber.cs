@@ -1,12 +1,9 @@
 // Stand-in for the public RxJava 2 binding (io.reactivex). There is no Java VM with RxJava here, so this
-// interface only carries the binding's shape (the JNI names of the Java interface and its methods); no
-// Java object ever implements it and nothing calls back into managed code.
+// interface only carries the binding's shape; no Java object ever implements it and nothing calls back into managed code.
 // io.reactivex.FlowableSubscriber: the Reactive Streams subscriber that RxJava's Flowable operators use.
-using Android.Runtime;
 
 namespace IO.Reactivex
 {
-	[global::Java.Interop.JavaTypeParameters (new string [] {"T"})]
 	public partial interface IFlowableSubscriber : global::Org.Reactivestreams.ISubscriber
 	{
 	}

@@ -10,7 +10,6 @@ namespace Java.IO
 
 	public class File : Java.Lang.Object, ISerializable
 	{
-
 		readonly string path;
 
 		public File (string pathname) { path = Normalize (pathname ?? throw new Java.Lang.NullPointerException ()); }
@@ -57,7 +56,6 @@ namespace Java.IO
 					return f;
 			}
 		}
-
 
 		public override bool Equals (object obj) => obj is File f && f.path == path;
 		public override int GetHashCode () => path.GetHashCode ();

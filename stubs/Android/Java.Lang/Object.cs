@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android's Java.Lang.Object, Throwable and the boxed Java values.
 // With no Java VM, a peer is an ordinary managed object whose Handle stays IntPtr.Zero; a Java.Lang.Object
-// made from a .NET value (string, bool, int, ...) keeps that value, so the casts back work as in Mono.Android.
+// made from a .NET value (string, bool, int, ...) keeps that value, which Bundle, Intent and the casts back read.
 using System;
 using Android.Runtime;
 
@@ -68,7 +68,6 @@ namespace Java.Interop
 	[AttributeUsage (AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Constructor)]
 	public sealed class JavaTypeParametersAttribute : Attribute
 	{
-		public JavaTypeParametersAttribute (string[] typeParameters) { TypeParameters = typeParameters; }
-		public string[] TypeParameters { get; }
+		public JavaTypeParametersAttribute (string[] typeParameters) { }
 	}
 }

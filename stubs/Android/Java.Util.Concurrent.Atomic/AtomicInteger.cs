@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Java.Util.Concurrent.Atomic.AtomicInteger, the base of many of 001's subscribers.
-// There is no Java VM here, so the peer only carries the binding's shape: the JNI class name and the
+// There is no Java VM here, so the peer only carries the binding's shape: the
 // (IntPtr, JniHandleOwnership) constructor that 001's subclasses chain to. 001 calls none of its Java
 // methods, so they are left out.
 using System;
@@ -9,19 +9,6 @@ namespace Java.Util.Concurrent.Atomic
 {
 	public partial class AtomicInteger : global::Java.Lang.Object
 	{
-		internal static IntPtr java_class_handle;
-		internal static IntPtr class_ref {
-			get { return JNIEnv.FindClass ("java/util/concurrent/atomic/AtomicInteger", ref java_class_handle); }
-		}
-
-		protected override IntPtr ThresholdClass {
-			get { return class_ref; }
-		}
-
-		protected override global::System.Type ThresholdType {
-			get { return typeof (AtomicInteger); }
-		}
-
 		protected AtomicInteger (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 		{
 		}

@@ -139,12 +139,14 @@ namespace ZXing.Mobile
 		/// <summary>Looks for a barcode in a PNG picture with ZXing.Net; null when there is none.</summary>
 		public static Result Decode (string pngPath, MobileBarcodeScanningOptions options = null)
 		{
-			var picture = PngPicture.Load (pngPath);
+			var picture = Android.Graphics.BitmapFactory.DecodeFile (pngPath) ?? throw new System.IO.InvalidDataException ("not a picture: " + pngPath);
+			// ARGB ints lie in memory as B, G, R, A bytes.
+			var bgra = System.Runtime.InteropServices.MemoryMarshal.AsBytes (picture.Pixels.AsSpan ()).ToArray ();
 			var reader = new BarcodeReaderGeneric {
 				AutoRotate = options?.AutoRotate ?? false,
 			};
 			reader.Options.TryHarder = true;
-			var source = new RGBLuminanceSource (picture.Bgra, picture.Width, picture.Height, RGBLuminanceSource.BitmapFormat.BGRA32);
+			var source = new RGBLuminanceSource (bgra, picture.Width, picture.Height, RGBLuminanceSource.BitmapFormat.BGRA32);
 			return reader.Decode (source);
 		}
 	}

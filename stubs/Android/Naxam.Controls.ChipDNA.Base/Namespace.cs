@@ -1,8 +1,0 @@
-// Stands in for the namespace Naxam.Controls.ChipDNA.Base of Naxam's Xamarin controls for the ChipDNA card terminal SDK (base classes). The app imports the
-// namespace but uses none of its types, so the namespace only has to exist for the import.
-namespace Naxam.Controls.ChipDNA.Base
-{
-	internal static class NamespaceMarker
-	{
-	}
-}
