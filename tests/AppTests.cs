@@ -244,7 +244,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_scripts_byte_buffer_loads_numbers_big_endian_text_and_base64 ()
+		public void The_scripts_byte_buffer_loads_numbers_big_endian_text_and_base64_and_signs_with_the_client_certificate ()
 		{
 			var bytes = new JSByteProcessor (null);
 			bytes.LoadUInt (300, 2);
@@ -260,6 +260,15 @@ namespace Tests
 			Assert.Equal (new byte[] { 0x01, 0x2C }, bytes.AsData ());
 			bytes.Clear ();
 			Assert.Equal ("", bytes.AsBase64 ());
+
+			// Signed with the app's client certificate (1), checked with the public key that goes with it (2).
+			var signer = new JSByteProcessor (new Android.Content.ContextWrapper ());
+			signer.LoadUTF8 ("R30");
+			string signature = Convert.ToBase64String (signer.Sign (1));
+			signer.LoadUTF8 ("R30");
+			Assert.True (signer.VerifyBase64Signature (2, signature));
+			signer.LoadUTF8 ("R31");
+			Assert.False (signer.VerifyBase64Signature (2, signature));
 		}
 	}
 }

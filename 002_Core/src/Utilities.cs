@@ -736,7 +736,7 @@ namespace Core
                         var pemReader = new PemReader(reader);
                         keyPair = (AsymmetricCipherKeyPair)pemReader.ReadObject();
                     }
-                    var rsaKey = (RSACryptoServiceProvider)RSA.Create();
+                    var rsaKey = new RSACryptoServiceProvider();
                     var privateKeyParam = (Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)keyPair.Private;
                     var rsaParameters = DotNetUtilities.ToRSAParameters(privateKeyParam);
                     rsaKey.ImportParameters(rsaParameters);
@@ -755,7 +755,7 @@ namespace Core
                         var pemReader = new PemReader(reader);
                         pemPublicKey = (Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)pemReader.ReadObject();
                     }
-                    var rsaKey = (RSACryptoServiceProvider)RSA.Create();
+                    var rsaKey = new RSACryptoServiceProvider();
                     var rsaParameters = DotNetUtilities.ToRSAParameters(pemPublicKey);
                     rsaKey.ImportParameters(rsaParameters);
 
