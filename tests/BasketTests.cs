@@ -114,13 +114,15 @@ namespace Tests
 			Assert.Contains ("\"2 tickets have been added to your wallet\"", run.Last);
 		}
 
-		static readonly string[] Pickers = { "Pay by card", "Google Pay", "Google Pay (CardEase)", "Android Pay", "Android Pay (CardEase)", "Pay with Adyen", "Scan your card" };
-
 		[Fact]
-		public void Each_payment_picker_comes_back_unpaid_when_the_user_does_not_pay ()
+		public void Each_payment_picker_comes_back_unpaid_until_the_user_pays_and_then_hands_the_payment_to_the_server ()
 		{
-			var run = DeviceRun.Run ("tap OK", "tap Shop", "tap Charge bundle", "tap Pay by card", "tap Google Pay", "tap Google Pay (CardEase)",
-				"tap Android Pay", "tap OK", "tap Android Pay (CardEase)", "back", "tap Pay with Adyen", "tap Pay", "tap Scan your card");
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, "tap OK", "tap Shop", "tap Charge bundle", "tap Pay by card", "tap Google Pay", "tap Google Pay (CardEase)",
+				"tap Android Pay", "tap OK", "tap Android Pay (CardEase)", "back", "tap Pay with Adyen", "tap Pay", "tap Scan your card",
+				"pay ok", "card 4111111111111111 12/30",
+				"tap Pay by card", "back", "tap Google Pay", "back", "tap Google Pay (CardEase)", "back", "tap Android Pay", "back",
+				"tap Android Pay (CardEase)", "tap Buy with Android Pay", "back", "tap Pay with Adyen", "tap Pay", "back", "tap Scan your card");
 			foreach (var picker in new[] { "Pay by card", "Google Pay", "Google Pay (CardEase)" }) {
 				Assert.StartsWith ("tap " + picker + "\n== ABS_Browser_Activity", After (run, "tap " + picker));
 				Assert.Contains ("toast: Cancelled", After (run, "tap " + picker));
@@ -128,30 +130,22 @@ namespace Tests
 			Assert.Contains ("\"Android Pay is not installed.\"", After (run, "tap Android Pay"));
 			Assert.Contains ("Android Pay not available", After (run, "tap Android Pay (CardEase)"));
 			Assert.Contains ("toast: An error occurred processing the payment", After (run, "tap Pay"));
-			Assert.StartsWith ("tap Scan your card\n== ABS_Browser_Activity (over ABS_Browser_Activity > ABS_Browser_Activity) ==", run.Last);
-			Assert.DoesNotContain ("Payment received", run.Output);
+			Assert.StartsWith ("tap Scan your card\n== ABS_Browser_Activity (over ABS_Browser_Activity > ABS_Browser_Activity) ==", After (run, "tap Scan your card"));
 			Assert.DoesNotContain ("crash:", run.Output);
-		}
 
-		[Fact]
-		public void Each_payment_picker_hands_the_payment_to_the_server_when_the_user_pays ()
-		{
-			using var data = new DataFolder ();
-			var run = DeviceRun.RunIn (data, "tap OK", "tap Shop", "tap Charge bundle", "pay ok", "card 4111111111111111 12/30",
-				"tap Pay by card", "back", "tap Google Pay", "back", "tap Google Pay (CardEase)", "back", "tap Android Pay", "back",
-				"tap Android Pay (CardEase)", "tap Buy with Android Pay", "back", "tap Pay with Adyen", "tap Pay", "back", "tap Scan your card");
 			var paidWith = new[] {
 				("tap Pay by card", "Card (Braintree)"), ("tap Google Pay", "Google Pay"), ("tap Google Pay (CardEase)", "Google Pay (CardEase)"),
 				("tap Android Pay", "Android Pay"), ("tap Buy with Android Pay", "Android Pay (CardEase)"), ("tap Pay", "Adyen"),
 				("tap Scan your card", "Visa ending 1111"),
 			};
 			foreach (var (command, method) in paidWith) {
-				var receipt = After (run, command);
+				var receipt = run.Screens.Last (screen => screen.StartsWith (command + "\n"));
 				Assert.Contains ("TextView \"Payment received\"", receipt);
 				Assert.Contains ("\"Amount\"\n              TextView #subtitle_one \"£12.50\"", receipt);
 				Assert.Contains ("\"Paid with\"\n              TextView #subtitle_one \"" + method + "\"", receipt);
 			}
-			// What each provider gave went to the server under the picker's ID (the scanned card as its parts).
+			// What each provider gave went to the server under the picker's ID (the scanned card as its parts),
+			// once: nothing while unpaid.
 			var payments = data.ServerLog ("payments");
 			Assert.Equal (new[] { "gc-pay-card", "gc-pay-gpay", "gc-pay-gpay-cc", "gc-pay-apay", "gc-pay-apay-cc", "gc-pay-adyen", "gc-pay-scan" }, payments.Select (p => (string) p["PickerID"]));
 			Assert.Equal ("fake-valid-nonce", (string) payments[0]["Token"]);

@@ -103,20 +103,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Entering_and_leaving_a_watched_region_shows_the_servers_messages_and_a_tap_opens_the_page ()
-		{
-			using var data = new DataFolder ();
-			var run = DeviceRun.RunIn (data, "tap OK", "location 51.5308 -0.1238", "tap Rapid chargers nearby", "location 51.6000 -0.1238");
-			Assert.Contains (": Rapid chargers nearby\n", run.Screens[2]);
-			Assert.StartsWith ("tap Rapid chargers nearby\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[3]);
-			Assert.Contains ("TextView \"Charge points\"", run.Screens[3]);
-			Assert.Contains (": Thanks for charging with us\n", run.Last);
-			var events = data.ServerLog ("regionevents").Where (e => (string) e["RegionID"] == "gc-region-kingscross").Select (e => (string) e["Event"]);
-			Assert.Equal (new[] { "enter", "exit" }, events);
-		}
-
-		[Fact]
-		public void With_a_single_region_to_watch_the_app_still_watches_it ()
+		public void Entering_and_leaving_the_only_watched_region_shows_the_servers_messages_and_a_tap_opens_the_page ()
 		{
 			using var data = new DataFolder ();
 			string server = Path.Combine (data, "server");
@@ -125,12 +112,18 @@ namespace Tests
 				Directory.CreateDirectory (Path.GetDirectoryName (target));
 				File.Copy (file, target);
 			}
+			// The server watches this region alone: the app watches a single one too.
 			File.WriteAllText (Path.Combine (server, "brands", "net.galnora.core", "regions.json"),
 				"[{ \"id\": \"gc-region-kingscross\", \"type\": \"region\", \"latitude\": 51.5308, \"longitude\": -0.1238, \"radius\": 300," +
-				" \"OnEnter\": { \"Title\": \"Rapid chargers nearby\", \"Text\": \"Six 50 kW chargers.\", \"TargetID\": \"gc-map\" } }]");
-			var run = DeviceRun.RunIn (data, "tap OK", "location 51.5308 -0.1238");
-			Assert.Contains (": Rapid chargers nearby\n", run.Last);
-			Assert.DoesNotContain ("crash:", run.Output);
+				" \"OnEnter\": { \"Title\": \"Rapid chargers nearby\", \"Text\": \"Six 50 kW chargers.\", \"TargetID\": \"gc-map\" }," +
+				" \"OnExit\": { \"Title\": \"Thanks for charging with us\", \"Text\": \"Tell us how it went.\", \"TargetID\": \"gc-contact\" } }]");
+			var run = DeviceRun.RunIn (data, "tap OK", "location 51.5308 -0.1238", "tap Rapid chargers nearby", "location 51.6000 -0.1238");
+			Assert.Contains (": Rapid chargers nearby\n", run.Screens[2]);
+			Assert.StartsWith ("tap Rapid chargers nearby\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[3]);
+			Assert.Contains ("TextView \"Charge points\"", run.Screens[3]);
+			Assert.Contains (": Thanks for charging with us\n", run.Last);
+			var events = data.ServerLog ("regionevents").Where (e => (string) e["RegionID"] == "gc-region-kingscross").Select (e => (string) e["Event"]);
+			Assert.Equal (new[] { "enter", "exit" }, events);
 		}
 
 		[Fact]

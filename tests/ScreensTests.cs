@@ -1,18 +1,13 @@
 // Screens no other job opens: the photo zoom of a flash pass's holder photo, and the test screens that show
 // the children of the node named by their NodeID extra (started as `adb shell am start` would).
 using System;
-using System.Linq;
 using Xunit;
+using static Tests.DeviceRun;
 
 namespace Tests
 {
 	public class ScreensTests
 	{
-		static string After (DeviceRun run, string command, int nth = 1) =>
-			run.Screens.Where (s => s.StartsWith (command + "\n")).Skip (nth - 1).First ();
-
-		static int Count (string text, string what) => (text.Length - text.Replace (what, "").Length) / what.Length;
-
 		[Fact]
 		public void The_flash_pass_holders_photo_opens_zoomed_and_closes_on_a_tap_or_when_the_app_leaves_the_screen ()
 		{

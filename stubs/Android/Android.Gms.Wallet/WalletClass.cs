@@ -86,7 +86,7 @@ namespace Android.Gms.Wallet
 
 		internal static (Result, Intent) Cancelled () => (Result.Canceled, null);
 
-		internal static PaymentMethodToken NewToken () => new PaymentMethodToken (WalletConstants.PaymentMethodTokenizationTypePaymentGateway, PaymentToken);
+		internal static PaymentMethodToken NewToken () => new PaymentMethodToken (PaymentToken);
 
 		sealed class PaymentsApi : Java.Lang.Object, IPayments
 		{

@@ -141,13 +141,8 @@ namespace Android.Gms.Wallet
 
 	public sealed class PaymentMethodToken : Java.Lang.Object
 	{
-		internal PaymentMethodToken (int tokenizationType, string token)
-		{
-			PaymentMethodTokenizationType = tokenizationType;
-			Token = token;
-		}
+		internal PaymentMethodToken (string token) { Token = token; }
 
-		public int PaymentMethodTokenizationType { get; }
 		public string Token { get; }
 	}
 

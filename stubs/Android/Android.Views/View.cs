@@ -221,6 +221,12 @@ namespace Android.Views
 		public static int GetDefaultSize (int size, int measureSpec) =>
 			MeasureSpec.GetMode (measureSpec) == MeasureSpecMode.Unspecified ? size : MeasureSpec.GetSize (measureSpec);
 
+		/// <summary>The size a view wants, within what the spec allows.</summary>
+		public static int ResolveSize (int size, int measureSpec) =>
+			MeasureSpec.GetMode (measureSpec) == MeasureSpecMode.Unspecified ? size
+			: MeasureSpec.GetMode (measureSpec) == MeasureSpecMode.Exactly ? MeasureSpec.GetSize (measureSpec)
+			: Math.Min (size, MeasureSpec.GetSize (measureSpec));
+
 		protected void SetMeasuredDimension (int measuredWidth, int measuredHeight)
 		{
 			MeasuredWidth = measuredWidth;
@@ -579,6 +585,24 @@ namespace Android.Views
 		protected virtual LayoutParams GenerateLayoutParams (LayoutParams p) => p;
 		public virtual LayoutParams GenerateLayoutParams (IAttributeSet attrs) => new LayoutParams (Context, attrs);
 		protected virtual bool CheckLayoutParams (LayoutParams p) => p != null;
+
+		/// <summary>Measures a child by its layout parameters within the parent's spec, less the parent's padding.</summary>
+		protected virtual void MeasureChild (View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec) =>
+			child.Measure (GetChildMeasureSpec (parentWidthMeasureSpec, PaddingLeft + PaddingRight, child.LayoutParameters.Width),
+				GetChildMeasureSpec (parentHeightMeasureSpec, PaddingTop + PaddingBottom, child.LayoutParameters.Height));
+
+		// A fixed size is the child's own; match_parent takes the room left as the parent has it,
+		// wrap_content at most that; where the parent's size is unspecified, so is the child's.
+		public static int GetChildMeasureSpec (int spec, int padding, int childDimension)
+		{
+			if (childDimension >= 0)
+				return MeasureSpec.MakeMeasureSpec (childDimension, MeasureSpecMode.Exactly);
+			var mode = MeasureSpec.GetMode (spec);
+			if (mode == MeasureSpecMode.Unspecified)
+				return MeasureSpec.MakeMeasureSpec (0, MeasureSpecMode.Unspecified);
+			int room = Math.Max (0, MeasureSpec.GetSize (spec) - padding);
+			return MeasureSpec.MakeMeasureSpec (room, childDimension == LayoutParams.MatchParent ? mode : MeasureSpecMode.AtMost);
+		}
 
 		protected override abstract void OnLayout (bool changed, int l, int t, int r, int b);
 

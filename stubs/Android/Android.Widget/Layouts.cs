@@ -64,10 +64,8 @@ namespace Android.Widget
 			public LayoutParams (int width, int height) : base (width, height) { }
 			public LayoutParams (ViewGroup.LayoutParams p) : base (p)
 			{
-				if (p is LayoutParams lp) {
+				if (p is LayoutParams lp)
 					Weight = lp.Weight;
-					Gravity = lp.Gravity;
-				}
 			}
 			public LayoutParams (MarginLayoutParams source) : this ((ViewGroup.LayoutParams) source) { }
 			public LayoutParams (Context c, IAttributeSet attrs) : base (c, attrs)
@@ -76,7 +74,6 @@ namespace Android.Widget
 					Weight = w;
 			}
 			public float Weight { get; set; }
-			public GravityFlags Gravity { get; set; } = (GravityFlags) (-1);
 		}
 	}
 

@@ -171,17 +171,12 @@ namespace Android.Widget
 		public EditText (Context context) : base (context) { Focusable = true; FocusableInTouchMode = true; Background = new Android.Graphics.Drawables.GradientDrawable (); }
 		public EditText (Context context, IAttributeSet attrs) : base (context, attrs) { Focusable = true; FocusableInTouchMode = true; Background = new Android.Graphics.Drawables.GradientDrawable (); }
 
-		public int SelectionStart { get; private set; }
-		public int SelectionEnd { get; private set; }
-
 		public void SetSelection (int index) => SetSelection (index, index);
 
 		public void SetSelection (int start, int stop)
 		{
 			if (start < 0 || stop > Text.Length || start > Text.Length || stop < 0)
 				throw new Java.Lang.IndexOutOfBoundsException ("setSelection " + start + ", " + stop + " out of bounds");
-			SelectionStart = start;
-			SelectionEnd = stop;
 		}
 	}
 

@@ -1,14 +1,8 @@
 // Stands in for the Adyen Android checkout SDK's models (com.adyen.core.models:
-// PaymentSetupRequest, Payment, PaymentRequestResult).
+// Payment, PaymentRequestResult).
 
 namespace Com.Adyen.Core.Models
 {
-	/// <summary>What the shopper asked to pay, as the card entry screen hands it to the app.</summary>
-	public class PaymentSetupRequest : Java.Lang.Object
-	{
-		internal PaymentSetupRequest () { }
-	}
-
 	public class Payment : Java.Lang.Object
 	{
 		internal Payment (string payload) { Payload = payload; }

@@ -1,13 +1,11 @@
-// Stands in for the Adyen Android checkout SDK's payment flow (com.adyen.core.PaymentRequest) and
-// its card entry screen (PaymentDataEntryFragment). There is no Adyen service: the flow asks the
-// app for its payment setup data, as the SDK does, and then the shopper cancels, unless a test
-// sets PaymentRequest.PayloadAnswer; then the payment is processed with that payload.
+// Stands in for the Adyen Android checkout SDK's payment flow (com.adyen.core.PaymentRequest).
+// There is no Adyen service: the flow asks the app for its payment setup data, as the SDK does, and
+// then the shopper cancels, unless a test sets PaymentRequest.PayloadAnswer; then the payment is
+// processed with that payload.
 using System;
 using System.Text;
 using Android.Content;
 using Android.OS;
-using Android.Views;
-using Android.Widget;
 using Com.Adyen.Core.Interfaces;
 using Com.Adyen.Core.Models;
 
@@ -60,30 +58,6 @@ namespace Com.Adyen.Core
 			readonly PaymentRequest request;
 			public DataCallback (PaymentRequest request) { this.request = request; }
 			public void CompletionWithPaymentData (byte[] paymentData) => request.Received (paymentData);
-		}
-	}
-
-	/// <summary>The card entry screen: its Pay button hands a PaymentSetupRequest to the host
-	/// activity's PaymentRequestListener.</summary>
-	public class PaymentDataEntryFragment : Android.Support.V4.App.Fragment
-	{
-		public interface PaymentRequestListener
-		{
-			void onPaymentRequested (PaymentSetupRequest paymentSetupRequest);
-		}
-
-		public PaymentDataEntryFragment () { }
-
-		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-		{
-			var context = inflater?.Context ?? Activity;
-			var layout = new LinearLayout (context);
-			layout.Orientation = Orientation.Vertical;
-			var pay = new Button (context);
-			pay.Text = "Pay";
-			pay.Click += (s, e) => (Activity as PaymentRequestListener)?.onPaymentRequested (new PaymentSetupRequest ());
-			layout.AddView (pay);
-			return layout;
 		}
 	}
 }
