@@ -272,7 +272,7 @@ namespace Core
 					case Voucher.VoucherStatus.active: voucherStatus = VoucherStatus.active; break;
 					case Voucher.VoucherStatus.available: voucherStatus = VoucherStatus.available; break;
 					case Voucher.VoucherStatus.expired: voucherStatus = VoucherStatus.expired; break;
-					case Voucher.VoucherStatus.invalid: voucherStatus = VoucherStatus.unavailable; break;
+					case Voucher.VoucherStatus.invalid: voucherStatus = VoucherStatus.expired; break;
 					default: voucherStatus = VoucherStatus.none; break;
 				}
 			}

@@ -1072,6 +1072,7 @@ namespace Core
 
 			// Save ticket properties to settings store
 			Settings.SerializeTicketsLastDisplayed (app.CurrentActivity, app.TicketsLastDisplayed);
+			Settings.SerializeVouchersTimeTampered (app.CurrentActivity, app.VouchersTimeTampered);
 		}
 
 		public List<Node.Voucher> TrimmedOldExpiredTickets(List<Node.Voucher> _listExpiredVouchers)

@@ -61,6 +61,7 @@ namespace Core
 					else
 					{
 						// last view time lies in the future
+						app.VouchersTimeTampered.Add(voucher.ID);
 						app.ListExpiredVouchers.Add(voucher);
 						// A last view time in the future means the device clock was set back, so
 						// the ticket is treated as expired.
