@@ -8,6 +8,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -163,20 +164,44 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Scanning_a_ticket_code_from_the_scan_a_code_picker_and_from_the_scan_action_checks_the_ticket ()
+		public void A_ticket_opened_at_a_time_still_to_come_stays_expired_for_the_clock_on_later_starts ()
+		{
+			using var data = new DataFolder ();
+			DeviceRun.RunIn (data, Then (LogInFirstUser, "tap My tickets", "tap Ticket wallet"));
+			// The day pass's last opening is put a century on (the clock was set back), then back again (the clock caught up).
+			string saved = Path.Combine (data, "app", "files", ".config", "ticket_last_opened");
+			void Century (string from, string to) =>
+				File.WriteAllText (saved, Regex.Replace (File.ReadAllText (saved, Encoding.Latin1), "(T-SEED0DAY1.{1,10}?)" + from, "${1}" + to, RegexOptions.Singleline), Encoding.Latin1);
+			Century ("20", "21");
+			DeviceRun.RunIn (data, "tap My tickets", "tap Ticket wallet");
+			Century ("21", "20");
+			var run = DeviceRun.RunIn (data, "tap My tickets", "tap Ticket wallet", "tap Expired (3)", "tap Day pass", "refresh");
+			Assert.Contains ("TextView #action_item \"Available (3)\"", After (run, "tap Ticket wallet"));
+			Assert.Contains ("TextView #txtView_Title \"Day pass\"", After (run, "tap Expired (3)"));
+			Assert.Contains ("AutoResizeTextView #txtVoucherExpired \"EXPIRED\"", After (run, "tap Day pass"));
+			Assert.Contains ("AutoResizeTextView #txtVoucherExpiredAR \"This ticket expired because the device clock was changed.\"", run.Last);
+		}
+
+		[Fact]
+		public void Scanning_a_ticket_code_from_the_scan_a_code_picker_and_from_the_scan_action_checks_the_ticket_and_a_web_address_opens_in_the_web_view ()
 		{
 			using var data = new DataFolder ();
 			string picture = data.QrCode ("GC771204");
-			var run = DeviceRun.RunIn (data, "tap OK", "tap Scan a code", "camera " + picture, "back", "tap My tickets", "tap Check a ticket", "camera " + picture);
+			// A web address on this phone: nothing listens there.
+			string poster = data.QrCode ("http://127.0.0.1:9/poster/42");
+			var run = DeviceRun.RunIn (data, "tap OK", "tap Scan a code", "camera " + picture, "back", "tap My tickets", "tap Check a ticket", "camera " + picture,
+				"back", "tap Check a ticket", "camera " + poster);
 			Assert.StartsWith ("tap Scan a code\n== ZxingActivity", After (run, "tap Scan a code"));
 			Assert.Contains ("TextView #textViewTop \"Check a ticket or open a poster's link\"", After (run, "tap Scan a code"));
 			Assert.StartsWith ("tap Check a ticket\n== ZxingActivity", After (run, "tap Check a ticket"));
-			foreach (var result in run.Screens.Where (s => s.StartsWith ("camera ")))
+			foreach (var result in run.Screens.Where (s => s.StartsWith ("camera " + picture)))
 			{
 				Assert.Contains ("TextView \"Ticket not activated yet\"", result);
 				Assert.Contains ("\"Ticket\"\n              TextView #subtitle_one \"Week pass\"", result);
 				Assert.Contains ("\"Holder\"\n              TextView #subtitle_one \"Alex\"", result);
 			}
+			Assert.StartsWith ("camera " + poster + "\n== WebViewActivity", run.Last);
+			Assert.Contains ("http://127.0.0.1:9/poster/42", run.Last);
 		}
 
 		[Fact]

@@ -145,7 +145,11 @@ namespace Core
 
                     if (OpensAnswerItself.Contains(initType))
                     {
-                        OpenBrowser(activity, root.ID);
+                        // A lone link (a scanned web address) is followed as a tapped link is.
+                        if (root is Node.Link && activity is Activity from)
+                            from.RunOnUiThread(() => StartNavigationIntent(root, activity));
+                        else
+                            OpenBrowser(activity, root.ID);
                     }
 
                     onRoot(root);
