@@ -14,7 +14,7 @@ namespace Tests
 	public class BasketTests
 	{
 		static string Bar (string items, string total) =>
-			"TextView #textViewBucketItems \"" + items + " item(s)\"\n      TextView #textViewBucketValue \"£" + total + "\"";
+			"TextView #textViewBucketItems \"" + items + " item(s)\"\n          TextView #textViewBucketValue \"£" + total + "\"";
 
 		[Fact]
 		public void Options_keep_each_groups_minimum_and_maximum_and_go_into_the_basket_with_the_item ()

@@ -81,6 +81,20 @@ namespace Tests
 			Assert.DoesNotContain ("More questions", run.Last);
 		}
 
+		[Fact]
+		public void An_inner_page_shows_its_pinned_cells_above_and_below_the_list_and_its_side_drawer_opens_by_a_swipe ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap About us", "tap Help desk", "swipe right", "tap Questions and answers");
+			var help = After (run, "tap Help desk");
+			// The pinned cell is above the list, the footer cell below it.
+			Assert.Matches ("#layoutPinToTopRow\n(.*\n){2}.*\"We answer 09:00 to 17:00, Monday to Friday\"\n        EndlessScrollView #endlessScrollView\n"
+				+ "(.*\n){3}        LinearLayout #layoutFooter\n(.*\n){2}.*\"Write to us\"", help);
+			Assert.DoesNotContain ("navigation_drawer", help);
+			Assert.Contains ("FrameLayout #navigation_drawer\n    FlowLayout #flowLayout\n      LinearLayout #layoutTextHolder\n        TextView #title \"Questions and answers\"", After (run, "swipe right"));
+			Assert.Contains ("TextView \"Questions and answers\"", run.Last);
+			Assert.DoesNotContain ("crash:", run.Output);
+		}
+
 		/// <summary>The server's time on the screen ("{Time}" in the guide's nodes).</summary>
 		static string Checked (string screen) => System.Text.RegularExpressions.Regex.Match (screen, "(Charger status checked at|Answers as of) [0-9:]+").Value;
 
@@ -110,6 +124,13 @@ namespace Tests
 			Assert.Contains ("toast: Unable to contact the server.", offline.Output);
 			Assert.StartsWith ("tap About us\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", offline.Last);
 			Assert.Contains ("\"Monday to Friday\"", offline.Last);
+		}
+
+		[Fact]
+		public void A_page_once_opened_keeps_its_place_in_its_parents_list ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap Shop", "tap Type 2 cable (5 m)", "back", "back", "tap Shop");
+			Assert.Contains ("TextView #txtSectionName \"ACCESSORIES\"\n            LinearLayout #layoutTextHolder\n              TextView #title \"Type 2 cable (5 m)\"", run.Last);
 		}
 
 		[Fact]

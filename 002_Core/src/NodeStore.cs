@@ -514,6 +514,13 @@ namespace Core
             if (isTicket) node.IsVoucher = true;
             else if (existing != null && existing.IsVoucher && !node.IsVoucher) node.IsVoucher = true;
 
+            // A reply's root comes without its parent: the stored node keeps its place.
+            if (existing != null && string.IsNullOrEmpty(node.ParentID) && !string.IsNullOrEmpty(existing.ParentID))
+            {
+                node.ParentID = existing.ParentID;
+                node.AncestorIDs = existing.AncestorIDs;
+            }
+
             if (node.TTL > 0 && string.IsNullOrWhiteSpace(node["CacheExpires"]))
                 node.CacheExpires = DateTime.UtcNow.AddSeconds(node.TTL);
 

@@ -186,6 +186,7 @@ namespace Device
 
 		public const string Help =
 			"commands: tap <id|text>[#n] | type <id|label> <text> | enter | back | home | resume | scroll [id] | refresh [id]\n" +
+			"  swipe left|right\n" +
 			"  wait [seconds] | screen | pan <lat> <lon> [zoom] | network on|off | location <lat> <lon> | camera <png> | push <key=value...> | token\n" +
 			"  pick image <file> | pick contact <name> <number> | answer ok [uri] | answer cancel\n" +
 			"  pay ok | pay cancel | card <number> <mm/yy> | card none | signin <email> | signin cancel | permission allow|deny\n" +
@@ -211,6 +212,7 @@ namespace Device
 				case "resume": ActivityThread.ReturnToApp (); return null;
 				case "scroll": return Scroll (Unquote (rest));
 				case "refresh": return Refresh (Unquote (rest));
+				case "swipe": return Swipe (rest.ToLowerInvariant ());
 				case "wait":
 					if (rest.Length > 0 && double.TryParse (rest, NumberStyles.Float, CultureInfo.InvariantCulture, out double seconds))
 						Thread.Sleep ((int) (seconds * 1000));
@@ -436,6 +438,20 @@ namespace Device
 			if (view == null)
 				return "nothing to pull";
 			Touch (view, 300, 192);
+			return null;
+		});
+
+		/// <summary>A finger from the screen's left (right) edge to its middle, over the drawer layout on screen.</summary>
+		string Swipe (string side) => OnUI (() => {
+			if (side != "left" && side != "right")
+				return "swipe left|right";
+			var view = ScreenText.Find (v => v is Android.Support.V4.Widget.DrawerLayout);
+			if (view == null)
+				return "nothing slides in from the side";
+			int width = view.Context.Resources.DisplayMetrics.WidthPixels;
+			long t = SystemClock.UptimeMillis ();
+			view.DispatchTouchEvent (MotionEvent.Obtain (t, t, MotionEventActions.Down, side == "left" ? 0 : width, 0, MetaKeyStates.None));
+			view.DispatchTouchEvent (MotionEvent.Obtain (t, t + 300, MotionEventActions.Up, width / 2, 0, MetaKeyStates.None));
 			return null;
 		});
 

@@ -1,7 +1,8 @@
 // Stand-in for the Android Support library's DrawerLayout (v4): a layout whose first child is the
 // content and whose drawers (children with layout_gravity start/end, or else the children after the
 // first) slide in from the side. A closed drawer is invisible, as on Android; opening and closing
-// tell the drawer listeners.
+// tell the drawer listeners. A finger from the screen's edge dragged inwards opens the drawer on that
+// side unless it is locked.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -213,5 +214,30 @@ namespace Android.Support.V4.Widget
 		}
 
 		public int GetDrawerLockMode (int edgeGravity) => Side (edgeGravity) == GravityCompat.End ? lockModeEnd : lockModeStart;
+
+		// ---- the edge swipe ----
+
+		const float EdgeSize = 20f * 3, OpenDistance = 64f * 3;
+		float downX = float.NaN;
+
+		/// <summary>Down at an edge starts a swipe (a tap is not the drawer's); the finger lifted far enough inwards opens the drawer there.</summary>
+		public override bool OnTouchEvent (MotionEvent ev)
+		{
+			if (ev.ActionMasked == MotionEventActions.Down) {
+				int width = Context.Resources.DisplayMetrics.WidthPixels;
+				downX = ev.GetX () <= EdgeSize || ev.GetX () >= width - EdgeSize ? ev.GetX () : float.NaN;
+				return false;
+			}
+			if (ev.ActionMasked != MotionEventActions.Up || float.IsNaN (downX))
+				return false;
+			int side = downX <= EdgeSize ? GravityCompat.Start : GravityCompat.End;
+			float inwards = side == GravityCompat.Start ? ev.GetX () - downX : downX - ev.GetX ();
+			var drawer = FindDrawer (side);
+			downX = float.NaN;
+			if (inwards < OpenDistance || drawer == null || GetDrawerLockMode (side) != LockModeUnlocked)
+				return false;
+			OpenDrawer (drawer);
+			return true;
+		}
 	}
 }
