@@ -46,9 +46,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Data_dictionaries_rows_tabs_and_a_web_link_with_its_script_rules_show_on_their_screens ()
+		public void Data_dictionaries_rows_tabs_and_a_web_page_with_its_script_rules_links_and_history_show_on_their_screens ()
 		{
-			var run = DeviceRun.Run ("tap OK", "tap About us", "tap Staffed hours by site", "tap Waterloo", "back", "tap How to charge");
+			var run = DeviceRun.Run ("tap OK", "tap About us", "tap Staffed hours by site", "tap Waterloo", "back", "tap How to charge",
+				"tap What a pass costs", "network off", "tap How to charge", "back", "back", "network on", "tap Buy a pass");
 			var about = After (run, "tap About us");
 			Assert.Contains ("TextView #txtSectionName \"STAFFED SITES ARE OPEN\"", about);
 			Assert.Contains ("TextView #title \"Monday to Friday\"\n              TextView #subtitle_one \"09:00 to 17:00\"", about);
@@ -58,7 +59,17 @@ namespace Tests
 			var tabs = After (run, "tap Staffed hours by site");
 			Assert.Contains ("TabLayout #tabLayout\n        TextView \"King's Cross\"\n        TextView \"Waterloo\"\n      ViewPager #viewpager\n        TextView \"Every day 07:00 to 22:00\"", tabs);
 			Assert.Contains ("ViewPager #viewpager\n        TextView \"Weekdays 08:00 to 18:00\"", After (run, "tap Waterloo"));
-			Assert.Matches ("== WebViewActivity .*\nWebView #webview1 http://127\\.0\\.0\\.1:\\d+/media/guide\\.html ran \"document\\.body\\.className = 'in-app';\"", run.Last);
+			// The page's title and links show; a link loads in place through the activity's WebViewClient.
+			string guide = "WebView #webview1 http://127\\.0\\.0\\.1:\\d+/media/guide\\.html \"How to charge\" link \"What a pass costs\" link \"Buy a pass\" ran \"document\\.body\\.className = 'in-app';\"\n";
+			Assert.Matches ("== WebViewActivity .*\n" + guide, After (run, "tap How to charge"));
+			Assert.Contains ("/media/prices.html \"Prices\" link \"How to charge\"\n", After (run, "tap What a pass costs"));
+			Assert.Matches ("/media/guide\\.html error \"[^\"]+\"", After (run, "tap How to charge", 2));
+			// Back goes through the pages seen.
+			Assert.Contains ("/media/prices.html \"Prices\"", After (run, "back", 2));
+			Assert.Matches (guide, After (run, "back", 3));
+			// An internal:// link closes the screen and opens the app's page.
+			Assert.StartsWith ("tap Buy a pass\n== ABS_Browser_Activity (over ABS_Browser_Activity > ABS_Browser_Activity) ==", run.Last);
+			Assert.Contains ("TextView #title \"Day pass\"", run.Last);
 			Assert.DoesNotContain ("crash:", run.Output);
 		}
 

@@ -20,8 +20,8 @@ namespace Tests
 		public void The_list_map_shows_the_geo_tags_points_and_an_info_window_opens_its_point ()
 		{
 			var run = DeviceRun.Run (Then (ChargePoints, "tap Waterloo", "tap info King's Cross"));
-			Assert.Contains ("MapView #map markers: Charge points near you; Strand; Waterloo; Victoria; King's Cross; Greenwich\n", run.Screens[2]);
-			Assert.Contains ("markers: Charge points near you; Strand; Waterloo [info: 4 × 50 kW rapid]; Victoria;", run.Screens[3]);
+			Assert.Contains ("MapView #map markers: Charge points near you (transparent); Strand; Waterloo; Victoria; King's Cross; Greenwich\n", run.Screens[2]);
+			Assert.Contains ("markers: Charge points near you (transparent); Strand; Waterloo [info: 4 × 50 kW rapid]; Victoria;", run.Screens[3]);
 			Assert.StartsWith ("tap info King's Cross\n== ABS_Browser_Activity (over ABS_Browser_Activity > ABS_Browser_Activity) ==", run.Last);
 			Assert.Contains ("\"Six 50 kW rapid chargers in the station car park, open day and night.\"", run.Last);
 			Assert.DoesNotContain ("crash:", run.Output);
@@ -47,6 +47,7 @@ namespace Tests
 		public void Moving_the_map_reloads_its_points_for_the_region_shown ()
 		{
 			var run = DeviceRun.Run (Then (ChargePoints, "pan 51.5308 -0.1238 15", "pan 51.4826 -0.0077 14"));
+			// The reply's first GeoTag, the region itself, is left out; its first point is drawn to be seen.
 			Assert.Contains ("MapView #map markers: King's Cross\n", run.Screens[3]);
 			Assert.Contains ("MapView #map markers: Greenwich\n", run.Last);
 		}
@@ -58,7 +59,7 @@ namespace Tests
 			foreach (var screen in new[] { run.Screens[3], run.Last }) {
 				Assert.Contains ("== MapActivity_Clustering (over ABS_Browser_Activity > ABS_Browser_Activity) ==", screen);
 				Assert.Contains ("TextView #map_title \"Charge points near you\"", screen);
-				Assert.Contains ("markers: Charge points near you; Strand; Waterloo; Victoria; King's Cross; Greenwich", screen);
+				Assert.Contains ("markers: Charge points near you (transparent); Strand; Waterloo; Victoria; King's Cross; Greenwich", screen);
 			}
 		}
 
@@ -67,7 +68,7 @@ namespace Tests
 		{
 			var run = DeviceRun.Run (Then (ChargePoints, "tap Galnora Charge office", "tap map", "location 51.5101 -0.1340", "tap Browser_Base_GeoTag_NavigateButton"));
 			Assert.Contains ("FrameLayout #navigation_drawer", run.Screens[3]);
-			Assert.Contains ("MapView #map markers: Galnora House; Main entrance; Visitor parking", run.Screens[3]);
+			Assert.Contains ("MapView #map markers: Galnora House (transparent); Main entrance; Visitor parking", run.Screens[3]);
 			Assert.StartsWith ("tap map\n== MapActivity (over ABS_Browser_Activity > ABS_Browser_Activity > ABS_Browser_Activity) ==", run.Screens[4]);
 			Assert.Contains ("request to another app: Intent { act=android.intent.action.VIEW dat=http://maps.google.com/maps?saddr=51.5101,-0.134&daddr=51.5,-0.1 }", run.Last);
 			Assert.DoesNotContain ("crash:", run.Output);
@@ -176,11 +177,11 @@ namespace Tests
 		public void A_tap_on_a_maps_hidden_parent_point_does_nothing ()
 		{
 			var run = DeviceRun.Run (Then (ChargePoints, "tap Charge points near you", "tap Galnora Charge office", "tap Galnora House", "tap Main entrance"));
-			Assert.Contains ("markers: Charge points near you; Strand;", run.Screens[3]);
+			Assert.Contains ("markers: Charge points near you (transparent); Strand;", run.Screens[3]);
 			Assert.DoesNotContain ("[info", run.Screens[3]);
-			Assert.Contains ("markers: Galnora House; Main entrance; Visitor parking", run.Screens[5]);
+			Assert.Contains ("markers: Galnora House (transparent); Main entrance; Visitor parking", run.Screens[5]);
 			Assert.DoesNotContain ("[info", run.Screens[5]);
-			Assert.Contains ("markers: Galnora House; Main entrance [info: Ring the bell]; Visitor parking", run.Last);
+			Assert.Contains ("markers: Galnora House (transparent); Main entrance [info: Ring the bell]; Visitor parking", run.Last);
 		}
 
 		[Fact]

@@ -73,5 +73,17 @@ namespace Tests
 				Assert.Equal (1, Count (run.Last, "TextView \"" + name + "\"\n"));
 			Assert.DoesNotContain ("crash:", run.Output);
 		}
+
+		[Fact]
+		public void The_dynamic_layout_test_screen_shows_each_child_as_a_cell_five_times_and_a_tap_opens_it ()
+		{
+			var run = DeviceRun.Run ("tap OK", "start ActivityFragment_DynamicLayout NodeID=gc-shop", "tap Accessories");
+			var cells = After (run, "start ActivityFragment_DynamicLayout NodeID=gc-shop");
+			Assert.StartsWith ("start ActivityFragment_DynamicLayout NodeID=gc-shop\n== ActivityFragment_DynamicLayout (over ABS_Browser_Activity) ==\nFrameLayout #rootContainerView\n", cells);
+			Assert.Equal (5, Count (cells, "TextView \"Day pass\"\n  TextView \"24 hours of charging\"\n"));
+			Assert.Contains ("toast: 30 nodes rendered", cells);
+			Assert.StartsWith ("tap Accessories\n== ABS_Browser_Activity (over ABS_Browser_Activity > ActivityFragment_DynamicLayout) ==", run.Last);
+			Assert.DoesNotContain ("crash:", run.Output);
+		}
 	}
 }

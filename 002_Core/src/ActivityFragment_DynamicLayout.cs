@@ -40,7 +40,7 @@ namespace Core {
 	/// the intent.
 	/// </summary>
 	[Activity(Label = "ActivityFragmentView")]
-	public class ActivityFragment_DynamicLayout: AppCompatActivity, ICoreActivity {
+	public class ActivityFragment_DynamicLayout: Base_Dynamic_Activity, ICoreActivity {
 
 		public IEnumerable<INode> listNodes = null;
 		public IEnumerable<INode> listChildren = null;
@@ -56,11 +56,9 @@ namespace Core {
 		public IDictionary<string, Typeface> TypefaceCache { get { return _dictTypefaceCache; } }
 
 
-		public string styleBodyForegroundColor = string.Empty;
 		public bool activityRemovableItemRefreshCheckout = false;
 
 
-		public bool activityHideDividers = false;
 
 
 
@@ -206,7 +204,6 @@ namespace Core {
 
 
 
-		public ProgressDialog pd;
 
 
 

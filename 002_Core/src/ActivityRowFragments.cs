@@ -19,7 +19,7 @@ using ContentValues = Android.Content.ContentValues;
 namespace Core
 {
 	[Activity(Label = "ActivityRowFragments")]
-	public class ActivityRowFragments : AppCompatActivity, ICoreActivity
+	public class ActivityRowFragments : Base_Dynamic_Activity, ICoreActivity
 	{
 		CoreApplication app;
 		public INode nodeRoot = null;
@@ -33,10 +33,7 @@ namespace Core
 
 		public List<KeyValuePair<string, LinearLayout>> listRowLayouts = new List<KeyValuePair<string, LinearLayout>>();
 
-		public string styleBodyForegroundColor = string.Empty;
-
 		public bool activityRemovableItemRefreshCheckout = false;
-		public bool activityHideDividers = false;
 
 		IDictionary<string, Typeface> _dictTypefaceCache = new Dictionary<string, Typeface>();
 		public IDictionary<string, Typeface> TypefaceCache { get { return _dictTypefaceCache; } }
@@ -213,7 +210,6 @@ namespace Core
 			if (!IsFinishing) RunOnUiThread(() => new Android.Support.V7.App.AlertDialog.Builder(this).SetTitle(title).SetMessage(msg).SetNeutralButton(app.Localisation.GetStringWithKey("OK"), (sender, e) => { ((Dialog)sender).Dismiss(); if (finish) Finish(); }).Show());
 		}
 
-		public ProgressDialog pd;
 		public void ShowProgress(string Message)
 		{
 			ShowProgress(Message, app.Localisation.GetStringWithKey("PleaseWait"));

@@ -21,7 +21,7 @@ namespace Core
 	{
 		public CoreApplication app = null;
 
-		public ActivityRowFragments activity;
+		public Base_Dynamic_Activity activity;
 
 		public INode node = null;
 
@@ -59,7 +59,7 @@ namespace Core
 		public override void OnAttach(Android.App.Activity _activity)
 		{
 			base.OnAttach(_activity);
-			activity = (ActivityRowFragments)_activity;
+			activity = (Base_Dynamic_Activity)_activity;
 		}
 
 		public override void OnSaveInstanceState(Bundle savedInstanceState)
@@ -258,7 +258,7 @@ namespace Core
 						// marshalled back through RunOnUiThread.
 						Task backgroundImageTask = new Task(async () => {
 
-							await Core.Base_Dynamic_Fragment.GetViewBackgroundImage(activity, layoutMarginAndBackground, node.Tags["Style.Cell.BackgroundImage"], imageWidthPx, strStyleCellBackgroundImageSizeX);
+							await Core.Base_Dynamic_Fragment.GetViewBackgroundImage((ICoreActivity)activity, layoutMarginAndBackground, node.Tags["Style.Cell.BackgroundImage"], imageWidthPx, strStyleCellBackgroundImageSizeX);
 
 						});
 						backgroundImageTask.Start();
@@ -378,7 +378,7 @@ namespace Core
 				strStyleCellBackgroundOpacity = node.Tags["Style.Cell.BackgroundOpacity"];
 			}
 
-			GradientDrawable shape = Core.Base_Dynamic_Fragment.GetBackgroundGradientDrawable(this.activity, viewGroup, viewOuterWidthPx, strStyleCellBackgroundColor, strStyleCellBorderColor, strStyleCellBackgroundOpacity, strStyleCellBackgroundBorderRadius, strStyleCellBackgroundBorderCorners, strStyleCellBorderWidth);
+			GradientDrawable shape = Core.Base_Dynamic_Fragment.GetBackgroundGradientDrawable((ICoreActivity)this.activity, viewGroup, viewOuterWidthPx, strStyleCellBackgroundColor, strStyleCellBorderColor, strStyleCellBackgroundOpacity, strStyleCellBackgroundBorderRadius, strStyleCellBackgroundBorderCorners, strStyleCellBorderWidth);
 
 			viewGroup.SetBackgroundDrawable(shape);
 			return viewGroup;

@@ -556,9 +556,9 @@ namespace Core
                     this.listGeoPointNodes.Clear();
                     this.listGeoPointNodes.AddRange(listNodesWithoutParent);
 
-                    // Passing true makes a first point with no icon file transparent instead of
-                    // red.
-                    List<GeoPointV2> geoPoints = GenerateGeoPoints(true, listNodesWithoutParent.Where(n => n.Type == "Node.GeoTag").ToList());
+                    // The parent was dropped above, so the first point is not drawn with the hidden
+                    // parent's transparent icon.
+                    List<GeoPointV2> geoPoints = GenerateGeoPoints(false, listNodesWithoutParent.Where(n => n.Type == "Node.GeoTag").ToList());
 
                     this.listGeoPoints.AddRange(geoPoints);
 

@@ -646,10 +646,9 @@ namespace Core
 
                         if (!useClustering)
 						{
-							// The first GeoTag of the response is skipped, and the rest are built
-							// with hideParentMarker true. Index 0 of the remaining list therefore
-							// gets the transparent icon unless it has its own icon file.
-							listGeoPoints.AddRange(GenerateGeoPoints(true, _nodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
+							// The first GeoTag of the response (the region itself) is skipped, so
+							// none of the rest is a parent to draw with the transparent icon.
+							listGeoPoints.AddRange(GenerateGeoPoints(false, _nodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
 						}
 						else
 						{
@@ -659,7 +658,7 @@ namespace Core
 							if (_nodes.Count() > maxGeoPointsToRender) { 
 								listGeoPoints.AddRange(GenerateClusteredGeoPoints(_nodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList(), currentZoomLevel));
 							} else {
-								listGeoPoints.AddRange(GenerateGeoPoints(true, _nodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
+								listGeoPoints.AddRange(GenerateGeoPoints(false, _nodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
 							}
 						}
 
@@ -748,7 +747,7 @@ namespace Core
 					// excludeParentNode set, the first child is skipped instead.
 					listGeoPoints.AddRange(GenerateClusteredGeoPoints(listGeoPointNodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList(), 12));
                 } else {
-					listGeoPoints.AddRange(GenerateGeoPoints(true, listGeoPointNodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
+					listGeoPoints.AddRange(GenerateGeoPoints(false, listGeoPointNodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
 				}
             }
 
@@ -1420,7 +1419,7 @@ namespace Core
 
 			var clusterNodeID = listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault().nodeID;
             listGeoPoints.Remove(listGeoPoints.Where(item => item.nodeID == clusterNodeID).FirstOrDefault());
-            listGeoPoints.AddRange(GenerateGeoPoints(true, _nodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
+            listGeoPoints.AddRange(GenerateGeoPoints(false, _nodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
 
 			activity.RunOnUiThread(() =>
 			{

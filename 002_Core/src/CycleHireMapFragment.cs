@@ -642,7 +642,7 @@ namespace Core
 						if (!useClustering)
 						{
 							// generate geopoints
-							listGeoPoints.AddRange(GenerateGeoPoints(true, listGeoPointNodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList())); //skip first geotag (parent)
+							listGeoPoints.AddRange(GenerateGeoPoints(false, listGeoPointNodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList())); //skip first geotag (parent)
 						}
 						else
 						{
@@ -655,7 +655,7 @@ namespace Core
 							}
 							else
 							{
-								listGeoPoints.AddRange(GenerateGeoPoints(true, listGeoPointNodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
+								listGeoPoints.AddRange(GenerateGeoPoints(false, listGeoPointNodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
 							}
 						}
 
@@ -778,7 +778,7 @@ namespace Core
 				}
 				else
 				{
-					listGeoPoints.AddRange(GenerateGeoPoints(true, listGeoPointNodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
+					listGeoPoints.AddRange(GenerateGeoPoints(false, listGeoPointNodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
 				}
 			}
 
@@ -1584,7 +1584,7 @@ namespace Core
 
 			// add child geotags as geopoints
 
-			listGeoPoints.AddRange(GenerateGeoPoints(true, _nodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
+			listGeoPoints.AddRange(GenerateGeoPoints(false, _nodes.Where(n => n.Type == "Node.GeoTag").Skip(1).ToList()));
 
 			// clear map
 			activity.RunOnUiThread(() => {

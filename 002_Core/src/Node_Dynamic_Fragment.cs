@@ -128,7 +128,7 @@ namespace Core
 				// can be fitted to the icon's layout box.
 				var imageTask = new Task(async () =>
 				{
-					await BrowserViewHelper.GetImageViewImage(activity, icon, node.Tags["Style.Icon"], iconWidthPx, iconHeightPx, true);
+					await BrowserViewHelper.GetImageViewImage((ICoreActivity)activity, icon, node.Tags["Style.Icon"], iconWidthPx, iconHeightPx, true);
 				});
 				imageTask.Start();
 			}
@@ -379,7 +379,7 @@ namespace Core
 				{
 					fragmentView.Click += delegate
 					{
-						NavigationProcessor.StartNavigationIntent(node, activity);
+						NavigationProcessor.StartNavigationIntent(node, (ICoreActivity)activity);
 					};
 				}
 			}
@@ -538,7 +538,7 @@ namespace Core
 				// this node's ID.
 				Dictionary<string, string> dictQueryStringParameters = new Dictionary<string, string> { { "InitType", "HandleControlClickEvent" }, { "ControlNodeID", node.ID } };
 
-				NavigationProcessor.GetNodeForNavAction(dictQueryStringParameters, this.activity, delegate (INode node)
+				NavigationProcessor.GetNodeForNavAction(dictQueryStringParameters, (ICoreActivity)this.activity, delegate (INode node)
 				{
 					// The callback's node parameter is the server's result and shadows the field.
 					// A null result leaves the screen unchanged.
@@ -551,7 +551,7 @@ namespace Core
 							// ID.
 							if (node is Node.Link)
 							{
-								NavigationProcessor.StartNavigationIntent(this.node, this.activity);
+								NavigationProcessor.StartNavigationIntent(this.node, (ICoreActivity)this.activity);
 							}
 							else
 							{
@@ -629,7 +629,7 @@ namespace Core
 				{
 					fragmentView.Click -= delegate
 					{
-						NavigationProcessor.StartNavigationIntent(node, activity);
+						NavigationProcessor.StartNavigationIntent(node, (ICoreActivity)activity);
 					};
 				}
 			}

@@ -256,7 +256,7 @@ namespace Device
 			return result;
 		}
 
-		/// <summary>Taps a view (by id name, text or description), a menu item, a map marker or a notification.</summary>
+		/// <summary>Taps a view (by id name, text or description), a menu item, a link in a web page, a map marker or a notification.</summary>
 		public string Tap (string target)
 		{
 			if (target.Length == 0)
@@ -280,6 +280,12 @@ namespace Device
 				var item = activity?.OptionsMenu?.Items.FirstOrDefault (i => i.IsVisible && Same (i.Title, target));
 				if (item != null) {
 					activity.OnMenuItemSelected (0, item);
+					return null;
+				}
+				var web = ScreenText.Find (v => v is Android.Webkit.WebView) as Android.Webkit.WebView;
+				var link = web?.Links.FirstOrDefault (l => Same (l.Text, target));
+				if (link?.Url != null) {
+					web.ClickLink (link.Value.Url);
 					return null;
 				}
 				if (TapMarker (target, false) || target.StartsWith ("info ", StringComparison.OrdinalIgnoreCase) && TapMarker (target.Substring ("info ".Length), true))

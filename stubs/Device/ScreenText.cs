@@ -108,12 +108,18 @@ namespace Device
 				break;
 			case Android.Webkit.WebView w:
 				parts.Add (w.Url ?? "(blank)");
+				if (w.Title != null)
+					parts.Add (Quote (w.Title));
+				if (w.Error != null)
+					parts.Add ("error " + Quote (w.Error));
+				foreach (var link in w.Links)
+					parts.Add ("link " + Quote (link.Text));
 				foreach (var script in w.Scripts)
 					parts.Add ("ran " + Quote (script));
 				worth = true;
 				break;
 			case Android.Gms.Maps.MapView m:
-				parts.Add ("markers: " + string.Join ("; ", m.Map.Markers.Where (k => k.Visible).Select (k => k.Title + (k.IsInfoWindowShown ? " [info" + (string.IsNullOrEmpty (k.Snippet) ? "" : ": " + k.Snippet) + "]" : ""))));
+				parts.Add ("markers: " + string.Join ("; ", m.Map.Markers.Where (k => k.Visible).Select (k => k.Title + (Transparent (k.Icon?.Image) ? " (transparent)" : "") + (k.IsInfoWindowShown ? " [info" + (string.IsNullOrEmpty (k.Snippet) ? "" : ": " + k.Snippet) + "]" : ""))));
 				worth = true;
 				break;
 			case DatePicker dp:
@@ -154,6 +160,10 @@ namespace Device
 				parts.Add ("(focus)");
 			return TypeName (v) + " " + string.Join (" ", parts);
 		}
+
+		/// <summary>A picture with no pixel that shows (a marker drawn with it cannot be seen).</summary>
+		static bool Transparent (Android.Graphics.Bitmap b) =>
+			b != null && Enumerable.Range (0, b.Width * b.Height).All (i => (uint) b.GetPixel (i % b.Width, i / b.Width) >> 24 == 0);
 
 		static string TypeName (View v)
 		{

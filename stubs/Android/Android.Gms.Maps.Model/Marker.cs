@@ -1,15 +1,17 @@
 // Stands in for the Google Maps Android API's map objects (com.google.android.gms.maps.model:
 // Marker and MarkerOptions, Polyline and PolylineOptions, Circle and CircleOptions,
-// BitmapDescriptor and BitmapDescriptorFactory). Markers keep what the app sets, so the device can
-// list and tap them; nothing is drawn.
+// BitmapDescriptor and BitmapDescriptorFactory). Markers keep what the app sets, their icons included,
+// so the device can list and tap them; nothing is drawn.
 using Android.Graphics;
 
 namespace Android.Gms.Maps.Model
 {
-	/// <summary>An icon for a marker (nothing is drawn, so it keeps nothing).</summary>
+	/// <summary>An icon for a marker: its picture (none for a default marker, whose pin is drawn by the map).</summary>
 	public sealed class BitmapDescriptor : Java.Lang.Object
 	{
-		internal BitmapDescriptor () { }
+		internal BitmapDescriptor (Bitmap image = null) { Image = image; }
+
+		public Bitmap Image { get; }
 	}
 
 	public sealed class BitmapDescriptorFactory : Java.Lang.Object
@@ -23,9 +25,10 @@ namespace Android.Gms.Maps.Model
 			return new BitmapDescriptor ();
 		}
 
-		public static BitmapDescriptor FromResource (int resourceId) => new BitmapDescriptor ();
+		public static BitmapDescriptor FromResource (int resourceId) =>
+			new BitmapDescriptor (BitmapFactory.DecodeResource (Android.App.Application.Context?.Resources, resourceId) ?? Android.Graphics.Drawables.Drawable.ShapePicture (resourceId));
 
-		public static BitmapDescriptor FromBitmap (Bitmap image) => new BitmapDescriptor ();
+		public static BitmapDescriptor FromBitmap (Bitmap image) => new BitmapDescriptor (image);
 	}
 
 	public sealed class MarkerOptions : Java.Lang.Object
@@ -33,6 +36,7 @@ namespace Android.Gms.Maps.Model
 		internal LatLng position;
 		internal string title, snippet;
 		internal bool visible = true;
+		internal BitmapDescriptor icon;
 
 		public MarkerOptions SetPosition (LatLng latlng)
 		{
@@ -52,7 +56,11 @@ namespace Android.Gms.Maps.Model
 			return this;
 		}
 
-		public MarkerOptions SetIcon (BitmapDescriptor icon) => this;
+		public MarkerOptions SetIcon (BitmapDescriptor icon)
+		{
+			this.icon = icon;
+			return this;
+		}
 
 		/// <summary>The same as SetIcon (the name another version of the binding gives it).</summary>
 		public MarkerOptions InvokeIcon (BitmapDescriptor icon) => SetIcon (icon);
@@ -77,12 +85,15 @@ namespace Android.Gms.Maps.Model
 			Title = options.title;
 			Snippet = options.snippet;
 			Visible = options.visible;
+			Icon = options.icon;
 		}
 
 		public string Id { get; }
 		public string Title { get; set; }
 		public string Snippet { get; set; }
 		public bool Visible { get; set; }
+		/// <summary>The icon it is drawn with (null: the default marker).</summary>
+		public BitmapDescriptor Icon { get; private set; }
 
 		public LatLng Position {
 			get => position;
@@ -93,7 +104,7 @@ namespace Android.Gms.Maps.Model
 		/// <summary>False once Remove() or the map's Clear() took the marker off the map.</summary>
 		public bool IsOnMap { get; private set; } = true;
 
-		public void SetIcon (BitmapDescriptor icon) { }
+		public void SetIcon (BitmapDescriptor icon) => Icon = icon;
 		public void SetAnchor (float anchorU, float anchorV) { }
 
 		public void ShowInfoWindow ()

@@ -1,7 +1,7 @@
 // Stand-in for Android's drawables: what a view shows as background or image. Nothing is drawn, so
 // only what is read back is kept (a bitmap, a colour, a colour filter). Drawables of the app's resources are made
 // from their files (Resources/<type>/<name>): a PNG gives a BitmapDrawable, an <animation-list> an
-// AnimationDrawable, a <shape> a GradientDrawable.
+// AnimationDrawable, a <shape> a GradientDrawable (and a picture, when it gives its size and fill).
 using System;
 using System.IO;
 using System.Linq;
@@ -53,6 +53,22 @@ namespace Android.Graphics.Drawables
 			} catch (Exception) {
 			}
 			return new ResourceDrawable ();
+		}
+
+		/// <summary>The picture a &lt;shape&gt; resource with a &lt;size&gt; (in px) and a &lt;solid&gt; fill draws, or null.</summary>
+		internal static Bitmap ShapePicture (int resId)
+		{
+			const string android = "http://schemas.android.com/apk/res/android";
+			string file = ResourceFile (resId);
+			if (file == null || !file.EndsWith (".xml", StringComparison.OrdinalIgnoreCase))
+				return null;
+			var doc = new XmlDocument ();
+			doc.Load (file);
+			XmlElement shape = doc.DocumentElement, size = shape["size"], solid = shape["solid"];
+			if (shape.LocalName != "shape" || size == null || solid == null)
+				return null;
+			int width = int.Parse (size.GetAttribute ("width", android).Replace ("px", "")), height = int.Parse (size.GetAttribute ("height", android).Replace ("px", ""));
+			return new Bitmap (width, height, Enumerable.Repeat (Color.ParseColor (solid.GetAttribute ("color", android)).ToArgb (), width * height).ToArray ());
 		}
 
 		static string FindFile (string type, string name)

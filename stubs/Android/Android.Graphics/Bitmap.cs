@@ -113,6 +113,8 @@ namespace Android.Graphics
 
 		// ---- pixels ----
 
+		public int GetPixel (int x, int y) => Pixels[y * Width + x];
+
 		public void SetPixels (int[] pixels, int offset, int stride, int x, int y, int width, int height)
 		{
 			var p = Pixels;
