@@ -147,6 +147,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void The_saved_cards_page_lists_each_card_through_its_iterator ()
+		{
+			var run = DeviceRun.Run (Then ("tap OK", "tap My saved cards", AddACard, "tap Saved cards", "tap + Saved cards",
+				"type \"Card number\" 5555555555554444", "type \"Expiry date (MM/YY)\" 06/29", "type \"Name on the card\" A Smith", "tap Add card", "back",
+				"back", "tap My saved cards", "tap Saved cards", "tap Visa ending 1111", "tap Remove this card", "back", "tap My saved cards"));
+			var listed = After (run, "tap My saved cards", 2);
+			Assert.Contains ("TextView #title \"Visa ending 1111\"\n              TextView #subtitle_one \"Expires 12/30\"", listed);
+			Assert.Contains ("TextView #title \"Mastercard ending 4444\"\n              TextView #subtitle_one \"Expires 06/29\"", listed);
+			Assert.DoesNotContain ("TextView #title \"Visa ending 1111\"", run.Last);
+			Assert.Contains ("TextView #title \"Mastercard ending 4444\"", run.Last);
+			Assert.DoesNotContain ("crash:", run.Output);
+		}
+
+		[Fact]
 		public void A_logged_in_user_fills_the_form_with_their_account_details_in_place ()
 		{
 			var run = DeviceRun.Run (Then ("tap OK", LogIn, "tap Contact us", "tap Use my account details"));

@@ -273,6 +273,8 @@ namespace Server
                 ["scheme"] = scheme,
                 ["last4"] = last4,
                 ["expiry"] = month.ToString("00") + "/" + (year % 100).ToString("00"),
+                // the last day the card can be used, the date the saved-card iterator reads
+                ["expires"] = new DateTime(year, month, 1).AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
                 ["holder"] = holder,
             };
             request.Server.Store.UpdateList("wallet", WalletKey(request), list => { list.Add((JObject)item.DeepClone()); return list.Count; });
