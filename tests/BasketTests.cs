@@ -79,21 +79,35 @@ namespace Tests
 		}
 
 		[Fact]
-		public void A_checkout_asks_for_a_login_then_orders_issues_the_ticket_and_empties_the_basket ()
+		public void A_checkout_asks_for_a_login_then_the_basket_is_paid_for_ordered_and_emptied ()
 		{
 			using var data = new DataFolder ();
 			var run = DeviceRun.RunIn (data, "tap OK", "tap Shop", "tap Day pass", "tap chkOptionChoice#2", "tap chkOptionChoice#3", "tap Add to basket", "back",
-				"tap Complete", "type formTextbox 07700 900123", "type formTextbox#2 1234", "tap cell_button_title_text_view", "back");
+				"tap Complete", "type formTextbox 07700 900123", "type formTextbox#2 1234", "tap cell_button_title_text_view", "tap Pay by card",
+				"card 4111111111111112 12/30", "tap Scan your card", "tap OK", "pay ok", "tap Android Pay (CardEase)", "tap Buy with Android Pay", "back", "back");
 			Assert.Contains (Bar ("1", "8.50"), After (run, "back"));
 			Assert.Contains ("TextView \"Log in\"", After (run, "tap Complete"));
-			var order = After (run, "tap cell_button_title_text_view");
+			// The payment pickers for the basket's total; not paying (the default) or a bad card orders nothing.
+			var checkout = After (run, "tap cell_button_title_text_view");
+			Assert.Contains ("\"Total\"\n              TextView #subtitle_one \"£8.50\"", checkout);
+			Assert.Contains ("TextView #title \"Scan your card\"", checkout);
+			Assert.Contains ("toast: Cancelled", After (run, "tap Pay by card"));
+			Assert.Contains ("\"The card number is not valid\"", After (run, "tap Scan your card"));
+			Assert.Contains ("#checkPaymentTotalValue \"£8.50\"", After (run, "tap Android Pay (CardEase)"));
+			var order = After (run, "tap Buy with Android Pay");
 			Assert.Contains ("\"Day pass (Rapid (50 kW), Coffee while you wait)\"\n              TextView #subtitle_one \"£8.50\"", order);
 			Assert.Contains ("\"1 ticket has been added to your wallet\"", order);
-			Assert.Contains ("toast: Thank you for your order", order + run.Last);
+			Assert.Contains ("toast: Thank you for your order", order);
 			Assert.Contains (Bar ("0", "0.00"), run.Last);
 
+			// One payment, for the basket, with the CardEase token as the gateway gave it (the card's hash holds a '+').
+			var payment = Assert.Single (data.ServerLog ("payments"));
+			Assert.Equal ("8.50", (string) payment["Amount"]);
+			var hash = System.Text.RegularExpressions.Regex.Match (File.ReadAllText (Path.Combine (data, "device.log")), @"CardHash: (\S+)").Groups[1].Value;
+			Assert.StartsWith ("creditcall:" + hash + "|", (string) payment["Token"]);
 			var orders = JArray.Parse (string.Join ("\n", File.ReadAllLines (Path.Combine (data, "server", "orders", "u-1001.json")).Where (l => !l.TrimStart ().StartsWith ("//"))));
 			var placed = (JObject) orders.Last;
+			Assert.Equal ((string) payment["PaymentID"], (string) placed["PaymentID"]);
 			Assert.Equal ("8.50", (string) placed["Total"]);
 			Assert.Equal (new[] { "gc-opt-speed-rapid", "gc-opt-extras-coffee" }, placed["Lines"][0]["Options"].Select (o => (string) o));
 			string ticket = (string) placed["Tickets"][0];
@@ -103,7 +117,8 @@ namespace Tests
 		[Fact]
 		public void Buy_again_fills_the_basket_with_the_last_order_and_checkout_takes_out_what_is_no_longer_sold ()
 		{
-			var run = DeviceRun.Run (Then ("tap OK", LogIn, "tap Shop", "tap Buy again", "tap Complete", "tap OK", "tap Complete"));
+			var run = DeviceRun.Run (Then ("tap OK", LogIn, "tap Shop", "tap Buy again", "tap Complete", "tap OK", "tap Complete",
+				"card 4111111111111111 12/30", "tap Scan your card"));
 			var filled = After (run, "tap Buy again");
 			// The day pass's chosen option is part of the day pass, not an item of its own.
 			Assert.Contains (Bar ("3", "85.00"), filled);

@@ -308,8 +308,9 @@ namespace Core
                         string a_strFormKey = bucketID + "_AndroidPayToken";
 
                         // The target URI is appended with "&" and so must already contain a query
-                        // string. The value has the form "creditcall:<hash>|<reference>".
-                        strTargetUri = strTargetUri + "&" + a_strFormKey + "=creditcall:" + cardHash + "|" + cardReference;
+                        // string. The value has the form "creditcall:<hash>|<reference>", escaped
+                        // for the query (the base64 hash may hold '+' and '/').
+                        strTargetUri = strTargetUri + "&" + a_strFormKey + "=" + System.Uri.EscapeDataString("creditcall:" + cardHash + "|" + cardReference);
 
                         NodeFactory.FetchNodesWithPartUri(
                             this,

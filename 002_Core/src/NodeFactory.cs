@@ -201,8 +201,9 @@ namespace Core
 
         /// <summary>
         /// Fetches the nodes a part URI names ("part://Clients.Shop.Basket?x=1") and hands them,
-        /// root first, to OnSuccess on a worker thread. Transport failures, and exceptions thrown
-        /// by OnSuccess, go to OnFailure.
+        /// root first, to OnSuccess on a worker thread, once the root's client actions are carried
+        /// out (as a click's answer's are: a payment's order empties the basket). Transport
+        /// failures, and exceptions thrown by OnSuccess, go to OnFailure.
         /// </summary>
         public static void FetchNodesWithPartUri(object Caller, string PartUri, Func<IEnumerable<INode>, Task> OnSuccess, Action<Exception> OnFailure)
         {
@@ -213,6 +214,7 @@ namespace Core
                     try
                     {
                         IEnumerable<INode> nodes = FromJson(str);
+                        if (nodes.Any()) AppOf(Caller)?.HandleClientActions(nodes.First(), false, false);
                         if (OnSuccess != null)
                         {
                             Task task = OnSuccess(nodes);

@@ -3,7 +3,9 @@
 // picker's TargetUri (part://Brand.Pay?picker=<id>): a nonce or token in the form values under the
 // picker's ID, an Android Pay CardEase token in the URI (<bucketID>_AndroidPayToken), a scanned
 // card as <id>_CardNo/_CardExpiryMonth/_CardExpiryYear/_CardType. The amount is the picker's own
-// Total in the brand's data. Brand/PaymentSetup answers the Adyen SDK's setup request (raw).
+// Total in the brand's data; a checkout's picker has none: it takes the basket its URI names
+// (bucketID) and the payment places the order. Brand/PaymentSetup answers the Adyen SDK's setup
+// request (raw).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,7 +85,9 @@ namespace Server
             if (string.IsNullOrWhiteSpace(token)) return Refuse("The payment was not completed");
 
             decimal amount;
-            decimal.TryParse(Nodes.Text(picker, "Total"), NumberStyles.Number, CultureInfo.InvariantCulture, out amount);
+            Workflows.PricedBasket basket;
+            var refusal = Amount(request, picker, out amount, out basket);
+            if (refusal != null) return refusal;
             var page = brand.ParentOf(picker);
             var what = page == null ? brand.Name : Nodes.Text(page, "Name");
             var paymentID = "PAY" + DateTime.UtcNow.ToString("yyMMdd", CultureInfo.InvariantCulture) + Convert.ToHexString(RandomNumberGenerator.GetBytes(3));
@@ -97,6 +101,7 @@ namespace Server
                 ["UserID"] = request.User?.ID,
                 ["Device"] = request.DeviceID,
             });
+            if (basket != null) return Workflows.PlaceOrder(request, basket, paymentID);
 
             var money = brand.Currency + amount.ToString("0.00", CultureInfo.InvariantCulture);
             var root = Nodes.Make("payment-" + paymentID, "Node", "Payment received", what + ", " + money);
@@ -118,11 +123,12 @@ namespace Server
         /// </summary>
         public static Reply PaymentSetup(ServerRequest request)
         {
-            var picker = request.Brand.Descendants(request.Brand.RootID)
+            var picker = request.Brand.All
                 .FirstOrDefault(n => Nodes.Text(n, "Type") == "Node.FormControls.AdyenPicker" && request.Control(Nodes.Text(n, "ID")).Length > 0);
             if (picker == null) return Reply.Raw("No payment has been started", 400);
             decimal amount;
-            decimal.TryParse(Nodes.Text(picker, "Total"), NumberStyles.Number, CultureInfo.InvariantCulture, out amount);
+            Workflows.PricedBasket basket;
+            if (Amount(request, picker, out amount, out basket) != null) return Reply.Raw("The basket cannot be paid for", 400);
             var setup = new JObject
             {
                 ["amount"] = new JObject { ["value"] = (long)Math.Round(amount * 100m), ["currency"] = request.Brand.CurrencyCode },
@@ -131,6 +137,20 @@ namespace Server
                 ["sdkToken"] = request.Control(Nodes.Text(picker, "ID")),
             };
             return Reply.Raw(Convert.ToBase64String(Encoding.UTF8.GetBytes(setup.ToString(Newtonsoft.Json.Formatting.None))));
+        }
+
+        /// <summary>
+        /// What the picker takes: its own Total in the brand's data, or for a picker without one
+        /// (the checkout's) the total of the basket its URI names (bucketID), as the app posts it.
+        /// Returns the refusal, or null.
+        /// </summary>
+        static Reply Amount(ServerRequest request, JObject picker, out decimal amount, out Workflows.PricedBasket basket)
+        {
+            basket = null;
+            if (decimal.TryParse(Nodes.Text(picker, "Total"), NumberStyles.Number, CultureInfo.InvariantCulture, out amount)) return null;
+            var refusal = Workflows.PriceBasket(request, request["bucketID"], out basket);
+            if (basket != null) amount = basket.Total;
+            return refusal;
         }
 
         static Reply Refuse(string message) => Reply.Nodes(Nodes.Error(message, "Payment"));

@@ -367,17 +367,55 @@ namespace Server
         #region Checkout
 
         /// <summary>
-        /// Workflows/HandleEvent (ControlNodeID = the basket's ID, Event = Checkout): prices each
-        /// item from the brand's own data (the product and the options chosen), checks each
-        /// option group's minimum and maximum, records the order, issues the tickets the products
-        /// stand for, and answers with the order and ClientAction.Bucket.Clear. An item no longer
-        /// on sale stops the order and goes from the basket (ClientAction.Bucket.RemoveItem).
+        /// Workflows/HandleEvent (ControlNodeID = the basket's ID, Event = Checkout): prices the
+        /// basket (PriceBasket) and answers with what it comes to and the payment pickers of the
+        /// brand's checkout page for that total, their target naming the basket: the payment
+        /// places the order (Payments.Pay, PlaceOrder).
         /// </summary>
         public static Reply HandleEvent(ServerRequest request)
         {
             var eventName = request["Event"];
             if (!eventName.Equals("Checkout", StringComparison.OrdinalIgnoreCase)) return Reply.Error("The event " + eventName + " is not handled");
             var bucketID = request["ControlNodeID"];
+            PricedBasket basket;
+            var refusal = PriceBasket(request, bucketID, out basket);
+            if (refusal != null) return refusal;
+
+            var brand = request.Brand;
+            var total = basket.Total.ToString("0.00", CultureInfo.InvariantCulture);
+            var pickers = brand.ChildrenOf("gc-checkout").Select(p => brand.ForApp(p, request)).ToList();
+            foreach (var picker in pickers)
+            {
+                picker.Remove("SortOrder");
+                picker["Total"] = total;
+                picker["TargetUri"] = Nodes.Text(picker, "TargetUri") + "&bucketID=" + Uri.EscapeDataString(bucketID);
+                if (picker["SetupUri"] != null) picker["SetupUri"] = Nodes.Text(picker, "SetupUri") + "?bucketID=" + Uri.EscapeDataString(bucketID);
+                Nodes.Tags(picker)["ItemCount"] = basket.Lines.Count.ToString(CultureInfo.InvariantCulture);
+            }
+            var root = Nodes.Make("checkout-" + bucketID, "Node", "Checkout", "Total " + Money(brand, basket.Total));
+            var nodes = Nodes.Page(root, OrderLines(brand, Nodes.Text(root, "ID"), basket).Concat(pickers));
+            ContentEndpoints.KeepPage(request, nodes, true);
+            return Reply.Nodes(nodes);
+        }
+
+        /// <summary>A basket priced from the brand's data: each item's product, name (with the options chosen) and price, and the options' IDs.</summary>
+        public class PricedBasket
+        {
+            public string BucketID;
+            public List<Tuple<JObject, string, decimal>> Lines = new List<Tuple<JObject, string, decimal>>();
+            public List<List<string>> Options = new List<List<string>>();
+            public decimal Total => Lines.Sum(l => l.Item3);
+        }
+
+        /// <summary>
+        /// Prices the basket the app posts (c3-bucket-&lt;id&gt;) for a logged-in user: each item
+        /// from the brand's own data (the product and the options chosen), each option group's
+        /// minimum and maximum checked. Returns the refusal, or null; an item no longer on sale
+        /// goes from the basket (ClientAction.Bucket.RemoveItem).
+        /// </summary>
+        public static Reply PriceBasket(ServerRequest request, string bucketID, out PricedBasket basket)
+        {
+            basket = null;
             var xml = request["c3-bucket-" + bucketID];
             if (bucketID.Length == 0 || xml.Length == 0) return Reply.Error("Your basket is empty");
             if (request.User == null) return Reply.Nodes(Nodes.AuthenticationRequired());
@@ -386,16 +424,14 @@ namespace Server
             if (items == null) return Reply.Error("The basket could not be read");
             if (items.Count == 0) return Reply.Error("Your basket is empty");
 
-            var brand = request.Brand;
-            var lines = new List<Tuple<JObject, string, decimal>>();
-            var options = new List<List<string>>();
+            var priced = new PricedBasket { BucketID = bucketID };
             foreach (var item in items)
             {
                 JObject product;
                 string name;
                 decimal price;
                 List<string> chosenIDs;
-                var problem = PriceItem(brand, item, out product, out name, out price, out chosenIDs);
+                var problem = PriceItem(request.Brand, item, out product, out name, out price, out chosenIDs);
                 if (product == null)
                 {
                     // The basket copy goes from the app's basket; the rest stays for another try.
@@ -404,11 +440,22 @@ namespace Server
                     return Reply.Nodes(refusal);
                 }
                 if (problem != null) return Reply.Error(problem);
-                lines.Add(Tuple.Create(product, name, price));
-                options.Add(chosenIDs);
+                priced.Lines.Add(Tuple.Create(product, name, price));
+                priced.Options.Add(chosenIDs);
             }
+            basket = priced;
+            return null;
+        }
 
-            var total = lines.Sum(l => l.Item3);
+        /// <summary>
+        /// The paid basket's order: records it, issues the tickets the products stand for, and
+        /// answers with the order and ClientAction.Bucket.Clear.
+        /// </summary>
+        public static Reply PlaceOrder(ServerRequest request, PricedBasket basket, string paymentID)
+        {
+            var brand = request.Brand;
+            var lines = basket.Lines;
+            var total = basket.Total;
             var orderID = "GC" + DateTime.UtcNow.ToString("yyMMdd", CultureInfo.InvariantCulture) + Convert.ToHexString(RandomNumberGenerator.GetBytes(3));
             var issued = new List<JObject>();
             foreach (var line in lines)
@@ -423,28 +470,24 @@ namespace Server
                 ["OrderID"] = orderID,
                 ["UserID"] = request.User.ID,
                 ["Device"] = request.DeviceID,
-                ["BucketID"] = bucketID,
-                ["Lines"] = new JArray(lines.Select((l, i) => new JObject { ["ProductID"] = Nodes.Text(l.Item1, "ID"), ["Name"] = l.Item2, ["Price"] = l.Item3.ToString("0.00", CultureInfo.InvariantCulture), ["Options"] = new JArray(options[i]) })),
+                ["BucketID"] = basket.BucketID,
+                ["PaymentID"] = paymentID,
+                ["Lines"] = new JArray(lines.Select((l, i) => new JObject { ["ProductID"] = Nodes.Text(l.Item1, "ID"), ["Name"] = l.Item2, ["Price"] = l.Item3.ToString("0.00", CultureInfo.InvariantCulture), ["Options"] = new JArray(basket.Options[i]) })),
                 ["Total"] = total.ToString("0.00", CultureInfo.InvariantCulture),
                 ["Tickets"] = new JArray(issued.Select(t => Nodes.Text(t, "ID"))),
             };
             request.Server.Store.UpdateList("orders", request.User.ID, list => { list.Add((JObject)order.DeepClone()); return list.Count; });
             request.Server.Store.Append("orders", order);
 
-            string Money(decimal amount) => brand.Currency + amount.ToString("0.00", CultureInfo.InvariantCulture);
-            var root = Nodes.Make("order-" + orderID, "Node", "Order " + orderID + " confirmed", "Total " + Money(total));
+            var root = Nodes.Make("order-" + orderID, "Node", "Order " + orderID + " confirmed", "Total " + Money(brand, total));
             var tags = Nodes.Tags(root);
-            tags["ClientAction.Bucket.Clear"] = bucketID;
+            tags["ClientAction.Bucket.Clear"] = basket.BucketID;
             tags["ClientAction.ShowMessage.Toast"] = "Thank you for your order";
             if (issued.Count > 0)
             {
                 tags["ClientAction.Tickets.Update"] = "1";
             }
-            var children = new List<JObject>();
-            int n = 0;
-            foreach (var line in lines)
-                children.Add(Nodes.KeyValue("order-" + orderID + "-line" + (++n), line.Item2, Money(line.Item3)));
-            children.Add(Nodes.KeyValue("order-" + orderID + "-total", "Total", Money(total)));
+            var children = OrderLines(brand, Nodes.Text(root, "ID"), basket);
             if (issued.Count > 0)
             {
                 children.Add(Nodes.Label("order-" + orderID + "-tickets", issued.Count == 1 ? "1 ticket has been added to your wallet" : issued.Count + " tickets have been added to your wallet"));
@@ -453,6 +496,19 @@ namespace Server
             var nodes = Nodes.Page(root, children);
             ContentEndpoints.KeepPage(request, nodes, true);
             return Reply.Nodes(nodes);
+        }
+
+        static string Money(Brand brand, decimal amount) => brand.Currency + amount.ToString("0.00", CultureInfo.InvariantCulture);
+
+        /// <summary>A row for each item of the basket and its price, then the total.</summary>
+        static List<JObject> OrderLines(Brand brand, string pageID, PricedBasket basket)
+        {
+            var children = new List<JObject>();
+            int n = 0;
+            foreach (var line in basket.Lines)
+                children.Add(Nodes.KeyValue(pageID + "-line" + (++n), line.Item2, Money(brand, line.Item3)));
+            children.Add(Nodes.KeyValue(pageID + "-total", "Total", Money(brand, basket.Total)));
+            return children;
         }
 
         /// <summary>The items of a basket as the app posts it (c3-bucket-&lt;id&gt;); null when it cannot be read.</summary>

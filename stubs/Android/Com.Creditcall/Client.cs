@@ -2,7 +2,8 @@
 // RequestType, ResultCode, ExtendedProperty and the CardEaseXML exceptions). There is no CardEase
 // gateway: every request is declined (nothing is paid) unless a test sets
 // Client.ResultCodeAnswer to ResultCode.Approved; an approved request gets a card reference and
-// card hash, and a query for the Android Pay public key gets a test key.
+// card hash (the card's token hashed with the terminal's key), and a query for the Android Pay
+// public key gets a test key.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -160,7 +161,9 @@ namespace Com.Creditcall
 					response.ExtendedProperties.Add (new ExtendedProperty ("androidpay-publickey", PublicKey));
 				} else {
 					response.CardReference = Guid.NewGuid ().ToString ().ToUpperInvariant ();
-					response.CardHash = Convert.ToBase64String (Guid.NewGuid ().ToByteArray ());
+					// the card (here its wallet token) hashed with the terminal's key: the same card gives the same hash
+					var card = request.ExtendedProperties?.FirstOrDefault (p => p.Name == "androidpay-token")?.Value ?? response.CardReference;
+					response.CardHash = Convert.ToBase64String (System.Security.Cryptography.HMACSHA256.HashData (Encoding.UTF8.GetBytes (request.TransactionKey), Encoding.UTF8.GetBytes (card)));
 				}
 			} else {
 				response.ErrorMessage = "Declined";
