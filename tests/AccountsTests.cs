@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Tests.DeviceRun;
@@ -138,6 +139,26 @@ namespace Tests
 			Assert.Contains ("\"Your PIN was changed on another device. Please log in again.\"", reset.Screens[0]);
 			Assert.Contains ("\"Log in\"", reset.Screens[1]);
 			Assert.DoesNotContain ("\"Log in\"", reset.Last);
+		}
+
+		[Fact]
+		public async Task A_session_the_server_ends_on_an_inner_page_tells_why_on_the_root ()
+		{
+			using var data = new DataFolder ();
+			var running = Task.Run (() => DeviceRun.RunIn (data, Then (LogInOnTheRoot, "tap My tickets", "wait 5", "home", "wait 3", "resume")));
+			// Meanwhile the PIN changes on another phone: the server revokes this phone's login.
+			string log = Path.Combine (data, "device.log"), user = Path.Combine (data, "server", "users", "u-1001.json");
+			while (!running.IsCompleted && !(File.Exists (log) && File.ReadAllText (log).Contains ("POST /Galnora/ClientSupport/GetTickets")))
+				await Task.Delay (100);
+			var record = JObject.Parse (File.ReadAllText (user));
+			foreach (var token in record["Tokens"])
+				token["Revoked"] = "pin-changed";
+			File.WriteAllText (user + ".tmp", record.ToString ());
+			File.Move (user + ".tmp", user, true);
+			var run = await running;
+			Assert.StartsWith ("resume\n== ABS_Browser_Activity ==", run.Last);
+			Assert.Contains ("TextView #message \"Your PIN was changed on another device. Please log in again.\"", run.Last);
+			Assert.Contains ("\"Log in\"", run.Last);
 		}
 
 		[Fact]

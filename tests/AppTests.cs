@@ -193,6 +193,36 @@ namespace Tests
 		}
 
 		[Fact]
+		public void The_idle_count_starts_again_when_the_app_comes_back ()
+		{
+			var run = DeviceRun.Run ("tap OK", "home", "clock 20", "resume", "home", "clock 31", "clock 1");
+			Assert.DoesNotContain ("the app is not running", After (run, "clock 31"));
+			Assert.Contains ("== (the app is not running) ==", run.Last);
+		}
+
+		[Fact]
+		public void Failed_launch_check_ins_count_and_warn_on_the_root_until_a_check_in_gets_through ()
+		{
+			const string warning = "TextView #message \"This app has not reached the server for a while. Please connect to the internet soon.\"";
+			using var data = new DataFolder ();
+			DeviceRun.RunIn (data, "tap OK");
+			SetSetting (data, "OLFCIC", "9");
+			var unreachable = DeviceRun.RunIn (data, null, new[] { "--server", "http://127.0.0.1:9" }, new string[0]);
+			Assert.StartsWith ("== ABS_Browser_Activity ==", unreachable.Screens[0]);
+			Assert.Contains (warning, unreachable.Screens[0]);
+			Assert.Equal ("10", Setting (data, "OLFCIC"));
+
+			// The count starts again from a check-in that gets through; starts without a network count too.
+			var run = DeviceRun.RunIn (data, Then ("network off", Enumerable.Repeat ("start SplashActivity", 10).ToArray (), "tap OK",
+				"network on", "home", "wait 3", "resume", "network off", "home", "wait 3", "resume"));
+			Assert.DoesNotContain (warning, After (run, "start SplashActivity", 9));
+			Assert.StartsWith ("start SplashActivity\n== ABS_Browser_Activity", After (run, "start SplashActivity", 10));
+			Assert.Contains (warning, After (run, "start SplashActivity", 10));
+			Assert.Equal (3, data.ServerLog ("checkins").Count);
+			Assert.DoesNotContain ("-- dialog", run.Last);
+		}
+
+		[Fact]
 		public void A_phone_with_superuser_installed_reports_itself_rooted ()
 		{
 			using var data = new DataFolder ();

@@ -137,8 +137,9 @@ namespace Tests
 		[Fact]
 		public void The_language_picker_switches_the_content_and_the_apps_own_strings ()
 		{
-			var run = DeviceRun.Run ("tap OK", "tap Open menu", "tap Language", "tap Français", "tap Open menu", "tap Language", "tap Português (Brasil)",
-				"tap Open menu", "tap Language");
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, "tap OK", "tap Open menu", "tap Language", "tap Français", "tap Open menu", "tap Language", "tap Português (Brasil)",
+				"tap Open menu", "tap Language", "network off", "tap English");
 			Assert.Contains ("-- dialog \"Select language\" --", After (run, "tap Language"));
 			var french = After (run, "tap Français");
 			Assert.Contains ("\"Bienvenue chez Galnora Charge\"", french);
@@ -146,8 +147,15 @@ namespace Tests
 			Assert.Contains ("Button #button2 \"Annuler\"", After (run, "tap Language", 2));
 			// A language whose code is not all lower case.
 			Assert.Contains ("\"Bem-vindo à Galnora Charge\"", After (run, "tap Português (Brasil)"));
-			Assert.Contains ("-- dialog \"Escolha o idioma\" --", run.Last);
-			Assert.Contains ("Button #button2 \"Cancelar\"", run.Last);
+			Assert.Contains ("-- dialog \"Escolha o idioma\" --", After (run, "tap Language", 3));
+			Assert.Contains ("Button #button2 \"Cancelar\"", After (run, "tap Language", 3));
+			// Offline the language stays, and nothing is left switching.
+			Assert.Contains ("\"Bem-vindo à Galnora Charge\"", run.Last);
+			Assert.DoesNotContain ("#progress", run.Last);
+
+			var again = DeviceRun.RunIn (data, "tap Open menu", "tap Language", "tap English");
+			Assert.Contains ("\"Bem-vindo à Galnora Charge\"", again.Screens[0]);
+			Assert.Contains ("\"Welcome to Galnora Charge\"", again.Last);
 		}
 	}
 }

@@ -160,13 +160,16 @@ namespace Tests
 		{
 			using var data = new DataFolder ();
 			// The app shows the message's notification part; of its data it reads only "url".
-			var run = DeviceRun.RunIn (data, "tap OK", "push url=part://Brand.Node?id=gc-about", "push body=\"New passes in the shop\" url=part://Brand.Node?id=gc-shop",
-				"tap New passes in the shop", "token");
-			Assert.DoesNotContain ("notification", run.Screens[2]);
-			Assert.Contains (" - New passes in the shop\n", run.Screens[3]);
-			Assert.StartsWith ("tap New passes in the shop\n== ABS_Browser_Activity", run.Screens[4]);
-			Assert.Contains ("TextView \"Shop\"", run.Screens[4]);
-			Assert.Contains ("\"Day pass\"", run.Screens[4]);
+			var run = DeviceRun.RunIn (data, "tap OK", "tap About us", "push url=part://Brand.Node?id=gc-about", "push body=\"New passes in the shop\" url=part://Brand.Node?id=gc-shop",
+				"tap New passes in the shop", "back", "token");
+			Assert.DoesNotContain ("notification", run.Screens[3]);
+			Assert.Contains (" - New passes in the shop\n", run.Screens[4]);
+			// The page opens over the page the user was on, and back returns there.
+			Assert.StartsWith ("tap New passes in the shop\n== ABS_Browser_Activity (over ABS_Browser_Activity > ABS_Browser_Activity) ==", run.Screens[5]);
+			Assert.Contains ("TextView \"Shop\"", run.Screens[5]);
+			Assert.Contains ("\"Day pass\"", run.Screens[5]);
+			Assert.StartsWith ("back\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[6]);
+			Assert.Contains ("TextView \"About us\"", run.Screens[6]);
 			var device = Directory.GetFiles (Path.Combine (data, "server", "devices")).Select (f => JObject.Parse (File.ReadAllText (f))).Single (d => d["PushToken"] != null);
 			Assert.Contains (":APA91b", (string) device["PushToken"]);
 			Assert.Equal ("Android", (string) device["PushPlatform"]);

@@ -24,5 +24,17 @@ namespace Tests
 			Assert.DoesNotContain ("request elsewhere", run.Output);
 			Assert.DoesNotContain ("crash:", run.Output);
 		}
+
+		[Fact]
+		public void A_first_start_that_cannot_reach_the_server_offers_to_try_again_or_close ()
+		{
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, null, new[] { "--server", "http://127.0.0.1:9" }, "tap OK", "tap OK", "tap Close");
+			foreach (var screen in new[] { run.Screens[1], run.Screens[2] }) {
+				Assert.Contains ("-- dialog \"Sorry\" --\n  TextView #title \"Sorry\"\n  TextView #message \"Unable to contact the server.\"", screen);
+				Assert.DoesNotContain ("has not reached the server", screen);
+			}
+			Assert.Contains ("== (no activity) ==", run.Last);
+		}
 	}
 }

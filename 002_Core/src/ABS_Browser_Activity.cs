@@ -661,7 +661,7 @@ namespace Core
 
 		/// <summary>
 		/// The server ended the session: form values and the sign-in (the one kept for the next
-		/// start too) go, the message is shown, and the app returns to its root, which loads again.
+		/// start too) go, and the app returns to its root, which loads again and shows the message.
 		/// </summary>
 		public new void SessionReset()
 		{
@@ -669,7 +669,7 @@ namespace Core
 			Utilities.UpdateRuntimeAuthToken(app, string.Empty);
 			Settings.SaveSetting(this, "AuthToken", string.Empty);
 			Settings.SaveSetting(this, "AuthHeader", string.Empty);
-			ShowSessionReset(true);
+			if (activityIsRoot) ShowSessionReset(true);
 			ReturnToRootAndRefresh();
 		}
 
@@ -759,6 +759,7 @@ namespace Core
 			app.CurrentActivity = this;
 			base.OnResume();
 			activityIsPaused = false;
+			if (app.AppIdleTimeout != null) app.ResetAppIdleCount();
 
 			// A later screen asked for this one to leave the back stack.
 			if (ActivityBrowserID != null && app.ActivityBrowserIDsToRemoveFromBackStack.Contains(ActivityBrowserID))

@@ -1001,13 +1001,13 @@ namespace Core
             if (item.ISO == app.Localisation.CurrentLanguage) {
                 // return without switching
             } else {
-                // Set new language/locale
-                app.Localisation.SetCurrentLanguage(item.ISO);
-                app.Localisation.SetCurrentLocale(item.Locale);
-                // Show progress
-                ShowProgressWithTitle(app.Localisation.GetStringWithKey("SwitchingLanguage"), app.Localisation.GetStringWithKey("PleaseWait"));
                 // Update UI
                 if (Utilities.DeviceIsConnected(this) == Utilities.DeviceConnectionStatus.Connected) {
+                    // Set new language/locale
+                    app.Localisation.SetCurrentLanguage(item.ISO);
+                    app.Localisation.SetCurrentLocale(item.Locale);
+                    // Show progress
+                    ShowProgressWithTitle(app.Localisation.GetStringWithKey("SwitchingLanguage"), app.Localisation.GetStringWithKey("PleaseWait"));
                     string jsonLocalisation = string.Empty;
                     jsonLocalisation = app.Localisation.GetAssetsStringsAsJson();
 

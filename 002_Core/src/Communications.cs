@@ -880,6 +880,7 @@ namespace Core
                      app.OfflineFailedCheckInCount = "0";
                      app.CheckInLastSuccessfulTimestamp = DateTime.UtcNow.ToString("u");
                      app.CheckIn_BlockSession = false;
+                     app.CheckIn_ShowWarning = false;
                      app.AppCheckInCounter = 0;
 
                      try
@@ -900,8 +901,9 @@ namespace Core
                  (ex) =>
                  {
                      // The timestamp was written with format "u" on success. It must keep parsing
-                     // through ToUTCDateTime, or the time-based block is skipped.
+                     // through ToUTCDateTime, or the time-based block is skipped, as it is before any success.
                      DateTime lastUpdate = app.CheckInLastSuccessfulTimestamp.ToUTCDateTime().ToUniversalTime();
+                     if (lastUpdate == DateTime.MinValue) lastUpdate = DateTime.UtcNow;
 
                      if (lastUpdate < DateTime.UtcNow.AddDays(-5))
                      {
@@ -1112,7 +1114,7 @@ namespace Core
 		public static void GetBrandContent(Action OnSuccess, Action OnFailure, string packageName, CoreApplication app, Activity activity)
 		{
 			var strUri = cstrGetBrandContent;
-			PerformRequestAsync(null, strUri, new Dictionary<string, string>(),
+			PerformRequestAsync(activity, strUri, new Dictionary<string, string>(),
 			async (str) =>
 			{
 				var nodes = NodeFactory.FromJson(str);

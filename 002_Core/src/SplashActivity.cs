@@ -19,7 +19,7 @@ namespace Core
 	/// the languages and the brand's content (or, when the config asks for a server login at
 	/// launch, the login form first), then opens the brand's root in ABS_Browser_Activity and
 	/// finishes. A push message opens it with a VIEW intent whose data is the URL to show: that is
-	/// shown over the root.
+	/// shown over the root, or over the app's screens when it runs already.
 	/// </summary>
 	[Activity(MainLauncher = true, Theme = "@style/Theme.Splash", ScreenOrientation = ScreenOrientation.Portrait)]
 	[IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryDefault })]
@@ -50,6 +50,13 @@ namespace Core
 			if (Intent.Action == Intent.ActionView && Intent.Data != null)
 			{
 				launchUrl = Intent.Data.ToString();
+				// The app runs already: the pushed page opens over its screens.
+				if (app.ActivityReferenceTracker.Any(a => a != this))
+				{
+					OpenLaunchUrl();
+					Finish();
+					return;
+				}
 			}
 
 			WaitForAppThenLaunch();
@@ -115,6 +122,8 @@ namespace Core
 			if (launchStarted) return;
 			launchStarted = true;
 
+			Communications.CheckInAsync(this, true, false);
+
 			if (Utilities.DeviceIsConnected(this) != Utilities.DeviceConnectionStatus.Connected)
 			{
 				OpenCachedRootOrFail();
@@ -122,8 +131,6 @@ namespace Core
 			}
 
 			ShowProgress(app.Localisation.GetStringWithKey("LoadingServices"));
-
-			Communications.CheckInAsync(this, true, false);
 
 			Communications.GetAvailableLanguages(this, (count) =>
 			{
@@ -275,9 +282,32 @@ namespace Core
 			app.NodeStore.DeleteAllTickets();
 		}
 
+		/// <summary>
+		/// The launch check-in's warning and block come here while this screen is the current one:
+		/// they show here, and on the screen that has taken its place once it is gone.
+		/// </summary>
+		public new void ShowBlockWarningDialog(string msg) { RunOnUiThread(() => ShowCheckInDialog(msg, false)); }
+
+		public new void ShowBlockingDialog(string msg) { RunOnUiThread(() => ShowCheckInDialog(msg, true)); }
+
+		readonly List<Tuple<string, bool>> checkInDialogs = new List<Tuple<string, bool>>();
+
+		void ShowCheckInDialog(string msg, bool block)
+		{
+			var shown = app.CurrentActivity as ICoreActivity;
+			if (shown == this)
+			{
+				checkInDialogs.Add(Tuple.Create(msg, block));
+				if (block) base.ShowBlockingDialog(msg); else base.ShowBlockWarningDialog(msg);
+			}
+			else if (block) shown?.ShowBlockingDialog(msg);
+			else shown?.ShowBlockWarningDialog(msg);
+		}
+
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
+			if (app.CurrentActivity != this) checkInDialogs.ForEach(d => ShowCheckInDialog(d.Item1, d.Item2));
 			try
 			{
 				ICoreActivity tracked = app.ActivityReferenceTracker.FirstOrDefault(a => a.activityRefTrackingID == activityRefTrackingID);
