@@ -103,7 +103,7 @@ namespace Server
             });
             if (basket != null) return Workflows.PlaceOrder(request, basket, paymentID);
 
-            var money = brand.Currency + amount.ToString("0.00", CultureInfo.InvariantCulture);
+            var money = Workflows.Money(brand, amount);
             var root = Nodes.Make("payment-" + paymentID, "Node", "Payment received", what + ", " + money);
             Nodes.Tags(root)["ClientAction.Forms.ClearCache"] = "1";
             var nodes = Nodes.Page(root, new[]

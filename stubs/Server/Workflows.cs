@@ -498,7 +498,7 @@ namespace Server
             return Reply.Nodes(nodes);
         }
 
-        static string Money(Brand brand, decimal amount) => brand.Currency + amount.ToString("0.00", CultureInfo.InvariantCulture);
+        internal static string Money(Brand brand, decimal amount) => brand.Currency + amount.ToString("0.00", CultureInfo.InvariantCulture);
 
         /// <summary>A row for each item of the basket and its price, then the total.</summary>
         static List<JObject> OrderLines(Brand brand, string pageID, PricedBasket basket)
@@ -592,7 +592,7 @@ namespace Server
                 decimal price;
                 List<string> chosenIDs;
                 var problem = PriceItem(brand, item, out product, out name, out price, out chosenIDs);
-                var row = Nodes.Make(Nodes.Text(item, "ID"), "Node", name, problem ?? brand.Currency + price.ToString("0.00", CultureInfo.InvariantCulture));
+                var row = Nodes.Make(Nodes.Text(item, "ID"), "Node", name, problem ?? Money(brand, price));
                 var rowTags = Nodes.Tags(row);
                 rowTags["Bucket.RemovableItem"] = "1";
                 rowTags["Bucket.RemovableItem.BucketID"] = bucketID;
@@ -601,7 +601,7 @@ namespace Server
             }
             // A page of its own for each content of the basket, so an earlier one kept on the phone never shows.
             var root = Nodes.Make("basket-" + bucketID + "-" + Convert.ToHexString(SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(string.Join(",", rows.Select(r => Nodes.Text(r, "ID")))))).Substring(0, 12).ToLowerInvariant(),
-                "Node", "Your basket", items.Count == 0 ? "Your basket is empty" : "Total " + brand.Currency + total.ToString("0.00", CultureInfo.InvariantCulture));
+                "Node", "Your basket", items.Count == 0 ? "Your basket is empty" : "Total " + Money(brand, total));
             Nodes.Tags(root)["Bucket.ID"] = bucketID;
             Nodes.Tags(root)["Bucket.Name"] = "Basket";
             return Reply.Nodes(Nodes.Page(root, rows));
