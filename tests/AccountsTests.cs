@@ -61,10 +61,14 @@ namespace Tests
 			Assert.StartsWith ("tap cell_button_title_text_view\n== ABS_Browser_Activity ==", first.Last);
 			Assert.DoesNotContain ("\"Log in\"", first.Last);
 
-			var again = DeviceRun.RunIn (data, "tap My account", "tap Log out", "back", "back");
+			// Logging out goes back to the root and forgets the signed-in pages.
+			var again = DeviceRun.RunIn (data, "tap Members' area", "back", "tap My account", "tap Log out", "tap Members' area");
 			Assert.DoesNotContain ("\"Log in\"", again.Screens[0]);
-			Assert.Contains ("EditText #formTextbox \"Alex Tester\"", again.Screens[1]);
-			Assert.Contains ("toast: You have been logged out", again.Screens[2]);
+			Assert.Contains ("\"Hello Alex Tester\"", After (again, "tap Members' area"));
+			Assert.Contains ("EditText #formTextbox \"Alex Tester\"", After (again, "tap My account"));
+			Assert.StartsWith ("tap Log out\n== ABS_Browser_Activity ==", After (again, "tap Log out"));
+			Assert.Contains ("toast: You have been logged out", After (again, "tap Log out"));
+			Assert.Contains ("\"Log in with your phone number and PIN.\"", again.Last);
 
 			// Logged out for good: the next start is anonymous, and the wallet asks for a login.
 			var after = DeviceRun.RunIn (data, "tap My tickets", "tap Ticket wallet");

@@ -118,15 +118,19 @@ namespace Tests
 		public void Buy_again_fills_the_basket_with_the_last_order_and_checkout_takes_out_what_is_no_longer_sold ()
 		{
 			var run = DeviceRun.Run (Then ("tap OK", LogIn, "tap Shop", "tap Buy again", "tap Complete", "tap OK", "tap Complete",
-				"card 4111111111111111 12/30", "tap Scan your card"));
+				"card 4111111111111111 12/30", "tap Scan your card", "back", "back"));
 			var filled = After (run, "tap Buy again");
 			// The day pass's chosen option is part of the day pass, not an item of its own.
 			Assert.Contains (Bar ("3", "85.00"), filled);
 			Assert.Contains ("\"Month pass\"", filled);
 			Assert.Contains ("\"Month pass is no longer on sale\"", After (run, "tap Complete"));
-			Assert.Contains ("\"Day pass (Standard (7 kW))\"\n              TextView #subtitle_one \"£5.00\"", run.Last);
-			Assert.Contains ("\"Total\"\n              TextView #subtitle_one \"£25.00\"", run.Last);
-			Assert.Contains ("\"2 tickets have been added to your wallet\"", run.Last);
+			var order = After (run, "tap Scan your card");
+			Assert.Contains ("\"Day pass (Standard (7 kW))\"\n              TextView #subtitle_one \"£5.00\"", order);
+			Assert.Contains ("\"Total\"\n              TextView #subtitle_one \"£25.00\"", order);
+			Assert.Contains ("\"2 tickets have been added to your wallet\"", order);
+			// Paid with a scanned card, the basket is emptied as with any other payment.
+			Assert.Contains ("toast: Thank you for your order", order);
+			Assert.Contains (Bar ("0", "0.00"), run.Last);
 		}
 
 		[Fact]

@@ -95,13 +95,16 @@ namespace Tests
 		[Fact]
 		public void An_inner_page_shows_its_pinned_cells_above_and_below_the_list_and_its_side_drawer_opens_by_a_swipe ()
 		{
-			var run = DeviceRun.Run ("tap OK", "tap About us", "tap Help desk", "swipe right", "tap Questions and answers");
+			var run = DeviceRun.Run ("tap OK", "tap About us", "tap Help desk", "swipe right", "back", "swipe right", "tap Questions and answers");
 			var help = After (run, "tap Help desk");
 			// The pinned cell is above the list, the footer cell below it.
 			Assert.Matches ("#layoutPinToTopRow\n(.*\n){2}.*\"We answer 09:00 to 17:00, Monday to Friday\"\n        EndlessScrollView #endlessScrollView\n"
 				+ "(.*\n){3}        LinearLayout #layoutFooter\n(.*\n){2}.*\"Write to us\"", help);
 			Assert.DoesNotContain ("navigation_drawer", help);
 			Assert.Contains ("FrameLayout #navigation_drawer\n    FlowLayout #flowLayout\n      LinearLayout #layoutTextHolder\n        TextView #title \"Questions and answers\"", After (run, "swipe right"));
+			// Back closes the drawer and stays on the page.
+			Assert.StartsWith ("back\n== ABS_Browser_Activity (over ABS_Browser_Activity > ABS_Browser_Activity) ==", After (run, "back"));
+			Assert.DoesNotContain ("navigation_drawer", After (run, "back"));
 			Assert.Contains ("TextView \"Questions and answers\"", run.Last);
 			Assert.DoesNotContain ("crash:", run.Output);
 		}

@@ -173,7 +173,8 @@ namespace Tests
 			void Century (string from, string to) =>
 				File.WriteAllText (saved, Regex.Replace (File.ReadAllText (saved, Encoding.Latin1), "(T-SEED0DAY1.{1,10}?)" + from, "${1}" + to, RegexOptions.Singleline), Encoding.Latin1);
 			Century ("20", "21");
-			DeviceRun.RunIn (data, "tap My tickets", "tap Ticket wallet");
+			// My tickets finds it this time; the wallet, on the next start, still knows.
+			DeviceRun.RunIn (data, "tap My tickets");
 			Century ("21", "20");
 			var run = DeviceRun.RunIn (data, "tap My tickets", "tap Ticket wallet", "tap Expired (3)", "tap Day pass", "refresh");
 			Assert.Contains ("TextView #action_item \"Available (3)\"", After (run, "tap Ticket wallet"));

@@ -275,6 +275,7 @@ namespace Core
 					case Voucher.VoucherStatus.invalid: voucherStatus = VoucherStatus.expired; break;
 					default: voucherStatus = VoucherStatus.none; break;
 				}
+				Settings.SerializeVouchersTimeTampered(this, app.VouchersTimeTampered);
 			}
 
 			RootActivityStyles inherited = (!activityIsRoot && app.InheritRootStyles) ? app.rootActivityStyles : new RootActivityStyles();
@@ -921,7 +922,7 @@ namespace Core
 
 		public override void OnBackPressed()
 		{
-			if (drawerToggle != null && drawerLayout.IsDrawerOpen(drawerGravity))
+			if (drawerLayout != null && drawerLayout.IsDrawerOpen(drawerGravity))
 			{
 				drawerLayout.CloseDrawer(drawerGravity);
 				return;

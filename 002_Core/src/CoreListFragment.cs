@@ -1188,6 +1188,7 @@ namespace Core {
 				// The voucher lists on app are refilled from the node store's tickets before they
 				// are read below.
 				Voucher.PopulateVoucherDataLists (tickets, ns, app);
+				Settings.SerializeVouchersTimeTampered (app, app.VouchersTimeTampered);
 
 
 				switch (iterator.IteratorType)

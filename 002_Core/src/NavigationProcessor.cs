@@ -132,6 +132,11 @@ namespace Core
                     // The answer becomes the app's root (the root screen restarts on it when shown).
                     if (app != null && root.HasTag("ClientAction.Navigate.ReplaceRoot"))
                         app.HandleClientAction_ReplaceRoot(activity, results);
+                    if (app != null && root.HasTag("ClientAction.Navigate.LogOutUser"))
+                    {
+                        app.HandleClientAction_Navigate_LogOutUser(activity, results);
+                        return;
+                    }
 
                     if (string.Equals(initType, "RefreshCheckout", StringComparison.OrdinalIgnoreCase))
                     {
@@ -189,11 +194,15 @@ namespace Core
 
                 case "SubmitBucket":
                 case "RefreshCheckout":
+                case "BarcodePicker":
+                case "PaymentCardPicker":
                     {
-                        // The checkout's answer carries client actions (the basket cleared or an
-                        // item taken out of it, a message) as a click's answer does; a login answer
-                        // and a request to log in have had them already.
-                        var answer = Communications.SubmitBucket(caller, Value(values, "BucketID")).ToList();
+                        // The checkout's and a picker's payment answers carry client actions (the
+                        // basket cleared or an item taken out of it, a message) as a click's answer
+                        // does; a login answer and a request to log in have had them already.
+                        var answer = (initType.EndsWith("Picker")
+                            ? Communications.GetEndPointUrl(caller, NodeFactory.PartUriToPath(Value(values, "TargetUri")))
+                            : Communications.SubmitBucket(caller, Value(values, "BucketID"))).ToList();
                         if (app != null && answer.Count > 0 && !(answer[0] is Node.Internal.User) && !(answer[0] is Node.Internal.AuthenticationRequiredError))
                             app.HandleClientActions(answer[0], false, false);
                         return answer;
@@ -204,10 +213,6 @@ namespace Core
 
                 case "SemiAutomatedTicketUnlock":
                     return Communications.RequestVoucherUnlock(caller).ToList();
-
-                case "BarcodePicker":
-                case "PaymentCardPicker":
-                    return Communications.GetEndPointUrl(caller, NodeFactory.PartUriToPath(Value(values, "TargetUri"))).ToList();
 
                 case "AppLink":
                     {

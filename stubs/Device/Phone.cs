@@ -279,7 +279,7 @@ namespace Device
 					return null;
 				}
 				var activity = ActivityThread.CurrentActivity;
-				var item = activity?.OptionsMenu?.Items.FirstOrDefault (i => i.IsVisible && Same (i.Title, target));
+				var item = ActivityThread.Dialogs.Count > 0 ? null : activity?.OptionsMenu?.Items.FirstOrDefault (i => i.IsVisible && Same (i.Title, target));
 				if (item != null) {
 					activity.OnMenuItemSelected (0, item);
 					return null;

@@ -195,9 +195,12 @@ namespace Device
 		/// <summary>The roots the user can touch now: the top dialog, then the top activity.</summary>
 		static IEnumerable<View> Roots ()
 		{
+			// While a dialog is up, only its views take taps and typing (as on a phone).
 			var dialog = ActivityThread.Dialogs.LastOrDefault ();
-			if (dialog != null)
+			if (dialog != null) {
 				yield return dialog.ContentFrame;
+				yield break;
+			}
 			var top = ActivityThread.CurrentActivity;
 			if (top != null && ActivityThread.ExternalRequests.Count == 0)
 				yield return top.ContentFrame;

@@ -289,7 +289,7 @@ namespace Server
             var root = Nodes.Make("logged-out", "Node", "You have been logged out");
             Nodes.Tags(root)["ClientAction.Session.Logout"] = "1";
             Nodes.Tags(root)["ClientAction.Forms.ClearCache"] = "1";
-            Nodes.Tags(root)["ClientAction.ShowMessage.Toast"] = "You have been logged out";
+            Nodes.Tags(root)["ClientAction.Navigate.LogOutUser"] = "1";
             return Reply.Nodes(Nodes.Page(root, new[] { Nodes.Link("logged-out-home", "Back to the start", "part://Brand.Node?id=" + request.Brand.RootID) }));
         }
     }
