@@ -122,6 +122,12 @@ namespace Core
 
                 try
                 {
+                    // Logging out clears the store itself and stores the answer, then goes back to the root.
+                    if (app != null && root.HasTag("ClientAction.Navigate.LogOutUser"))
+                    {
+                        app.HandleClientAction_Navigate_LogOutUser(activity, results);
+                        return;
+                    }
                     if (!fromStore && app?.NodeStore != null)
                     {
                         bool isTemp = !string.Equals(initType, "Root", StringComparison.OrdinalIgnoreCase);
@@ -132,11 +138,6 @@ namespace Core
                     // The answer becomes the app's root (the root screen restarts on it when shown).
                     if (app != null && root.HasTag("ClientAction.Navigate.ReplaceRoot"))
                         app.HandleClientAction_ReplaceRoot(activity, results);
-                    if (app != null && root.HasTag("ClientAction.Navigate.LogOutUser"))
-                    {
-                        app.HandleClientAction_Navigate_LogOutUser(activity, results);
-                        return;
-                    }
 
                     if (string.Equals(initType, "RefreshCheckout", StringComparison.OrdinalIgnoreCase))
                     {

@@ -192,10 +192,10 @@ namespace Device
 
 		// ------------------------------------------------------------------ finding views
 
-		/// <summary>The roots the user can touch now: the top dialog, then the top activity.</summary>
+		/// <summary>The root the user can touch now: the top dialog while one is up (as on a phone, only its views
+		/// take taps and typing), else the top activity.</summary>
 		static IEnumerable<View> Roots ()
 		{
-			// While a dialog is up, only its views take taps and typing (as on a phone).
 			var dialog = ActivityThread.Dialogs.LastOrDefault ();
 			if (dialog != null) {
 				yield return dialog.ContentFrame;
