@@ -122,10 +122,20 @@ namespace Core
 					}
 					// Children at exactly 100% are skipped and appear in no row.
 					if (width == 100) continue;
+					if (remainder + width > 100 && rowID != string.Empty)
+					{
+						rowID = rowID.TrimEnd('|');
+						listRowLayouts.Add(new KeyValuePair<string, LinearLayout>(rowID, CreateRowLayout(rowID, rowText)));
+						rowID = string.Empty;
+						rowText = string.Empty;
+						remainder = 0;
+						rowNumber++;
+					}
 					remainder += width;
-					// A row closes only when the running total equals 100. A total that passes 100
-					// keeps accumulating, and entries still pending when the loop ends get no row.
-					if (remainder == 100)
+					// A row closes when the running total reaches 100; pending entries that this
+					// child would push past 100 are closed first. Entries still pending when the
+					// loop ends get no row.
+					if (remainder >= 100)
 					{
 						// For example, 25% of a 1080 px screen is Math.Round(25 * 10.8) = 270 px.
 						int pixelWidth = (int)Math.Round(width * (activityWidthPx / 100), 0);
@@ -151,8 +161,15 @@ namespace Core
 				}
 				else
 				{
-					// This assigns rather than appends, so pending percentage entries are
-					// replaced, while remainder is not reset.
+					// Pending percentage entries are closed into their own row first, and
+					// remainder is reset.
+					if (rowID != string.Empty)
+					{
+						rowID = rowID.TrimEnd('|');
+						listRowLayouts.Add(new KeyValuePair<string, LinearLayout>(rowID, CreateRowLayout(rowID, rowText)));
+						rowNumber++;
+					}
+					remainder = 0;
 					rowID = node.ID + "~" + activityWidthPx;
 					rowText = node.Name;
 					LinearLayout rowLayout = CreateRowLayout(rowID, rowText);
