@@ -25,10 +25,10 @@ using Card.IO;
 namespace Core
 {
     /// <summary>
-    /// Orientation and keyboard changes don't recreate the activity, so the Google API client, the
-    /// cart and the Braintree fragment stay in place while a wallet screen is open.
+    /// Orientation, screen size and keyboard changes don't recreate the activity, so the Google
+    /// API client, the cart and the Braintree fragment stay in place while a wallet screen is open.
     /// </summary>
-    [Activity(Label = "Android Pay Picker", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden)]
+    [Activity(Label = "Android Pay Picker", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden)]
     public class AndroidPay_BraintreePickerActivity : Base_ActionBarActivity, IResultCallback, ICoreActivity, IPaymentMethodNonceCreatedListener, IBraintreeListener
     {
         GoogleApiClient androidPayGoogleApiClient;
@@ -305,8 +305,8 @@ namespace Core
 
             NodeFactory.FetchNodesWithPartUri(this, strTargetUri, async (nodes) =>
             {
-                // If no nodes come back, or the fetch fails, the activity stays open with the
-                // progress overlay shown.
+                // If no nodes come back, the activity stays open with the progress overlay
+                // shown.
                 if (nodes.Count() > 0)
                 {
                     await app.NodeStore.Add(nodes, true, false, false);
@@ -327,6 +327,7 @@ namespace Core
                 }
             }, ex =>
             {
+                DisplayError(app.Localisation.GetStringWithKey("AndroidPayError"));
             });
         }
 
