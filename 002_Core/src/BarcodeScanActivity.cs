@@ -18,11 +18,11 @@ using ZXing.Mobile;
 namespace Core
 {
     /// <summary>
-    /// Listing Orientation and KeyboardHidden stops Android from recreating this activity on
+    /// Listing Orientation, ScreenSize and KeyboardHidden stops Android from recreating this activity on
     /// rotation or keyboard changes, so OnCreate, and with it the permission check and the scan,
     /// runs only once per launch.
     /// </summary>
-    [Activity(Label = "ZXing.Mobile", ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation)]
+    [Activity(Label = "ZXing.Mobile", ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class BarcodeScanActivity : Base_Activity, ICoreActivity
     {
         private static string[] PERMISSIONS_CAMERA = { Manifest.Permission.Camera};
@@ -296,6 +296,7 @@ namespace Core
                     else
                     {
                         RunOnUiThread(() => Toast.MakeText(this, app.Localisation.GetStringWithKey("ScanningCancelled"), ToastLength.Short).Show());
+                        Finish();
                     }
                 }
                 catch (Exception ex)
