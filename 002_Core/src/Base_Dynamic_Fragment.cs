@@ -64,12 +64,12 @@ namespace Core
 
 		public override void OnSaveInstanceState(Bundle savedInstanceState)
 		{
-			savedInstanceState.PutString("nodeID", node.ID);
+			if (node != null) savedInstanceState.PutString("nodeID", node.ID);
 			savedInstanceState.PutString("tagName", tagName);
 
 			// The JSON is saved so the node can be rebuilt when the store no longer holds it after
 			// process recreation.
-			if (node.HasTags() && node.Tags.ContainsKey("nodeJSON"))
+			if (node != null && node.HasTags() && node.Tags.ContainsKey("nodeJSON"))
 			{
 				savedInstanceState.PutString("nodeJSON", node.Tags["nodeJSON"]);
 			}
@@ -116,8 +116,11 @@ namespace Core
 				this.SetUpCustomView();
 			}
 
-			var fragmentViewTag = new FragmentViewTag(node, tagName);
-			fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(fragmentViewTag);
+			if (fragmentView != null)
+			{
+				var fragmentViewTag = new FragmentViewTag(node, tagName);
+				fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(fragmentViewTag);
+			}
 
 			return fragmentView;
 		}
@@ -495,16 +498,22 @@ namespace Core
 
 			string strBorderWidthDimension = string.Empty;
 			int borderStrokeWidthInt = 1;
+			float borderStrokeWidthFloat = 1;
 
 			if (!string.IsNullOrEmpty(strStyleCellBorderWidth))
 			{
-				// The digits are kept as the width and every other character as the unit. For
-				// example "2dp" gives 2 and "dp".
-				string strBorderWidthValue = new string(strStyleCellBorderWidth.ToCharArray().Where(c => Char.IsDigit(c)).ToArray());
+				// The number is kept as the width and every other character as the unit. For
+				// example "2dp" gives 2 and "dp"; "1.5dp" gives 1.5 and "dp". A width with no
+				// number, such as "dp", keeps the default width.
+				string strBorderWidthValue = new string(strStyleCellBorderWidth.ToCharArray().Where(c => Char.IsDigit(c) || c == '.').ToArray());
 				Utilities.ConsoleLog(strBorderWidthValue);
-				strBorderWidthDimension = (new string(strStyleCellBorderWidth.ToCharArray().Where(c => !Char.IsDigit(c)).ToArray())).ToLowerInvariant();
+				strBorderWidthDimension = (new string(strStyleCellBorderWidth.ToCharArray().Where(c => !Char.IsDigit(c) && c != '.').ToArray())).ToLowerInvariant();
 				Utilities.ConsoleLog(strBorderWidthDimension);
-				borderStrokeWidthInt = int.Parse(strBorderWidthValue);
+				if (float.TryParse(strBorderWidthValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float parsedBorderWidth))
+				{
+					borderStrokeWidthFloat = parsedBorderWidth;
+				}
+				borderStrokeWidthInt = (int)borderStrokeWidthFloat;
 			}
 
 			if (!string.IsNullOrEmpty(strBorderWidthDimension))
@@ -513,7 +522,7 @@ namespace Core
 				// unit, or none, is used as raw pixels.
 				if (strBorderWidthDimension == "dp")
 				{
-					float float1 = borderStrokeWidthInt * activityDensity;
+					float float1 = borderStrokeWidthFloat * activityDensity;
 					borderStrokeWidthInt = (int)float1;
 				}
 			}
@@ -529,13 +538,13 @@ namespace Core
 		{
             try
             {
-                // Half a unit is added to the density before it scales SizeX. For example, SizeX
-                // "100" at density 2 requests 100 * 2.5 = 250 px.
-                var density = activity.activityDensity + 0.5f;
+                // SizeX is multiplied by the density and rounded to the nearest pixel. For example,
+                // SizeX "100" at density 2 requests 100 * 2 = 200 px.
+                var density = activity.activityDensity;
                 if (!string.IsNullOrEmpty(styleCellBackgroundImageSizeX))
                 {
                     imageWidthPx = int.Parse(styleCellBackgroundImageSizeX);
-                    imageWidthPx = (int)(imageWidthPx * density);
+                    imageWidthPx = (int)((imageWidthPx * density) + 0.5f);
                 }
 
     			string imgUri = CoreApplication.HostOr("http://mediaprocessing.example/") + "cropthumb?u="
@@ -568,9 +577,9 @@ namespace Core
                         return;
                     }
 
-                    // OpenOrCreate writes over the start of any existing file. The existence check
-                    // above means this path is normally new.
-                    System.IO.FileStream fs = new FileStream(strCachedFilePath, FileMode.OpenOrCreate);
+                    // Create truncates any existing file before writing. The existence check above
+                    // means this path is normally new.
+                    System.IO.FileStream fs = new FileStream(strCachedFilePath, FileMode.Create);
                     await fs.WriteAsync(bytes, 0, bytes.Length);
                     fs.Close();
 
