@@ -123,7 +123,10 @@ namespace Core
         public override void OnResume()
         {
             base.OnResume();
-            SetImageView();
+            if (nodeImagePicker != null)
+            {
+                SetImageView();
+            }
         }
 
         /// <summary>
@@ -173,7 +176,10 @@ namespace Core
                         scaledIconBitmap = Bitmap.CreateScaledBitmap(decodedByte, wd, ht, true);
                         icon.SetImageBitmap(scaledIconBitmap);
                         // Only the scaled copy is kept, and OnDestroy recycles it.
-                        decodedByte.Recycle(); decodedByte.Dispose();
+                        if (!decodedByte.Equals(scaledIconBitmap))
+                        {
+                            decodedByte.Recycle(); decodedByte.Dispose();
+                        }
                         // Updated only after a successful decode, so a failed decode is retried on
                         // the next call.
                         currentEncodedIconBase64 = encodedIconBase64;
@@ -190,6 +196,7 @@ namespace Core
             try
             {
                 node = _node;
+                nodeImagePicker = node as Node.FormControls.ImagePicker;
                 FragmentViewTag fragmentViewTag = new FragmentViewTag(node, this.tagName);
                 // The view is re-tagged with the new node before the views are refreshed on the UI
                 // thread.
@@ -355,8 +362,8 @@ namespace Core
                     case "right":
                         txtTitle.Gravity = GravityFlags.Right;
                         txtSubtitleOne.Gravity = GravityFlags.Right;
-                        txtTitle.Gravity = GravityFlags.CenterVertical;
-                        txtSubtitleOne.Gravity = GravityFlags.CenterVertical;
+                        txtTitle.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
+                        txtSubtitleOne.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
                         var layoutParamsTextHolderRight = (RelativeLayout.LayoutParams)layoutTextHolder.LayoutParameters;
                         layoutParamsTextHolderRight.AddRule(LayoutRules.AlignParentRight);
                         layoutTextHolder.LayoutParameters = layoutParamsTextHolderRight;
