@@ -106,6 +106,7 @@ namespace Core
 
 		public void PopulateOptionPicker()
 		{
+			imageDownloadCount = 0;
 			listChildImageViews = new List<ImageView>();
 			flowLayoutView.RemoveAllViews();
 
@@ -183,6 +184,10 @@ namespace Core
 				listChildImageViews.ForEach((_childImageView) =>
 				{
 					var childImageViewTag = ((JavaLangObjectWrapper<ChildImageViewTag>)_childImageView.Tag).Value;
+					if (_childImageView != childImageView)
+					{
+						childImageViewTag.isSelected = false;
+					}
 				    if (childImageViewTag.offBmp != null) 
                     {
                         _childImageView.SetImageBitmap(childImageViewTag.offBmp);
@@ -236,9 +241,9 @@ namespace Core
                             if (this.childActivePosition == activePos)
                             {
                                 _childImageView.SetImageBitmap(childImageViewTag.onBmp);
-								// Only the position key is written here; the option's Uri key is
-								// set only by SetOptionValue.
-								app.FormValues[nodeOptionPicker.ID + "ActivePosition"] = this.childActivePosition.ToString();
+								// Both form keys are written through SetOptionValue.
+								SetOptionValue(this.childActivePosition);
+								childImageViewTag.isSelected = true;
                                 _childImageView.Invalidate();
                                 flowLayoutView.RequestLayout();
                             }
@@ -254,6 +259,7 @@ namespace Core
 		/// </summary>
 		public void SetOptionValue(int position)
 		{
+			this.childActivePosition = position;
 			if (position != -1)
 			{
 				var node = this.listChildImageNodes[position] as Node.Media.Image;
