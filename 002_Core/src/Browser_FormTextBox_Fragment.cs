@@ -269,6 +269,7 @@ namespace Core
                         activity.activityUpdatingDisabled = true;
 
                         timerAutoComplete = new System.Timers.Timer();
+                        if (autoCompleteDelay <= 0) autoCompleteDelay = 1;
                         timerAutoComplete.Interval = autoCompleteDelay * 1000;
                         timerAutoComplete.Elapsed += delegate (object tsender, ElapsedEventArgs te)
                         {
@@ -680,14 +681,14 @@ namespace Core
                             break;
                         
                         case "Email":
-                            editText.InputType = Android.Text.InputTypes.TextFlagNoSuggestions | Android.Text.InputTypes.TextVariationEmailAddress;
+                            editText.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagNoSuggestions | Android.Text.InputTypes.TextVariationEmailAddress;
                             break;
                         
                         case "Uppercase":
                             // Only text already present is upper-cased; new input is shaped by the
                             // cap-characters flag.
                             editText.Text = editText.Text.ToUpper();
-                            editText.InputType = Android.Text.InputTypes.TextFlagCapCharacters;
+                            editText.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagCapCharacters;
                             break;
                     }
                 } 
@@ -703,7 +704,7 @@ namespace Core
                     // masking sensitive data
                     editText.TransformationMethod = PasswordTransformationMethod.Instance;
                     // Password mode overrides whatever input type StringType set above.
-                    editText.InputType = Android.Text.InputTypes.TextFlagNoSuggestions | Android.Text.InputTypes.TextVariationPassword;
+                    editText.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagNoSuggestions | Android.Text.InputTypes.TextVariationPassword;
                 }
                 else
                 {
