@@ -137,6 +137,11 @@ namespace Core
 		EditText _editTextDateDialog;
 		public bool saveUserSelection = true;
 
+		public DatePickerDialogFragment()
+		{
+			_date = DateTime.Now;
+		}
+
 		public DatePickerDialogFragment(Android.Content.Context context, DateTime date,
 			Android.App.DatePickerDialog.IOnDateSetListener listener)
 		{    
@@ -155,7 +160,7 @@ namespace Core
 			this.app = ((Android.App.Activity)this.activity).Application as CoreApplication;
 			// DateTime months are 1 to 12, while DatePickerDialog uses 0 to 11; for example, March
 			// (3) is passed as 2.
-			this.datePickerDialog = new Android.App.DatePickerDialog(_context, _listener, _date.Year, _date.Month - 1, _date.Day);
+			this.datePickerDialog = new Android.App.DatePickerDialog(_context ?? this.activity, _listener, _date.Year, _date.Month - 1, _date.Day);
 
 			// The custom buttons are only set on Jelly Bean and above; older versions keep the
 			// dialog's default buttons.
@@ -174,7 +179,7 @@ namespace Core
 			DateTime currentlySelectedDate = this.datePickerDialog.DatePicker.DateTime;
 			// The listener is called directly with the date shown in the picker, again using a
 			// zero-based month.
-			_listener.OnDateSet (this.datePickerDialog.DatePicker, currentlySelectedDate.Year, currentlySelectedDate.Month - 1, currentlySelectedDate.Day);
+			_listener?.OnDateSet (this.datePickerDialog.DatePicker, currentlySelectedDate.Year, currentlySelectedDate.Month - 1, currentlySelectedDate.Day);
 		}
 		public virtual void CancelClicked (object sender, DialogClickEventArgs e)
 		{
