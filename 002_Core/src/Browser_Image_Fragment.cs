@@ -519,8 +519,8 @@ namespace Core
 
                 activity.RunOnUiThread(() =>
                 {
-                    // Passes true so the view is reinflated from the layout before it is restyled.
-                    SetUpView(true);
+                    // Passes false so the view already on screen is restyled in place.
+                    SetUpView(false);
                 });
             }
             catch (Exception ex)
