@@ -472,7 +472,7 @@ namespace Core
 						{
 							var nodes = NodeFactory.FromJson(str);
 
-							if (nodes.First().Tags != null)
+							if (app != null && nodes.First().Tags != null)
 							{
 								app.HandleClientConfig(nodes.First());
 							}
@@ -489,7 +489,7 @@ namespace Core
 							// re-reported.
 							if (nodes.First() is Node.Internal.User)
 							{
-								Settings.SaveUserSettings((Activity)Caller, nodes);
+								Settings.SaveUserSettings((Caller as Context) ?? Application.Context, nodes);
 
 								if (app != null)
 								{
@@ -1353,7 +1353,7 @@ namespace Core
 
 			var parameters = new Dictionary<string, string>();
 			parameters["node"] = node.ToXml();
-			PerformRequestAsync(null, strUri, parameters,
+			PerformRequestAsync(Caller, strUri, parameters,
 			 (str) =>
 			{
 				var nodes = NodeFactory.FromJson(str);
@@ -1379,7 +1379,7 @@ namespace Core
 
 			var parameters = new Dictionary<string, string>();
 			parameters["node"] = node.ToXml();
-			PerformRequestAsync(null, strUri, parameters,
+			PerformRequestAsync(Caller, strUri, parameters,
 			 (str) =>
 			 {
 				 var nodes = NodeFactory.FromJson(str);
