@@ -72,7 +72,7 @@ namespace Core
 			Android.Support.V4.App.FragmentManager fragmentManager = SupportFragmentManager;
 
 			// Only create fragment on first creation or it will result in multiple overlays
-			if (fragmentManager.FindFragmentById(Android.Resource.Id.Content) == null)
+			if (fragmentManager.FindFragmentById(Resource.Id.frame) == null)
 			{
 				// Create the detail fragment and add it to the activity
 				// using a fragment transaction.
@@ -347,8 +347,10 @@ namespace Core
 		{
 
 			app = (CoreApplication)Activity.Application;
-			// nodeID has to be set by newInstance before the view is created, since the form
+			// nodeID is read from the arguments set by newInstance, since the form
 			// control is looked up with it here.
+			if (Arguments != null)
+				nodeID = Arguments.GetString("NodeID", nodeID);
 			nodeContactPicker = app.NodeStore.NodeWithID(nodeID) as Node.FormControls.ContactPicker;
 
 			// Inflates the main layout and sets it as the display for this Fragment
@@ -367,8 +369,9 @@ namespace Core
 			ContactDetailFragment fragment = new ContactDetailFragment();
 			Bundle args = new Bundle();
 			args.PutParcelable(EXTRA_CONTACT_URI, contactUri);
-			// nodeID is set on the field rather than placed in the argument bundle.
+			// nodeID is set on the field and also placed in the argument bundle.
 			fragment.nodeID = nodeID;
+			args.PutString("NodeID", nodeID);
 			fragment.Arguments = args;
 
 			return fragment;

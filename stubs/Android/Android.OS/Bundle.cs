@@ -36,6 +36,7 @@ namespace Android.OS
 
 		public void PutString (string key, string value) => PutValue (key, value);
 		public string GetString (string key) => Read<string> (key, null);
+		public string GetString (string key, string defaultValue) => Read (key, defaultValue);
 		public void PutInt (string key, int value) => PutValue (key, value);
 		public int GetInt (string key) => Read (key, 0);
 		public int GetInt (string key, int defaultValue) => Read (key, defaultValue);
