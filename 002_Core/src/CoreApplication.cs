@@ -1659,14 +1659,14 @@ namespace Core
 			if (app.CurrentActivity != null)
 			{
 				// The semaphore starts with one free slot. The first WaitOne takes it, so the
-				// second one only returns once the Close button releases it.
+				// second one only returns once the Close button or a cancel releases it.
 				Semaphore sem = new Semaphore(1, 1);
 				sem.WaitOne();
 				app.CurrentActivity.RunOnUiThread(() => {
 					Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(app.CurrentActivity);
 					builder.SetMessage(obj.ToString());
 					builder.SetNeutralButton(app.Localisation.GetStringWithKey("Close"), (btn, e) => { ((Dialog)btn).Dismiss(); sem.Release(); });
-					builder.Show();
+					builder.Show().CancelEvent += (s, e) => { sem.Release(); };
 				});
 				sem.WaitOne();
 			}
@@ -1677,8 +1677,8 @@ namespace Core
 		}
 
 		/// <summary>
-		/// Blocks like Alert does, and returns true only when OK was pressed. Dismissing the dialog
-		/// any other way releases nothing, and the caller stays blocked.
+		/// Blocks like Alert does, and returns true only when OK was pressed. Cancelling the dialog
+		/// with back or an outside tap returns false.
 		/// </summary>
 		public static bool Confirm(object obj)
 		{
@@ -1694,7 +1694,8 @@ namespace Core
 					builder.SetMessage(obj.ToString());
 					builder.SetNegativeButton(app.Localisation.GetStringWithKey("Cancel"), (btn, e) => { ((Dialog)btn).Dismiss(); sem.Release(); });
 					builder.SetPositiveButton(app.Localisation.GetStringWithKey("OK"), (btn, e) => { boolResult = true; ((Dialog)btn).Dismiss(); sem.Release(); });
-					builder.Show();
+					var dialog = builder.Show();
+					dialog.CancelEvent += (s, e) => { sem.Release(); };
 				});
 				sem.WaitOne();
 				return boolResult;
@@ -1742,7 +1743,7 @@ namespace Core
 					}
 
                     builder.SetNegativeButton(cancelButtonTitle, (btn, e) => { ((Dialog)btn).Dismiss(); sem.Release(); });
-					builder.Show();
+					builder.Show().CancelEvent += (s, e) => { sem.Release(); };
 				});
 
 				sem.WaitOne();
