@@ -271,12 +271,11 @@ namespace Core {
 			ProcessCollapseSets(listChildNodeData);
 
 			foreach (CollapseItem defaultHiddenItem in listDefaultHiddenItems) {
-				// If no fragment exists for the ID, dv is null and is passed to Show or Hide as it
-				// is.
+				// If no fragment exists for the ID, dv is null and the item is skipped.
 				Browser_Base_Fragment dv = listChildNodeDataViews.FirstOrDefault(frag => frag.node.ID == defaultHiddenItem.NodeID);
 				// Only sets that already have a recorded state are touched here; items without a
 				// state keep their default visibility.
-				if (activity.collapseGroupState.ContainsKey(defaultHiddenItem.SetID)) {
+				if (dv != null && activity.collapseGroupState.ContainsKey(defaultHiddenItem.SetID)) {
 					//switch group state
 					if (activity.collapseGroupState[defaultHiddenItem.SetID] == false) {
 						fragmentTransaction.Show(dv);
@@ -673,6 +672,7 @@ namespace Core {
 		/// </summary>
 		public void PopulateListChildNodeData() {
 			int nodeCount = 0;
+			listPagingBreaks.Clear();
 			foreach (INode childNode in activity.listChildren) {
 
 				if (childNode is Node.Container.Tabs) {
@@ -1127,7 +1127,7 @@ namespace Core {
 			// Look at any of our default visible and default hidden lists
 			foreach (CollapseItem defaultVisibleItem in listDefaultVisibleItems) {
 				Browser_Base_Fragment dvVisibleIterator = listChildNodeDataViews.FirstOrDefault(frag => frag.node.ID == defaultVisibleItem.NodeID);
-				if (activity.collapseGroupState.ContainsKey(defaultVisibleItem.SetID)) {
+				if (dvVisibleIterator != null && activity.collapseGroupState.ContainsKey(defaultVisibleItem.SetID)) {
 					// For default-visible items, a stored true shows them, which is the opposite
 					// of the default-hidden rule below.
 					if (activity.collapseGroupState[defaultVisibleItem.SetID] == true) {
@@ -1142,7 +1142,7 @@ namespace Core {
 				Browser_Base_Fragment dvHiddenIterator = listChildNodeDataViews.FirstOrDefault(frag => frag.node.ID == defaultHiddenItem.NodeID);
 
 				// Only perform this check an nodes that are already contained in our activity.collapseGroupState collection
-				if (activity.collapseGroupState.ContainsKey(defaultHiddenItem.SetID)) {
+				if (dvHiddenIterator != null && activity.collapseGroupState.ContainsKey(defaultHiddenItem.SetID)) {
 					if (activity.collapseGroupState[defaultHiddenItem.SetID] == false) {
 						fragmentTransactionAdd.Show(dvHiddenIterator);
 					} else {
