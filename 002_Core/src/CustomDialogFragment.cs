@@ -19,13 +19,16 @@ namespace Core
         Button Button_Dismiss;
 
         /// <summary>
-        /// The text lives only in a field, not in Arguments, so it is not restored if the system
+        /// The text is also kept in Arguments, so it is restored if the system
         /// recreates the fragment.
         /// </summary>
         public static CustomDialogFragment newInstance(string _text)
         {
             var frag = new CustomDialogFragment();
             frag.text = _text;
+            var args = new Bundle();
+            args.PutString("text", _text);
+            frag.Arguments = args;
             return frag;
         }
 
@@ -38,7 +41,7 @@ namespace Core
             var view = inflater.Inflate(Resource.Layout.custom_alert, container, true);
 
             TextView Text_Message = view.FindViewById<TextView>(Resource.Id.Text_Message);
-            Text_Message.Text = text;
+            Text_Message.Text = text ?? Arguments?.GetString("text");
 
 
 
