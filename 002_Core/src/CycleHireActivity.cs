@@ -246,14 +246,15 @@ namespace Core
 						SupportInvalidateOptionsMenu();
 					};
 					// The drawer opening pauses the slider; sliderLayout is only created for map
-					// listing roots, so this handler throws for other root types.
+					// listing roots, so other root types skip the pause.
 					drawerToggle.DrawerOpened += (object a, ActionBarDrawerEventArgs b) =>
 					{
 
 						////Problem is that this is run constantly as its an event and it wont let us overwrite the base from here, 
 						////so a repetitive event holds up the togglestate from opening again from user action until fired event had completed
 						////Pause the slider when the drawer is open
-						sliderLayout.Paused = true;
+						if (sliderLayout != null)
+							sliderLayout.Paused = true;
 						//Open the drawer
 						SupportInvalidateOptionsMenu();
 
@@ -295,8 +296,8 @@ namespace Core
 
 
 				// Only map listing roots get the slider, context view, map and tabs; every other
-				// root shows a plain scrolling list. Later code such as CloseSlider,
-				// ResetContextView and the refresh handler uses these views without null checks.
+				// root shows a plain scrolling list. Later code such as CloseSlider and
+				// ResetContextView uses these views without null checks.
 				if (nodeRoot is Node.Container.MapListingNavigator)
 				{
 					LayoutInflater inflater = (LayoutInflater)GetSystemService(Context.LayoutInflaterService);
@@ -904,9 +905,12 @@ namespace Core
 					{
 						// The map, slider and context view are reset before the reload so nothing
 						// points at stale nodes.
-						mapFragment.DeselectSelectedMarker();
-						sliderLayout.SetState(false, true);
-						contextViewLayout.AnimateCloseContextView();
+						if (mapFragment != null)
+							mapFragment.DeselectSelectedMarker();
+						if (sliderLayout != null)
+							sliderLayout.SetState(false, true);
+						if (contextViewLayout != null)
+							contextViewLayout.AnimateCloseContextView();
 
 						switch (Utilities.DeviceIsConnected(this))
 						{
