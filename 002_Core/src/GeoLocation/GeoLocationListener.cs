@@ -66,7 +66,7 @@ namespace Core.GeoLocation
 
         public void ResumeListening(LocationManager manager, Activity activity, int updateInterval, int distanceMetres)
         {
-            if (locationProvider != null)
+            if (!string.IsNullOrEmpty(locationProvider))
             {
                 // This re-registers with the provider chosen at construction instead of choosing
                 // again.
