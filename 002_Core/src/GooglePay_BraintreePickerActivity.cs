@@ -29,11 +29,11 @@ using String = System.String;
 namespace Core
 {
 	/// <summary>
-	/// Declaring Orientation and KeyboardHidden as handled keeps a rotation from recreating the
+	/// Declaring Orientation, ScreenSize and KeyboardHidden as handled keeps a rotation from recreating the
 	/// activity, which would otherwise run OnCreate again and start a second isReadyToPay and
 	/// payment request.
 	/// </summary>
-	[Activity(Label = "GooglePay Picker", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.KeyboardHidden)]
+	[Activity(Label = "GooglePay Picker", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.KeyboardHidden)]
 	public class GooglePay_BraintreePickerActivity : Base_ActionBarActivity, ICoreActivity, IResultCallback, IPaymentMethodNonceCreatedListener, IBraintreeListener
 	{
 		private GoogleApiClient androidPayGoogleApiClient;
@@ -160,8 +160,8 @@ namespace Core
 
 			/// <summary>
 			/// The boolean readiness result is read but not checked; reading task.Result is what
-			/// raises ApiException when the check itself failed, and in that case no payment sheet
-			/// is shown.
+			/// throws when the check itself failed, and in that case no payment sheet is shown and
+			/// the activity finishes.
 			/// </summary>
 			public void OnComplete(Android.Gms.Tasks.Task task)
 			{
@@ -170,9 +170,10 @@ namespace Core
 					bool result = (bool)task.Result;
 					requestPayment(mPaymentsClient, activity, LOAD_PAYMENT_DATA_REQUEST_CODE, strTotal, strCurrencyCode, strParametersJSON);
 				}
-				catch (ApiException exception)
+				catch (System.Exception exception)
 				{
 					Log.WriteLine(LogPriority.Info, "isReadyToPay failed", exception.ToString());
+					activity.Finish();
 				}
 			}
 		}
@@ -323,8 +324,8 @@ namespace Core
 			// target URI can submit it as that form field's value.
 			app.FormValues[strNodePayWithGooglePickerID] = paymentMethodNonce.Nonce;
 
-			// The activity only finishes once at least one node was returned; with an empty result
-			// or a failure it stays open.
+			// The activity finishes once at least one node was returned or the fetch failed; with
+			// an empty result it stays open.
 			NodeFactory.FetchNodesWithPartUri(this, strTargetUri, async (nodes) =>
 			{
 				if (nodes.Count() > 0)
@@ -350,6 +351,8 @@ namespace Core
 			}, (ex) =>
 			{
 				// Failed
+				RunOnUiThread(() => Finish());
+				ShowToast("An error occurred");
 			});
 		}
 
