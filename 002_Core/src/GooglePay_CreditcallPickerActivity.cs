@@ -21,7 +21,7 @@ namespace Core
 	/// Orientation and keyboard changes are declared as handled here, so those changes alone don't
 	/// recreate the activity or rerun OnCreate.
 	/// </summary>
-	[Activity(Label = "GooglePay Picker", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.KeyboardHidden)]
+	[Activity(Label = "GooglePay Picker", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.KeyboardHidden)]
 	public class GooglePay_CreditcallPickerActivity : Base_ActionBarActivity, ICoreActivity
 	{
 		Android.Gms.Common.Apis.GoogleApiClient androidPayGoogleApiClient;
@@ -153,9 +153,10 @@ namespace Core
 					requestPayment(mPaymentsClient, activity, LOAD_PAYMENT_DATA_REQUEST_CODE,
 						strTotal, strCurrencyCode, strParametersJSON);
 				}
-				catch (Android.Gms.Common.Apis.ApiException exception)
+				catch (Exception exception)
 				{
 					Android.Util.Log.WriteLine(Android.Util.LogPriority.Info, "isReadyToPay failed", exception.ToString());
+					activity.Finish();
 				}
 			}
 		}
@@ -386,7 +387,12 @@ namespace Core
 						this.Finish();
 
 					},
-					delegate (Exception ex) { });
+					delegate (Exception ex)
+					{
+						HideProgress();
+						this.Finish();
+						ShowToast(app.Localisation.GetStringWithKey("ErrorOccurred"));
+					});
 				}
 			}
 			catch (Exception)
