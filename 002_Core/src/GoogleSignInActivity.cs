@@ -85,6 +85,7 @@ namespace Core
             if (resultCode == Android.App.Result.Canceled)
             {
                 Finish();
+                return;
             }
 
             if (requestCode == RC_GET_AUTH_CODE)
@@ -105,10 +106,20 @@ namespace Core
                             this.mGoogleApiClient.Disconnect();
                         }
 
+                        if (e.Error != null || e.Cancelled)
+                        {
+                            if (e.Error != null)
+                            {
+                                ShowToast(e.Error.Message);
+                            }
+                            Finish();
+                            return;
+                        }
+
                         var results = JObject.Parse(e.Result);
 
-                        string googleToken = results["access_token"].ToString();
-                        string googleExpiry = results["expires_in"].ToString();
+                        string googleToken = results["access_token"]?.ToString();
+                        string googleExpiry = results["expires_in"]?.ToString();
 
 
                         if (!string.IsNullOrEmpty(googleToken) && !string.IsNullOrEmpty(googleExpiry))
@@ -241,6 +252,9 @@ namespace Core
                     }
                 }
             }, (Exception ex) => {
+                HideProgress();
+                ShowToast(ex.Message);
+                Finish();
             });
         }
 
