@@ -105,18 +105,29 @@ namespace Core
                 if (!File.Exists(CacheFile))
                 {
                     Bitmap bitmap = BitmapFactory.DecodeByteArray(image, 0, image.Length);
+                    if (bitmap == null)
+                    {
+                        Utilities.ConsoleLog("Error decoding image '" + URL + "'");
+                        return;
+                    }
 
                     if (!Directory.Exists(CachePath))
                         Directory.CreateDirectory(CachePath);
 
-                    using (var stream = new FileStream(CacheFile, FileMode.Create))
+                    string tempFile = CacheFile + ".tmp";
+                    bool compressed;
+                    using (var stream = new FileStream(tempFile, FileMode.Create))
                     {
                         // PNG is lossless, so the quality value has no effect.
-                        bitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
+                        compressed = bitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
                         stream.Flush();
                         stream.Close();
 
                     }
+                    if (compressed)
+                        File.Move(tempFile, CacheFile);
+                    else
+                        File.Delete(tempFile);
                 }
 
             }
