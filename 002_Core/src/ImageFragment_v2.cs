@@ -76,10 +76,13 @@ namespace Core
 		}
 			else
 			{
-				// When restoring, the size is not written back into the view's layout params; it
-				// is only passed on to the loader.
-				imageViewWidthPx = savedInstanceState.GetInt ("imageViewWidthPx");
-				imageViewHeightPx = savedInstanceState.GetInt ("imageViewHeightPx");
+				// When restoring, the size is recomputed for the current width and written back
+				// into the view's layout params.
+				float h = (float)nodeImage.SizeY / (float)nodeImage.SizeX;
+				imageViewWidthPx = Convert.ToInt32(fragIntWidthPx);
+				imageViewHeightPx = Convert.ToInt32(h*imageViewWidthPx);
+				imgView.LayoutParameters.Width = imageViewWidthPx;
+				imgView.LayoutParameters.Height = imageViewHeightPx;
 			}
 
 			if (node.HasTags ()) 
