@@ -30,11 +30,12 @@ namespace Core
     /// Orientation and keyboard changes do not recreate the activity, so imageCaptureUri and the
     /// settings read in OnCreate stay in place across a rotation.
     /// </summary>
-    [Activity(Label = "Image Picker", ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation)]
+    [Activity(Label = "Image Picker", ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
 
     public class ImagePickerActivity : Base_ActionBarActivity, ICoreActivity
     {
         private Uri imageCaptureUri;
+        private string imageCapturePath;
         /// <summary>
         /// Codes 1 to 4 start a camera or gallery pick, and codes 5 to 7 come back from
         /// ProcessImage. OnActivityResult branches on these values, so they must stay distinct.
@@ -238,7 +239,9 @@ namespace Core
                 Intent intent = new Intent(MediaStore.ActionImageCapture);
                 // The authority must match the FileProvider declared for this package. Otherwise
                 // GetUriForFile throws and the toast below is shown.
-                imageCaptureUri = FileProvider.GetUriForFile(this, Android.App.Application.Context.PackageName + ".fileprovider", CreateImageFile());
+                Java.IO.File imageFile = CreateImageFile();
+                imageCapturePath = imageFile.AbsolutePath;
+                imageCaptureUri = FileProvider.GetUriForFile(this, Android.App.Application.Context.PackageName + ".fileprovider", imageFile);
 
                 // No other app can read the content URI until it is granted, so each activity able
                 // to handle the capture intent gets read and write access.
@@ -325,7 +328,7 @@ namespace Core
                 {
                     // Cropped Camera Capture
                     var intent = new Intent(this, typeof(ProcessImage.ProcessImage));
-                    intent.PutExtra("image-path", imageCaptureUri.Path);
+                    intent.PutExtra("image-path", imageCapturePath);
                     intent.PutExtra("crop-image", true);
                     intent.PutExtra("scale", true);
                     intent.PutExtra("return_base64", true);
@@ -353,7 +356,7 @@ namespace Core
                 else if (requestCode == PICK_FROM_CAMERA_RESIZE || requestCode == PICK_FROM_CHOOSER_RESIZE)
                 {
                     // Resizing only - without cropping
-                    var path = requestCode == PICK_FROM_CAMERA_RESIZE ? imageCaptureUri.Path : Utilities.GetPath(this, data.Data);
+                    var path = requestCode == PICK_FROM_CAMERA_RESIZE ? imageCapturePath : Utilities.GetPath(this, data.Data);
                     var intent = new Intent(this, typeof(ProcessImage.ProcessImage));
                     intent.PutExtra("crop-image", false);
                     intent.PutExtra("image-path", path);
@@ -419,6 +422,8 @@ namespace Core
 				}
 			}, ex =>
 			{
+				HideProgress();
+				ShowToast(app.Localisation.GetStringWithKey("AnErrorOccurred"));
 			});
 		}
         #region Activity lifecycle handling
