@@ -90,8 +90,15 @@ namespace Core
                 }
                 else
                 {
-                    imageViewWidthPx = savedInstanceState.GetInt("imageViewWidthPx");
-                    imageViewHeightPx = savedInstanceState.GetInt("imageViewHeightPx");
+                    float ratio = (float)nodeImageToggle.SizeY / (float)nodeImageToggle.SizeX;
+                    imageViewWidthPx = Convert.ToInt32(fragIntWidthPx);
+                    imageViewHeightPx = Convert.ToInt32(ratio * imageViewWidthPx);
+
+                    imgViewOff.LayoutParameters.Width = imageViewWidthPx;
+                    imgViewOff.LayoutParameters.Height = imageViewHeightPx;
+
+                    imgViewOn.LayoutParameters.Width = imageViewWidthPx;
+                    imgViewOn.LayoutParameters.Height = imageViewHeightPx;
                 }
 
                 if (node.HasTags() && node.Tags.ContainsKey("Style.Cell.CenterVertically"))
@@ -129,8 +136,10 @@ namespace Core
                     ToggleImageViews();
                 };
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                Log.Error("ImageToggleFragment_v2", ex.ToString());
+            }
 
             return baseView;
         }
