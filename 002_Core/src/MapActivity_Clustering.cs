@@ -90,10 +90,14 @@ namespace Core
 			SetSupportActionBar(toolbar);
 			activityRefTrackingID = "activitymap";
 
-			// There is no null check on n. A missing or unknown nodeID fails at n.ParentID inside
-			// the try, and then fails again at n.Name below.
+			// A missing or unknown nodeID leaves nothing to show, so the screen is closed.
 			string nodeID = this.Intent.GetStringExtra( "nodeID" );
 			INode n = this.NodeStore.NodeWithID( nodeID );
+			if (n == null)
+			{
+				this.Finish();
+				return;
+			}
 
 			try
 			{
@@ -152,13 +156,16 @@ namespace Core
 			toolbar.SetTitleTextColor((int)Color.White);
 
 			FrameLayout mapLyt = FindViewById<FrameLayout>(Resource.Id.mapFrame);
-			// The map fragment is added in code every time OnCreate runs. A recreate after
-			// rotation or process death can therefore add a second copy.
-			Browser_GeoTagMap_Fragment_Clustering f1 = Browser_GeoTagMap_Fragment_Clustering.newInstance(n, "activitymapfragment", 0);
+			// The map fragment is added in code only on a fresh start. On a recreate the fragment
+			// manager restores the existing copy.
+			if (bundle == null)
+			{
+				Browser_GeoTagMap_Fragment_Clustering f1 = Browser_GeoTagMap_Fragment_Clustering.newInstance(n, "activitymapfragment", 0);
 
-			var ft = this.SupportFragmentManager.BeginTransaction();
-			ft.Add(mapLyt.Id, f1, f1.tagName);
-			ft.Commit();
+				var ft = this.SupportFragmentManager.BeginTransaction();
+				ft.Add(mapLyt.Id, f1, f1.tagName);
+				ft.Commit();
+			}
 		}
 
 
