@@ -151,13 +151,16 @@ namespace Core
 
             // Load Up Our Fragment
             FrameLayout frameLayout = FindViewById<FrameLayout>(Resource.Id.content_frame);          
-            // The fragment is added only here. On recreation base.OnCreate may already restore the
-            // earlier fragment, and this adds another on top of it.
-            Browser_GeoTagMap_Fragment fragment = Browser_GeoTagMap_Fragment.newInstance(node, "activitymapfragment", 0, null);
+            // The fragment is added only on first creation. On recreation base.OnCreate restores the
+            // earlier fragment.
+            if (bundle == null)
+            {
+                Browser_GeoTagMap_Fragment fragment = Browser_GeoTagMap_Fragment.newInstance(node, "activitymapfragment", 0, null);
 
-            var transaction = SupportFragmentManager.BeginTransaction();
-            transaction.Add(frameLayout.Id, fragment, fragment.tagName);
-            transaction.Commit();
+                var transaction = SupportFragmentManager.BeginTransaction();
+                transaction.Add(frameLayout.Id, fragment, fragment.tagName);
+                transaction.Commit();
+            }
         }
 
         /// <summary>
