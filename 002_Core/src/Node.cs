@@ -36,9 +36,10 @@ namespace Core
             INode copy = (INode)this.MemberwiseClone();
             // Initialize(JObject) resets IsTemp to false. The flags are therefore set after it;
             // moving these lines above this call would lose the temp state.
+            bool isTemp = this.IsTemp;
             copy.Initialize(_jsonObject);
             // Keeps the original IsTemp value, which the Initialize call just above has cleared.
-            copy.IsTemp = this.IsTemp;
+            copy.IsTemp = isTemp;
             copy.IsVoucher = this.IsVoucher;
             return copy;
         }
@@ -1173,7 +1174,7 @@ namespace Core
                 }
                 set
                 {
-                    this._jsonObject["Lat"] = value.ToString();
+                    this._jsonObject["Lat"] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
@@ -1185,7 +1186,7 @@ namespace Core
                 }
                 set
                 {
-                    this._jsonObject["Long"] = value.ToString();
+                    this._jsonObject["Long"] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -1206,7 +1207,7 @@ namespace Core
                     }
                     set
                     {
-                        _jsonObject["Price"] = value.ToString();
+                        _jsonObject["Price"] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -1890,7 +1891,7 @@ namespace Core
                     set
                     {
                         // Stored as text and read back by GetValue<double>'s numeric conversion.
-                        _jsonObject["Total"] = value.ToString();
+                        _jsonObject["Total"] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -1965,7 +1966,7 @@ namespace Core
                     }
                     set
                     {
-                        _jsonObject["Total"] = value.ToString();
+                        _jsonObject["Total"] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -2041,7 +2042,7 @@ namespace Core
 					}
 					set
 					{
-						_jsonObject["Total"] = value.ToString();
+						_jsonObject["Total"] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					}
 				}
 
