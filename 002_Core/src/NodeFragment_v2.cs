@@ -46,7 +46,7 @@ namespace Core
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
 		{
             // Everything below is inside one catch-all, so any failure leaves the base layout
-            // shown without the click handler from the end of the method.
+            // shown with only the click handler attached.
             View ex = InitialiseBaseLayout(inflater, container, bundle);
             try{
 			bool hasIcon = false;
@@ -361,11 +361,12 @@ namespace Core
                 }
             }
 
-			// The click handler is attached only when every step above succeeded.
+			// The click handler is attached here, or in the catch below if a step above failed.
 			ex.Click += Navigate_Click;
             }
             catch
             {
+                ex.Click += Navigate_Click;
             }
 			return ex;
 		}
