@@ -206,8 +206,8 @@ namespace Core {
       		title.Gravity = GravityFlags.Right;
       		subtitle.Gravity = GravityFlags.Right;
 			
-      		title.Gravity = GravityFlags.CenterVertical;
-      		subtitle.Gravity = GravityFlags.CenterVertical;			
+      		title.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
+      		subtitle.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;			
 			
       		RelativeLayout.LayoutParams relParamsRight = (RelativeLayout.LayoutParams) layoutTitles.LayoutParameters;
       		relParamsRight.AddRule(LayoutRules.AlignParentRight);
