@@ -501,7 +501,7 @@ namespace Core
 			}
 			else
 			{
-				tvCountdownHours.Text = ts.Hours.ToString();
+				tvCountdownHours.Text = (tvCountdownDays != null ? ts.Hours : (int)ts.TotalHours).ToString();
 			}
 
 			tvCountdownHours.Invalidate();
