@@ -201,9 +201,8 @@ namespace Core
                         {
                             layoutAnimated.Visibility = ViewStates.Visible;
                             layoutExpired.Visibility = ViewStates.Invisible;
-                            // The watermark is computed once from the current UTC time; the shown
-                            // word does not change while the view lives, and the timer only swaps
-                            // it with the clock.
+                            // The watermark is computed from the current UTC time; the timer
+                            // swaps it with the clock and regenerates the word when it swaps back.
                             var watermark = Utilities.GenerateWatermark(activity, DateTime.UtcNow, nodeFlashPass.UpdateResolution, nodeFlashPass.Seed, flashType);
                             var watermarkWord = watermark.Item1;
                             var passColor = watermark.Item2;
@@ -241,7 +240,7 @@ namespace Core
                                         }
                                         else
                                         {
-                                            textTicketCode.Text = watermarkWord;
+                                            textTicketCode.Text = Utilities.GenerateWatermark(activity, DateTime.UtcNow, nodeFlashPass.UpdateResolution, nodeFlashPass.Seed, flashType).Item1;
                                             textTicketTime.Visibility = ViewStates.Gone;
                                             textTicketCode.Visibility = ViewStates.Visible;
                                             wordShowing = true;
