@@ -72,10 +72,10 @@ namespace Core
 
 		public override void OnSaveInstanceState(Bundle savedInstanceState)
 		{
-			savedInstanceState.PutString("nodeID", node.ID);
+			if (node != null) savedInstanceState.PutString("nodeID", node.ID);
 			savedInstanceState.PutString("tagName", tagName);
 
-			if (node.HasTags())
+			if (node != null && node.HasTags())
 			{
 				if (node.Tags.ContainsKey("nodeJSON"))
 				{
@@ -571,8 +571,8 @@ namespace Core
 				{
 					//start timer to show the long processing message
 					timerSlowRequestMessage = new System.Timers.Timer();
-					// The slow-request message appears only if three seconds pass; this timer is
-					// never stopped when the request finishes, so it fires even for fast requests.
+					// The slow-request message appears only if three seconds pass; the timer is
+					// stopped when the request finishes.
 					timerSlowRequestMessage.Interval = 3000;
 					timerSlowRequestMessage.Enabled = true;
 					timerSlowRequestMessage.Start();
@@ -600,15 +600,15 @@ namespace Core
 				// control node, and node is the result.
 				NavigationProcessor.GetNodeForNavAction(navDict, activity, new Action<INode>((INode node) =>
 				{
+					timerSlowRequestMessage?.Stop();
 					if (node != null)
 					{
 						activity.RunOnUiThread(() =>
 						{
 							if (node is Node.Link)
 							{
-								// A Link result navigates using the control node, not the node
-								// that was returned.
-								NavigationProcessor.StartNavigationIntent(this.node, activity);
+								// A Link result navigates using the node that was returned.
+								NavigationProcessor.StartNavigationIntent(node, activity);
 							}
 							else
 							{
@@ -990,21 +990,26 @@ namespace Core
 
 			string strStyleCellBorderWidthDensity = string.Empty;
 			int intStyleCellBorderWidthValue = 1; //default when no border width is specified
+			float fltStyleCellBorderWidthValue = 1;
 
 			//get integer part
 			if (!string.IsNullOrEmpty(strStyleCellBorderWidth))
 			{
-				// The digits and the non-digits are split apart, so "2dp" gives 2 and "dp";
-				// "1.5dp" becomes 15 because the dot is discarded.
-				string numericNumberParseString = new string(strStyleCellBorderWidth.ToCharArray().Where(c => Char.IsDigit(c)).ToArray());
+				// The number and the unit are split apart, so "2dp" gives 2 and "dp";
+				// "1.5dp" gives 1.5 and "dp".
+				string numericNumberParseString = new string(strStyleCellBorderWidth.ToCharArray().Where(c => Char.IsDigit(c) || c == '.').ToArray());
 				Utilities.ConsoleLog(numericNumberParseString);
 				//non-numeric section parse
-				strStyleCellBorderWidthDensity = new string(strStyleCellBorderWidth.ToCharArray().Where(c => !Char.IsDigit(c)).ToArray()).ToLowerInvariant();
+				strStyleCellBorderWidthDensity = new string(strStyleCellBorderWidth.ToCharArray().Where(c => !Char.IsDigit(c) && c != '.').ToArray()).ToLowerInvariant();
 				Utilities.ConsoleLog(strStyleCellBorderWidthDensity);
 
-				// A width made only of letters, such as "dp", leaves an empty digit string, and
-				// int.Parse throws on it.
-				intStyleCellBorderWidthValue = int.Parse(numericNumberParseString);
+				// A width made only of letters, such as "dp", leaves an empty digit string and
+				// keeps the default width.
+				if (float.TryParse(numericNumberParseString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float parsedBorderWidth))
+				{
+					fltStyleCellBorderWidthValue = parsedBorderWidth;
+				}
+				intStyleCellBorderWidthValue = (int)fltStyleCellBorderWidthValue;
 			}
 
 			//add non-numeric section from density check formula
@@ -1014,7 +1019,7 @@ namespace Core
 				// pixels.
 				if (strStyleCellBorderWidthDensity == "dp")
 				{
-					float densityIndependantBorderWidth = (intStyleCellBorderWidthValue * activityDensity);
+					float densityIndependantBorderWidth = (fltStyleCellBorderWidthValue * activityDensity);
 					// A dp width is truncated rather than rounded, so 1 dp at density 1.5 gives a
 					// 1 px stroke.
 					intStyleCellBorderWidthValue = (int)densityIndependantBorderWidth;
@@ -1030,15 +1035,15 @@ namespace Core
 		{
 			try
 			{
-				// Density plus 0.5 is used as the multiplier, so SizeX "100" at density 2.0 gives
-				// 250 px, not 200.
-				float density = (activity.activityDensity + 0.5f);
+				// SizeX is multiplied by density and rounded to the nearest pixel, so SizeX "100"
+				// at density 2.0 gives 200 px.
+				float density = activity.activityDensity;
 
 				// An explicit SizeX replaces the margin-adjusted width worked out by the caller.
 				if (!string.IsNullOrEmpty(styleCellBackgroundImageSizeX))
 				{
 					imageWidthPx = int.Parse(styleCellBackgroundImageSizeX);
-					imageWidthPx = (int)(imageWidthPx * density);
+					imageWidthPx = (int)((imageWidthPx * density) + 0.5f);
 				}
 
 				// The requested width is part of the URL, so each distinct width of the same image
@@ -1071,7 +1076,7 @@ namespace Core
 
 					// The file is written only after the download has fully succeeded, so a failed
 					// request never leaves a partial cache entry behind.
-					FileStream fs = new FileStream(strCachedFilePath, FileMode.OpenOrCreate);
+					FileStream fs = new FileStream(strCachedFilePath, FileMode.Create);
 					await fs.WriteAsync(bytes, 0, bytes.Length);
 					fs.Close();
 					Console.WriteLine();
@@ -1105,7 +1110,11 @@ namespace Core
 						if (editor.IsNinePatch)
 						{
 							//load 9-patch
-							viewGroup.SetBackgroundDrawable(BrowserViewHelper.GetNinePatchDrawable(strCachedFilePath, hashedFilename, (Activity)activity));
+							Activity act = (Activity)activity;
+							act.RunOnUiThread(() =>
+							{
+								viewGroup.SetBackgroundDrawable(BrowserViewHelper.GetNinePatchDrawable(strCachedFilePath, hashedFilename, (Activity)activity));
+							});
 						}
 						else
 						{
@@ -1127,17 +1136,6 @@ namespace Core
 		{
 			Context context = (Context)activity;
 
-			ImageView imageViewBackground = new ImageView(context);
-
-			// The image view is added to the same container that holds the padded content, and it
-			// is aligned to the top and centred horizontally.
-			viewGroup.AddView(imageViewBackground);
-
-			RelativeLayout.LayoutParams layoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
-			layoutParams.AddRule(LayoutRules.CenterHorizontal);
-			layoutParams.AddRule(LayoutRules.AlignParentTop);
-			imageViewBackground.LayoutParameters = layoutParams;
-
 			Android.Graphics.Bitmap bitmap = null;
 			CoreApplication app = (CoreApplication)((Activity)activity).Application;
 			// The bitmap cache is keyed by file path, so every cell that uses the same image at
@@ -1151,13 +1149,23 @@ namespace Core
 				bitmap = await BitmapFactory.DecodeFileAsync(strCachedFilePath);
 				if (app != null) app.BitmapCache[strCachedFilePath] = bitmap;
 			}
-			imageViewBackground.SetImageBitmap(bitmap);
-
 			Activity act = (Activity)activity;
-			// Layout and invalidation are posted to the UI thread because this method can run on a
-			// worker task started from ApplyContainerStyles.
+			// View creation, layout and invalidation are posted to the UI thread because this
+			// method can run on a worker task started from ApplyContainerStyles.
 			act.RunOnUiThread(() =>
 			{
+				ImageView imageViewBackground = new ImageView(context);
+
+				// The image view is added to the same container that holds the padded content, and it
+				// is aligned to the top and centred horizontally.
+				viewGroup.AddView(imageViewBackground);
+
+				RelativeLayout.LayoutParams layoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+				layoutParams.AddRule(LayoutRules.CenterHorizontal);
+				layoutParams.AddRule(LayoutRules.AlignParentTop);
+				imageViewBackground.LayoutParameters = layoutParams;
+
+				imageViewBackground.SetImageBitmap(bitmap);
 				imageViewBackground.RequestLayout();
 				viewGroup.Invalidate();
 			});
@@ -1201,6 +1209,8 @@ namespace Core
 
 			try
 			{
+				timerSlowRequestMessage?.Dispose();
+
 				if (isBucketRemovableItem)
 				{
 					rightIcon.Click -= BucketDeleteIconClick;
