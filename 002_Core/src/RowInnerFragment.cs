@@ -66,10 +66,10 @@ namespace Core
 
 		public override void OnSaveInstanceState(Bundle savedInstanceState)
 		{
-			savedInstanceState.PutString("nodeID", node.ID);
+			if (node != null) savedInstanceState.PutString("nodeID", node.ID);
 			savedInstanceState.PutString("tagName", tagName);
 			//Bundle is limited to 1Mb, probably will only happen in FormContainers. 
-			if (node.HasTags() && node.Tags.ContainsKey("nodeJSON"))
+			if (node != null && node.HasTags() && node.Tags.ContainsKey("nodeJSON"))
 			{
 				// The full node JSON is saved only when the node carries it. Without it, a restore
 				// depends on the node store.
@@ -302,10 +302,11 @@ namespace Core
 					fragmentView.Click -= btnFormControlButton_Click; //remove the OnClick event
 				}
 
+				Timer requestTimer = null;
 				if (!String.IsNullOrEmpty(strSlowRequestMessage))
 				{
 					//contains a message that indicates the app is awaiting a response from the server
-					timerSlowRequestMessage = new Timer();
+					requestTimer = timerSlowRequestMessage = new Timer();
 					timerSlowRequestMessage.Interval = 3000;
 					timerSlowRequestMessage.Enabled = true;
 					timerSlowRequestMessage.Start();
@@ -323,7 +324,7 @@ namespace Core
 							});
 						}
 
-						timerSlowRequestMessage.Stop();
+						requestTimer.Stop();
 					};
                 }
 
@@ -336,15 +337,16 @@ namespace Core
 				// and "this.node" is the tapped button.
 				NavigationProcessor.GetNodeForNavAction(initQueryDict, activity, (node) =>
 				{
+					if (requestTimer != null) requestTimer.Stop();
 					if (node != null)
 					{
 						activity.RunOnUiThread(() =>
 						{
-							// When the answer is a link, navigation starts from this row's own
-							// node. Any other node opens a new browser activity by its ID.
+							// When the answer is a link, navigation starts from that link. Any
+							// other node opens a new browser activity by its ID.
 							if (node is Core.Node.Link)
 							{
-								NavigationProcessor.StartNavigationIntent(this.node, activity);
+								NavigationProcessor.StartNavigationIntent(node, activity);
 							}
 							else
 							{
@@ -646,8 +648,8 @@ namespace Core
 						txtTitle.Gravity = Android.Views.GravityFlags.Right;
 						txtSubtitleOne.Gravity = Android.Views.GravityFlags.Right;
 
-						txtTitle.Gravity = GravityFlags.CenterVertical;
-						txtSubtitleOne.Gravity = GravityFlags.CenterVertical;
+						txtTitle.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
+						txtSubtitleOne.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
 						RelativeLayout.LayoutParams layoutParams = (RelativeLayout.LayoutParams)layoutTextHolder.LayoutParameters;
 						layoutParams.AddRule(LayoutRules.AlignParentRight);
 						layoutTextHolder.LayoutParameters = layoutParams;
