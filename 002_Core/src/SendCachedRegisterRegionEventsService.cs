@@ -18,8 +18,8 @@ namespace Core
         {
             // We want this service to continue running until it is explicitly stopped, so return sticky.
             Utilities.ConsoleLog("SendCachedRegisterRegionEventsService started");
-            // This runs on the main thread and does network requests there while holding the lock.
-            ProcessCachedRegisteredRegionEvents();
+            // This runs on a background thread and does network requests there while holding the lock.
+            System.Threading.Tasks.Task.Run(() => ProcessCachedRegisteredRegionEvents());
             return StartCommandResult.Sticky;
         }
 
