@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Linq;
 using Android.Content;
@@ -37,6 +38,31 @@ namespace Core
         const string cstrCachedRegisteredRegionEventsFile = "registeredregions";
 
         const string cstrAlertNotificationsFile = "alert_notifications.xml";
+
+        private sealed class ActivatedTicketsBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException("Unexpected type in activated tickets data: " + typeName);
+                return type;
+            }
+
+            static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type == typeof(string))
+                    return true;
+                if (!type.IsGenericType)
+                    return false;
+                var name = type.GetGenericTypeDefinition().FullName;
+                if (name != "System.Collections.Generic.Dictionary`2" && name != "System.Collections.Generic.KeyValuePair`2" && name != "System.Collections.Generic.GenericEqualityComparer`1")
+                    return false;
+                return type.GetGenericArguments().All(IsAllowed);
+            }
+        }
 
         public static void SaveSetting(Context context, string name, string value)
         {
@@ -201,7 +227,7 @@ namespace Core
                     {
                         using (Stream fs = File.Open(activatedTicketspath, FileMode.Open))
                         {
-                            var bf = new BinaryFormatter();
+                            var bf = new BinaryFormatter { Binder = new ActivatedTicketsBinder() };
                             var result = bf.Deserialize(fs);
                             if (result is Dictionary<string, Dictionary<string, string>>)
                             {
