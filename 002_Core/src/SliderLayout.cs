@@ -72,7 +72,7 @@ namespace Core
 
         /// <summary>
         /// Runs on every global layout. A layout pass resets the panel's position, so its top is
-        /// set again from lastState. This also resets the draggable band to the pager height.
+        /// set again from lastState. This also resets the draggable band to match lastState.
         /// </summary>
         private void OnLayoutChanged(object sender, EventArgs e)
         {
@@ -81,7 +81,7 @@ namespace Core
 
             tablayoutHeight = tabLayout.MeasuredHeight;
             pagerHeight = viewPager.MeasuredHeight;
-            draggableHeight = pagerHeight;
+            draggableHeight = lastState ? tablayoutHeight : pagerHeight;
         }
 
         protected override void OnFinishInflate()
@@ -230,7 +230,8 @@ namespace Core
                 }
                 else if (mDraggingBorder == settleDest)
                 {
-                    // no need to do anything, it is already at the edge
+                    // no need to move, it is already at the edge
+                    SliderLayout.lastState = false;
                     return;
                 }
 
@@ -268,6 +269,10 @@ namespace Core
                     if (SliderLayout.lastState == settleToOpen)
                         SliderLayout.lastState = !SliderLayout.lastState;
                     ViewCompat.PostInvalidateOnAnimation(this.outerLayout);
+                }
+                else
+                {
+                    SliderLayout.lastState = !settleToOpen;
                 }
             }
 
