@@ -244,9 +244,9 @@ namespace Core
 
             if (bundle != null)
             {
-                // On recreation the node is looked up again by the "nodeID" saved in the bundle,
-                // replacing whatever newInstance set.
-                this.node = app.NodeStore.NodeWithID(bundle.GetString("nodeID"));
+                // On recreation, unless JavaScript has already been evaluated, the node is looked
+                // up again by the "nodeID" saved in the bundle, replacing whatever newInstance set.
+                if (!hasEvaluatedJavascript) this.node = app.NodeStore.NodeWithID(bundle.GetString("nodeID"));
             }
 
             this.layoutInner = this.layoutRoot.FindViewById<RelativeLayout>(Resource.Id.slim_midelix_iterator_relative_layout_inner);
@@ -294,10 +294,10 @@ namespace Core
                 txtView4.Text = node.Tags["Style.Countdown.Subtitle"];
 
                 //wipe the textviews if there is no text
-                if (txtView1.Text == string.Empty) txtView1.Visibility = ViewStates.Gone;
-                if (txtView2.Text == string.Empty) txtView2.Visibility = ViewStates.Gone;
-                if (txtView3.Text == string.Empty) txtView3.Visibility = ViewStates.Gone;
-                if (txtView4.Text == string.Empty) txtView4.Visibility = ViewStates.Gone;
+                txtView1.Visibility = txtView1.Text == string.Empty ? ViewStates.Gone : ViewStates.Visible;
+                txtView2.Visibility = txtView2.Text == string.Empty ? ViewStates.Gone : ViewStates.Visible;
+                txtView3.Visibility = txtView3.Text == string.Empty ? ViewStates.Gone : ViewStates.Visible;
+                txtView4.Visibility = txtView4.Text == string.Empty ? ViewStates.Gone : ViewStates.Visible;
 
                 //v8.5 Set new typeface and style - we do it before 
                 if (node.HasTags() && node.Tags.ContainsKey("Style.Countdown.FontSize"))
@@ -399,10 +399,10 @@ namespace Core
                     var imageY = Convert.ToInt32(node.Tags["Style.Image.Y"]);
 
                     var ratio = (float)colmequals / (float)imageX;
-                    // The ratio is truncated to an int before scaling. For example, colmequals 500
-                    // and imageX 300 give 1.67, which becomes 1, so the height is imageY x 1. Any
-                    // ratio below 1 gives a height of 0.
-                    var rowheightpx = imageY * (int)ratio;
+                    // The height is imageY scaled by the ratio, truncated to whole pixels. For
+                    // example, colmequals 500 and imageX 300 give 1.67, so the height is
+                    // imageY x 1.67.
+                    var rowheightpx = (int)(imageY * ratio);
 
                     imgViewWidthPx = colmequals;
                     imgViewHeightPx = rowheightpx;
@@ -831,7 +831,7 @@ namespace Core
                 // The progress message appears only if the request is still running after 3
                 // seconds. The timer shows it once and then stops itself. Elapsed runs off the UI
                 // thread, which is why the progress call is posted.
-                if (!string.IsNullOrEmpty(strSlowRequestMessage))
+                if (!string.IsNullOrEmpty(strSlowRequestMessage) && !buttonIsDisabled)
                 {
                     timerSlowRequestMessage = new Timer();
                     timerSlowRequestMessage.Interval = 3000; //milliseconds
@@ -864,14 +864,15 @@ namespace Core
                     // while this.node is still the clicked control.
                     NavigationProcessor.GetNodeForNavAction(tags, activity, (node) =>
                     {
+                        if (timerSlowRequestMessage != null) timerSlowRequestMessage.Stop();
                         if (node != null)
                         {
                             activity.RunOnUiThread(() => {
-                                // A Link answer navigates using the control node itself. Any other
+                                // A Link answer navigates using that returned link. Any other
                                 // answer opens a new browser screen on the returned node's ID.
                                 if (node is Node.Link)
                                 {
-                                    NavigationProcessor.StartNavigationIntent(this.node, (ABS_Browser_Activity) activity);             
+                                    NavigationProcessor.StartNavigationIntent(node, (ABS_Browser_Activity) activity);             
                                 }
                                 else
                                 {
@@ -908,6 +909,12 @@ namespace Core
 
         public override void OnDestroyView()
         {
+            if (this.timerInternalUpdate != null)
+            {
+                this.timerInternalUpdate.Stop();
+                this.timerInternalUpdate.Dispose();
+                this.timerInternalUpdate = null;
+            }
             base.OnDestroyView();
         }
 
