@@ -277,9 +277,10 @@ namespace Core
 			// Restore node data
 			if (bundle != null)
 			{
-				// On recreation the node is looked up again by the ID saved in the bundle, because
-				// the field set in newInstance is not restored.
-				node = app.NodeStore.NodeWithID(bundle.GetString("nodeID"));
+				// On recreation, unless JavaScript has already been evaluated, the node is looked up
+				// again by the ID saved in the bundle, because the field set in newInstance is not
+				// restored.
+				if (!hasEvaluatedJavascript) node = app.NodeStore.NodeWithID(bundle.GetString("nodeID"));
 			}
 
 			// Setup inner relative layout
@@ -752,12 +753,12 @@ namespace Core
 			if (Utilities.DeviceIsConnected(activity) == DeviceConnectionStatus.Connected)
 			{
 				// start timer here for slow requests
-				if (!string.IsNullOrEmpty(strSlowRequestMessage))
+				if (!string.IsNullOrEmpty(strSlowRequestMessage) && !buttonIsDisabled)
 				{
 					// start order timer (to display message if request is slow)
 					timerSlowRequestMessage = new System.Timers.Timer();
 					// The progress message appears only if 3 seconds pass. The timer stops itself
-					// after firing once, but nothing here stops it if the request finishes sooner.
+					// after firing once, and it is stopped when the request finishes sooner.
 					timerSlowRequestMessage.Interval = 3000; // 3 seconds
 					timerSlowRequestMessage.Enabled = true;
 					timerSlowRequestMessage.Start();
@@ -791,15 +792,17 @@ namespace Core
 					NavigationProcessor.GetNodeForNavAction(initDict, activity, (node) =>
 					{
 						// handle node
+						if (timerSlowRequestMessage != null)
+							timerSlowRequestMessage.Stop();
 						if (node != null)
 						{
 							activity.RunOnUiThread(delegate ()
 							{
-								// When the server returns a link, navigation goes from this
-								// control's own node, not from the returned one.
+								// When the server returns a link, navigation goes from the
+								// returned link.
 								if (node is Node.Link)
 								{
-									NavigationProcessor.StartNavigationIntent(this.node, activity);
+									NavigationProcessor.StartNavigationIntent(node, activity);
 								}
                                 else
                                 {
@@ -838,6 +841,13 @@ namespace Core
         public override void OnDestroyView()
         {
             base.OnDestroyView();
+
+            if (timerInternalUpdate != null)
+            {
+                timerInternalUpdate.Stop();
+                timerInternalUpdate.Dispose();
+                timerInternalUpdate = null;
+            }
 
             // Do NOT try to save state here, because current instance is detached from activity. 
             //   Save it on OnPause!
