@@ -224,8 +224,8 @@ namespace Core
 
 			if (bundle != null)
 			{
-				//restore state
-				node = app.NodeStore.NodeWithID(bundle.GetString("nodeID"));
+				//restore state (unless JavaScript has already been evaluated)
+				if (!hasEvaluatedJavascript) node = app.NodeStore.NodeWithID(bundle.GetString("nodeID"));
 			}
 
 			//setup layouts
@@ -573,8 +573,12 @@ namespace Core
 					{ "ControlNodeID", node.ID }
 				}, activity, node =>
 				{
+					if (timerSlowRequestMessage != null)
+					{
+						timerSlowRequestMessage.Stop();
+					}
 					// The lambda parameter hides the node field: the returned node decides the
-					// target, but a returned Link navigates using this row's own node.
+					// target, and a returned Link navigates using that returned node.
 					if (node != null)
 					{
 						((Android.App.Activity)activity).RunOnUiThread(() =>
@@ -582,7 +586,7 @@ namespace Core
 							//start new intent
 							if (node is Node.Link)
 							{
-								NavigationProcessor.StartNavigationIntent(this.node, activity);
+								NavigationProcessor.StartNavigationIntent(node, activity);
 							}
 							else
 							{
@@ -894,6 +898,12 @@ namespace Core
 		public override void OnDestroy()
 		{
 			base.OnDestroy();
+
+			if (timerInternalUpdate != null)
+			{
+				timerInternalUpdate.Stop();
+				timerInternalUpdate.Dispose();
+			}
 
 			try
 			{
