@@ -305,15 +305,14 @@ namespace Core
                         editText.InputType = InputTypes.ClassNumber;
                         break;
                     case "Email":
-                        // The class flag is missing here, so the variation is set without
-                        // ClassText.
-                        editText.InputType = InputTypes.TextVariationEmailAddress | InputTypes.TextFlagNoSuggestions;
+                        // The variation is combined with ClassText so the email keyboard applies.
+                        editText.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress | InputTypes.TextFlagNoSuggestions;
                         break;
                     case "Uppercase":
                         // Runs before PopulateEditText, so the text is usually still empty here
                         // and later values are not upper-cased.
                         editText.Text = editText.Text.ToUpper();
-                        editText.InputType = InputTypes.TextFlagCapCharacters;
+                        editText.InputType = InputTypes.ClassText | InputTypes.TextFlagCapCharacters;
                         break;
                 }
             }
@@ -326,7 +325,7 @@ namespace Core
             if (nodeTextBox.Password)
             {
                 editText.TransformationMethod = PasswordTransformationMethod.Instance;
-                editText.InputType = InputTypes.TextVariationPassword | InputTypes.TextFlagNoSuggestions;
+                editText.InputType = InputTypes.ClassText | InputTypes.TextVariationPassword | InputTypes.TextFlagNoSuggestions;
             }
             else
             {
