@@ -93,13 +93,14 @@ namespace Core
         }
 
         /// <summary>
-        /// The tracker starts empty on every view creation. OnActivityCreated replaces it only when
-        /// tabTag had to be restored from the bundle.
+        /// The tracker starts empty on the first view creation and is kept across later ones.
+        /// OnActivityCreated replaces it only when tabTag had to be restored from the bundle.
         /// </summary>
         public override View OnCreateView(LayoutInflater inflater,
                                           ViewGroup container, Bundle bundle)
         {
-            listVoucherNodeFragmentTracker = new List<string>();
+            if (listVoucherNodeFragmentTracker == null)
+                listVoucherNodeFragmentTracker = new List<string>();
 			layoutBrowserMain = inflater.Inflate(Resource.Layout.VoucherWalletFragment, container, false) as RelativeLayout;
             app = (CoreApplication)activity.Application;
 
