@@ -119,12 +119,16 @@ namespace Core
 			{
 				ViewHolder h = holder as ViewHolder;
                 // The row's voucher is matched to its content item by ID. If no item is found, the
-                // title keeps whatever the recycled view showed before.
+                // title is cleared.
                 h.node = app.NodeStore.NodeWithID(tickets[position].ID);
 
                 if (h.node != null) {
 
                     h.txtTitle.Text = h.node.Name;
+                }
+                else
+                {
+                    h.txtTitle.Text = string.Empty;
                 }
 
                 // Views are recycled between positions, so the previous handler is detached before
@@ -133,15 +137,19 @@ namespace Core
                     h.View.Click -= h.ClickHandler;
 
                 // The handler reads h.node when tapped, not at bind time, so it follows the latest
-                // binding of this holder. A null node throws here.
+                // binding of this holder. A null node makes the tap do nothing.
                 h.ClickHandler = (sender, e) =>
                 {
+                    var node = h.node;
+                    if (node == null)
+                        return;
+
                     var c = h.View.Context;
 
                     var details = new Dictionary<string, string>
                     {
                         { "InitType", "Query" },
-                        { "Query", "//@ID='" + h.node.ID + "'" }
+                        { "Query", "//@ID='" + node.ID + "'" }
                     };
 
                     // The lookup may call back off the UI thread, so the activity is started
