@@ -16,19 +16,31 @@ namespace Core
     {
         private EditText editTextTimeDialog;
         public DateTime startTime;
+        private const string ArgStartTicks = "startTicks";
+
+        public TimePickerDialogFragment()
+        {
+        }
 
         /// <summary>
-        /// This constructor takes arguments, so a platform recreation of the fragment cannot
-        /// rebuild these fields.
+        /// This constructor also stores the start time in Arguments, so a platform recreation of the
+        /// fragment can restore it; the text box is not restored, and the time set is then dropped.
         /// </summary>
         public TimePickerDialogFragment(EditText _editTextTimeDialog, DateTime _startTime)
         {
             editTextTimeDialog = _editTextTimeDialog;
             startTime = _startTime;
+            Bundle args = new Bundle();
+            args.PutLong(ArgStartTicks, _startTime.Ticks);
+            Arguments = args;
         }
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
+            if (editTextTimeDialog == null && Arguments != null)
+            {
+                startTime = new DateTime(Arguments.GetLong(ArgStartTicks));
+            }
             return new TimePickerDialog(Activity, this, startTime.Hour, startTime.Minute, Android.Text.Format.DateFormat.Is24HourFormat(Activity));
         }
 
@@ -36,7 +48,10 @@ namespace Core
         {            
             // Year 1, January 1 is only a carrier for the time; only HH:mm is written.
             DateTime date = new DateTime(1, 1, 1, hourOfDay, minute, 0);
-            editTextTimeDialog.Text = date.ToString("HH:mm");
+            if (editTextTimeDialog != null)
+            {
+                editTextTimeDialog.Text = date.ToString("HH:mm");
+            }
         }
     }
 }

@@ -40,6 +40,8 @@ namespace Android.OS
 		public void PutInt (string key, int value) => PutValue (key, value);
 		public int GetInt (string key) => Read (key, 0);
 		public int GetInt (string key, int defaultValue) => Read (key, defaultValue);
+		public void PutLong (string key, long value) => PutValue (key, value);
+		public long GetLong (string key) => Read (key, 0L);
 		public void PutBoolean (string key, bool value) => PutValue (key, value);
 		public bool GetBoolean (string key) => Read (key, false);
 		public void PutFloat (string key, float value) => PutValue (key, value);
