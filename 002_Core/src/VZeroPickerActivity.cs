@@ -21,7 +21,7 @@ using static Core.Node.FormControls;
 
 namespace Core
 {
-    [Activity(Label = "VZero Picker", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden)]
+    [Activity(Label = "VZero Picker", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden)]
     public class VZeroPickerActivity : Base_ActionBarActivity, ICoreActivity
     {
         /// <summary>
@@ -133,8 +133,8 @@ namespace Core
 
                     NodeFactory.FetchNodesWithPartUri(this, strTargetUri, async (nodes) =>
                     {
-                        // If no nodes come back, or the fetch fails, the activity stays open with
-                        // the progress dialog showing.
+                        // If no nodes come back, the activity stays open with the progress dialog
+                        // showing.
                         if (nodes.Count() > 0)
                         {
                             await app.NodeStore.Add(nodes, true, false, false);
@@ -151,6 +151,9 @@ namespace Core
                         }
                     }, ex =>
                     {
+                        HideProgress();
+                        ShowToast("Error " + ex.ToString());
+                        RunOnUiThread(() => Finish());
                     });
                 }    
                 else if (resultCode == Result.Canceled) 
