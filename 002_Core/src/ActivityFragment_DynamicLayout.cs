@@ -88,9 +88,8 @@ namespace Core {
 			// sorts first.
 			listChildren = listNodes.Where (n => n.ParentID == nodeRoot.ID).OrderBy (node => node.SortOrder).ThenBy (node => node.Name).ToList().DistinctBy(n => n.ID);
 
-			// Compares against the exact text "Flow)", closing bracket included; only that ID
-			// chooses the flow layout.
-			if (this.Intent.GetStringExtra ("NodeID") == "Flow)") {
+			// Only the "Flow" node ID chooses the flow layout.
+			if (this.Intent.GetStringExtra ("NodeID") == "Flow") {
 				this.SetContentView (Resource.Layout.layout_activity_flow);
 			} else {
 				this.SetContentView (Resource.Layout.layout_activity_dynamic);
