@@ -32,7 +32,7 @@ namespace Core {
 			listChildren = new List<INode>(listNodes.Where (n => n.ParentID == nodeRoot.ID).OrderBy(node => node.SortOrder).ThenBy (node => node.Name)).DistinctBy (n => n.ID);
 
 
-			if (Intent.GetStringExtra ("NodeID") == "Flow)") {
+			if (Intent.GetStringExtra ("NodeID") == "Flow") {
 				SetContentView (Resource.Layout.MenuFlow);
 			} else {
 				SetContentView (Resource.Layout.MenuFlowGrid);
