@@ -35,7 +35,7 @@ using Response = Com.Creditcall.Response;
 
 namespace Core
 {
-    [Activity(Label = "Pay with Android Pay", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.KeyboardHidden)]
+    [Activity(Label = "Pay with Android Pay", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.KeyboardHidden)]
     public class AndroidPay_CreditcallPickerActivity : Base_ActionBarActivity, ICoreActivity, IResultCallback
     {
         private int environment = 0;
@@ -339,6 +339,9 @@ namespace Core
                             },
                             (ex) =>
                             {
+                                HideProgress();
+                                this.Finish();
+                                ShowToast(app.Localisation.GetStringWithKey("ErrorOccurred"));
                             });
 
                     }
