@@ -147,7 +147,7 @@ namespace Core
         /// <summary>
         /// The payload replaces the token in app.FormValues under the same node ID, and then the
         /// target URI fetch runs. On success the first returned node opens and this activity
-        /// finishes; on failure only a toast is shown.
+        /// finishes; on failure a toast is shown and this activity finishes.
         /// </summary>
         public void verifyPaymentOnServer(string paymentPayload)
         {
@@ -178,6 +178,8 @@ namespace Core
                 RunOnUiThread(() =>
                 {
                     Toast.MakeText(this, "An error occurred when Core Engine tried to process the payment with Adyen", ToastLength.Short).Show();
+                    HideProgress();
+                    Finish();
                 });
             });
         }
