@@ -293,10 +293,10 @@ namespace Core
 					// thread.
 					activity.RunOnUiThread (() => {
 					
-						// A Link response opens the button's own node; any other response opens
+						// A Link response opens the returned link; any other response opens
 						// the browser activity on the returned node's ID.
 						if (node is Node.Link) {
-							NavigationProcessor.StartNavigationIntent (this.node, activity);
+							NavigationProcessor.StartNavigationIntent (node, activity);
 						} else {
 
 							var intent = new Android.Content.Intent();
@@ -598,8 +598,8 @@ namespace Core
 				txtTitle.Gravity = GravityFlags.Right;
 				txtSubtitleOne.Gravity = GravityFlags.Right;
 
-				txtTitle.Gravity = GravityFlags.CenterVertical;
-				txtSubtitleOne.Gravity = GravityFlags.CenterVertical;
+				txtTitle.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
+				txtSubtitleOne.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
 
 				var rightParams = (RelativeLayout.LayoutParams)layoutTextHolder.LayoutParameters;
 				rightParams.AddRule(LayoutRules.AlignParentRight);
