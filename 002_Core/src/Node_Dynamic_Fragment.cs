@@ -407,7 +407,7 @@ namespace Core
 					break;
 				case "right":
 					txtTitle.Gravity = GravityFlags.Right;
-					txtTitle.Gravity = GravityFlags.CenterVertical;
+					txtTitle.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
 					break;
 			}
 		}
@@ -452,8 +452,8 @@ namespace Core
 				case "right":
 					txtTitle.Gravity = GravityFlags.Right;
 					txtSubtitle.Gravity = GravityFlags.Right;
-					txtTitle.Gravity = GravityFlags.CenterVertical;
-					txtSubtitle.Gravity = GravityFlags.CenterVertical;
+					txtTitle.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
+					txtSubtitle.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
 
 					RelativeLayout.LayoutParams layoutTextHolderLayoutParams4 = (RelativeLayout.LayoutParams)layoutTextHolder.LayoutParameters;
 					layoutTextHolderLayoutParams4.AddRule(LayoutRules.AlignParentRight);
@@ -540,18 +540,19 @@ namespace Core
 
 				NavigationProcessor.GetNodeForNavAction(dictQueryStringParameters, (ICoreActivity)this.activity, delegate (INode node)
 				{
+					if (timerSlowRequestMessage != null)
+						timerSlowRequestMessage.Stop();
 					// The callback's node parameter is the server's result and shadows the field.
 					// A null result leaves the screen unchanged.
 					if (node != null)
 					{
 						this.activity.RunOnUiThread(() =>
 						{
-							// A Link result navigates using this fragment's own node, this.node.
-							// Any other result opens the browser activity on the returned node's
-							// ID.
+							// A Link result navigates using the returned node. Any other result
+							// opens the browser activity on the returned node's ID.
 							if (node is Node.Link)
 							{
-								NavigationProcessor.StartNavigationIntent(this.node, (ICoreActivity)this.activity);
+								NavigationProcessor.StartNavigationIntent(node, (ICoreActivity)this.activity);
 							}
 							else
 							{
