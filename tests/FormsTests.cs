@@ -48,7 +48,7 @@ namespace Tests
 				"tap editTextTimeDialog#2", "type DatePicker 2025-06-01", "tap Set",
 				"tap editTextTimeDialog#3", "type TimePicker 14:30", "tap OK",
 				"tap A favourite: tap to undo",                            // image toggle: on -> off
-				"tap ImageView#6",                                         // option picker: the second of three
+				"tap ImageView#6", "tap ImageView#5", "tap ImageView#6",   // option picker: the second of three, again
 				"tap Text message",                                        // order group: Text message off
 				"tap Add a photo", "tap Camera", "camera " + photo,        // image picker
 				"tap Recommend us to a friend", "pick contact \"Jo Bloggs\" \"07700 900456\"", "tap 07700 900456",
