@@ -93,10 +93,15 @@ namespace Tests
 		public void Logging_in_with_google_trades_the_accounts_code_for_a_token_and_logs_that_user_in ()
 		{
 			using var data = new DataFolder ();
-			var run = DeviceRun.RunIn (data, "tap OK", "tap Log in", "tap Log in with Google", "signin alex.tester@example.com", "tap Log in with Google");
+			var run = DeviceRun.RunIn (data, "tap OK", "tap Log in", "tap Log in with Google", "signin nobody", "tap Log in with Google",
+				"signin alex.tester@example.com", "tap Log in with Google");
 			// At first the sign-in page signs nobody in: the login form stays.
 			Assert.StartsWith ("tap Log in with Google\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[3]);
 			Assert.Contains ("\"Log in with your phone number and PIN.\"", run.Screens[3]);
+			// An account the server refuses to trade a token for: the error is shown, the login form stays.
+			Assert.StartsWith ("tap Log in with Google\n== ABS_Browser_Activity (over ABS_Browser_Activity) ==", run.Screens[5]);
+			Assert.Contains ("toast: ", run.Screens[5]);
+			Assert.DoesNotContain ("crash:", run.Output);
 			Assert.Contains ("toast: You have been logged in.", run.Last);
 			Assert.StartsWith ("tap Log in with Google\n== ABS_Browser_Activity ==", run.Last);
 			Assert.DoesNotContain ("\"See your tickets and your account\"", run.Last);
