@@ -115,10 +115,12 @@ namespace Tests
 		[Fact]
 		public void A_pull_to_refresh_and_the_stores_refresh_of_an_expired_page_show_what_the_server_says_now ()
 		{
-			var run = DeviceRun.Run ("tap OK", "tap Charging guide", "tap Questions and answers", "wait 2", "refresh", "back", "wait 8");
+			var run = DeviceRun.Run ("tap OK", "tap Charging guide", "tap Questions and answers", "wait 2", "refresh", "scroll", "scroll", "back", "wait 8");
 			var faq = After (run, "tap Questions and answers");
 			Assert.StartsWith ("Answers as of ", Checked (faq));
 			Assert.NotEqual (Checked (faq), Checked (After (run, "refresh")));
+			// Paging after the refresh shows the next questions once.
+			Assert.Single (System.Text.RegularExpressions.Regex.Matches (After (run, "scroll", 2), "\"Can I get a refund\\?\""));
 			// The guide lives 2 seconds: while it shows, the store asks for it again by itself.
 			var guide = After (run, "back");
 			Assert.StartsWith ("Charger status checked at ", Checked (guide));
