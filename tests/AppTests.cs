@@ -27,7 +27,7 @@ namespace Tests
 			string code = data.QrCode ("CP-17");
 			var run = DeviceRun.RunIn (data, null, ShortWait, "tap OK", "tap Cost calculator", "type \"Minutes of charging\" 30",
 				"tap m_toggle_Switch", "tap OK", "tap m_toggle_Switch#2", "camera " + code, "back", "tap Cost calculator",
-				"tap m_toggle_Switch", "tap Close");
+				"tap m_toggle_Switch", "tap Close", "tap m_toggle_Switch", "back");
 			Assert.Contains ("\"Choose the minutes and the charger for a quote\"", run.Screens[2]);
 			Assert.Contains ("TextView #title \"A note for quote " + Base64 ("S0") + "\"", run.Screens[2]);
 			Assert.Contains ("\"Standard rate: 30 minutes cost £6.00\"", run.Screens[3]);
@@ -43,6 +43,9 @@ namespace Tests
 			Assert.Contains ("TextView #title \"A note for quote " + Base64 ("R30CP-17") + "\"", run.Screens[9]);
 			// alert: a message that waits for Close.
 			Assert.Contains ("TextView #message \"Back to the standard rate\"", run.Screens[10]);
+			// The question again, answered with back: the rate stays and the script is not left waiting.
+			Assert.Contains ("TextView #message \"Rapid chargers cost more. Use the rapid rate?\"", run.Screens[12]);
+			Assert.DoesNotContain ("still busy", run.Last);
 			Assert.Contains ("\"Standard rate: 30 minutes cost £6.00 at charge point CP-17\"", run.Last);
 			Assert.DoesNotContain ("-- dialog", run.Last);
 			Assert.DoesNotContain ("crash:", run.Output);
