@@ -175,6 +175,14 @@ namespace Tests
 			Assert.StartsWith ("adyen-payload-", (string) payments[5]["Token"]);
 		}
 
+		[Fact]
+		public void A_payment_whose_answer_cannot_be_fetched_closes_the_picker_with_an_error ()
+		{
+			var run = DeviceRun.Run ("tap OK", "tap Shop", "tap Charge bundle", "pay ok", "network off", "tap Google Pay");
+			Assert.StartsWith ("tap Google Pay\n== ABS_Browser_Activity", run.Last);
+			Assert.Contains ("toast: An error occurred", run.Last);
+		}
+
 		// ---------------------------------------------------------------- the rules underneath
 
 		static INode Item (string json) => NodeFactory.FromJson (json).First ();
