@@ -1096,7 +1096,7 @@ namespace Core
                 // check createdTimestamp
                 app = (CoreApplication)this.Application;
                 if (app.ShowAppReviewDialog == "true") {
-                    bool is15 = false;
+                    bool firstLaunchIsOldEnough = false;
                     if (!string.IsNullOrEmpty(app.AppFirstLaunchTimestamp)) {
                         try {
                             // The prompt becomes possible only once the stored first-launch time
@@ -1104,12 +1104,12 @@ namespace Core
                             // suppresses the prompt.
                             DateTime created_at = DateTime.Parse(app.AppFirstLaunchTimestamp).AddDays(5);
                             if (created_at < DateTime.UtcNow) {
-                                is15 = true;
+                                firstLaunchIsOldEnough = true;
                             }
                         } catch { return false; }
                     }
 
-                    if (is15) {
+                    if (firstLaunchIsOldEnough) {
                         // The count is kept as a string. The prompt shows when the count is 0 or a
                         // multiple of 5, and the count goes up on every eligible call. Stored "4"
                         // gives no prompt and saves "5"; the next call prompts and saves "6".
