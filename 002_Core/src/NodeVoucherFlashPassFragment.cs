@@ -601,8 +601,8 @@ namespace Core
                         //Hide expiry date for Flash Pass
                         bool voucherHideExpiry = false;
 
-                        // Reads the tag by indexer, so a voucher that has tags but not this key
-                        // throws and goes to the catch, which skips the rest of the expiry text.
+                        // The indexer gives null for a voucher that has tags but not this key, so
+                        // the expiry text is then shown.
                         if (nodeVoucher.HasTags() && nodeVoucher.Tags["Style.Voucher.FlashPassHideExpiry"] == "1")
                         {
                             txtExpiredAR.Visibility = ViewStates.Gone;
