@@ -350,17 +350,17 @@ namespace Core
                                 // the "AreYouSure" title. A second denial saves the node cache,
                                 // shows a dialog that cannot be cancelled, and ends the process 10
                                 // seconds later.
-                                StoragePermissionediedCount++;
-                                if (StoragePermissionediedCount == 1) {
+                                StoragePermissionDeniedCount++;
+                                if (StoragePermissionDeniedCount == 1) {
                                     AlertDialog.Builder permissionerror = RequestStoragePermissionBuilder();
                                     permissionerror.Show();
                                 } else {
-                                    var prompt = permissions[0];
+                                    var permission = permissions[0];
                                     // When this returns false after a denial, the user has chosen
                                     // not to be asked again. The flag then adds advice about
                                     // changing the choice in settings to the next storage dialog.
-                                    bool eprompt = ActivityCompat.ShouldShowRequestPermissionRationale(this, prompt); // false if user neevr prompted or is denied settings permission e.g taps "Never ask again" checkbox, true if user is denied prompted access
-                                    if (!eprompt) {
+                                    bool showRationale = ActivityCompat.ShouldShowRequestPermissionRationale(this, permission); // false if user neevr prompted or is denied settings permission e.g taps "Never ask again" checkbox, true if user is denied prompted access
+                                    if (!showRationale) {
                                         app.AddStorageDeniedSettingsAdvice = true;
                                     }
                                     else {
@@ -434,7 +434,7 @@ namespace Core
             }
         }
 
-        int StoragePermissionediedCount = 0;
+        int StoragePermissionDeniedCount = 0;
         int ReadPhoneStatePermissionDeniedCount = 0;
 
         public void ShowBlockingDialog(string msg) { RunOnUiThread(() => { if (IsFinishing) return; HideBlockingDialog(); blockingDialog = new AlertDialog.Builder(this).SetMessage(msg).SetCancelable(false).Show(); }); }
@@ -553,7 +553,7 @@ namespace Core
             var oktitle = app.Localisation.GetStringWithKey("Information");
             // After one denial the title changes to the "AreYouSure" wording. The message adds
             // settings advice only when the flag set in OnRequestPermissionsResult is on.
-            if (StoragePermissionediedCount > 0) oktitle = app.Localisation.GetStringWithKey("AreYouSure");
+            if (StoragePermissionDeniedCount > 0) oktitle = app.Localisation.GetStringWithKey("AreYouSure");
             builder.SetTitle(oktitle);
 
             var okstr = app.Localisation.GetStringWithKey("AppRequiresStorage");
@@ -601,8 +601,8 @@ namespace Core
 
                 // Assumes the current activity is an ABS_Browser_Activity; any other type throws,
                 // and the catch then skips the permission request.
-                ABS_Browser_Activity carcp = (ABS_Browser_Activity)app.CurrentActivity;
-                carcp.HideProgress();
+                ABS_Browser_Activity browserActivity = (ABS_Browser_Activity)app.CurrentActivity;
+                browserActivity.HideProgress();
 
                 if (ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.Camera)) {
                     var rootView = this.rootView;
@@ -779,14 +779,14 @@ namespace Core
                 if (app != null && !string.IsNullOrEmpty(app.GoogleAnalyticsTrackingId) && (node != null)) {
                     mTracker = app.DefaultTracker; // invoke tracker instance
                     if (node.Tags.ContainsKey("GoogleAnalyticsJson")) {
-                        Dictionary<string, string> dcFwk = JsonConvert.DeserializeObject<Dictionary<string, string>>(node.Tags["GoogleAnalyticsJson"]);
+                        Dictionary<string, string> analyticsFields = JsonConvert.DeserializeObject<Dictionary<string, string>>(node.Tags["GoogleAnalyticsJson"]);
                         ScreenViewBuilder screenBuilder = new ScreenViewBuilder();
 
                         // Build Screen Hit Event
-                        if (dcFwk.ContainsKey("Analytics.Type") && (dcFwk["Analytics.Type"] == "Screen")) {
+                        if (analyticsFields.ContainsKey("Analytics.Type") && (analyticsFields["Analytics.Type"] == "Screen")) {
 
-                            if (dcFwk.ContainsKey("Analytics.Label")) {
-                                mTracker.SetScreenName(dcFwk["Analytics.Label"]);
+                            if (analyticsFields.ContainsKey("Analytics.Label")) {
+                                mTracker.SetScreenName(analyticsFields["Analytics.Label"]);
                             } else {
                                 mTracker.SetScreenName(node.Name);
                             }
@@ -795,8 +795,8 @@ namespace Core
                             // "Analytics.CustomMetric_3" with value "12" sets metric 3 to 12. A
                             // key without an underscore or a non-numeric value throws, and the
                             // outer catch then drops the whole hit.
-                            IEnumerable<KeyValuePair<string, string>> baggedup = dcFwk.Where((kv) => kv.Key.StartsWith("Analytics.CustomMetric"));
-                            baggedup.ForEach((customMetric) => {
+                            IEnumerable<KeyValuePair<string, string>> customMetrics = analyticsFields.Where((kv) => kv.Key.StartsWith("Analytics.CustomMetric"));
+                            customMetrics.ForEach((customMetric) => {
                                 var splitkeyvals = customMetric.Key.Split('_');
                                 var metricIndex = int.Parse(splitkeyvals[1]);
                                 var metricValue = int.Parse(customMetric.Value);
@@ -815,35 +815,35 @@ namespace Core
                         }
 
                         // Build Event
-                        if (dcFwk.ContainsKey("Analytics.Type") && (dcFwk["Analytics.Type"] == "Event")) {
+                        if (analyticsFields.ContainsKey("Analytics.Type") && (analyticsFields["Analytics.Type"] == "Event")) {
                             EventBuilder eventBuilder = new EventBuilder();
 
                             // Label, Action and Category are read by indexer, so all three keys
                             // must exist. If one is missing, the lookup throws and no event is
                             // sent.
-                            if (!string.IsNullOrEmpty(dcFwk["Analytics.Label"]))
-                                eventBuilder.SetLabel(dcFwk["Analytics.Label"]);
+                            if (!string.IsNullOrEmpty(analyticsFields["Analytics.Label"]))
+                                eventBuilder.SetLabel(analyticsFields["Analytics.Label"]);
 
-                            if (!string.IsNullOrEmpty(dcFwk["Analytics.Action"]))
-                                eventBuilder.SetAction(dcFwk["Analytics.Action"]);
+                            if (!string.IsNullOrEmpty(analyticsFields["Analytics.Action"]))
+                                eventBuilder.SetAction(analyticsFields["Analytics.Action"]);
 
-                            if (!string.IsNullOrEmpty(dcFwk["Analytics.Category"]))
-                                eventBuilder.SetCategory(dcFwk["Analytics.Category"]);
+                            if (!string.IsNullOrEmpty(analyticsFields["Analytics.Category"]))
+                                eventBuilder.SetCategory(analyticsFields["Analytics.Category"]);
 
-                            if (dcFwk.ContainsKey("Analytics.Value")) {
-                                var val = Int64.Parse(dcFwk["Analytics.Value"]);
+                            if (analyticsFields.ContainsKey("Analytics.Value")) {
+                                var val = Int64.Parse(analyticsFields["Analytics.Value"]);
                                 eventBuilder.SetValue(val);
                             }
 
-                            if (dcFwk.ContainsKey("Analytics.SetNonInteraction")) {
+                            if (analyticsFields.ContainsKey("Analytics.SetNonInteraction")) {
                                 // Convert.ToBoolean accepts "true" or "false" in any case; any
                                 // other text throws and drops the event.
-                                var dwell = System.Convert.ToBoolean(dcFwk["Analytics.SetNonInteraction"]);
-                                eventBuilder.SetNonInteraction(dwell);
+                                var nonInteraction = System.Convert.ToBoolean(analyticsFields["Analytics.SetNonInteraction"]);
+                                eventBuilder.SetNonInteraction(nonInteraction);
                             }
 
-                            IEnumerable<KeyValuePair<string, string>> baggedup = dcFwk.Where((kv) => kv.Key.StartsWith("Analytics.CustomMetric"));
-                            baggedup.ForEach((customMetric) => {
+                            IEnumerable<KeyValuePair<string, string>> customMetrics = analyticsFields.Where((kv) => kv.Key.StartsWith("Analytics.CustomMetric"));
+                            customMetrics.ForEach((customMetric) => {
                                 var splitkeyvals = customMetric.Key.Split('_');
                                 var metricIndex = int.Parse(splitkeyvals[1]);
                                 var metricValue = int.Parse(customMetric.Value);
@@ -1102,8 +1102,8 @@ namespace Core
                             // The prompt becomes possible only once the stored first-launch time
                             // is more than 5 days in the past. A timestamp that cannot be parsed
                             // suppresses the prompt.
-                            DateTime created_at = DateTime.Parse(app.AppFirstLaunchTimestamp).AddDays(5);
-                            if (created_at < DateTime.UtcNow) {
+                            DateTime promptAllowedFrom = DateTime.Parse(app.AppFirstLaunchTimestamp).AddDays(5);
+                            if (promptAllowedFrom < DateTime.UtcNow) {
                                 firstLaunchIsOldEnough = true;
                             }
                         } catch { return false; }
