@@ -178,7 +178,7 @@ namespace Core
 
                     if (this.node.Tags.ContainsKey("Style.Cell.Keyboard.SubmitControlClickEventWithID"))
                     {
-                        string containerID = this.node.Tags["Style.Cell.Keyboard.SubmitControlClickEventWithID"];
+                        string submitControlID = this.node.Tags["Style.Cell.Keyboard.SubmitControlClickEventWithID"];
 
                         // KeyPress fires for every key, so Handled starts as false to let ordinary
                         // typing through. Only the Down event of Enter is consumed, which gives
@@ -194,7 +194,7 @@ namespace Core
 
                                     var navAction = new Dictionary<string,string>{
                                         { "InitType", "HandleControlClickEvent" },
-                                        { "ControlNodeID", containerID }
+                                        { "ControlNodeID", submitControlID }
                                     };
 
                                     // The node comes back through a callback, so the intent is

@@ -351,12 +351,12 @@ namespace Core
 					}
 				}
 				if (childNode.Tags != null && childNode.Tags.ContainsKey ("Style.Cell.HideIfFalse")) {
-					string hideIfTrueExpression = childNode.Tags ["Style.Cell.HideIfFalse"];
-					string hideIfTrueResult = app.jsEngine.Execute (hideIfTrueExpression).GetCompletionValue ().ToString();
+					string hideIfFalseExpression = childNode.Tags ["Style.Cell.HideIfFalse"];
+					string hideIfFalseResult = app.jsEngine.Execute (hideIfFalseExpression).GetCompletionValue ().ToString();
 
 					// Only the exact text "False" hides the node; values such as 0, "" or
 					// undefined leave it shown.
-					if (hideIfTrueResult == "False") {
+					if (hideIfFalseResult == "False") {
 						hideChildNode = true;
 					}
 				}

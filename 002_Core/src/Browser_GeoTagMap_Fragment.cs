@@ -716,20 +716,20 @@ namespace Core
 
         public void AddMarkersToMap()
         {
-            bool hidePathMarkers = false;
+            bool showPathMarkers = false;
 
-            // Note the negation: hidePathMarkers ends up true when the tag is absent, and then
-            // every point is drawn. When the tag is present, only points with sortOrder 0 are
-            // drawn. When there are no tags at all, the flag stays false.
+            // showPathMarkers ends up true when the tag is absent, and then every point is drawn.
+            // When the tag is present, only points with sortOrder 0 are drawn. When there are no
+            // tags at all, the flag stays false.
             if (nodeGeoTag.Tags != null)
                 if (!nodeGeoTag.Tags.ContainsKey("Style.GeoTag.HidePathMarkers"))
-                    hidePathMarkers = true;
+                    showPathMarkers = true;
 
             for (int i = 0; i < listGeoPoints.Count; i++)
             {
                 var geoPoint = listGeoPoints[i];
 
-                if (!hidePathMarkers)
+                if (!showPathMarkers)
                 {
                     if (geoPoint.sortOrder == 0)
                         CreateMarker(geoPoint);

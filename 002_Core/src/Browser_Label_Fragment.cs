@@ -287,8 +287,8 @@ namespace Core
                             // returns false. A descendant that is not Purchaseable makes the cast
                             // yield null and throws, which the outer catch swallows, leaving the
                             // text empty.
-                            bool hasAtLeastOnePriceAboveZero = nodesOnThisLevelWithOrderable.Any(n => (n as Node.Orderable.Purchaseable).Price != 0);
-                            if (hasAtLeastOnePriceAboveZero)
+                            bool hasNonZeroPrice = nodesOnThisLevelWithOrderable.Any(n => (n as Node.Orderable.Purchaseable).Price != 0);
+                            if (hasNonZeroPrice)
                             {
                                 priceFromString = app.Localisation.GetStringWithKey("From") + " ";
                             }

@@ -1409,17 +1409,17 @@ namespace Core
 			{
 				int i = Utilities.GetNthCharIndex(strAppLinkString, '/', 3);
 
-				string lowerCaseApplink = "part://" + strAppLinkString.Substring(i + 1);
+				string partUri = "part://" + strAppLinkString.Substring(i + 1);
 				string strResult = string.Empty;
-				if (lowerCaseApplink.Contains("?"))
+				if (partUri.Contains("?"))
 				{
-					string[] parameters = lowerCaseApplink.Split('?');
-					string host = parameters[0].ToString();
+					string[] uriParts = partUri.Split('?');
+					string host = uriParts[0];
 					string hostresult = host.Substring(7, host.Length - 7).Replace('.', '/');
-					strResult = hostresult + "?" + parameters[1];
+					strResult = hostresult + "?" + uriParts[1];
 				}
 				else {
-					strResult = lowerCaseApplink.Substring(7, lowerCaseApplink.Length - 7).Replace('.', '/');
+					strResult = partUri.Substring(7, partUri.Length - 7).Replace('.', '/');
 				}
 
                 var result1 = PerformRequest(Caller, strResult, null);

@@ -1943,8 +1943,8 @@ namespace Core {
 						if (activity.voucherStatus == ABS_Browser_Activity.VoucherStatus.active) {
 
 							string strNodeFragTag = "NodeVoucherCountdownFragment-" + childNode.ID;
-							NodeVoucherCountdownFragment expiredFragment = NodeVoucherCountdownFragment.newInstance (childNode, strNodeFragTag, 0f);
-							listChildNodeDataViews.Add (expiredFragment);
+							NodeVoucherCountdownFragment countdownFragment = NodeVoucherCountdownFragment.newInstance (childNode, strNodeFragTag, 0f);
+							listChildNodeDataViews.Add (countdownFragment);
 
 						}
 
@@ -2193,18 +2193,18 @@ namespace Core {
 					// removed.
 					string combinedID = string.Join("|", rowResults.Select(v => v.NodeID).ToArray());
 
-					var jsonString = new Newtonsoft.Json.Linq.JObject();
-					jsonString["ID"] = "Row_" + combinedID;
-					jsonString["Type"] = "Node.Layout.Row";
+					var rowJson = new Newtonsoft.Json.Linq.JObject();
+					rowJson["ID"] = "Row_" + combinedID;
+					rowJson["Type"] = "Node.Layout.Row";
 					// The row takes the sort order of its last member.
-					jsonString["SortOrder"] = rowResults.LastOrDefault().SortOrder;
+					rowJson["SortOrder"] = rowResults.LastOrDefault().SortOrder;
 
 					var tags = new Newtonsoft.Json.Linq.JObject ();
-					jsonString ["Tags"] = tags;
+					rowJson ["Tags"] = tags;
 
-					string jsonStringRow = jsonString.ToString();
+					string jsonStringRow = rowJson.ToString();
 
-					INode rowNode = NodeFactory.GetNode(jsonString);
+					INode rowNode = NodeFactory.GetNode(rowJson);
 
 					List<Browser_Base_Fragment> listChildRowNodeDataViews = new List<Browser_Base_Fragment>();
 

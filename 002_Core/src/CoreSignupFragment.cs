@@ -157,14 +157,14 @@ namespace Core
 										Toast.MakeText (activity, strError, ToastLength.Short).Show ();
 									});
 								});
-							}, (strLoginError) => {
+							}, (strRegisterError) => {
 
 								activity.RunOnUiThread (delegate {
 									activity.HideProgress ();
 									//enable signup button
 									buttonSignupConfirm.Enabled = true;
 									buttonSignupConfirm.Text = app.Localisation.GetStringWithKey ("Signup");
-									Toast.MakeText (activity, strLoginError, ToastLength.Short).Show ();
+									Toast.MakeText (activity, strRegisterError, ToastLength.Short).Show ();
 								});
 							});
 
