@@ -204,7 +204,7 @@ namespace Core
                                     {
                                         if (node != null)
                                         {
-                                            ((Activity)activity).RunOnUiThread(() =>
+                                            activity.RunOnUiThread(() =>
                                             {
                                                 // Link nodes go through the navigation processor.
                                                 // Every other node opens a new browser activity for
@@ -280,7 +280,7 @@ namespace Core
                             if (!isGettingResults)
                             {
                                 isGettingResults = true;
-                                ((Activity)activity).RunOnUiThread(() =>
+                                activity.RunOnUiThread(() =>
                                 {
                                     // show loading spinner before making requests
                                     progressBar.Visibility = ViewStates.Visible;
@@ -303,7 +303,7 @@ namespace Core
                                             // before the list fragment is asked to redraw.
                                             await app.NodeStore.Add(results, true, false, false, true); // overrite with local results
 
-                                            ((Activity)activity).RunOnUiThread(() =>
+                                            activity.RunOnUiThread(() =>
                                             {
                                         
                                                 // hide loading spinner after results have been retrieved
@@ -312,7 +312,7 @@ namespace Core
 
                                                 // The list is updated only if a fragment tagged
                                                 // "list" exists in the activity.
-                                                CoreListFragment fragment = (CoreListFragment)((Android.Support.V4.App.FragmentActivity)activity).SupportFragmentManager.FindFragmentByTag("list");
+                                                CoreListFragment fragment = (CoreListFragment)activity.SupportFragmentManager.FindFragmentByTag("list");
                                                 if (fragment !=null)
                                                 {
                                                     fragment.UpdateViewData();
@@ -506,7 +506,7 @@ namespace Core
 
         private void ScrollEditTextToTop()
         {
-            ((Activity)activity).RunOnUiThread(() =>
+            activity.RunOnUiThread(() =>
             {
                 try
                 {
@@ -824,7 +824,7 @@ namespace Core
                 // Autocomplete fields are not restyled on update.
                 if (!isAutoComplete)
                 {
-                    ((Activity)activity).RunOnUiThread(() =>
+                    activity.RunOnUiThread(() =>
                     {
                         cellStyles = new BrowserViewHelper.CellStyle(node);
                         BrowserViewHelper.SetContainerStyles(activity, cellStyles, fragmentView, node.ID, parentWidthPx);

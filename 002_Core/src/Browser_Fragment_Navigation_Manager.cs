@@ -157,7 +157,7 @@ namespace Core
 		}
 		public override Android.App.Dialog OnCreateDialog (Android.OS.Bundle savedState)
 		{
-			this.app = ((Android.App.Activity)this.activity).Application as CoreApplication;
+			this.app = this.activity.Application as CoreApplication;
 			// DateTime months are 1 to 12, while DatePickerDialog uses 0 to 11; for example, March
 			// (3) is passed as 2.
 			this.datePickerDialog = new Android.App.DatePickerDialog(_context ?? this.activity, _listener, _date.Year, _date.Month - 1, _date.Day);
@@ -230,7 +230,7 @@ namespace Core
 		public override void OnCreate (Bundle savedInstanceState)
 		{
 			base.OnCreate (savedInstanceState);
-			this.app = ((Android.App.Activity)this.activity).Application as CoreApplication;
+			this.app = this.activity.Application as CoreApplication;
 			// This converts dp to px using the activity density, for example 300 dp × 2.0 = 600
 			// px. It must run before any fragments are built, because they are sized from this
 			// value.
@@ -313,7 +313,7 @@ namespace Core
 		/// </summary>
 		public void PopulateListChildNodeData()
 		{
-			var app = ((Android.App.Activity)this.activity).Application as CoreApplication;
+			var app = this.activity.Application as CoreApplication;
 
 			// Children are taken in NodeStore order and not sorted, unlike the children of a
 			// group.
@@ -380,7 +380,7 @@ namespace Core
 						if (childNode.CommonChildType != null) {
 							// Children are ordered by SortOrder, then by Name, so that they keep a
 							// stable order within the group.
-							List<INode> listNextDeepestChildNodes = ((CoreApplication)((Android.App.Activity)this.activity).Application).NodeStore.Children (childNode.ID).OrderBy (node => node.SortOrder).ThenBy (node => node.Name).ToList ();
+							List<INode> listNextDeepestChildNodes = ((CoreApplication)this.activity.Application).NodeStore.Children (childNode.ID).OrderBy (node => node.SortOrder).ThenBy (node => node.Name).ToList ();
 							// This is never set to true, so every child of the group is added.
 							Boolean childGroupNodeIsCollapsed = false;
 							// Image groups add only their children, with no section header for the
@@ -640,7 +640,7 @@ namespace Core
 
 			// The commit is skipped while the activity is finishing, and then the queued adds and
 			// removes are discarded. The list bookkeeping below still runs.
-			if (!((Android.App.Activity)this.activity).IsFinishing) {
+			if (!this.activity.IsFinishing) {
 				fragmentTransaction.CommitAllowingStateLoss ();
 			}
 
@@ -651,7 +651,7 @@ namespace Core
 			listChildNodeDataViews.RemoveAll(f => nodeIDToRemove.Contains(f.node.ID));
 
 			//updates existing fragments - last line of defence
-			if (listRefreshedChildDataViewsToUpdate.Count > 0 && listRefreshedChildNodesToAdd.Count == 0 && listRefreshedChildDataViewsToRemove.Count == 0) { ((Android.App.Activity)this.activity).RunOnUiThread (()=>{ flowLayoutView.RequestLayout(); }); }
+			if (listRefreshedChildDataViewsToUpdate.Count > 0 && listRefreshedChildNodesToAdd.Count == 0 && listRefreshedChildDataViewsToRemove.Count == 0) { this.activity.RunOnUiThread (()=>{ flowLayoutView.RequestLayout(); }); }
 		}
 
 		public override void OnResume ()

@@ -1631,7 +1631,7 @@ namespace Core {
 
 			if (_parent != null) {
 
-				if (((INode)_parent) is Node.Orderable) {
+				if (_parent is Node.Orderable) {
 
 					bool renderFullContent = false;
 
@@ -1642,11 +1642,11 @@ namespace Core {
 					if (renderFullContent == false) {
 						// This is the parent item price
 						string strNodeFragPriceTag = "Browser_Label_Fragment_Parent_Price-" + _parent.ID;
-						Browser_Label_Fragment parentPriceFragment = Browser_Label_Fragment.newInstance(((INode)_parent), strNodeFragPriceTag, 0f);
+						Browser_Label_Fragment parentPriceFragment = Browser_Label_Fragment.newInstance(_parent, strNodeFragPriceTag, 0f);
 						listParentNodeDataViews.Add(parentPriceFragment);
 
 						string strNodeFragTag = "Browser_AddToBucketButton_Fragment-" + _parent.ID;
-						Browser_AddToBucketButton_Fragment btnBucketFragment = Browser_AddToBucketButton_Fragment.newInstance(((INode)_parent), strNodeFragTag);
+						Browser_AddToBucketButton_Fragment btnBucketFragment = Browser_AddToBucketButton_Fragment.newInstance(_parent, strNodeFragTag);
 						listParentNodeDataViews.Add(btnBucketFragment);
 
 					}
@@ -1655,7 +1655,7 @@ namespace Core {
 
 				if (!string.IsNullOrEmpty(_parent.Desc)) {
 					string strNodeFragDescTag = "Browser_Label_Fragment_Parent_Desc-" + _parent.ID;
-					Browser_Label_Fragment parentDescriptionFragment = Browser_Label_Fragment.newInstance(((INode)_parent), strNodeFragDescTag, 0f);
+					Browser_Label_Fragment parentDescriptionFragment = Browser_Label_Fragment.newInstance(_parent, strNodeFragDescTag, 0f);
 					listParentNodeDataViews.Add(parentDescriptionFragment);
 
 				}
@@ -1776,15 +1776,15 @@ namespace Core {
 
 					if (childNode is Node.Media.Image) {
 						string strNodeFragTag = "Browser_Image_Fragment-" + childNode.ID;
-						Browser_Image_Fragment nodeFragment = Browser_Image_Fragment.newInstance(((INode)childNode), strNodeFragTag, 0f);
+						Browser_Image_Fragment nodeFragment = Browser_Image_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.FormControls.Label) {
 						string strNodeFragTag = "Browser_Label_Fragment-" + childNode.ID;
-						Browser_Label_Fragment nodeFragment = Browser_Label_Fragment.newInstance(((INode)childNode), strNodeFragTag, 0f);
+						Browser_Label_Fragment nodeFragment = Browser_Label_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.FormControls.TextBox) {
 						string strNodeFragTag = "Browser_FormTextBox_Fragment-" + childNode.ID;
-						Browser_FormTextBox_Fragment nodeFragment = Browser_FormTextBox_Fragment.newInstance(((INode)childNode), strNodeFragTag, 0f);
+						Browser_FormTextBox_Fragment nodeFragment = Browser_FormTextBox_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.FormControls.Button) {
 
@@ -1792,12 +1792,12 @@ namespace Core {
 
 						if (childNode.Tags != null && childNode.Tags.ContainsKey ("Style.Cell.HideNativeWidgets")) {
 							string strNodeFragTag = "Browser_Node_Fragment-" + childNode.ID;
-							Browser_Node_Fragment nodeFragment = Browser_Node_Fragment.newInstance(((INode)childNode), strNodeFragTag, 0f, true);
+							Browser_Node_Fragment nodeFragment = Browser_Node_Fragment.newInstance(childNode, strNodeFragTag, 0f, true);
 							listChildNodeDataViews.Add(nodeFragment);
 						} else {
 
 							string strNodeFragTag = "Browser_FormButton_Fragment-" + childNode.ID;
-							Browser_FormButton_Fragment nodeFragment = Browser_FormButton_Fragment.newInstance(((INode)childNode), strNodeFragTag, 0f, false);
+							Browser_FormButton_Fragment nodeFragment = Browser_FormButton_Fragment.newInstance(childNode, strNodeFragTag, 0f, false);
 							listChildNodeDataViews.Add(nodeFragment);
 						}
 
@@ -1805,18 +1805,18 @@ namespace Core {
 					else if (childNode is Node.FormControls.ListBox)
 					{
 						string strNodeFragTag = "Browser_FormListBox_Fragment-" + childNode.ID;
-						Browser_FormListBox_Fragment nodeFragment = Browser_FormListBox_Fragment.newInstance((INode)childNode, strNodeFragTag, 0f);
+						Browser_FormListBox_Fragment nodeFragment = Browser_FormListBox_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.FormControls.Toggle)
 					{
 						string strNodeFragTag = "Browser_FormToggle_Fragment-" + childNode.ID;
-						Browser_FormToggle_Fragment nodeFragment = Browser_FormToggle_Fragment.newInstance((INode)childNode, strNodeFragTag, 0f);
+						Browser_FormToggle_Fragment nodeFragment = Browser_FormToggle_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.FormControls.ImageToggle)
 					{
 						string strNodeFragTag = "Browser_FormImageToggle_Fragment-" + childNode.ID;
 
-						Slim_ImageToggle_Fragment nodeFragment = Slim_ImageToggle_Fragment.newInstance((INode)childNode, strNodeFragTag, activity.activityWidthPx);
+						Slim_ImageToggle_Fragment nodeFragment = Slim_ImageToggle_Fragment.newInstance(childNode, strNodeFragTag, activity.activityWidthPx);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.FormControls.DateTimePicker)
 					{
@@ -1825,64 +1825,64 @@ namespace Core {
 						switch (dtPicker.PickerType) {					
 						case "Date" :
 							string strNodeFragDateTag = "Browser_DatePicker_Fragment-" + childNode.ID;
-							Browser_DatePicker_Fragment dateFragment = Browser_DatePicker_Fragment.newInstance((INode)childNode, strNodeFragDateTag, 0f);
+							Browser_DatePicker_Fragment dateFragment = Browser_DatePicker_Fragment.newInstance(childNode, strNodeFragDateTag, 0f);
 							listChildNodeDataViews.Add(dateFragment);
 							break;
 
 						case "Time" :
 							string strNodeFragTimeTag = "Browser_TimePicker_Fragment-" + childNode.ID;
-							Browser_TimePicker_Fragment timeFragment = Browser_TimePicker_Fragment.newInstance((INode)childNode, strNodeFragTimeTag, 0f);
+							Browser_TimePicker_Fragment timeFragment = Browser_TimePicker_Fragment.newInstance(childNode, strNodeFragTimeTag, 0f);
 							listChildNodeDataViews.Add(timeFragment);
 							break;
 						}			
 					} else if (childNode is Node.FormControls.SecureWalletPicker)
 					{
 						string strNodeFragTag = "Browser_FormSecureWalletPicker_Fragment-" + childNode.ID;
-						Browser_FormSecureWalletPicker_Fragment nodeFragment = Browser_FormSecureWalletPicker_Fragment.newInstance((INode)childNode, strNodeFragTag, 0f);
+						Browser_FormSecureWalletPicker_Fragment nodeFragment = Browser_FormSecureWalletPicker_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.FormControls.ImagePicker)
 					{
 						string strNodeFragTag = "Browser_FormImagePicker_Fragment-" + childNode.ID;
-						Browser_FormImagePicker_Fragment nodeFragment = Browser_FormImagePicker_Fragment.newInstance((INode)childNode, strNodeFragTag, 0f);
+						Browser_FormImagePicker_Fragment nodeFragment = Browser_FormImagePicker_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.FormControls.OptionPicker)
 					{
 						string strNodeFragTag = "Browser_FormOptionPicker_Fragment-" + childNode.ID;
-						Browser_FormOptionPicker_Fragment nodeFragment = Browser_FormOptionPicker_Fragment.newInstance((INode)childNode, strNodeFragTag, 0f);
+						Browser_FormOptionPicker_Fragment nodeFragment = Browser_FormOptionPicker_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.FormControls.OrderGroup)
 					{
 						string strNodeFragTag = "Browser_OrderGroupPicker_Fragment-" + childNode.ID;
-						Browser_FormOrderGroup_Fragment nodeFragment = Browser_FormOrderGroup_Fragment.newInstance((INode)childNode, strNodeFragTag, 0f);
+						Browser_FormOrderGroup_Fragment nodeFragment = Browser_FormOrderGroup_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);	
 					} else if (childNode is Node.FormControls.ContactPicker)
 					{
 						string strNodeFragTag = "Browser_FormContactPicker_Fragment-" + childNode.ID;
-						Browser_FormContactPicker_Fragment nodeFragment = Browser_FormContactPicker_Fragment.newInstance((INode)childNode, strNodeFragTag, 0f);
+						Browser_FormContactPicker_Fragment nodeFragment = Browser_FormContactPicker_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.Orderable.Option)
 					{
 						// This tag has no node ID, so every option fragment shares it and lookups
 						// by tag return only one of them.
 						string strNodeFragTag = "Browser_OrderableOption_Fragment";
-						Browser_OrderableOption_Fragment nodeFragment = Browser_OrderableOption_Fragment.newInstance((INode)childNode, strNodeFragTag);
+						Browser_OrderableOption_Fragment nodeFragment = Browser_OrderableOption_Fragment.newInstance(childNode, strNodeFragTag);
 						listChildNodeDataViews.Add(nodeFragment);
 					} else if (childNode is Node.Orderable)
 					{
 						string strNodeFragTag = "Browser_Node_Fragment-" + childNode.ID;
-						Browser_Node_Fragment nodeFragment = Browser_Node_Fragment.newInstance(((INode)childNode), strNodeFragTag, 0f, false);
+						Browser_Node_Fragment nodeFragment = Browser_Node_Fragment.newInstance(childNode, strNodeFragTag, 0f, false);
 						listChildNodeDataViews.Add(nodeFragment);
 					}
 					else if (childNode is Node.Data.Dictionary)
 					{
 						string strNodeFragTag = "Browser_DataDictionary_Fragment-" + childNode.ID;
-						Browser_DataDictionary_Fragment nodeFragment = Browser_DataDictionary_Fragment.newInstance(((INode)childNode), strNodeFragTag);
+						Browser_DataDictionary_Fragment nodeFragment = Browser_DataDictionary_Fragment.newInstance(childNode, strNodeFragTag);
 						listChildNodeDataViews.Add(nodeFragment);
 					}
 					else if (childNode is Node.Data.Dictionary.KeyValuePair)
 					{
 						string strNodeFragTag = "Browser_DataDictionaryKeyValue_Fragment-" + childNode.ID;
-						Browser_DataDictionaryKeyValue_Fragment nodeFragment = Browser_DataDictionaryKeyValue_Fragment.newInstance(((INode)childNode), strNodeFragTag, 0f);
+						Browser_DataDictionaryKeyValue_Fragment nodeFragment = Browser_DataDictionaryKeyValue_Fragment.newInstance(childNode, strNodeFragTag, 0f);
 						listChildNodeDataViews.Add(nodeFragment);
 					}
 
@@ -1908,12 +1908,12 @@ namespace Core {
 							if (childNode.Tags != null && childNode.Tags.ContainsKey ("Style.Cell.HideNativeWidgets")) {
 
 								string strNodeFragTag = "Browser_Node_Fragment-" + childNode.ID;
-								Browser_Node_Fragment nodeFragment = Browser_Node_Fragment.newInstance(((INode)childNode), strNodeFragTag, 0f, true);
+								Browser_Node_Fragment nodeFragment = Browser_Node_Fragment.newInstance(childNode, strNodeFragTag, 0f, true);
 								listChildNodeDataViews.Add(nodeFragment);
 							} else {
 
 								string strNodeFragTag = "NodeVoucherActivatorFragment-" + childNode.ID;
-								NodeVoucherActivatorFragment btn = NodeVoucherActivatorFragment.newInstance(((INode)childNode), strNodeFragTag);
+								NodeVoucherActivatorFragment btn = NodeVoucherActivatorFragment.newInstance(childNode, strNodeFragTag);
 								listChildNodeDataViews.Add(btn);
 
 							}   
@@ -1964,16 +1964,16 @@ namespace Core {
 					{
 						if (childNode.Type == "Node.Group") {
 							string strNodeFragTag = "Browser_SectionHeader_Fragment-" + childNode.ID;
-							Browser_SectionHeader_Fragment groupFragment = Browser_SectionHeader_Fragment.newInstance ((INode)childNode, strNodeFragTag, 0f);
+							Browser_SectionHeader_Fragment groupFragment = Browser_SectionHeader_Fragment.newInstance (childNode, strNodeFragTag, 0f);
 							listChildNodeDataViews.Add (groupFragment);
 						} else if (childNode is Node.FormControls.ContextItem == false) {
 							if (app.PackageName == "net.galnora.midelixbuses" && childNode.HasTags() && childNode.Tags.ContainsKey("Node.CustomFragment") && childNode.Tags["Node.CustomFragment"] == "MidelixTicketIterator") {
 								string strNodeFragTag = "Slim_MidelixTicketIterator_Fragment-" + childNode.ID;
-								Slim_MidelixTicketIterator_Fragment nodeFragment = Slim_MidelixTicketIterator_Fragment.newInstance(((INode)childNode), strNodeFragTag, activity.activityWidthPx);
+								Slim_MidelixTicketIterator_Fragment nodeFragment = Slim_MidelixTicketIterator_Fragment.newInstance(childNode, strNodeFragTag, activity.activityWidthPx);
 								listChildNodeDataViews.Add(nodeFragment);
 							} else {
 								string strNodeFragTag = "Browser_Node_Fragment-" + childNode.ID;
-								Browser_Node_Fragment nodeFragment = Browser_Node_Fragment.newInstance(((INode)childNode), strNodeFragTag, 0f, false);
+								Browser_Node_Fragment nodeFragment = Browser_Node_Fragment.newInstance(childNode, strNodeFragTag, 0f, false);
 								listChildNodeDataViews.Add(nodeFragment);
 							}
 						}
@@ -2263,7 +2263,7 @@ namespace Core {
 					}
 
 					string strNodeFragTag = "Browser_Row_Fragment-" + rowNode.ID;
-					Browser_Row_Fragment rowDV = Browser_Row_Fragment.newInstance(((INode)rowNode), strNodeFragTag, listChildRowNodeDataViews, jsonStringRow, 0f);
+					Browser_Row_Fragment rowDV = Browser_Row_Fragment.newInstance(rowNode, strNodeFragTag, listChildRowNodeDataViews, jsonStringRow, 0f);
 					listChildNodeDataViews.Add(rowDV);
 				}
 			}
