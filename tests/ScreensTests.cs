@@ -1,4 +1,4 @@
-// Screens no other job opens: the photo zoom of a flash pass's holder photo, and the test screens that show
+// Screens no other test opens: the photo zoom of a flash pass's holder photo, and the test screens that show
 // the children of the node named by their NodeID extra (started as `adb shell am start` would).
 using System;
 using Xunit;

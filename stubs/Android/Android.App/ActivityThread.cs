@@ -972,7 +972,7 @@ namespace Android.App
 				var rec = Record (type);
 				if (rec == null) {
 					if ((flags & Bind.AutoCreate) == 0) {
-						// Android waits for the service to be started; here it connects when it next starts.
+						// Android would connect once the service is started; here the binding is dropped.
 						return;
 					}
 					rec = CreateService (type);

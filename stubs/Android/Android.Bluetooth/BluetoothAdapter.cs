@@ -1,5 +1,5 @@
-// Stand-in for Android's BluetoothAdapter: the device's Bluetooth radio, which the device may switch on or
-// off (off unless it says otherwise) or take away (no adapter).
+// Stand-in for Android's BluetoothAdapter: the device's Bluetooth radio, always present
+// and off.
 
 namespace Android.Bluetooth
 {
@@ -9,7 +9,7 @@ namespace Android.Bluetooth
 
 		BluetoothAdapter () { }
 
-		/// <summary>The device's adapter, or null when the device has no Bluetooth.</summary>
+		/// <summary>The device's adapter.</summary>
 		public static BluetoothAdapter DefaultAdapter => adapter;
 
 		public bool IsEnabled { get; private set; }

@@ -1,5 +1,5 @@
 // Stand-in for Android's PackageManager and what it describes (PackageInfo, ApplicationInfo,
-// ResolveInfo...) and the enums of Android.Content.PM. The device has this one app installed; what the
+// ResolveInfo...) and the enums of Android.Content.PM. The device has this app (and any others it installs beside it); what the
 // manager says about it comes from the app's AndroidManifest.xml.
 using System;
 using System.Collections.Generic;

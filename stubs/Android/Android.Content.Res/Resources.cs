@@ -1,5 +1,5 @@
 // Stand-in for Android's Resources, Resources.Theme, AssetManager and Configuration. Values come from
-// the app's AppDirectory/Resources/values*/*.xml (strings, colors, dimensions, integers, booleans,
+// the app's AppDirectory/Resources/values/*.xml (strings, colors, dimensions, integers, booleans,
 // arrays, styles), drawables from AppDirectory/Resources/<type>/, assets from AppDirectory/Assets/.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stands in for the Google Maps Android API's map objects (com.google.android.gms.maps.model:
-// Marker and MarkerOptions, Polyline and PolylineOptions, Circle and CircleOptions,
+// Marker and MarkerOptions, Polyline and PolylineOptions, CircleOptions,
 // BitmapDescriptor and BitmapDescriptorFactory). Markers keep what the app sets, their icons included,
 // so the device can list and tap them; nothing is drawn.
 using Android.Graphics;

@@ -33,7 +33,7 @@ namespace Android.OS
 
 	public static class Process
 	{
-		// Android gives the first installed app uid 10000 + n; the stand-in app is alone on the device.
+		// Android gives the first installed app uid 10000 + n; apps the device installs beside it get the uids after it.
 		public const int FirstApplicationUid = 10000;
 
 		public static int MyPid () => System.Environment.ProcessId;

@@ -1,6 +1,6 @@
 // Stand-in for Android's view animations (Android.Views.Animations): nothing moves on screen, but an
 // animation keeps its settings and, when started on a view, ends after its duration on the UI thread
-// (raising AnimationStart / AnimationEnd); one that repeats forever never ends.
+// (raising AnimationEnd); one that repeats forever never ends.
 using System;
 using System.IO;
 using System.Xml;

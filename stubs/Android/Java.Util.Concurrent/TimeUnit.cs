@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android's Java.Util.Concurrent.TimeUnit (a Java enum). There is no Java VM here and
-// 001 only passes a TimeUnit on to Java constructors, so the peer carries just the
-// wrapping constructor; the enum constants and methods are left out.
+// 001 only passes a TimeUnit on to Java constructors, so the peer is empty; the enum
+// constants and methods are left out.
 
 namespace Java.Util.Concurrent
 {
