@@ -55,7 +55,7 @@ namespace Core
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-            View ex = InitialiseBaseLayout(inflater, container, savedInstanceState);
+            View view = InitialiseBaseLayout(inflater, container, savedInstanceState);
 
             try{
 			// If the node is not an image, nodeImage is null. The next use then throws, and the
@@ -94,7 +94,7 @@ namespace Core
 
 				SetUpView(imgView, imageViewWidthPx, imageViewHeightPx);
 
-			ex.Click += Navigate_Click;
+			view.Click += Navigate_Click;
 			// Adds the ripple only when there is a link, so images without a link give no touch
 			// feedback.
 			if (!string.IsNullOrEmpty (nodeImage.LinkUri))
@@ -107,7 +107,7 @@ namespace Core
             catch
             {
             }
-			return ex;
+			return view;
 		}
 
 		public override void OnResume()

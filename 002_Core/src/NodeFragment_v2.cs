@@ -47,7 +47,7 @@ namespace Core
 		{
             // Everything below is inside one catch-all, so any failure leaves the base layout
             // shown with only the click handler attached.
-            View ex = InitialiseBaseLayout(inflater, container, bundle);
+            View view = InitialiseBaseLayout(inflater, container, bundle);
             try{
 			bool hasIcon = false;
 			string textAlignment = "";
@@ -362,13 +362,13 @@ namespace Core
             }
 
 			// The click handler is attached here, or in the catch below if a step above failed.
-			ex.Click += Navigate_Click;
+			view.Click += Navigate_Click;
             }
             catch
             {
-                ex.Click += Navigate_Click;
+                view.Click += Navigate_Click;
             }
-			return ex;
+			return view;
 		}
 	}
 }

@@ -89,7 +89,7 @@ namespace Core
 			int iconWidthPx = 0;
 			int iconHeightPx = 0;
 
-			int idTxtTitle = 0;
+			int iconViewID = 0;
 			int idRightIcon = 0;
 
 			if (node.Tags != null && node.Tags.ContainsKey("Style.Icon"))
@@ -98,7 +98,7 @@ namespace Core
 				icon.Id = View.GenerateViewId();
 				// Holds the icon's generated id so the text can be placed to the right of it. It
 				// stays 0 when there is no icon, and the RightOf rules below are then skipped.
-				idTxtTitle = icon.Id;
+				iconViewID = icon.Id;
 
 				icon.SetScaleType(ImageView.ScaleType.FitCenter);
 
@@ -238,9 +238,9 @@ namespace Core
 					RelativeLayout.LayoutParams txtTitleLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 					txtTitleLayoutParams.AddRule(LayoutRules.CenterVertical);
 
-					if (idTxtTitle != 0)
+					if (iconViewID != 0)
 					{
-						txtTitleLayoutParams.AddRule(LayoutRules.RightOf, idTxtTitle);
+						txtTitleLayoutParams.AddRule(LayoutRules.RightOf, iconViewID);
 					}
 
 					txtTitle.LayoutParameters = txtTitleLayoutParams;
@@ -261,9 +261,9 @@ namespace Core
 					RelativeLayout.LayoutParams layoutTextHolderLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 					layoutTextHolderLayoutParams.AddRule(LayoutRules.CenterVertical);
 
-					if (idTxtTitle != 0)
+					if (iconViewID != 0)
 					{
-						layoutTextHolderLayoutParams.AddRule(LayoutRules.RightOf, idTxtTitle);
+						layoutTextHolderLayoutParams.AddRule(LayoutRules.RightOf, iconViewID);
 					}
 
 					// Keeps the stacked text from running under the delete icon pinned to the

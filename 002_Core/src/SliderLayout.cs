@@ -111,14 +111,14 @@ namespace Core
         {
             int[] location = new int[2];
             tabLayout.GetLocationOnScreen(location);
-            // viewX holds a Y value: the band's lower edge on screen, tab top plus
-            // draggableHeight. Both edges are left out.
-            int viewX = location[1] + draggableHeight;
-            int viewY = location[1];
+            // The band's lower edge on screen is the tab top plus draggableHeight. Both edges
+            // are left out.
+            int bandBottomY = location[1] + draggableHeight;
+            int bandTopY = location[1];
 
             int eventY = (int)ev.RawY;
 
-            return eventY > viewY && eventY < viewX;
+            return eventY > bandTopY && eventY < bandBottomY;
         }
 
         static int mDraggingState = 0;
@@ -238,41 +238,41 @@ namespace Core
                 // A downward fling over 1000 px/s picks mVerticalRange and an upward one picks
                 // targetOrigY. Otherwise half of mVerticalRange decides: top 900 with range 1600
                 // goes to 1600. A top exactly at half stays false.
-                bool settleToOpen = false;
+                bool settleToClosed = false;
 
                 // Fling takes precedence.
                 if (yvel > AUTO_OPEN_SPEED_LIMIT)
                 {
                     // speed has priority over position.
-                    settleToOpen = true;
+                    settleToClosed = true;
                 }
                 else if (yvel < -AUTO_OPEN_SPEED_LIMIT)
                 {
-                    settleToOpen = false;
+                    settleToClosed = false;
                 }
                 else if (mDraggingBorder > settleDest / 2f)
                 {  // Past the mid-line? Settle to closed.
-                    settleToOpen = true;
+                    settleToClosed = true;
                 }
                 else if (mDraggingBorder < settleDest / 2f)
                 { // Otherwise, settle to open. 
-                    settleToOpen = false;
+                    settleToClosed = false;
                 }
 
-                int settleDestY = settleToOpen ? mVerticalRange : targetOrigY;
+                int settleDestY = settleToClosed ? mVerticalRange : targetOrigY;
 
                 // This returns false when the view is already at settleDestY. Otherwise lastState
-                // ends as the opposite of settleToOpen, which keeps the next layout at
+                // ends as the opposite of settleToClosed, which keeps the next layout at
                 // settleDestY.
                 if (mDragHelper.SettleCapturedViewAt(0, settleDestY))
                 {
-                    if (SliderLayout.lastState == settleToOpen)
+                    if (SliderLayout.lastState == settleToClosed)
                         SliderLayout.lastState = !SliderLayout.lastState;
                     ViewCompat.PostInvalidateOnAnimation(this.outerLayout);
                 }
                 else
                 {
-                    SliderLayout.lastState = !settleToOpen;
+                    SliderLayout.lastState = !settleToClosed;
                 }
             }
 

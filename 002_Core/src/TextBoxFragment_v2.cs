@@ -66,7 +66,7 @@ namespace Core
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-            View ex = InitialiseBaseLayout(inflater, container, savedInstanceState);
+            View view = InitialiseBaseLayout(inflater, container, savedInstanceState);
 
             try{
 			nodeTextBox = node as Node.FormControls.TextBox;
@@ -212,7 +212,7 @@ namespace Core
             {
             }
 
-            return ex;
+            return view;
 		}
 
 		public override void OnResume()

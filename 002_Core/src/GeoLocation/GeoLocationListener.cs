@@ -21,7 +21,7 @@ namespace Core.GeoLocation
 
         public GeoLocationListener(LocationManager manager, Activity activity, int updateInterval, int distanceMetres)
         {
-            var hiResProvider = new Criteria
+            var criteria = new Criteria
             {
                 Accuracy = Accuracy.NoRequirement,
                 PowerRequirement = Power.NoRequirement,
@@ -29,7 +29,7 @@ namespace Core.GeoLocation
             };
 
             // Passing true restricts the choice to providers that are currently enabled.
-            locationProvider = manager.GetBestProvider(hiResProvider, true);
+            locationProvider = manager.GetBestProvider(criteria, true);
 
 
             if (locationProvider == null)
@@ -37,11 +37,11 @@ namespace Core.GeoLocation
                 Utilities.ConsoleLog("LocationManager did not return a best provider. Perhaps this is a Samsung Galaxy device, or GPS is just disabled?");
                 Utilities.ConsoleLog("Trying to get just the first provider...");
 
-                IList<string> allhiResProviders = manager.GetProviders(hiResProvider, true);
+                IList<string> matchingProviders = manager.GetProviders(criteria, true);
 
-                if (allhiResProviders.Any())
+                if (matchingProviders.Any())
                 {
-                    locationProvider = allhiResProviders.First();
+                    locationProvider = matchingProviders.First();
                 }
                 else
                 {
