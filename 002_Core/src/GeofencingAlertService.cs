@@ -273,7 +273,7 @@ namespace Core
 	{
 		protected const string TAG = "geofence-alert-transitions-service";
 
-		public GeofenceAlertTransitionsIntentService() : base("geofence-alert-transitions-service")
+		public GeofenceAlertTransitionsIntentService() : base(TAG)
 		{ }
 
 		protected override void OnHandleIntent(Intent intent)

@@ -533,8 +533,8 @@ namespace Core
 			activityDensity = Resources.DisplayMetrics.Density;
 			// Pixels are divided by density to give dp; for example, 1920 px high at density 3.0
 			// gives 640 dp.
-			activityHeightDp = ((float)metrics.HeightPixels) / (float)activityDensity;
-			activityWidthDp = ((float)metrics.WidthPixels) / (float)activityDensity;
+			activityHeightDp = ((float)metrics.HeightPixels) / activityDensity;
+			activityWidthDp = ((float)metrics.WidthPixels) / activityDensity;
 			activityWidthPx = (float)metrics.WidthPixels;
 		}
 

@@ -38,7 +38,7 @@ namespace Core
                     float activityWidth = intent.GetFloatExtra("activity-width-px", 0);
                     activityWidth -= 30;
                     Matrix matrix = new Matrix();
-                    float scaleFactor = (float)activityWidth / b.Width;
+                    float scaleFactor = activityWidth / b.Width;
                     matrix.PostScale(scaleFactor, scaleFactor);
                     resizedBitmap = Bitmap.CreateBitmap(b, 0, 0,
                     b.Width, b.Height,matrix, false);

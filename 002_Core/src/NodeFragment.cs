@@ -174,7 +174,7 @@ namespace Core
                 {
 
                         fragmentView.Click +=  delegate {
-                            NavigationProcessor.StartNavigationIntent(node, (ICoreActivity)activity);
+                            NavigationProcessor.StartNavigationIntent(node, activity);
                         };
 
                 }
@@ -282,7 +282,7 @@ namespace Core
 		// hides the field, so this.node is the button itself.
 		NavigationProcessor.GetNodeForNavAction (
 			initData,
-			(ICoreActivity)activity,
+			activity,
 			node => {
 
 				System.Diagnostics.Debug.WriteLine ("RESPONSE NODE ");

@@ -101,7 +101,7 @@ namespace Core {
 			
 			      	icon.Visibility = ViewStates.Visible;
 			
-			      	float density = (float) activity.Resources.DisplayMetrics.Density;
+			      	float density = activity.Resources.DisplayMetrics.Density;
 			
 			      	int padding = (int) (5 * density + 0.5f);
 			      	layoutTitles.SetPadding(0, padding, 0, padding);

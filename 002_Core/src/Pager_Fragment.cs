@@ -51,7 +51,7 @@ namespace Core
 				pagingCount = bundle.GetInt("pagingCount");
 			}
 
-			TextView _text = fragmentView.FindViewById<TextView>(Resource.Id.textPageCount) as TextView;
+			TextView _text = fragmentView.FindViewById<TextView>(Resource.Id.textPageCount);
 			_text.Text = node.Name;
 
 			cellStyles = new BrowserViewHelper.CellStyle(node);

@@ -659,7 +659,7 @@ namespace Core
                                             // 7 in the bucket and 3 pending, 10 <= 10 passes.
                                             if (noOfItems + activity.orderableToAddCount <= app.MaximumBucketItems)
                                             {
-                                                Bucket.AddOrderableToBasket((Node.Orderable)orderable, cv, app, (ABS_Browser_Activity)activity, activity.orderableToAddCount);
+                                                Bucket.AddOrderableToBasket((Node.Orderable)orderable, cv, app, activity, activity.orderableToAddCount);
                                             }
                                             else
                                             {
@@ -670,7 +670,7 @@ namespace Core
                                         }
                                         else
                                         {
-                                            Bucket.AddOrderableToBasket((Node.Orderable)orderable, cv, app, (ABS_Browser_Activity)activity, activity.orderableToAddCount);
+                                            Bucket.AddOrderableToBasket((Node.Orderable)orderable, cv, app, activity, activity.orderableToAddCount);
                                         }
                                     }
                                     return;
@@ -707,12 +707,12 @@ namespace Core
                                         // would make 11.
                                         if (noOfItems + activity.orderableToAddCount < app.MaximumBucketItems)
                                         {
-                                            Bucket.IncrementOrderableToAdd((Node.Orderable)orderableInc, cvinc, app, (ABS_Browser_Activity)activity);
+                                            Bucket.IncrementOrderableToAdd((Node.Orderable)orderableInc, cvinc, app, activity);
                                         }
                                     }
                                     else
                                     {
-                                        Bucket.IncrementOrderableToAdd((Node.Orderable)orderableInc, cvinc, app, (ABS_Browser_Activity)activity);
+                                        Bucket.IncrementOrderableToAdd((Node.Orderable)orderableInc, cvinc, app, activity);
                                     }
                                 }
                                 return;
@@ -735,7 +735,7 @@ namespace Core
                                 {
                                     // Decrement has no limit check. Any bounds are left to
                                     // Bucket.DecrementOrderableToAdd.
-                                    Bucket.DecrementOrderableToAdd((Node.Orderable)orderableDec, cvDec, app, (ABS_Browser_Activity)activity);
+                                    Bucket.DecrementOrderableToAdd((Node.Orderable)orderableDec, cvDec, app, activity);
                                 }
                                 return;
                             }

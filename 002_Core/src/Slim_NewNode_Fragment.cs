@@ -155,7 +155,7 @@ namespace Core
 				FragmentViewTag tag = new FragmentViewTag(node, tagName);
 				// The tag carries the node and tagName so code outside this fragment can identify
 				// the row from its view. UpdateContent rebuilds it whenever the node changes.
-				fragmentView.Tag = (Java.Lang.Object)new Utilities.JavaLangObjectWrapper<FragmentViewTag>(tag);
+				fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(tag);
 			}
 
 			return fragmentView;
@@ -382,7 +382,7 @@ namespace Core
                 // This assignment happens on the timer thread, before the switch to the UI thread.
                 // Any exception is swallowed, so a failed refresh leaves the row unchanged until
                 // the next tick.
-                fragmentView.Tag = (Java.Lang.Object)new Utilities.JavaLangObjectWrapper<FragmentViewTag>(tag);
+                fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(tag);
 
                 // Update the view by sending the fragment back to the main thread
                 activity.RunOnUiThread(() => {

@@ -297,7 +297,7 @@ namespace Core
 			//handle bucket nodes
 			if (node is Node.Link)
 			{
-				var app = (CoreApplication)(((Android.App.Activity)this.activity).Application);
+				var app = (CoreApplication)(this.activity.Application);
 				Node.Link curLink = (Node.Link)node;
 
 				if (string.IsNullOrEmpty(curLink.Uri) == true) return;
@@ -309,12 +309,12 @@ namespace Core
 						case "internal://bucketaction/add":
 							// Any non-empty DisableBucketSubmission value blocks adding to the
 							// basket.
-							if (string.IsNullOrEmpty(((CoreApplication)((Android.App.Activity)this.activity).Application).DisableBucketSubmission) == false)
+							if (string.IsNullOrEmpty(((CoreApplication)this.activity.Application).DisableBucketSubmission) == false)
 							{
 								return;
 							}
 
-							INode parentNode = ((CoreApplication)((Android.App.Activity)this.activity).Application).NodeStore.NodeWithID(node.ParentID);
+							INode parentNode = ((CoreApplication)this.activity.Application).NodeStore.NodeWithID(node.ParentID);
 
 							if (parentNode is Node.Orderable == true)
 							{
@@ -348,7 +348,7 @@ namespace Core
 										if ((currentBucketTotal + activity.orderableToAddCount) <= app.MaximumBucketItems)
 										{
 											//add to bucket
-											Bucket.AddOrderableToBasket((Node.Orderable)parentNode, frag, app, (ABS_Browser_Activity)activity, activity.orderableToAddCount);
+											Bucket.AddOrderableToBasket((Node.Orderable)parentNode, frag, app, activity, activity.orderableToAddCount);
 										}
 										else
 										{
@@ -363,7 +363,7 @@ namespace Core
 									else
 									{
 										//add to bucket
-										Bucket.AddOrderableToBasket((Node.Orderable)parentNode, frag, app, (ABS_Browser_Activity)activity, activity.orderableToAddCount);
+										Bucket.AddOrderableToBasket((Node.Orderable)parentNode, frag, app, activity, activity.orderableToAddCount);
 									}
 								}
 								// Returning here keeps a bucket action from also starting
@@ -374,7 +374,7 @@ namespace Core
 							break;
 
 						case "internal://bucketaction/count/increment":
-							INode potentialBucketOrderable = ((CoreApplication)((Android.App.Activity)this.activity).Application).NodeStore.NodeWithID(node.ParentID);
+							INode potentialBucketOrderable = ((CoreApplication)this.activity.Application).NodeStore.NodeWithID(node.ParentID);
 
 							if (potentialBucketOrderable is Node.Orderable == true)
 							{
@@ -402,13 +402,13 @@ namespace Core
 										if ((currentBucketTotal + activity.orderableToAddCount) < app.MaximumBucketItems)
 										{
 											//add to bucket
-											Bucket.IncrementOrderableToAdd((Node.Orderable)potentialBucketOrderable, frag, app, (ABS_Browser_Activity)activity);
+											Bucket.IncrementOrderableToAdd((Node.Orderable)potentialBucketOrderable, frag, app, activity);
 										}
 									}
 									else
 									{
 										//add to bucket
-										Bucket.IncrementOrderableToAdd((Node.Orderable)potentialBucketOrderable, frag, app, (ABS_Browser_Activity)activity);
+										Bucket.IncrementOrderableToAdd((Node.Orderable)potentialBucketOrderable, frag, app, activity);
 									}
 								}
 								return;
@@ -416,7 +416,7 @@ namespace Core
 							break;
 
 						case "internal://bucketaction/count/decrement":
-							INode potentialBucketOrderableDesc = ((CoreApplication)((Android.App.Activity)this.activity).Application).NodeStore.NodeWithID(node.ParentID);
+							INode potentialBucketOrderableDesc = ((CoreApplication)this.activity.Application).NodeStore.NodeWithID(node.ParentID);
 
 							if (potentialBucketOrderableDesc is Node.Orderable == true)
 							{
@@ -434,7 +434,7 @@ namespace Core
 								if (frag != null)
 								{
 									//add to bucket
-									Bucket.DecrementOrderableToAdd((Node.Orderable)potentialBucketOrderableDesc, frag, app, (ABS_Browser_Activity)activity);
+									Bucket.DecrementOrderableToAdd((Node.Orderable)potentialBucketOrderableDesc, frag, app, activity);
 								}
 								return;
 							}
@@ -452,7 +452,7 @@ namespace Core
 			else if (node is Node.Voucher.Activator)
 			{
 				//get voucher
-				var voucher = ((CoreApplication)((Android.App.Activity)this.activity).Application).NodeStore.NodeWithID(node.ParentID) as Node.Voucher;
+				var voucher = ((CoreApplication)this.activity.Application).NodeStore.NodeWithID(node.ParentID) as Node.Voucher;
 				// Voucher activators never reach the confirmation and navigation steps below.
 				activity.ActivateVoucher(voucher, app, activity);
 				return;
@@ -819,7 +819,7 @@ namespace Core
 				var viewInfo = new FragmentViewTag(this.node, tagName);
 				fragmentView.Tag = new Utilities.JavaLangObjectWrapper<FragmentViewTag>(viewInfo);
 
-				((Android.App.Activity)this.activity).RunOnUiThread(() =>
+				this.activity.RunOnUiThread(() =>
 				{
 					//initialise UI
 					SetUpCustomView();

@@ -503,7 +503,7 @@ namespace Core
                 };
 
                 // The callback is empty, so the requested node ID is not used here.
-                NavigationProcessor.GetNodeIDForNavAction(initDict, (ICoreActivity)activity, delegate (string strNodeID) {
+                NavigationProcessor.GetNodeIDForNavAction(initDict, activity, delegate (string strNodeID) {
                 });
             }
             else if (Utilities.DeviceIsConnected(activity) == Utilities.DeviceConnectionStatus.Connecting)
