@@ -285,8 +285,8 @@ namespace Core
 			// width: 85% = 85/100 * screenWidth
 			// width: 10% = 10/100 * screenWidth
 
-			float viewOuterWidthPercent = this.parentWidthPx;
-			viewOuterWidthPx = (int)Math.Round(viewOuterWidthPercent, 0);
+			float viewOuterWidth = this.parentWidthPx;
+			viewOuterWidthPx = (int)Math.Round(viewOuterWidth, 0);
 			float intStyleWidthPercent = 100f;
 
 			// The last character, normally '%', is dropped, so "85%" becomes 85 and gives 0.85 *
@@ -296,8 +296,8 @@ namespace Core
 			{
 			}
 
-			viewOuterWidthPercent = intStyleWidthPercent * (this.parentWidthPx / 100f);
-			viewOuterWidthPx = (int)Math.Round(viewOuterWidthPercent, 0);
+			viewOuterWidth = intStyleWidthPercent * (this.parentWidthPx / 100f);
+			viewOuterWidthPx = (int)Math.Round(viewOuterWidth, 0);
 			LinearLayout.LayoutParams paramsWidthOuterWithPercentage = new LinearLayout.LayoutParams(viewOuterWidthPx, ViewGroup.LayoutParams.MatchParent);
 			viewGroup.LayoutParameters = paramsWidthOuterWithPercentage;
 
@@ -338,8 +338,8 @@ namespace Core
 			// padding: 20, 15, 40, 40 // top 20, bottom 40, left 15, right 40
 			try
 			{
-				var intArrayMargins = BrowserViewHelper.HandsetSpacingSet(parentWidthPx, strStyleCellPadding);
-				viewGroup.SetPadding(intArrayMargins.Item1, intArrayMargins.Item2, intArrayMargins.Item3, intArrayMargins.Item4);
+				var paddings = BrowserViewHelper.HandsetSpacingSet(parentWidthPx, strStyleCellPadding);
+				viewGroup.SetPadding(paddings.Item1, paddings.Item2, paddings.Item3, paddings.Item4);
 			}
 			catch
 			{
@@ -404,12 +404,12 @@ namespace Core
 						floatStyleCellBackgroundOpacityDouble = 1;
 					}
 
-					int intForegroundTransparency = (int)Math.Round(255 * floatStyleCellBackgroundOpacityDouble);
+					int alpha = (int)Math.Round(255 * floatStyleCellBackgroundOpacityDouble);
 					// The alpha byte goes in right after the leading '#' as two lowercase hex
 					// digits. For example "#FF0000" at opacity 0.5 gives round(127.5) = 128, which
 					// is "80", so the result is "#80FF0000". An opacity that will not parse counts
 					// as 1, giving "ff".
-					string opacityByte = String.Format("{0:x2} ", intForegroundTransparency);
+					string opacityByte = String.Format("{0:x2} ", alpha);
 					strTarget = strStyleCellBackgroundColor.Insert(1, opacityByte.Trim());
 				}
 				else
@@ -444,20 +444,20 @@ namespace Core
 				// The radius is then capped at this view's own width.
 				float valueCalcInPx = (int)activity.activityWidthPx / 100 * intStyleCellBorderRadius;
 				float valueRealWidth = intWidthPx;
-				float viewOuterWidthPercentInInt = valueCalcInPx > valueRealWidth ? valueRealWidth : valueCalcInPx;
+				float cornerRadiusPx = valueCalcInPx > valueRealWidth ? valueRealWidth : valueCalcInPx;
 
 				if (string.IsNullOrEmpty(strStyleCellBackgroundBorderCorners))
 				{
-					shape.SetCornerRadius(viewOuterWidthPercentInInt);
+					shape.SetCornerRadius(cornerRadiusPx);
 				}
 				else
 				{
 					float topLeft = 0, topRight = 0, bottomLeft = 0, bottomRight = 0;
 
-					if (strStyleCellBackgroundBorderCorners.Contains("topleft")) topLeft = viewOuterWidthPercentInInt;
-					if (strStyleCellBackgroundBorderCorners.Contains("topright")) topRight = viewOuterWidthPercentInInt;
-					if (strStyleCellBackgroundBorderCorners.Contains("bottomleft")) bottomLeft = viewOuterWidthPercentInInt;
-					if (strStyleCellBackgroundBorderCorners.Contains("bottomright")) bottomRight = viewOuterWidthPercentInInt;
+					if (strStyleCellBackgroundBorderCorners.Contains("topleft")) topLeft = cornerRadiusPx;
+					if (strStyleCellBackgroundBorderCorners.Contains("topright")) topRight = cornerRadiusPx;
+					if (strStyleCellBackgroundBorderCorners.Contains("bottomleft")) bottomLeft = cornerRadiusPx;
+					if (strStyleCellBackgroundBorderCorners.Contains("bottomright")) bottomRight = cornerRadiusPx;
 
 					// SetCornerRadii takes an x,y pair for each corner in the order top-left,
 					// top-right, bottom-right, bottom-left. Corners not named in the corners
@@ -485,8 +485,8 @@ namespace Core
 					floatStyleCellBackgroundOpacityDouble = 1;
 				}
 
-				int intForegroundTransparency = (int)Math.Round(255 * floatStyleCellBackgroundOpacityDouble);
-				string opacityByte = String.Format("{0:x2} ", intForegroundTransparency);
+				int alpha = (int)Math.Round(255 * floatStyleCellBackgroundOpacityDouble);
+				string opacityByte = String.Format("{0:x2} ", alpha);
 				strTarget = strStyleCellBorderColor.Insert(1, opacityByte.Trim());
 			}
 			else
@@ -522,8 +522,8 @@ namespace Core
 				// unit, or none, is used as raw pixels.
 				if (strBorderWidthDimension == "dp")
 				{
-					float float1 = borderStrokeWidthFloat * activityDensity;
-					borderStrokeWidthInt = (int)float1;
+					float borderWidthPx = borderStrokeWidthFloat * activityDensity;
+					borderStrokeWidthInt = (int)borderWidthPx;
 				}
 			}
 

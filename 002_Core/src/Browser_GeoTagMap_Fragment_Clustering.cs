@@ -432,11 +432,11 @@ namespace Core
 
 			// This is 56 dp converted to pixels and rounded. At density 3 it gives (int)(168.5) =
 			// 168 px, which is taken off the requested height.
-			var mapHeightMinusCopyrightBlock = (int)(56 * Context.Resources.DisplayMetrics.Density + 0.5f);
+			var copyrightBlockHeightPx = (int)(56 * Context.Resources.DisplayMetrics.Density + 0.5f);
 
 			var relativeLayout = fragmentView.FindViewById(Resource.Id.relative_layout) as FrameLayout;
 				
-			relativeLayout.LayoutParameters.Height = h - mapHeightMinusCopyrightBlock;
+			relativeLayout.LayoutParameters.Height = h - copyrightBlockHeightPx;
 			relativeLayout.Invalidate();
 		}
 

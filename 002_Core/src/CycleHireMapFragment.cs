@@ -1004,9 +1004,8 @@ namespace Core
 			// text size based on display density
             textPaint.TextSize = (int)(16 * scale);
 			// get text length
-			string txtCountLngth=txtCount;
 			Rect bounds = new Rect();
-			textPaint.GetTextBounds(txtCountLngth, 0, txtCountLngth.Length, bounds);
+			textPaint.GetTextBounds(txtCount, 0, txtCount.Length, bounds);
 			// get position of the text's top left corner
 			int x = ((bitmap.Width - (bounds.Width())) / 2) ;
 			int y = ((bitmap.Height + (bounds.Height())) / 2) ;
