@@ -243,7 +243,7 @@ namespace Core
             base.OnActivityResult(requestCode, resultCode, data);
             if (requestCode == MASKED_WALLET_REQUEST_CODE)
             {
-                if ((int)resultCode == (int)Result.Ok)
+                if (resultCode == Result.Ok)
                 {
                     ShowProgress(app.Localisation.GetStringWithKey("ProcessingAndroidPayWallet"), false);
 
@@ -273,7 +273,7 @@ namespace Core
             }
             if (requestCode == FULL_WALLET_REQUEST_CODE)
             {
-                if ((int)resultCode == (int)Result.Ok)
+                if (resultCode == Result.Ok)
                 {
                     var fullWallet = data.GetParcelableExtra(WalletConstants.ExtraFullWallet).JavaCast<FullWallet>();
 

@@ -60,7 +60,7 @@ namespace Core
 			// A "modal" URI insets the feed by 40 on each side; SetMargins takes pixels, not dp.
 			if (strNewsFeedUri.ToLower().Contains("modal"))
 			{
-				LinearLayout fl = (LinearLayout)FindViewById<LinearLayout>(Resource.Id.newsfeed_fragment);
+				LinearLayout fl = FindViewById<LinearLayout>(Resource.Id.newsfeed_fragment);
 				LinearLayout.LayoutParams layoutParams = (LinearLayout.LayoutParams)fl.LayoutParameters;
 				layoutParams.SetMargins(40, 40, 40, 40);
 				fl.LayoutParameters = layoutParams;

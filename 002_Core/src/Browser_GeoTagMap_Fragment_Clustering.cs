@@ -1266,7 +1266,7 @@ namespace Core
 					{
 						try
 						{
-							var nodeID = (string)listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault().nodeID;
+							var nodeID = listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault().nodeID;
                             
 							var nodeClicked = app.NodeStore.NodeWithID(nodeID);
 

@@ -153,7 +153,7 @@ namespace Core
 					List<ViewGroup> listOptionLayoutViews = new List<ViewGroup>();
 
 					// now do a child fragment search for "Browser_OrderableOption_Fragment"
-					CoreListFragment fragmentInstance = (CoreListFragment)ParentFragment;
+					CoreListFragment fragmentInstance = ParentFragment;
 					Android.Support.V4.App.Fragment fragmentOrderableOptions = fragmentInstance.ChildFragmentManager.FindFragmentByTag("Browser_OrderableOption_Fragment");
 
 					// Without the option fragment the copy keeps whatever children JSONCopy gave
@@ -283,7 +283,7 @@ namespace Core
 				{
 					if (!app.HideBuiltInBucketBar)
 					{
-						CoreListFragment fragmentInstance = (CoreListFragment)ParentFragment;
+						CoreListFragment fragmentInstance = ParentFragment;
 						fragmentInstance.ShowBucketBar();
 						fragmentInstance.RefreshBucketBar();
 					}

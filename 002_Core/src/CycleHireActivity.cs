@@ -1391,7 +1391,7 @@ namespace Core
 			for (var i = 0; i < count; i++)
 			{
 				//Get the first view in the layout by its index
-				Android.Views.View child = (Android.Views.View)root.GetChildAt(i);
+				Android.Views.View child = root.GetChildAt(i);
 				//If this is a view group then it could contain children - so get the children and add them to the listview
 				if (child is Android.Views.ViewGroup)
 				{
