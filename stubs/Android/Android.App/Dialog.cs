@@ -199,8 +199,8 @@ namespace Android.App
 							dialog.Dismiss ();
 						else
 							for (int k = 0; k < list.ChildCount; k++)
-								if (list.GetChildAt (k) is CheckBox rb)
-									rb.Checked = k == which;
+								if (list.GetChildAt (k) is CheckBox box)
+									box.Checked = k == which;
 					};
 					list.AddView (item);
 				}

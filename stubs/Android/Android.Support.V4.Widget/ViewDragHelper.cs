@@ -122,8 +122,7 @@ namespace Android.Support.V4.Widget
 			case MotionEventActions.Up:
 			case MotionEventActions.Cancel:
 				if (captured != null && state == StateDragging) {
-					var released = captured;
-					callback.OnViewReleased (released, velocityX, velocityY);
+					callback.OnViewReleased (captured, velocityX, velocityY);
 					if (state == StateDragging)
 						SetState (StateIdle);
 				}

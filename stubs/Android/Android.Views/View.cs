@@ -152,8 +152,7 @@ namespace Android.Views
 
 		public ViewTreeObserver ViewTreeObserver {
 			get {
-				View root = RootView;
-				return root.observer ??= new ViewTreeObserver ();
+				return RootView.observer ??= new ViewTreeObserver ();
 			}
 		}
 
