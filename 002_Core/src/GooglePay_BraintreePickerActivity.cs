@@ -448,7 +448,7 @@ namespace Core
 		}
 
 		/// <summary>
-		/// Only this overload does anything; the other ShowProgress overloads are empty. The view
+		/// The other ShowProgress overloads pass on to this one. The view
 		/// work is posted to the UI thread and skipped once the activity is finishing.
 		/// </summary>
 		public void ShowProgress(string Message, bool IsCancelable)

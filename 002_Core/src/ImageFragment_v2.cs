@@ -36,8 +36,7 @@ namespace Core
 
 		public override void OnSaveInstanceState(Bundle savedInstanceState)
 		{
-			// Saves the computed size so that a recreated fragment can reuse it without
-			// recomputing from the node.
+			// Saves the computed size; a recreated fragment computes it again from the node.
 			savedInstanceState.PutInt ("imageViewWidthPx", imageViewWidthPx);
 			savedInstanceState.PutInt ("imageViewHeightPx", imageViewHeightPx);
 			base.OnSaveInstanceState (savedInstanceState);

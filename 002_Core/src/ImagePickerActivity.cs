@@ -253,7 +253,7 @@ namespace Core
                 });
 
                 // With ExtraOutput set, the camera writes to that file. The path is later read
-                // from imageCaptureUri, not from the result intent.
+                // from imageCapturePath, not from the result intent.
                 intent.PutExtra(MediaStore.ExtraOutput, imageCaptureUri);
                 intent.PutExtra("return-data", true);
                 if (cropImage)
