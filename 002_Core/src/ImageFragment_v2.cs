@@ -64,25 +64,12 @@ namespace Core
 			imgView.Id = View.GenerateViewId ();
 			layoutInner.AddView (imgView);
 
-			if(savedInstanceState == null)
-			{
-				//gathering height information
-				float h = (float)nodeImage.SizeY / (float)nodeImage.SizeX;
-				imageViewWidthPx = Convert.ToInt32(fragIntWidthPx);
-				imageViewHeightPx = Convert.ToInt32(h*imageViewWidthPx);
-				imgView.LayoutParameters.Width = imageViewWidthPx;
-				imgView.LayoutParameters.Height = imageViewHeightPx;
-		}
-			else
-			{
-				// When restoring, the size is recomputed for the current width and written back
-				// into the view's layout params.
-				float h = (float)nodeImage.SizeY / (float)nodeImage.SizeX;
-				imageViewWidthPx = Convert.ToInt32(fragIntWidthPx);
-				imageViewHeightPx = Convert.ToInt32(h*imageViewWidthPx);
-				imgView.LayoutParameters.Width = imageViewWidthPx;
-				imgView.LayoutParameters.Height = imageViewHeightPx;
-			}
+			//gathering height information; a restored fragment computes it again for the current width
+			float h = (float)nodeImage.SizeY / (float)nodeImage.SizeX;
+			imageViewWidthPx = Convert.ToInt32(fragIntWidthPx);
+			imageViewHeightPx = Convert.ToInt32(h*imageViewWidthPx);
+			imgView.LayoutParameters.Width = imageViewWidthPx;
+			imgView.LayoutParameters.Height = imageViewHeightPx;
 
 			if (node.HasTags ()) 
 			{

@@ -76,30 +76,16 @@ namespace Core
                 imgViewOn.Id = View.GenerateViewId();
                 layoutInner.AddView(imgViewOn);
 
-                if (savedInstanceState == null)
-                {
-                    float ratio = (float)nodeImageToggle.SizeY / (float)nodeImageToggle.SizeX;
-                    imageViewWidthPx = Convert.ToInt32(fragIntWidthPx);
-                    imageViewHeightPx = Convert.ToInt32(ratio * imageViewWidthPx);
-                    
-                    imgViewOff.LayoutParameters.Width = imageViewWidthPx;
-                    imgViewOff.LayoutParameters.Height = imageViewHeightPx;
+                // A restored fragment computes the size again for the current width.
+                float ratio = (float)nodeImageToggle.SizeY / (float)nodeImageToggle.SizeX;
+                imageViewWidthPx = Convert.ToInt32(fragIntWidthPx);
+                imageViewHeightPx = Convert.ToInt32(ratio * imageViewWidthPx);
 
-                    imgViewOn.LayoutParameters.Width = imageViewWidthPx;
-                    imgViewOn.LayoutParameters.Height = imageViewHeightPx;
-                }
-                else
-                {
-                    float ratio = (float)nodeImageToggle.SizeY / (float)nodeImageToggle.SizeX;
-                    imageViewWidthPx = Convert.ToInt32(fragIntWidthPx);
-                    imageViewHeightPx = Convert.ToInt32(ratio * imageViewWidthPx);
+                imgViewOff.LayoutParameters.Width = imageViewWidthPx;
+                imgViewOff.LayoutParameters.Height = imageViewHeightPx;
 
-                    imgViewOff.LayoutParameters.Width = imageViewWidthPx;
-                    imgViewOff.LayoutParameters.Height = imageViewHeightPx;
-
-                    imgViewOn.LayoutParameters.Width = imageViewWidthPx;
-                    imgViewOn.LayoutParameters.Height = imageViewHeightPx;
-                }
+                imgViewOn.LayoutParameters.Width = imageViewWidthPx;
+                imgViewOn.LayoutParameters.Height = imageViewHeightPx;
 
                 if (node.HasTags() && node.Tags.ContainsKey("Style.Cell.CenterVertically"))
                 {
