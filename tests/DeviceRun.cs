@@ -113,6 +113,28 @@ namespace Tests
 			return File.Exists (file) ? File.ReadAllLines (file).Where (l => l.Trim ().Length > 0).Select (JObject.Parse).ToList () : new List<JObject> ();
 		}
 
+		/// <summary>
+		/// The content server's shipped data, copied into this phone's server folder with each edit made
+		/// (a text in one of the brand's files and what replaces it).
+		/// </summary>
+		public string ServerData (params (string file, string text, string replacement)[] edits)
+		{
+			string server = System.IO.Path.Combine (Path, "server");
+			foreach (var file in Directory.GetFiles (Server.ContentServer.ShippedDataFolder, "*", SearchOption.AllDirectories)) {
+				string target = System.IO.Path.Combine (server, System.IO.Path.GetRelativePath (Server.ContentServer.ShippedDataFolder, file));
+				Directory.CreateDirectory (System.IO.Path.GetDirectoryName (target));
+				File.Copy (file, target);
+			}
+			foreach (var (file, text, replacement) in edits) {
+				string target = System.IO.Path.Combine (server, "brands", "net.galnora.core", file);
+				string content = File.ReadAllText (target);
+				if (!content.Contains (text))
+					throw new ArgumentException (file + " does not hold " + text);
+				File.WriteAllText (target, content.Replace (text, replacement));
+			}
+			return server;
+		}
+
 		/// <summary>A PNG picture in the folder (for the camera or the gallery) of these ARGB pixels.</summary>
 		public string Picture (int width, int height, int[] argb)
 		{
