@@ -16,6 +16,8 @@ namespace Tests
 	{
 		static readonly string[] ChargePoints = { "tap OK", "tap Charge points" };
 
+		static readonly Dictionary<string, string> German = new Dictionary<string, string> { ["LC_ALL"] = "de_DE.UTF-8" };
+
 		[Fact]
 		public void The_list_map_shows_the_geo_tags_points_and_an_info_window_opens_its_point ()
 		{
@@ -50,6 +52,14 @@ namespace Tests
 			// The reply's first GeoTag, the region itself, is left out; its first point is drawn to be seen.
 			Assert.Contains ("MapView #map markers: King's Cross\n", run.Screens[3]);
 			Assert.Contains ("MapView #map markers: Greenwich\n", run.Last);
+
+			// The drawer's map with its path points hidden: the points never drawn have no marker to take away.
+			using var data = new DataFolder ();
+			data.ServerData (("content/10-map.json", "\"Tags\": { \"Style.GeoTag.HideParentPoint\": \"1\" } }",
+				"\"Tags\": { \"Style.GeoTag.HideParentPoint\": \"1\", \"Style.GeoTag.HidePathMarkers\": \"1\", \"GeoTag.RegionChangeUri\": \"part://Brand.ChargePoints\" } }"));
+			var drawer = DeviceRun.RunIn (data, Then (ChargePoints, "tap Galnora Charge office", "pan 51.5308 -0.1238 15"));
+			Assert.Contains ("MapView #map markers: King's Cross\n", drawer.Last);
+			Assert.DoesNotContain ("crash:", drawer.Output);
 		}
 
 		[Fact]
@@ -66,7 +76,9 @@ namespace Tests
 		[Fact]
 		public void The_drawers_map_opens_the_full_screen_map_whose_directions_start_at_the_last_fix ()
 		{
-			var run = DeviceRun.Run (Then (ChargePoints, "tap Galnora Charge office", "tap map", "location 51.5101 -0.1340", "tap Browser_Base_GeoTag_NavigateButton"));
+			// On a phone whose language writes decimal commas: the address still has decimal points.
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, German, Then (ChargePoints, "tap Galnora Charge office", "tap map", "location 51.5101 -0.1340", "tap Browser_Base_GeoTag_NavigateButton"));
 			Assert.Contains ("FrameLayout #navigation_drawer", run.Screens[3]);
 			Assert.Contains ("MapView #map markers: Galnora House (transparent); Main entrance; Visitor parking", run.Screens[3]);
 			Assert.StartsWith ("tap map\n== MapActivity (over ABS_Browser_Activity > ABS_Browser_Activity > ABS_Browser_Activity) ==", run.Screens[4]);
@@ -90,6 +102,14 @@ namespace Tests
 			Assert.Contains ("TextView \"Greenwich\"", run.Screens[5]);
 			Assert.Contains ("MapView #listGeoPointsMap markers: King's Cross; Strand; Waterloo\n", run.Last);
 			Assert.DoesNotContain ("crash:", run.Output);
+
+			// With the street chargers on it, the screen's map clusters them; each tapped cluster opens, the first after another.
+			using var data = new DataFolder ();
+			data.ServerData (("content/12-street.json", "\"ParentID\": \"gc-street-geo\"", "\"ParentID\": \"gc-nearby-geo\""));
+			var clustered = DeviceRun.RunIn (data, Then (ChargePoints, "tap Map and list", "tap 12", "tap 6"));
+			Assert.Contains ("MapView #listGeoPointsMap markers: 6; 12; 11; 10; 9; 8\n", clustered.Screens[3]);
+			Assert.Contains ("MapView #listGeoPointsMap markers: 11; 10; 9; 8; ", clustered.Last);
+			Assert.Contains ("; Westferry Road, Canary Wharf;", clustered.Last);
 		}
 
 		[Fact]
@@ -97,7 +117,8 @@ namespace Tests
 		{
 			// The fix comes while the cycle-hire screen shows (nothing there listens for fixes): the
 			// full-screen map opened next takes the phone's last fix when it connects.
-			var run = DeviceRun.Run (Then (ChargePoints, "tap Map and list", "location 51.5101 -0.1340", "tap mapExpandButton", "tap button_navigate"));
+			using var data = new DataFolder ();
+			var run = DeviceRun.RunIn (data, German, Then (ChargePoints, "tap Map and list", "location 51.5101 -0.1340", "tap mapExpandButton", "tap button_navigate"));
 			Assert.Contains ("== MapActivity_Clustering (over ABS_Browser_Activity > ABS_Browser_Activity > CycleHireActivity) ==", run.Last);
 			Assert.Contains ("request to another app: Intent { act=android.intent.action.VIEW dat=http://maps.google.com/maps?saddr=51.5101,-0.134&daddr=51.5074,-0.1278 }", run.Last);
 			Assert.DoesNotContain ("Your location cannot be found.", run.Last);
@@ -107,12 +128,7 @@ namespace Tests
 		public void Entering_and_leaving_the_only_watched_region_shows_the_servers_messages_and_a_tap_opens_the_page ()
 		{
 			using var data = new DataFolder ();
-			string server = Path.Combine (data, "server");
-			foreach (var file in Directory.GetFiles (Server.ContentServer.ShippedDataFolder, "*", SearchOption.AllDirectories)) {
-				string target = Path.Combine (server, Path.GetRelativePath (Server.ContentServer.ShippedDataFolder, file));
-				Directory.CreateDirectory (Path.GetDirectoryName (target));
-				File.Copy (file, target);
-			}
+			string server = data.ServerData ();
 			// The server watches this region alone: the app watches a single one too.
 			File.WriteAllText (Path.Combine (server, "brands", "net.galnora.core", "regions.json"),
 				"[{ \"id\": \"gc-region-kingscross\", \"type\": \"region\", \"latitude\": 51.5308, \"longitude\": -0.1238, \"radius\": 300," +
@@ -125,6 +141,11 @@ namespace Tests
 			Assert.Contains (": Thanks for charging with us\n", run.Last);
 			var events = data.ServerLog ("regionevents").Where (e => (string) e["RegionID"] == "gc-region-kingscross").Select (e => (string) e["Event"]);
 			Assert.Equal (new[] { "enter", "exit" }, events);
+
+			// Regions whose type is written "Region" are none the app watches: it starts, with nothing to add.
+			using var capitalised = new DataFolder ();
+			capitalised.ServerData (("regions.json", "\"type\": \"region\"", "\"type\": \"Region\""));
+			Assert.DoesNotContain ("crash:", DeviceRun.RunIn (capitalised, "tap OK", "wait 1").Output);
 		}
 
 		[Fact]

@@ -78,9 +78,9 @@ namespace Core
 
                         if (location != null)
                         {
-                            // The coordinates are formatted with ToString() under the current
-                            // culture, and the string is passed to ACTION_VIEW as a maps URL.
-                            var urlString = @"http://maps.google.com/maps?saddr=" + location.Latitude.ToString() + "," + location.Longitude.ToString() + "&daddr=" + nodeGeoTag.Lat + "," + nodeGeoTag.Long;
+                            // The coordinates are written with a dot in every culture, and the
+                            // string is passed to ACTION_VIEW as a maps URL.
+                            var urlString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "http://maps.google.com/maps?saddr={0},{1}&daddr={2},{3}", location.Latitude, location.Longitude, nodeGeoTag.Lat, nodeGeoTag.Long);
                             var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(urlString));
 
 

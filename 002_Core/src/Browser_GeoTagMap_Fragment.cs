@@ -35,7 +35,7 @@ namespace Core
         private float parentWidthPx;
         private GoogleMap _map;
         private SupportMapFragment _mapFragment;
-        private static LatLng nodeLatLng;
+        private LatLng nodeLatLng;
         private string parentMarkerId;
         public List<INode> listGeoPointNodes;
         public List<GeoPointV2> listGeoPoints;
@@ -588,7 +588,7 @@ namespace Core
             {
                 activity.RunOnUiThread(() =>
 				                       {
-					geoPoint.marker.Remove();
+					geoPoint.marker?.Remove();
 				});
             }
             catch(System.Exception e)
@@ -761,7 +761,7 @@ namespace Core
                     {
                         // If the offset can't be parsed, the exception is swallowed and the marker
                         // keeps the default anchor.
-                        offset = float.Parse(nodeGeoTag.Tags["Style.Icon.VerticalOffset"]);
+                        offset = float.Parse(nodeGeoTag.Tags["Style.Icon.VerticalOffset"], System.Globalization.CultureInfo.InvariantCulture);
 
                         if (offset == 0f)
                         {
@@ -984,7 +984,7 @@ namespace Core
                     {
                         // Directions start from the last known location. When there is none, the
                         // user is sent to the location settings instead.
-                        string link = "http://maps.google.com/maps?saddr=" + location.Latitude.ToString() + "," + location.Longitude.ToString() + "&daddr=" + nodeGeoTag.Lat + "," + nodeGeoTag.Long;
+                        string link = string.Format(System.Globalization.CultureInfo.InvariantCulture, "http://maps.google.com/maps?saddr={0},{1}&daddr={2},{3}", location.Latitude, location.Longitude, nodeGeoTag.Lat, nodeGeoTag.Long);
                         Intent i = new Intent(Intent.ActionView, Android.Net.Uri.Parse(link));
                         activity.StartActivity(i);
                     }

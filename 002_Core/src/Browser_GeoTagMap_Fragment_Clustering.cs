@@ -58,7 +58,7 @@ namespace Core
 		private float parentWidthPx;
 		private GoogleMap _map;
 		private SupportMapFragment _mapFragment;
-		private static LatLng nodeLatLng;
+		private LatLng nodeLatLng;
 
 		private string parentMarkerId = null;
 		public List<INode> listGeoPointNodes;
@@ -149,8 +149,7 @@ namespace Core
 			{
 				nodeGeoTag = node as Node.GeoTag;
 
-				// nodeLatLng is static, so it is shared by every instance of this fragment, and
-				// the most recently created one sets it.
+				// Each instance keeps its own node's position.
 				nodeLatLng = new LatLng(nodeGeoTag.Lat, nodeGeoTag.Long);
 
                 if (nodeGeoTag.Tags != null && nodeGeoTag.Tags.ContainsKey("GeoTag.RegionChangeUri"))
@@ -1068,9 +1067,8 @@ namespace Core
             {
                 if (nodeGeoTag.Tags != null && nodeGeoTag.Tags.ContainsKey("Style.Icon.VerticalOffset"))
                 {
-                    // float.Parse here uses the current culture, unlike the other tag parsers,
-                    // which use the invariant culture.
-                    var offsetTagValue = float.Parse(nodeGeoTag.Tags["Style.Icon.VerticalOffset"]);
+                    // Parsed with the invariant culture, as the other tag parsers are.
+                    var offsetTagValue = float.Parse(nodeGeoTag.Tags["Style.Icon.VerticalOffset"], System.Globalization.CultureInfo.InvariantCulture);
 
                     // VerticalOffset moves the anchor from the centre by half the tag value. For
                     // example, 0.4 gives anchorY = 0.5 + 0.2 = 0.7. A value of 0 anchors at the
@@ -1660,7 +1658,7 @@ namespace Core
 				// prompt is shown.
 				if (app.LocationLatitude != 0 && app.LocationLongitude != 0)
 				{ 
-	                var coordinatesString = "http://maps.google.com/maps?saddr=" + app.LocationLatitude + "," + app.LocationLongitude + "&daddr=" + nodeGeoTag.Lat + "," + nodeGeoTag.Long;
+	                var coordinatesString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "http://maps.google.com/maps?saddr={0},{1}&daddr={2},{3}", app.LocationLatitude, app.LocationLongitude, nodeGeoTag.Lat, nodeGeoTag.Long);
 	                var navigateIntent = new Intent(Intent.ActionView,
                     Android.Net.Uri.Parse(coordinatesString));
 					activity.StartActivity(navigateIntent);

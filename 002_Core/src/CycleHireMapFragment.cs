@@ -49,7 +49,7 @@ namespace Core
 		public float currentZoomLevel = 12f;
 
 		// node & geopoints
-		private static LatLng nodeLatLng;
+		private LatLng nodeLatLng;
 		private string parentMarkerId;
 		public List<INode> listGeoPointNodes;
 		public List<BaseGeoPoint> listGeoPoints;
@@ -211,8 +211,7 @@ namespace Core
                     // map height calibration
                     if (nodeGeoTag.Tags.ContainsKey("Style.Cell.Height"))
                     {
-                        // Unlike the other calibrations, this parse uses the current culture.
-                        double.TryParse(nodeGeoTag.Tags["Style.Cell.Height"], out mapHeight);
+                        double.TryParse(nodeGeoTag.Tags["Style.Cell.Height"], NumberStyles.Float, CultureInfo.InvariantCulture, out mapHeight);
                     }
 
                     // disablements
@@ -1153,6 +1152,7 @@ namespace Core
 		{
 			System.Timers.Timer addMarkerTimer = new System.Timers.Timer();
 			addMarkerTimer.Interval = 500;
+			addMarkerTimer.AutoReset = false; // one tick, even when there is no marker to show
 			addMarkerTimer.Enabled = true;
 			addMarkerTimer.Start();
 
@@ -1164,8 +1164,6 @@ namespace Core
 					{
 						marker.Visible = true;
 						BounceMarker(marker);
-						// The timer is stopped and disposed inside the loop, so an empty list
-						// leaves it running and firing every 500 ms.
 						addMarkerTimer.Stop();
 						addMarkerTimer.Dispose();
 
@@ -1195,9 +1193,9 @@ namespace Core
 			// set anchor point for marker if vertical offset exists in tag collection
 			if (nodeGeoTag.Tags != null && nodeGeoTag.Tags.ContainsKey("Style.Icon.VerticalOffset"))
 			{
-				// float.Parse uses the current culture and throws on malformed input. This differs
-				// from the invariant TryParse used for the other calibration tags.
-				float verticalOffset = float.Parse(nodeGeoTag.Tags["Style.Icon.VerticalOffset"]);
+				// float.Parse uses the invariant culture and throws on malformed input, unlike
+				// the TryParse used for the other calibration tags.
+				float verticalOffset = float.Parse(nodeGeoTag.Tags["Style.Icon.VerticalOffset"], System.Globalization.CultureInfo.InvariantCulture);
 
 				if (verticalOffset == 0f)
 				{
@@ -1645,7 +1643,8 @@ namespace Core
 			markerClicked.Remove();
 
 			string clusterNodeID = listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault().nodeID;
-			listGeoPoints.Remove(listGeoPoints.Where(item => item.nodeID == clusterNodeID).FirstOrDefault());
+			// Every cluster has a null node id, so the tapped one is taken by its marker.
+			listGeoPoints.Remove(listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault());
 
 			// add child geotags as geopoints
 			List<GeoPoint> listClusteredGeoPointsToShow = new List<GeoPoint>();
@@ -1838,15 +1837,14 @@ namespace Core
 					// work out destination
 					if (selectedGeoPoint != null)
 					{
-						// The coordinates are formatted with the current culture. Under a culture
-						// with a comma decimal separator, the value is ambiguous inside the
-						// comma-separated pair.
-						gMapsIntent = "http://maps.google.com/maps?saddr=" + location.Latitude.ToString() + "," + location.Longitude.ToString() + "&daddr=" + selectedGeoPoint.position.Latitude + "," + selectedGeoPoint.position.Longitude;
+						// The coordinates are written with a dot in every culture, so each pair
+						// stays two comma-separated numbers.
+						gMapsIntent = string.Format(System.Globalization.CultureInfo.InvariantCulture, "http://maps.google.com/maps?saddr={0},{1}&daddr={2},{3}", location.Latitude, location.Longitude, selectedGeoPoint.position.Latitude, selectedGeoPoint.position.Longitude);
 					}
 					else
 					{
 						// use placemark geo tag
-						gMapsIntent = "http://maps.google.com/maps?saddr=" + location.Latitude.ToString() + "," + location.Longitude.ToString() + "&daddr=" + nodeGeoTag.Lat + "," + nodeGeoTag.Long;
+						gMapsIntent = string.Format(System.Globalization.CultureInfo.InvariantCulture, "http://maps.google.com/maps?saddr={0},{1}&daddr={2},{3}", location.Latitude, location.Longitude, nodeGeoTag.Lat, nodeGeoTag.Long);
 					}
 
 					Intent mapIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(gMapsIntent));
