@@ -86,8 +86,9 @@ namespace Core
         public void OnConnected(Bundle bundle)
         {
             // Geofences can only be added once the client is connected, so registration waits for
-            // this callback.
-            LocationServices.GeofencingApi.AddGeofences(mGoogleApiClient, GetGeofencingRequest(), GetGeofencePendingIntent()).SetResultCallback(this);
+            // this callback. A request needs at least one geofence.
+            if (listGeoFences.Count > 0)
+                LocationServices.GeofencingApi.AddGeofences(mGoogleApiClient, GetGeofencingRequest(), GetGeofencePendingIntent()).SetResultCallback(this);
         }
 
         //#################
