@@ -181,6 +181,15 @@ namespace Tests
 			var run = DeviceRun.Run ("tap OK", "tap Shop", "tap Charge bundle", "pay ok", "network off", "tap Google Pay");
 			Assert.StartsWith ("tap Google Pay\n== ABS_Browser_Activity", run.Last);
 			Assert.Contains ("toast: An error occurred", run.Last);
+
+			// The CardEase gateway cannot be asked, having no address: the buy button still comes, and the
+			// payment ends in an error that closes the picker.
+			using var data = new DataFolder ();
+			data.ServerData (("content/20-shop.json", "\"Tags\": { \"CreditcallSDKServerUri\": \"~/cardease\", \"ItemCount\": \"1\" }", "\"Tags\": { \"ItemCount\": \"1\" }"));
+			var gateway = DeviceRun.RunIn (data, "tap OK", "tap Shop", "tap Charge bundle", "pay ok", "tap Android Pay (CardEase)", "tap Buy with Android Pay", "tap OK");
+			Assert.Contains ("TextView #message \"An error occurred.\"", After (gateway, "tap Buy with Android Pay"));
+			Assert.StartsWith ("tap OK\n== ABS_Browser_Activity (over ABS_Browser_Activity > ABS_Browser_Activity) ==", gateway.Last);
+			Assert.DoesNotContain ("crash:", gateway.Output);
 		}
 
 		// ---------------------------------------------------------------- the rules underneath

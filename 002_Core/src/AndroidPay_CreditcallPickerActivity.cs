@@ -266,24 +266,26 @@ namespace Core
                 try
                 {
                     // Each gateway exception type ends the attempt after logging its stack trace,
-                    // leaving the progress overlay in place because HideProgress is not called on
-                    // these paths.
+                    // hiding the progress overlay and showing the error.
                     aClient.AddServerURL(strCreditcallSDKServerUri, 45000);
                     aClient.ProcessRequest();
                 }
                 catch (CardEaseXMLCommunicationException ex)
                 {
                     Utils.appendTextFromBackgroundThread(this, textDebug, ex.StackTrace);
+                    DisplayError(app.Localisation.GetStringWithKey("ErrorOccurred"));
                     return;
                 }
                 catch (CardEaseXMLRequestException rex)
                 {
                     Utils.appendTextFromBackgroundThread(this, textDebug, rex.StackTrace);
+                    DisplayError(app.Localisation.GetStringWithKey("ErrorOccurred"));
                     return;
                 }
                 catch (CardEaseXMLResponseException resEx)
                 {
                     Utils.appendTextFromBackgroundThread(this, textDebug, resEx.StackTrace);
+                    DisplayError(app.Localisation.GetStringWithKey("ErrorOccurred"));
                     return;
                 }
 
@@ -291,8 +293,8 @@ namespace Core
                 System.Console.WriteLine(strTotal + aResponse.ToString());
                 Utils.appendTextFromBackgroundThread(this, textDebug, aResponse.ToString());
 
-                // Only an approved result moves forward; any other result code ends silently after
-                // being logged to the debug view.
+                // Only an approved result moves forward; any other result code is logged to the
+                // debug view and shown as an error.
                 if (aResponse.ResultCode == ResultCode.Approved)
                 {
                     var cardReference = aResponse.CardReference;
@@ -353,6 +355,10 @@ namespace Core
                             ShowDialog("There was a problem", "Creditcall Card Hash or Card Reference were not generated", false);
                         });
                     }
+                }
+                else
+                {
+                    DisplayError(app.Localisation.GetStringWithKey("ErrorOccurred"));
                 }
             });
         }
@@ -530,9 +536,9 @@ namespace Core
         {
 
             // This makes a blocking network call to the gateway and is reached from the readiness
-            // callback. A failure returns null, and the foreach would then throw.
+            // callback. A failure returns null, which leaves the public key unset.
             IEnumerable<ExtendedProperty> properties = GetAndroidPayPublicKeyExtendedProperties();
-            foreach (ExtendedProperty prop in properties)
+            foreach (ExtendedProperty prop in properties ?? new List<ExtendedProperty>())
             {
                 if (prop.Name.Equals("androidpay-publickey", StringComparison.OrdinalIgnoreCase))
                 {
