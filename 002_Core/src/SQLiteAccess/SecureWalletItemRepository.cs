@@ -39,11 +39,11 @@ namespace Core.SQLiteAccess
 
         public long DeleteWalletItem(string _ID)
         {
-            // This matches a substring of the JSON, and SQLite LIKE ignores ASCII case. Every row
-            // whose JSON contains the ID anywhere is removed, and the count of deleted rows is
-            // returned.
-            return _helper.WritableDatabase.Delete("SECUREWALLETITEMS", "JSON LIKE ?",
-                    new string[] { "%" + _ID.ToLower() + "%" });
+            // This matches the ID as a whole JSON string value, with LIKE's wildcards escaped;
+            // SQLite LIKE ignores ASCII case. Every row whose JSON holds that value is removed,
+            // and the count of deleted rows is returned.
+            return _helper.WritableDatabase.Delete("SECUREWALLETITEMS", "JSON LIKE ? ESCAPE '\\'",
+                    new string[] { "%\"" + _ID.ToLower().Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "\"%" });
         }
         public long DeleteAllWalletItems()
         {
