@@ -514,6 +514,8 @@ namespace Core
 
 				if (!String.IsNullOrEmpty(strSlowRequestMessage))
 				{
+					// A timer left from an earlier tap stops, so its message does not show later.
+					timerSlowRequestMessage?.Stop();
 					timerSlowRequestMessage = new System.Timers.Timer();
 					// If the request is still running after 3000 ms, the slow-request message is
 					// shown in the activity's progress dialog. Elapsed runs on a pool thread, so

@@ -570,6 +570,8 @@ namespace Core
 				if (!string.IsNullOrEmpty(strSlowRequestMessage))
 				{
 					//start timer to show the long processing message
+					// A timer left from an earlier tap stops, so its message does not show later.
+					timerSlowRequestMessage?.Stop();
 					timerSlowRequestMessage = new System.Timers.Timer();
 					// The slow-request message appears only if three seconds pass; the timer is
 					// stopped when the request finishes.

@@ -756,6 +756,8 @@ namespace Core
 				if (!string.IsNullOrEmpty(strSlowRequestMessage) && !buttonIsDisabled)
 				{
 					// start order timer (to display message if request is slow)
+					// A timer left from an earlier tap stops, so its message does not show later.
+					timerSlowRequestMessage?.Stop();
 					timerSlowRequestMessage = new System.Timers.Timer();
 					// The progress message appears only if 3 seconds pass. The timer stops itself
 					// after firing once, and it is stopped when the request finishes sooner.

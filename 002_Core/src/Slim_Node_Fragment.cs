@@ -547,6 +547,8 @@ namespace Core
 				//show message after predefined amount of time if message has been specified
 				if (string.IsNullOrEmpty(strSlowRequestMessage) == false)
 				{
+					// A timer left from an earlier tap stops, so its message does not show later.
+					timerSlowRequestMessage?.Stop();
 					timerSlowRequestMessage = new System.Timers.Timer();
 					// The slow-request message is only shown if the request is still running after
 					// 3000 ms; the timer stops itself after the first tick.
