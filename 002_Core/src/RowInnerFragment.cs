@@ -85,7 +85,8 @@ namespace Core
 			{
 				// After a restore the fields set by newInstance are gone, so the node is looked up
 				// in the store by its saved ID first and rebuilt from the saved JSON only if the
-				// store no longer has it. If parsing fails, node stays null.
+				// store no longer has it. If parsing fails, node stays null and the bare view is
+				// shown.
 				this.node = app.NodeStore.NodeWithID(bundle.GetString("nodeID"));
 				if (this.node == null)
 				{
@@ -105,6 +106,7 @@ namespace Core
 			}
 
 			fragmentView = inflater.Inflate(Resource.Layout.sb_cellbutton, container, false);
+			if (node == null) return fragmentView;
 
 			cellStyles = new BrowserViewHelper.CellStyle(node);
 			BrowserViewHelper.SetContainerStyles(activity, cellStyles, fragmentView, node.ID, parentWidthPx);
