@@ -120,11 +120,7 @@ namespace Tests
 		public string ServerData (params (string file, string text, string replacement)[] edits)
 		{
 			string server = System.IO.Path.Combine (Path, "server");
-			foreach (var file in Directory.GetFiles (Server.ContentServer.ShippedDataFolder, "*", SearchOption.AllDirectories)) {
-				string target = System.IO.Path.Combine (server, System.IO.Path.GetRelativePath (Server.ContentServer.ShippedDataFolder, file));
-				Directory.CreateDirectory (System.IO.Path.GetDirectoryName (target));
-				File.Copy (file, target);
-			}
+			Server.ContentServer.CopyFolder (Server.ContentServer.ShippedDataFolder, server);
 			foreach (var (file, text, replacement) in edits) {
 				string target = System.IO.Path.Combine (server, "brands", "net.galnora.core", file);
 				string content = File.ReadAllText (target);

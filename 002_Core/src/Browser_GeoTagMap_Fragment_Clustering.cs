@@ -1466,10 +1466,8 @@ namespace Core
 		void ShowClusteredItems(Marker markerClicked, List<INode> listNodes) { 
 			markerClicked.Remove();
 
-            // The cluster's entry is found through the marker before it is removed from the list.
+            // Every cluster has the same empty nodeID, so the tapped one is taken by its marker;
             // Marker.Id stays readable after Remove.
-            var clusterNodeID = listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault().nodeID;
-            // Every cluster has the same empty nodeID, so the tapped one is taken by its marker.
             listGeoPoints.Remove(listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault());
 
             List<GeoPoint> listClusteredGeoPointsToShow = new List<GeoPoint>(); 

@@ -1642,7 +1642,6 @@ namespace Core
             // remove cluster marker
 			markerClicked.Remove();
 
-			string clusterNodeID = listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault().nodeID;
 			// Every cluster has a null node id, so the tapped one is taken by its marker.
 			listGeoPoints.Remove(listGeoPoints.Where(g => g.marker != null).Where(g => markerClicked.Id.Equals(g.marker.Id)).FirstOrDefault());
 

@@ -191,7 +191,7 @@ namespace Server
             return port;
         }
 
-        static void CopyFolder(string from, string to)
+        public static void CopyFolder(string from, string to)
         {
             if (!Directory.Exists(from)) throw new DirectoryNotFoundException("The server's data is missing: " + from);
             Directory.CreateDirectory(to);
