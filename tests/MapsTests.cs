@@ -53,12 +53,15 @@ namespace Tests
 			Assert.Contains ("MapView #map markers: King's Cross\n", run.Screens[3]);
 			Assert.Contains ("MapView #map markers: Greenwich\n", run.Last);
 
-			// The drawer's map with its path points hidden: the points never drawn have no marker to take away.
+			// The drawer's map with its path points hidden: the points never drawn have no marker to take away,
+			// and zoomed out again it shows only its first point, as at first.
 			using var data = new DataFolder ();
 			data.ServerData (("content/10-map.json", "\"Tags\": { \"Style.GeoTag.HideParentPoint\": \"1\" } }",
-				"\"Tags\": { \"Style.GeoTag.HideParentPoint\": \"1\", \"Style.GeoTag.HidePathMarkers\": \"1\", \"GeoTag.RegionChangeUri\": \"part://Brand.ChargePoints\" } }"));
-			var drawer = DeviceRun.RunIn (data, Then (ChargePoints, "tap Galnora Charge office", "pan 51.5308 -0.1238 15"));
-			Assert.Contains ("MapView #map markers: King's Cross\n", drawer.Last);
+				"\"Tags\": { \"Style.GeoTag.HideParentPoint\": \"1\", \"Style.GeoTag.HidePathMarkers\": \"1\", \"GeoTag.RegionChangeUri\": \"part://Brand.ChargePoints\" } }"),
+				("content/10-map.json", "\"ID\": \"gc-office-map\",", "\"ID\": \"gc-office-map\", \"SortOrder\": \"0\","));
+			var drawer = DeviceRun.RunIn (data, Then (ChargePoints, "tap Galnora Charge office", "pan 51.5308 -0.1238 15", "pan 51.5 -0.1 12"));
+			Assert.Contains ("MapView #map markers: King's Cross\n", drawer.Screens[4]);
+			Assert.Contains ("MapView #map markers: Galnora House (transparent)\n", drawer.Last);
 			Assert.DoesNotContain ("crash:", drawer.Output);
 		}
 

@@ -398,18 +398,12 @@ namespace Core
                                         listGeoPointNodes.AddRange(listInitialGeoPointNodes);
 
                                         // Clear removes every marker and the path polyline too,
-                                        // and the path is not redrawn here. After a zoom-out
-                                        // restore, only markers remain.
+                                        // so both are drawn again under the same rules as at
+                                        // first.
                                         _map.Clear();
 
-                                        for (int i = 0; i < listGeoPoints.Count; i++)
-                                        {
-                                            var geoPoint = listGeoPoints[i];
-                                            activity.RunOnUiThread(() =>
-                                            {
-                                                var marker = CreateMarker(geoPoint);
-                                            });
-                                        }
+                                        AddMarkersToMap();
+                                        ShowPath();
                                     }
                                 }
                             }
