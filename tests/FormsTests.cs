@@ -111,6 +111,12 @@ namespace Tests
 			// The rows rebuilt by the refusal kept the choices: Text message stays off.
 			Received (run.Last, "How may we contact you?", "Email\"");
 			Received (run.Last, "Add a photo", "Photo (");
+
+			// A photo from the downloads provider, whose document id is "raw:" and the file's path.
+			using var downloads = new DataFolder ();
+			var picked = DeviceRun.RunIn (downloads, Then (ContactUs, "tap Add a photo", "tap Gallery",
+				"answer ok content://com.android.providers.downloads.documents/document/raw%3A" + Uri.EscapeDataString (Photo (downloads))));
+			Assert.Contains ("TextView #txtSubtitleOne \"Tap to replace this photo\"", picked.Last);
 		}
 
 		[Fact]

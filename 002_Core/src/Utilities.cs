@@ -1540,9 +1540,10 @@ namespace Core
             var connectivityManager = (ConnectivityManager)_activity.GetSystemService(Context.ConnectivityService);
             var info = connectivityManager.GetNetworkInfo(mobile ? ConnectivityType.Mobile : ConnectivityType.Wifi);
 
-            if (info.IsConnected)
+            // A device without that kind of network has no info for it.
+            if (info != null && info.IsConnected)
                 return "Connected";
-            else if (info.IsConnectedOrConnecting)
+            else if (info != null && info.IsConnectedOrConnecting)
                 return "Connecting";
             else
             {
@@ -1818,6 +1819,9 @@ namespace Core
                     if (IsDownloadsDocument(uri))
                     {
                         string id = DocumentsContract.GetDocumentId(uri);
+                        // Newer downloads providers name the file itself: "raw:" and its path.
+                        if (id.StartsWith("raw:"))
+                            return id.Substring(4);
                         global::Android.Net.Uri contentUri = ContentUris.WithAppendedId(global::Android.Net.Uri.Parse("content://downloads/public_downloads"), long.Parse(id));
                         return GetDataColumn(context, contentUri, null, null);
                     }
