@@ -388,6 +388,10 @@ namespace Core
 		public void SetTextAlignment(string strAlignment, int iconWidthPx, TextView txtTitle)
 		{
 			RelativeLayout.LayoutParams txtTitleLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+			// The new width starts at the row's left edge, so the title keeps its vertical centring
+			// and is padded clear of the icon.
+			txtTitleLayoutParams.AddRule(LayoutRules.CenterVertical);
+			txtTitle.SetPadding(iconWidthPx, 0, 0, 0);
 			txtTitle.LayoutParameters = txtTitleLayoutParams;
 
 			switch (strAlignment)

@@ -440,6 +440,10 @@ namespace Core
 			// The title is stretched to match the parent width so that its gravity controls the
 			// horizontal position.
 			RelativeLayout.LayoutParams txtTitleLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+			// The new width starts at the row's left edge, so the title keeps its vertical centring
+			// and is padded clear of the icon.
+			txtTitleLayoutParams.AddRule(LayoutRules.CenterVertical);
+			txtTitle.SetPadding(iconWidthPx, 0, 0, 0);
 			txtTitle.LayoutParameters = txtTitleLayoutParams;
 
 			switch (strAlignment)
