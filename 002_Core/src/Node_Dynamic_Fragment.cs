@@ -389,7 +389,7 @@ namespace Core
 		{
 			RelativeLayout.LayoutParams txtTitleLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 			// The new width starts at the row's left edge, so the title keeps its vertical centring
-			// and is padded clear of the icon.
+			// and is padded clear of the icon; a centred title then centres in the space beside it.
 			txtTitleLayoutParams.AddRule(LayoutRules.CenterVertical);
 			txtTitle.SetPadding(iconWidthPx, 0, 0, 0);
 			txtTitle.LayoutParameters = txtTitleLayoutParams;
@@ -402,12 +402,6 @@ namespace Core
 					break;
 				case "center":
 					txtTitle.Gravity = GravityFlags.Center;
-					if (iconWidthPx != 0)
-					{
-						// The title spans the full width, so left padding equal to the icon width
-						// centres it in the space beside the icon rather than across it.
-						txtTitle.SetPadding(iconWidthPx, 0, 0, 0);
-					}
 					break;
 				case "right":
 					txtTitle.Gravity = GravityFlags.Right;

@@ -441,7 +441,7 @@ namespace Core
 			// horizontal position.
 			RelativeLayout.LayoutParams txtTitleLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 			// The new width starts at the row's left edge, so the title keeps its vertical centring
-			// and is padded clear of the icon.
+			// and is padded clear of the icon; a centred title then centres in the space beside it.
 			txtTitleLayoutParams.AddRule(LayoutRules.CenterVertical);
 			txtTitle.SetPadding(iconWidthPx, 0, 0, 0);
 			txtTitle.LayoutParameters = txtTitleLayoutParams;
@@ -454,12 +454,6 @@ namespace Core
 					break;
 				case "center":
 					txtTitle.Gravity = GravityFlags.Center;
-					if (iconWidthPx != 0)
-					{
-						// The left padding equals the icon width, which balances the space the
-						// icon takes on the left so the text centres on the row.
-						txtTitle.SetPadding(iconWidthPx, 0, 0, 0);
-					}
 					break;
 				case "right":
 					txtTitle.Gravity = GravityFlags.Right;
