@@ -14,7 +14,11 @@ using static Tests.DeviceRun;
 
 namespace Tests
 {
-	public class AppTests
+	// The script's scan gives the scanner half a second to leave before the page is refreshed, as
+	// the app does on a phone; so this runs when no other device run competes for the machine.
+	[CollectionDefinition (nameof (ScriptTests), DisableParallelization = true)]
+	[Collection (nameof (ScriptTests))]
+	public class ScriptTests
 	{
 		// A screen whose script waits for the user keeps a thread busy until the answer: the device
 		// shows it when its wait runs out, so these runs wait less.
@@ -52,6 +56,10 @@ namespace Tests
 		}
 
 		static string Base64 (string text) => Convert.ToBase64String (Encoding.UTF8.GetBytes (text));
+	}
+
+	public class AppTests
+	{
 
 		static string Prefs (string data, string package = "net.galnora.zenlalor") => Path.Combine (data, "app", "shared_prefs", package + "_preferences.xml");
 
